@@ -1,0 +1,11 @@
+using UnityEngine;
+using lemon;
+using lemon.flat;
+using lemon.ui;
+
+/// <summary>
+/// Pool of DailyWinnersMenuLabel copies that uses the base pool behaviour with no hooks overridden.
+/// </summary>
+public class DailyWinnersMenuLabelPoolManager : InstancePoolManager<DailyWinnersMenuLabel> {
+
+}

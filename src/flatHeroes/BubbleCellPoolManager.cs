@@ -1,0 +1,32 @@
+using UnityEngine;
+
+namespace flatHeroes{
+	public class BubbleCellPoolManager : InstancePoolManager<BubbleCell>
+	{
+		/// <summary>
+		/// Returned cells are parked far off screen and reparented under this pool.
+		/// </summary>
+		protected override void BeforeDeactivate(BubbleCell obj){
+			base.BeforeDeactivate(obj);
+
+			obj.transform.position = new Vector3(1000f, 1000f, 0);
+			obj.transform.parent = transform;
+		}
+
+		public void Update (){
+			// Pending removals go first, so this frame only updates cells that are still active.
+			RemoveInstancesToRemove();
+			
+			for (int i = 0; i < m_instancesActive.Count; i++){
+				m_instancesActive[i].DoUpdate();
+			}
+		}
+		
+		/// <summary>
+		/// Called before reuse so a cell never keeps state from its last use.
+		/// </summary>
+		protected override void BeforeActivate (BubbleCell obj){
+			obj.Reset();
+		}
+	}
+}

@@ -1,0 +1,33 @@
+using UnityEngine;
+
+namespace flatHeroes{
+	public class GhostPoolManager : InstancePoolManager<Ghost>
+	{
+		/// <summary>
+		/// Returned ghosts are reparented under this pool and parked far off screen.
+		/// </summary>
+		protected override void BeforeDeactivate(Ghost obj){
+			base.BeforeDeactivate(obj);
+			
+			obj.transform.parent = transform;
+			obj.transform.position = new Vector3(1000f, 1000f, 0);
+		}
+		
+		public void Update (){
+			// Pending removals go first, so this frame only updates ghosts that are still active.
+			RemoveInstancesToRemove();
+			
+			for (int i = 0; i < m_instancesActive.Count; i++){
+				m_instancesActive[i].DoUpdate();
+			}
+		}
+		
+		/// <summary>
+		/// Called before reuse so a ghost never keeps state from its last use.
+		/// </summary>
+		protected override void BeforeActivate (Ghost obj){
+			obj.Reset();
+		}
+	}
+	
+}

@@ -1,0 +1,14 @@
+using UnityEngine;
+using lemon;
+using lemon.flat;
+using lemon.flat.menu;
+
+namespace flatHeroes{
+/// <summary>
+/// Runs in the editor as well as in play, and declares no members.
+/// </summary>
+[ExecuteInEditMode]
+public class InstancePoolManagerPregenerator : MonoBehaviour {
+	
+}
+}

@@ -1,0 +1,33 @@
+using UnityEngine;
+
+namespace flatHeroes{
+	public class MissilePoolManager : InstancePoolManager<Missile>
+	{
+		/// <summary>
+		/// Returned missiles are parked far off screen and reparented under this pool.
+		/// </summary>
+		protected override void BeforeDeactivate(Missile obj){
+			base.BeforeDeactivate(obj);
+
+			obj.transform.position = new Vector3(1000f, 1000f, 0);
+			obj.transform.parent = transform;
+		}
+
+		public void Update (){
+			// Pending removals go first, so this frame only updates missiles that are still
+			// active.
+			RemoveInstancesToRemove();
+			
+			for (int i = 0; i < m_instancesActive.Count; i++){
+				m_instancesActive[i].DoUpdate();
+			}
+		}
+		
+		/// <summary>
+		/// Called before reuse so a missile never keeps state from its last use.
+		/// </summary>
+		protected override void BeforeActivate (Missile obj){
+			obj.Reset();
+		}
+	}
+}

@@ -1,0 +1,6 @@
+using lemon;
+using UnityEngine;
+
+namespace lemon.flat
+{
+}
