@@ -1,7 +1,7 @@
 using System.Collections.Generic;
 using UnityEngine;
-using flatHeroes.lemon;
-using flatHeroes.lemon.graphic;
+using lemon;
+using lemon.graphic;
 
 namespace flatHeroes {
     public class Ghost : Enemy {

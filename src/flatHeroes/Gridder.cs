@@ -1,6 +1,6 @@
 using System.Collections.Generic;
 using UnityEngine;
-using flatHeroes.lemon;
+using lemon;
 
 namespace flatHeroes {
     public class Gridder : Enemy {

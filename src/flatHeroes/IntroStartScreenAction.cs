@@ -1,7 +1,7 @@
 using UnityEngine;
 using lemon;
 using lemon.flat;
-using lemon.GamePad;
+using static lemon.GamePad;
 using System.Collections.Generic;
 
 namespace flatHeroes

@@ -5,7 +5,7 @@ namespace flatHeroes{
 /// Holds a match configuration chosen outside the character menu; every property setter marks it
 /// pending so Apply only acts once per set of changes.
 /// </summary>
-public class MatchSetup {
+public partial class MatchSetup {
 	int m_numRounds;
 	int m_levelIndex;
 	int m_numPlayers;

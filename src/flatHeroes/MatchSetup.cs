@@ -1144,44 +1144,8 @@ namespace flatHeroes
     /// Match settings backed by player preferences. Every get and set goes straight to storage, so
     /// values persist across sessions and no copy is kept in memory.
     /// </summary>
-    public class MatchSetup
+    public partial class MatchSetup
     {
-        public Game.MetaMode metaMode
-        {
-            get
-            {
-                // The stored int is cast back to the enum without a range check; a stored value
-                // outside the enum passes through unchecked.
-                return (Game.MetaMode)PlayerPrefs.GetInt("MatchSetupMetaMode", (int)Game.MetaMode.Transparent);
-            }
-            set
-            {
-                PlayerPrefs.SetInt("MatchSetupMetaMode", (int)value);
-            }
-        }
-        public Game.Mode mode
-        {
-            get
-            {
-                // The default is Zones when nothing has been stored yet.
-                return (Game.Mode)PlayerPrefs.GetInt("MatchSetupMode", (int)Game.Mode.Zones);
-            }
-            set
-            {
-                PlayerPrefs.SetInt("MatchSetupMode", (int)value);
-            }
-        }
-        public int levelIndex
-        {
-            get
-            {
-                return PlayerPrefs.GetInt("MatchSetupLevelIndex", 0);
-            }
-            set
-            {
-                PlayerPrefs.SetInt("MatchSetupLevelIndex", value);
-            }
-        }
         public int numLifes
         {
             get

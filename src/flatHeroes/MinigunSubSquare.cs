@@ -1,6 +1,7 @@
 using UnityEngine;
 using lemon;
 using lemon.graphic;
+using static flatHeroes.Enemy;
 
 namespace flatHeroes
 {

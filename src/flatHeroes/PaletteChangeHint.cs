@@ -3,7 +3,7 @@ using UnityEngine;
 using Rewired;
 using lemon;
 using lemon.flat;
-using lemon.GamePad;
+using static lemon.GamePad;
 
 namespace flatHeroes {
 	/// <summary>

@@ -1,7 +1,7 @@
 using System.Collections.Generic;
 using lemon;
 using lemon.flat;
-using lemon.GamePad;
+using static lemon.GamePad;
 using lemon.InputHandling;
 using UnityEngine;
 

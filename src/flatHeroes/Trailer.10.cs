@@ -1,7 +1,7 @@
 using System.Diagnostics;
 using flatHeroes.view;
 using lemon;
-using lemon.Circle;
+using static lemon.Circle;
 using lemon.ExtensionMethods;
 using lemon.flat;
 using lemon.generic;

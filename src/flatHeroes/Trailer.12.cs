@@ -5,7 +5,7 @@ using System.Collections.Generic;
 
 namespace flatHeroes {
 	public partial class Trailer : ActionList {
-		private class SetLogoMode : Action {
+		private class SetLogoMode : lemon.Action {
 			private TestSettings.LogoMode m_logoMode;
 
 			public SetLogoMode( TestSettings.LogoMode logoMode ) {

@@ -158,7 +158,7 @@ namespace lemon {
             if(Game.Get() != null)
                 sceneCamera.transform.rotation=Quaternion.identity;
                         
-            if(m_shakeEnabled && TestSettings.Get() != null && TestSettings.Get().logoMode == LogoMode.OFF)
+            if(m_shakeEnabled && TestSettings.Get() != null && TestSettings.Get().logoMode == TestSettings.LogoMode.None)
             {
                 if (m_shakeAction.IsActive())
                 {

@@ -14,7 +14,7 @@ namespace lemon
 
         private Circle auxiliaryCircle;
 
-        [Range(0.0f, 1.0f)]
+        [UnityEngine.Range(0.0f, 1.0f)]
         public float alpha = 0;
 
         public float outRadius = 1.0f;
