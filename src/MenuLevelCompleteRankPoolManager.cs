@@ -1,6 +1,5 @@
 using UnityEngine;
 using UnityEngine.UI;
-using UnityEngine.UI.Extensions;
 using lemon;
 using lemon.flat;
 using lemon.flat.menu;

@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using lemon;
 using Rewired;
 using System.Text;
-using Twitch;
 
 namespace flatHeroes
 {

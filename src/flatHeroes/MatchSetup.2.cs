@@ -65,7 +65,7 @@ public partial class MatchSetup {
 				Game.Get ().GetScenarioArea ().DetermineNextSize (size);
 			}
 			// The second condition is in case of random survival. The game would start twice because there would be two level loads next
-			if(GameMode.current != Game.challengeMode || Game.challengeMode.CurrentLevelIsRandomSurvival()== false) {
+			if(GameMode.current != Game.challengeMode || Game.challengeMode.CurrentLevelIsRandomSurvival() == ChallengeMode.SurvivalSeed.None) {
 				// Level index 0 means "next level" unless the distribution is SurvivalDemo, where
 				// index 0 is loaded explicitly.
 				if(levelIndex != 0 || Publishing.Get().distribution == Publishing.Distribution.SurvivalDemo) {

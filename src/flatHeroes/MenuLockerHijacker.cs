@@ -1,6 +1,5 @@
 using UnityEngine;
 using lemon;
-using FenmeVik;
 
 namespace flatHeroes
 {

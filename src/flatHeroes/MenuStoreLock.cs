@@ -1,6 +1,5 @@
 using UnityEngine;
 using lemon;
-using FenmeVik;
 
 namespace flatHeroes
 {
@@ -305,7 +304,7 @@ namespace flatHeroes
 			return m_unlockAnimation.isActive;
 		}
 
-		public void UpdateLock(int id, int cost, int minPlayers, int maxPlayers, bool holdingBuyButton, string customMessage)
+		public void UpdateLock(int id, int cost, int minPlayers, int maxPlayers, bool holdingBuyButton, string customMessage = null)
 		{
 			UpdateLock(id, cost, minPlayers, maxPlayers, holdingBuyButton, customMessage, false);
 		}

@@ -1,6 +1,5 @@
 using UnityEngine;
 using lemon;
-using morfologica;
 using lemon.physics;
 
 namespace flatHeroes {

@@ -5,7 +5,7 @@ using System.Collections.Generic;
 
 namespace flatHeroes
 {
-	public class RequestSteamGameStats : Action
+	public class RequestSteamGameStats : lemon.Action
 	{
 		[Serializable]
 		public class Stats

@@ -375,7 +375,7 @@ public class ScenarioArea : MonoBehaviour {
 					isDangerWall = LevelManager.current.dangerWalls [i];
 					break;
 				case Game.Mode.Challenges:
-					if (Game.challengeMode.CurrentLevelIsRandomSurvival() == Game.ChallengeMode.RandomSurvival.NONE)
+					if (Game.challengeMode.CurrentLevelIsRandomSurvival() == ChallengeMode.SurvivalSeed.None)
 						isDangerWall = LevelManager.current.dangerWalls [i];
 					else
 						isDangerWall = false;

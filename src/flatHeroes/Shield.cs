@@ -187,7 +187,7 @@ namespace flatHeroes
                     initActionParallel.Add(new SetRotationAction(m_sides[2].gameObject.transform, new Vector3(0f, 0f, 180f)));
                     initActionParallel.Add(new SetRotationAction(m_sides[3].gameObject.transform, new Vector3(0f, 0f, -270f)));
 
-                    m_showAction.Add(new ActivateRenderer(m_mainNode.gameObject, true));
+                    m_showAction.Add(new ActivateRenderer(m_mainNode.GetComponent<Renderer>(), true));
                     m_showAction.Add(new SoundLibrary.PlaySoundActionDeprecated(SoundLibrary.EffectList.ShieldShow));
 
                     for (int i = 0; i < 4; i++) 
@@ -220,7 +220,7 @@ namespace flatHeroes
                     m_hide.Add(rotate);
                     ActionParallelList hide = new ActionParallelList();
                     m_hide.Add(hide);
-                    hide.Add(new ActivateRenderer(m_mainNode.gameObject, false));
+                    hide.Add(new ActivateRenderer(m_mainNode.GetComponent<Renderer>(), false));
                     // Ends the show sequence: runs the hide list only when the mode allows it (see
                     // DisapearCondition).
                     m_showAction.Add(new DisapearCondition(this, m_hide, Action.dummy));

@@ -15,7 +15,7 @@ namespace flatHeroes
 		public override void SetupMatch(){
 			// Only a random survival level in challenge mode gets a generated arena; any other
 			// match keeps the arena it has.
-			if (GameMode.current == Game.challengeMode && Game.challengeMode.CurrentLevelIsRandomSurvival()) {
+			if (GameMode.current == Game.challengeMode && Game.challengeMode.CurrentLevelIsRandomSurvival() != ChallengeMode.SurvivalSeed.None) {
 				int seed = Game.challengeMode.GetCurrentSurvivalSeed();
 				// Seeding makes a given survival seed always produce the same width, heights and
 				// platform layout; the calls below must keep their order for that to hold.

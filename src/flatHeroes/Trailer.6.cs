@@ -1,7 +1,6 @@
 using System;
 using UnityEngine;
 using lemon;
-using GestureRecognizerNamespace;
 
 namespace flatHeroes
 {
@@ -150,10 +149,10 @@ namespace flatHeroes
           new Vector2 (11f, 11f),
           StyleManager.Get ( ).playerRoundness,
           StyleManager.Get ( ).playerRoundness,
-          expandTime: 0.8f,
-          expandDelay: 0f,
-          easeExpand: Ease.Explosion,
-          easeContract: Ease.Explosion
+          time: 0.8f,
+          delayIn: 0f,
+          styleSize: Ease.Explosion,
+          styleRoundness: Ease.Explosion
         );
 
         // This uses InBack, so the player dips past default scale before settling as the wave

@@ -87,7 +87,7 @@ namespace flatHeroes
                 // right, given controller index -2 and stripped of its AI brain, so only this
                 // cutscene moves it.
                 m_players[i] = (PlayerStats) Object.Instantiate(baseCharacter);
-                m_players[i].Init(i);
+                m_players[i].Init(i, null);
                 m_players[i].gameObject.SetActive(false);
                 m_players[i].transform.parent = m_world.transform;
                 m_players[i].gameObject.name = "player actor " + i;

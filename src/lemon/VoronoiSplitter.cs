@@ -1,4 +1,3 @@
-using DG.Tweening;
 using csDelaunay;
 using System.Collections.Generic;
 using UnityEngine;

@@ -44,5 +44,28 @@ namespace UnityEngine
 		public static float Repeat(float t, float length) { return Clamp(t - Floor(t / length) * length, 0f, length); }
 		public static bool Approximately(float a, float b) { return Abs(b - a) < Max(1E-06f * Max(Abs(a), Abs(b)), Epsilon * 8f); }
 
+
+		static readonly int[] s_perm = BuildPerm();
+		static int[] BuildPerm()
+		{
+			var r = new System.Random(0);
+			int[] p = new int[512], b = new int[256];
+			for (int i = 0; i < 256; i++) b[i] = i;
+			for (int i = 255; i > 0; i--) { int j = r.Next(i + 1); int t = b[i]; b[i] = b[j]; b[j] = t; }
+			for (int i = 0; i < 512; i++) p[i] = b[i & 255];
+			return p;
+		}
+		static float Fade(float t) { return t * t * t * (t * (t * 6f - 15f) + 10f); }
+		static float Grad(int h, float x, float y) { h &= 7; float u = h < 4 ? x : y, v = h < 4 ? y : x; return ((h & 1) != 0 ? -u : u) + ((h & 2) != 0 ? -2f * v : 2f * v); }
+		// Classic 2D Perlin gradient noise mapped to about 0..1.
+		public static float PerlinNoise(float x, float y)
+		{
+			int xi = FloorToInt(x), yi = FloorToInt(y);
+			float xf = x - xi, yf = y - yi, u = Fade(xf), v = Fade(yf);
+			xi &= 255; yi &= 255;
+			int aa = s_perm[s_perm[xi] + yi], ab = s_perm[s_perm[xi] + yi + 1], ba = s_perm[s_perm[xi + 1] + yi], bb = s_perm[s_perm[xi + 1] + yi + 1];
+			float n = LerpUnclamped(LerpUnclamped(Grad(aa, xf, yf), Grad(ba, xf - 1f, yf), u), LerpUnclamped(Grad(ab, xf, yf - 1f), Grad(bb, xf - 1f, yf - 1f), u), v);
+			return Clamp01(0.5f + n * 0.25f);
+		}
 	}
 }

@@ -1,0 +1,48 @@
+// Stand-in for Steamworks.NET's SteamUser, SteamFriends, SteamApps and SteamUtils: one local user (id and persona name
+// from the settings STEAM_ID and STEAM_PERSONA_NAME), no friends, the game language from STEAM_LANGUAGE, the machine clock.
+using System;
+
+namespace Steamworks
+{
+	public static class SteamUser
+	{
+		public static CSteamID GetSteamID()
+		{
+			return SteamLocal.userId;
+		}
+
+		public static bool BLoggedOn()
+		{
+			return SteamManager.Initialized;
+		}
+	}
+
+	public static class SteamFriends
+	{
+		public static string GetPersonaName()
+		{
+			return SteamLocal.personaName;
+		}
+
+		public static string GetFriendPersonaName(CSteamID steamIDFriend)
+		{
+			return steamIDFriend.m_SteamID == SteamLocal.userId.m_SteamID ? SteamLocal.personaName : "[unknown]";
+		}
+	}
+
+	public static class SteamApps
+	{
+		public static string GetCurrentGameLanguage()
+		{
+			return SteamLocal.language;
+		}
+	}
+
+	public static class SteamUtils
+	{
+		public static uint GetServerRealTime()
+		{
+			return (uint)DateTimeOffset.UtcNow.ToUnixTimeSeconds();
+		}
+	}
+}

@@ -1,0 +1,34 @@
+// Stand-in for the SteamManager MonoBehaviour that starts the Steam client and pumps its callbacks every frame.
+using UnityEngine;
+using Steamworks;
+
+public class SteamManager : MonoBehaviour
+{
+	// The app id from the store address noted in src/flatHeroes/RequestSteamGameStats.cs.
+	public static uint s_appID = 228280;
+
+	private static SteamManager s_instance;
+
+	public static bool Initialized { get { return s_instance != null; } }
+
+	private void Awake()
+	{
+		if (s_instance != null)
+		{
+			Destroy(gameObject);
+			return;
+		}
+		s_instance = this;
+		DontDestroyOnLoad(gameObject);
+	}
+
+	private void Update()
+	{
+		if (s_instance == this) SteamAPI.RunCallbacks();
+	}
+
+	private void OnDestroy()
+	{
+		if (s_instance == this) s_instance = null;
+	}
+}

@@ -1,0 +1,29 @@
+// Stand-in for Unity's GUITexture, TextEditor and Animator: state kept, nothing drawn or animated.
+using System.Collections.Generic;
+
+namespace UnityEngine
+{
+	public sealed class GUITexture : Behaviour
+	{
+		public Texture texture;
+		public Color color = new Color(0.5f, 0.5f, 0.5f, 0.5f);
+		public Rect pixelInset;
+	}
+
+	// A process-wide clipboard stands in for the system one.
+	public class TextEditor
+	{
+		static string s_clipboard = "";
+		public string text = "";
+		public void Copy() { s_clipboard = text; }
+		public void Paste() { text += s_clipboard; }
+	}
+
+	// Animation clips don't exist here: the parameters are kept for whoever reads them back.
+	public class Animator : Behaviour
+	{
+		readonly Dictionary<string, bool> m_bools = new Dictionary<string, bool>();
+		public void SetBool(string name, bool value) { m_bools[name] = value; }
+		public bool GetBool(string name) { bool v; return m_bools.TryGetValue(name, out v) && v; }
+	}
+}
