@@ -659,7 +659,7 @@ public class StyleSwapperAction : lemon.Action {
 		// accumulated and no interpolation or per-object expansion reported activity this frame.
 		// Any object reached in this frame sets reachedFinalState to false, so the step always
 		// runs at least one more frame after the last object is hit.
-		return (m_acccumTime>=waitTime && reachedFinalState?ActionStatus.Finish:ActionStatus.Continue);
+		return (m_acccumTime>=waitTime && reachedFinalState?ActionStatus.Stopped:ActionStatus.Started);
 	}
 	#endregion
 

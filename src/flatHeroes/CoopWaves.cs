@@ -428,7 +428,7 @@ namespace flatHeroes
 			return (LevelManager.current != null) && levelScheduler.levelIndex < m_unlockedLevelsPerWorld[worldIndex];
 		}
 
-		public bool IsLevelCompleted(int worldIndex, int index, bool darkWorld)
+		public bool IsLevelCompleted(int worldIndex, int index, bool darkWorld = false)
 		{
 			string levelName = levelSchedulerListWorlds.GetLevelName(worldIndex,index);
 			SaveGameManager.WavesLevelsState state = SaveGameManager.Get().GetWavesLevelState(levelName, darkWorld);

@@ -640,7 +640,7 @@ public class HangingBoss:EnemyBoss{
 		// Brief hit-stop: time slows to 5% and is restored 0.1 s later.
 		freezeCircles.Add(new MultiplyTimeAction(this,0.05f));
 		freezeCircles.AddWithDelay(new FinishTimeMultiplierAction(this),0.1f);
-		freezeCircles.Add(new ShakeCameraAction(0.2f,20));
+		freezeCircles.Add(new ShakeCameraAction(0.2f,20,0.05f));
 
 		if(playerKiller!=null){
 			GamePadVibrateAction gamePadVibrate=new GamePadVibrateAction(
@@ -733,7 +733,7 @@ public class HangingBoss:EnemyBoss{
 
 			dieAction.Add(new MultiplyTimeAction(this,0.08f));
 			dieAction.AddWithDelay(new FinishTimeMultiplierAction(this),0.46f);
-			dieAction.Add(new ShakeCameraAction(0.3f,20));
+			dieAction.Add(new ShakeCameraAction(0.3f,20,0.05f));
 			// The shared explosion pushes the debris away from the hit point, so its origin must
 			// be set before the prebuilt action runs.
 			m_explosionInCircles.origin=origin;

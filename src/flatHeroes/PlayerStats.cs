@@ -756,7 +756,7 @@ public class PlayerStats : MonoBehaviour {
 	//
 	//
 	//
-	public void SetColor( Color color , bool animation) {
+	public void SetColor( Color color , bool animation = false) {
 
 		m_color = color;
 

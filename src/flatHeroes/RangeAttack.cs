@@ -98,7 +98,7 @@ namespace flatHeroes
         // Keeps following while the arena expands or stays still; it stops once the arena changes
         // size another way.
         return scenario.IsExpanding() || endedDesappear ?  
-          ActionStatus.RUNNING : ActionStatus.DONE;
+          ActionStatus.Running : ActionStatus.Stopped;
       }
 
       protected override void OnFinish()

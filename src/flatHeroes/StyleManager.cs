@@ -20,7 +20,7 @@ namespace flatHeroes {
 
 		public class ColorFHObjectInterpolation : LemonObject.ColorObjectInterpolation {
 			public Palette.ColorType colorTypeEnd;
-			public ColorFHObjectInterpolation(LemonObject target, Palette.ColorType end, float time, Ease style) :
+			public ColorFHObjectInterpolation(LemonObject target, Palette.ColorType end, float time, Ease style = Ease.Linear) :
 			base(target, Color.black, time, style) {
 				colorTypeEnd = end;
 			}
@@ -1467,7 +1467,7 @@ namespace flatHeroes {
 			return StyleManager.currentPalette.special;
 		}
 
-		public Color GetAttackColor(int playerIndex) {
+		public Color GetAttackColor(int playerIndex = -1) {
 			return StyleManager.currentPalette.attack;
 		}
 

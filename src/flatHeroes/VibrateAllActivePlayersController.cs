@@ -14,7 +14,7 @@ namespace flatHeroes
 		float m_time;
 		Ease m_style;
 
-		public VibrateAllActivePlayersController(VibrateRotor rotor, float start, float end, float time, Ease style)
+		public VibrateAllActivePlayersController(VibrateRotor rotor, float start, float end, float time, Ease style = Ease.Linear)
 			:base()
 		{
 			m_rotor = rotor;

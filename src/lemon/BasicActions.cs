@@ -14,10 +14,10 @@ namespace lemon
         public bool             active;
         public GameObject       target;
 
-        public ActivateGameObject( GameObject target, bool active )
+        public ActivateGameObject( GameObject target, bool enable = true )
         {
             this.target   =   target;
-            this.active   =   active;
+            this.active   =   enable;
         }
 
         /// <summary>

@@ -1221,7 +1221,7 @@ namespace lemon
 
 			public bool useCurrentValueAsStart;
 
-			public ExpandCircleAction( Circle circle, float initialInsideRadius, float initialOutsideRadius, float insideRadius, float outsideRadius, float time, float concentricFactor, float insideDelay, Ease style )
+			public ExpandCircleAction( Circle circle, float initialInsideRadius, float initialOutsideRadius, float insideRadius, float outsideRadius, float time, float concentricFactor, float insideDelay, Ease style = Ease.Linear )
 			{
 				m_circle = circle;
 				Set( initialInsideRadius, initialOutsideRadius, insideRadius, outsideRadius, time, concentricFactor, insideDelay, style );

@@ -15,7 +15,7 @@ namespace lemon
 		public Vector3 offset;
 		public bool local;
 		
-		public CopyPositionAction (Transform target, Transform copyFrom, bool local)
+		public CopyPositionAction (Transform target, Transform copyFrom, bool local = false)
 		{
 			Set (target, copyFrom, local);
 		}
@@ -31,7 +31,7 @@ namespace lemon
 		
         // ---------------------------------------------------
 
-		public void Set (Transform copyFrom, bool local)
+		public void Set (Transform copyFrom, bool local = false)
 		{
 			this.copyFrom = copyFrom;
 			this.local = local;

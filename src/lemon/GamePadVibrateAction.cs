@@ -11,7 +11,7 @@ namespace lemon
         private int m_gamePadIndex;
         private VibrateRotor m_rotor;
 
-        public GamePadVibrateAction(int gamepadIndex, VibrateRotor rotor, float start, float end, float time, Ease style) : base(start, end, time, style)
+        public GamePadVibrateAction(int gamepadIndex, VibrateRotor rotor, float start, float end, float time, Ease style = Ease.Linear) : base(start, end, time, style)
         {
             m_gamePadIndex = gamepadIndex;
             m_rotor = rotor;

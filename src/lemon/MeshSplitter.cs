@@ -143,7 +143,7 @@ namespace lemon
             return m_reconstruct;
         }
 
-        public ReconstructInterpolation GenerateReconstructInterpolation(float time, float minDelay, float maxDelay, Ease ease)
+        public ReconstructInterpolation GenerateReconstructInterpolation(float time, float minDelay, float maxDelay, Ease ease = Ease.Linear)
         {
             return new ReconstructInterpolation(this, minDelay, maxDelay, time, ease);
         }
@@ -156,7 +156,7 @@ namespace lemon
             GetComponent<Renderer>().enabled = active;
         }
 
-        public ActionParallelList GenerateScaleInterpolation(Vector3 end, float minDelay, float maxDelay, float minTime, float maxTime, Ease ease)
+        public ActionParallelList GenerateScaleInterpolation(Vector3 end, float minDelay, float maxDelay, float minTime, float maxTime, Ease ease = Ease.Linear)
         {
             return new ChunksScaleInterpolation(this, end, minDelay, maxDelay, minTime, maxTime, ease);
         }

@@ -81,7 +81,7 @@ namespace lemon
 			m_topPositionInterpolation = new InterpolateEdgeAction(this, Vertical.Top, 0f, 0.5f, 0.5f, Ease.OutSin);
 			m_downPositionInterpolation = new InterpolateEdgeAction(this, Vertical.Down, 0f, 0.5f, 0.5f, Ease.OutSin);
 		}
-		public Action MoveTop(float goal, float time, Ease style)
+		public Action MoveTop(float goal, float time, Ease style = Ease.Linear)
 		{
 			m_topPositionInterpolation.Set (topPos, goal, time, style);
 			return m_topPositionInterpolation;
@@ -159,7 +159,7 @@ namespace lemon
 				m_vertical = vertical;
 			}
 
-			public InterpolateEdgeAction(Triangle target, Vertical vertical, float start, float end, float time, Ease style)
+			public InterpolateEdgeAction(Triangle target, Vertical vertical, float start, float end, float time, Ease style = Ease.Linear)
 				:base(start, end, time, style)
 			{
 				m_takeCurrentValueAsStart = false;

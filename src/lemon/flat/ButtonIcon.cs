@@ -432,7 +432,7 @@ namespace lemon.flat
 		/// Shows the given icon set without animation. The old glyph's hide runs, and the new node
 		/// is snapped back to zero because a swap may have left it offset.
 		/// </summary>
-		public void SetSymbol(flatHeroes.InterfaceManager.IconSet iconSet, bool applyBorderSettings)
+		public void SetSymbol(flatHeroes.InterfaceManager.IconSet iconSet, bool applyBorderSettings = true)
 		{
 			if(currentIconSet == iconSet)
 				return;
@@ -1285,7 +1285,7 @@ namespace lemon.flat
 		/// When a visible label gets new text, the change is animated out and in. A change asked
 		/// for during that animation is dropped. The anchor and side are not updated on this path.
 		/// </summary>
-		public void SetSideText(string text, Horizontal side)
+		public void SetSideText(string text, Horizontal side = Horizontal.Left)
 		{
 			if(m_sideText.color.a > 0.1f && m_sideText.text != string.Empty && m_sideText.text != text)
 			{

@@ -1,0 +1,139 @@
+using UnityEngine;
+using System.Collections.Generic;
+using lemon;
+
+namespace flatHeroes
+{
+	/// <summary>
+	/// Scene-wide map of the active platforms for the bots: one node a platform, linked to the
+	/// platforms a jump can reach. Rebuilt every second so moving platforms keep it current.
+	/// </summary>
+	public class AIHelper : MonoBehaviour
+	{
+		public class PlatformNode
+		{
+			public Vector3 position;
+			public Vector3 end1;
+			public Vector3 end2;
+			public bool isVertical;
+			public Vector2 size;
+
+			public PlatformNode(Vector3 position, bool isVertical, Vector2 size)
+			{
+				this.position = position;
+				this.isVertical = isVertical;
+				this.size = size;
+				Vector3 half = isVertical ? Vector3.up * size.y * 0.5f : Vector3.right * size.x * 0.5f;
+				end1 = position - half;
+				end2 = position + half;
+			}
+
+			public bool IsEnd1Blocked() { return CastFromEnd(end1, false); }
+			public bool IsEnd2Blocked() { return CastFromEnd(end2, false); }
+			public bool IsEnd1Dangerous() { return CastFromEnd(end1, true); }
+			public bool IsEnd2Dangerous() { return CastFromEnd(end2, true); }
+
+			/// <summary>
+			/// Looks just past an end, along the platform. A wall or platform within 0.3 blocks it; an
+			/// active danger surface within 0.6 makes it dangerous.
+			/// </summary>
+			bool CastFromEnd(Vector3 end, bool danger)
+			{
+				Vector3 dir = (end - position).normalized;
+				if (dir == Vector3.zero)
+					return false;
+				RaycastHit hit;
+				if (!Physics.Raycast(end + dir * 0.01f, dir, out hit, danger ? 0.6f : 0.3f, ms_mask))
+					return false;
+				if (!danger)
+					return true;
+				DangerObject d = hit.collider.GetComponent<DangerObject>();
+				return d != null && d.m_active;
+			}
+		}
+
+		public class PathNode
+		{
+			public PlatformNode platform;
+			public List<PathNode> reachableNodes = new List<PathNode>();
+
+			public PathNode(PlatformNode platform)
+			{
+				this.platform = platform;
+			}
+		}
+
+		public PathNode[] nodeMap;
+		public float maxJumpDistance = 3.5f;
+		public float maxJumpHeight = 3.0f;
+
+		static AIHelper ms_instance;
+		static int ms_mask;
+		float m_timer;
+
+		public static AIHelper Get()
+		{
+			if (ms_instance == null)
+			{
+				ms_instance = new GameObject("AIHelper").AddComponent<AIHelper>();
+			}
+			return ms_instance;
+		}
+
+		void Awake()
+		{
+			ms_instance = this;
+			ms_mask = (1 << LayerMask.NameToLayer("PlatformLayer")) | (1 << LayerMask.NameToLayer("WallLayer"));
+		}
+
+		void Update()
+		{
+			m_timer -= Time.deltaTime;
+			if (m_timer > 0)
+				return;
+			m_timer = 1.0f;
+			BuildNodeMap();
+		}
+
+		public void BuildNodeMap()
+		{
+			List<PathNode> nodes = new List<PathNode>();
+			Platform[] platforms = Object.FindObjectsOfType<Platform>();
+			for (int i = 0; i < platforms.Length; i++)
+			{
+				Transform t = platforms[i].transform;
+				if (!platforms[i].gameObject.activeInHierarchy)
+					continue;
+				Vector3 scale = t.lossyScale;
+				Vector3 along = t.right * scale.x * 0.5f;
+				bool vertical = Mathf.Abs(along.y) > Mathf.Abs(along.x);
+				PlatformNode p = new PlatformNode(t.position, vertical, new Vector2(Mathf.Abs(vertical ? scale.y : scale.x), Mathf.Abs(vertical ? scale.x : scale.y)));
+				p.end1 = t.position - along;
+				p.end2 = t.position + along;
+				nodes.Add(new PathNode(p));
+			}
+
+			Vector3 up = -Physics.gravity.normalized;
+			for (int i = 0; i < nodes.Count; i++)
+			{
+				PlatformNode a = nodes[i].platform;
+				for (int j = 0; j < nodes.Count; j++)
+				{
+					if (i == j)
+						continue;
+					PlatformNode b = nodes[j].platform;
+					float distance = Mathf.Min(
+						Mathf.Min(MathUtils.DistanceSegmentPoint(a.end1, a.end2, b.end1), MathUtils.DistanceSegmentPoint(a.end1, a.end2, b.end2)),
+						Mathf.Min(MathUtils.DistanceSegmentPoint(b.end1, b.end2, a.end1), MathUtils.DistanceSegmentPoint(b.end1, b.end2, a.end2)));
+					float lowestA = Mathf.Min(Vector3.Dot(a.end1, up), Vector3.Dot(a.end2, up));
+					float lowestB = Mathf.Min(Vector3.Dot(b.end1, up), Vector3.Dot(b.end2, up));
+					if (distance < maxJumpDistance && lowestB - lowestA < maxJumpHeight)
+					{
+						nodes[i].reachableNodes.Add(nodes[j]);
+					}
+				}
+			}
+			nodeMap = nodes.ToArray();
+		}
+	}
+}
