@@ -1,7 +1,6 @@
 using UnityEngine;
 
 using lemon;
-using lemon.geometry;
 
 /// <summary>
 /// Runs in the editor as well as in play mode.

@@ -1,7 +1,6 @@
 using UnityEngine;
 using lemon;
 using lemon.flat;
-using lemon.ui;
 
 /// <summary>
 /// Pool of DailyWinnersMenuLabel copies that uses the base pool behaviour with no hooks overridden.

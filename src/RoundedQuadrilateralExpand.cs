@@ -1,6 +1,5 @@
 using UnityEngine;
 using lemon;
-using lemon.animation;
 using lemon.flat;
 
 /// <summary>

@@ -1,5 +1,6 @@
 using UnityEngine;
 using lemon;
+using flatHeroes;
 
 /// <summary>
 /// Serializable container of gameplay statistics that can be combined with other instances through

@@ -15,7 +15,7 @@ public class TextObject : lemon.LemonObject {
     /// Create a new text object
     /// </summary>
     /// <param name="font">Font to create the object.</param>
-    public static TextObject GenerateObject(FontType font)
+    public static TextObject GenerateObject(FontType font = FontType.CorbertRegular)
     {
         // This font comes from a prefab and skips all the setup below, including forceFont.
         if(font == FontType.OpenSansLight)

@@ -83,7 +83,6 @@ namespace flatHeroes
 		void Awake()
 		{
 			ms_instance = this;
-			ms_mask = (1 << LayerMask.NameToLayer("PlatformLayer")) | (1 << LayerMask.NameToLayer("WallLayer"));
 		}
 
 		void Update()
@@ -97,6 +96,7 @@ namespace flatHeroes
 
 		public void BuildNodeMap()
 		{
+			ms_mask = (1 << LayerMask.NameToLayer("PlatformLayer")) | (1 << LayerMask.NameToLayer("WallLayer"));
 			List<PathNode> nodes = new List<PathNode>();
 			Platform[] platforms = Object.FindObjectsOfType<Platform>();
 			for (int i = 0; i < platforms.Length; i++)

@@ -106,7 +106,7 @@ namespace flatHeroes
     {
         public PlayerStats target;
 
-        public IsPlayerAliveConditionalAction(PlayerStats target, Action actionA, Action actionB) : base(actionA, actionB)
+        public IsPlayerAliveConditionalAction(PlayerStats target, Action actionA, Action actionB = null) : base(actionA, actionB)
         {
             this.target = target;
         }

@@ -243,7 +243,7 @@ namespace flatHeroes
         {
 
 
-			if (finishMode == FinishMode.Standard)
+			if (finishMode == FinishMode.Won)
 			{
 				ActionList finish = new ActionList();
 

@@ -1051,7 +1051,7 @@ namespace flatHeroes
 				// After 5 seconds the square marks follow the players even without a record. Both
 				// loops index m_squareMarks by player index, so it must have at least as many
 				// marks as active players.
-				if (m_squareMarks[0].m_target == null && TestSettings.Get().logoMode != TestSettings.Mode.Popout)
+				if (m_squareMarks[0].m_target == null && TestSettings.Get().logoMode == TestSettings.LogoMode.None)
 				{
 					if (m_currentLevelTime.val > 5.0f)
 					{

@@ -1,7 +1,6 @@
 using UnityEngine;
 using lemon;
 using lemon.flat;
-using lemon.multimedia;
 using lemon.graphic;
 using lemon.video;
 using System.Collections;
@@ -782,7 +781,7 @@ namespace flatHeroes
 				if(isTrailerShowing ||
 					(menuButton != null && menuButton.heldPercentage >= 1f) ||
 					(m_coopClearScreen.m_mode == CoopClearScreen.Mode.ShowLogo && Input.GetKeyDown(KeyCode.Escape)) ||
-					((Publishing.Get().content == Publishing.Content.TestEvent || (Publishing.Get().content == Publishing.Content.DaDemo && DaDemoSettings.Get().content == DaDemoSettings.Content.Event)) && TestEventManager.Get().ShouldAutoGoToMenu()))
+					((Publishing.Get().content == Publishing.Content.TestEvent || (Publishing.Get().content == Publishing.Content.DaDemo && DaDemoSettings.Get().content == DaDemoSettings.Content.ShowCaseEvent)) && TestEventManager.Get().ShouldAutoGoToMenu()))
 				{
 					GoToMenu();
 					return ActionStatus.Stopped;

@@ -1,6 +1,4 @@
 using UnityEngine;
-using lemon.runtime;
-using lemon.collections;
 using System.Collections.Generic;
 using lemon;
 

@@ -22,7 +22,7 @@ namespace flatHeroes {
 
         public static lemon.Event s_spawnEnemy = new lemon.Event();
 
-        public Enemy.Type enemyType = Enemy.Type.Slammer1;
+        public Enemy.Type enemyType = Enemy.Type.Stomper;
 
         private eSpawnerState m_currentState = eSpawnerState.Ready;
         public  BezierSpline  spawnSpline = new BezierSpline();

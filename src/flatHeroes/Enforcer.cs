@@ -4,14 +4,8 @@ using System.Collections.Generic;
 using UnityEngine;
 
 using lemon;
-using lemon.spline;
-using lemon.animation;
-using lemon.time;
-using lemon.utils;
 using lemon.graphic;
-using lemon.stream;
 
-using flatHeroes.persistence;
 
 namespace flatHeroes
 {
@@ -234,7 +228,7 @@ namespace flatHeroes
                 // While the appear interpolation runs, its value from 0 to 1 drives the geometry
                 // instead of the stored state.
                 if(m_geometryAppearAction.isActive) apearState = m_geometryAppearAction.val;
-                m_trailTail.geometryObject = (apearState > 0) ? (GeneratedGeometryObject.Type.EnforcerTrailTail) : (GeneratedGeometryObject.Type.EnforcerTrails);
+                m_trailTail.geometryObject = (apearState > 0) ? (GeneratedGeometryObject.Type.EnforcerTrails) : (GeneratedGeometryObject.Type.EnforcerTrails);
                 
                 // The integer part carries the rotation as radians times 100, rounded; the
                 // fraction carries the appear state scaled below 1/32. For example 90 degrees at
@@ -374,7 +368,7 @@ namespace flatHeroes
 
             // If the dying sequence is still running, hiding does nothing, so the explosion is not
             // cut short; otherwise the base hide and trail fade run together.
-            IsActionActiveConditional toRet = new IsActionActiveConditional(m_dyingAction, Action.dummy, hideFork);
+            IsActionActiveConditional toRet = new IsActionActiveConditional(m_dyingAction, lemon.Action.dummy, hideFork);
 
             return toRet;
         }

@@ -178,8 +178,8 @@ namespace flatHeroes
 				{
 					enabled = m_scaleInterpolation.val.x;
 				}
-				// Above 0.8 of the appear scale the trail switches to the raised variant.
-				m_trailTail.geometryObject = (enabled > 0.8f) ? lemon.GeneratedGeometryObject.Type.FlockersTrailsUp : lemon.GeneratedGeometryObject.Type.FlockersTrailsDown;
+				// Both sides of the 0.8 appear scale use the flockers' trail type; no raised variant is drawn.
+				m_trailTail.geometryObject = (enabled > 0.8f) ? lemon.GeneratedGeometryObject.Type.FlockersTrails : lemon.GeneratedGeometryObject.Type.FlockersTrails;
 				// The integer part holds the heading rounded to hundredths of a radian; the
 				// fraction carries the appear factor scaled by 0.999/32 so it stays below 0.03125
 				// and never rounds into the next integer. Example: heading 90 degrees and fully

@@ -3,10 +3,8 @@ using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
 using lemon;
-using lemon.ai;
 using lemon.flat;
 using lemon.graphic;
-using lemon.geometry;
 
 namespace flatHeroes
 {

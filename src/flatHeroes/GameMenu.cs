@@ -120,7 +120,8 @@ namespace flatHeroes
         public enum ComeFrom
         {
             Intro,
-            Game
+            Game,
+            Pause
         }
 
         public float titleAppearDelay = 0;

@@ -26,7 +26,7 @@ namespace flatHeroes
         public ModifierType pinModifier = ModifierType.Count;
         public bool lateMoveInPlayers;
         public bool hasLevels;
-        public RangeAttack.TimeMode awesomeTimeMode = RangeAttack.TimeMode.Normal;
+        public RangeAttack.TimeMode awesomeTimeMode = RangeAttack.TimeMode.Fixed;
         public RangeAttack.Mode awesomeMode = RangeAttack.Mode.Multiple;
         public Shield.Mode shieldMode = Shield.Mode.AutoHide; // By default does not show shield
         public bool showComboKillFeedback = true;
@@ -474,12 +474,12 @@ namespace flatHeroes
                     m_finishMode = FinishMode.Won;
                 }
 
-                // In test-event or menu-only demo builds, an idle match is aborted and the game
+                // In test-event or show-case event demo builds, an idle match is aborted and the game
                 // transitions back to the menu. The transition's actions run in parallel with the
                 // game deactivating.
                 if (Publishing.Get().content == Publishing.Content.TestEvent ||
                     (Publishing.Get().content == Publishing.Content.DaDemo &&
-                        DaDemoSettings.Get().content == DaDemoSettings.DaDemoContent.Menus))
+                        DaDemoSettings.Get().content == DaDemoSettings.Content.ShowCaseEvent))
                 {
                     if (TestEventManager.Get().ShouldAutoGoToMenu())
                     {

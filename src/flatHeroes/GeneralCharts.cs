@@ -20,16 +20,16 @@ public class GeneralCharts : ModesComparation {
 		int numModes = 8;
 
 		// Modes
-		Palette classic = StyleManager.palettesList[(int)PaletteName.Classic];
-		Palette summerFire = StyleManager.palettesList[(int)PaletteName.SummerFire];
+		Palette classic = StyleManager.palettesList[(int)PaletteName.Prototype5];
+		Palette summerFire = StyleManager.palettesList[(int)PaletteName.Tropical];
 		Color[] modeColor = new Color[numModes];
 
-		modeColor[(int)Game.Mode.Normal]        	 = classic.players[0];
-		modeColor[(int)Game.Mode.Speedrun]  		 = classic.players[1];
+		modeColor[(int)Game.Mode.Coop]        	 = classic.players[0];
+		modeColor[(int)Game.Mode.TrialsSingle]  		 = classic.players[1];
 		modeColor[(int)Game.Mode.Challenges]         = classic.players[2];
-		modeColor[(int)Game.Mode.Battle]             = classic.players[3];
-		modeColor[(int)Game.Mode.VersusEasy]    	 = summerFire.players[0];
-		modeColor[(int)Game.Mode.VersusHard]  		 = summerFire.players[1];
+		modeColor[(int)Game.Mode.DeathMatch]             = classic.players[3];
+		modeColor[(int)Game.Mode.Zones]    	 = summerFire.players[0];
+		modeColor[(int)Game.Mode.Runner]  		 = summerFire.players[1];
 
 		string[] modesName = new string[numModes];
 		for (int i = 0; i < modesName.Length; i++) {
@@ -62,7 +62,7 @@ public class GeneralCharts : ModesComparation {
 			"result screen"
 		};
 
-		Palette classicBackground = StyleManager.palettesList[(int)PaletteName.ClassicBackground];
+		Palette classicBackground = StyleManager.palettesList[(int)PaletteName.Prototype5];
 
 		float[] statusTimes = GenerateStatusTimeValues(gameStats);
 

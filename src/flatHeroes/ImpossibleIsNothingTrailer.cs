@@ -3,7 +3,6 @@ using UnityEngine;
 using UnityEngine.SceneManagement;
 using lemon;
 using lemon.flat;
-using lemon.ai;
 using lemon.graphic;
 
 namespace flatHeroes
@@ -83,7 +82,7 @@ namespace flatHeroes
             BackgroundFill.Get().mode = BackgroundFill.Mode.FitSceneario;
 
             scenarioArea.fitCamera = false;
-            scenarioArea.c_scenarioPlatforms.PreCreatePlatforms(readGame: true);
+            scenarioArea.c_scenarioPlatforms.PreCreatePlatforms(true);
             Game.Get().SetMode(Game.Mode.Coop);
 
             EnemyManager.main.block = false;

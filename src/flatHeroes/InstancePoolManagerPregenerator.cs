@@ -1,7 +1,6 @@
 using UnityEngine;
 using lemon;
 using lemon.flat;
-using lemon.flat.menu;
 
 namespace flatHeroes{
 /// <summary>

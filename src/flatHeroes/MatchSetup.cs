@@ -11,7 +11,8 @@ namespace flatHeroes
         {
             Menu,
             InGame,
-            Results
+            Results,
+            Initialization
         }
 
         public enum MetaMode

@@ -40,7 +40,7 @@ namespace flatHeroes
 			// alongside the centering of the players.
 			transitionActionList.Add( new WaitAction( 5.0f ) );
 			transitionActionList.Add(Game.Get().DeactivateStayScenario());
-			transitionActionList.Add(Game.partyMetaMode.GetSetupMatchAction());            
+			transitionActionList.Add(new DelegateAction(Game.partyMetaMode.SetupMatch));            
             transitionActionList.Add( new PositionInterpolation( scenario.transform, Vector3.left * scenario.m_width * 3, 0.8f, Ease.OutQuad ) );
 			transitionActionList.Add(Game.Get().StartGame() );
 			

@@ -63,7 +63,7 @@ namespace flatHeroes
 			{
 				switch (mainOption)
 				{
-					case (int)GameMenuAction.MainOptions.Versus :
+					case (int)GameMenuAction.MenuOptions.VersusModes :
 						// -1 means no sub-option is selected yet, and the top-level entry is never
 						// covered.
 						if (secondOption == -1)
@@ -71,7 +71,7 @@ namespace flatHeroes
 							return false;
 						}
 						return !DaDemoSettings.Get().IsThisVersusModeAllowed((GameMenuAction.VersusModeSubOptions)secondOption);
-					case (int)GameMenuAction.MainOptions.Game :
+					case (int)GameMenuAction.MenuOptions.Waves :
 						int id = secondOption;
 						int id02 = thirdOption;
 						bool inWorldLocked = id >= DaDemoSettings.Get().numWavesWorlds;
@@ -80,7 +80,7 @@ namespace flatHeroes
 						// numWavesLevelsInLastWorld.
 						bool inLevelLocked = thirdOption == 0 || (id == DaDemoSettings.Get().numWavesWorlds-1 && id02 > DaDemoSettings.Get().numWavesLevelsInLastWorld);
 						return inWorldLocked || inLevelLocked;
-					case (int)GameMenuAction.MainOptions.Challenges :
+					case (int)GameMenuAction.MenuOptions.Challenges :
 						if (secondOption == -1)
 						{
 							return false;
@@ -93,7 +93,7 @@ namespace flatHeroes
 			{
 				switch (mainOption)
 				{
-					case (int)GameMenuAction.MainOptions.Challenges :
+					case (int)GameMenuAction.MenuOptions.Challenges :
 						// Outside the demo, only the top-level Challenges entry can be locked. Its
 						// sub-entries never are here.
 						if (secondOption == -1)
@@ -101,7 +101,7 @@ namespace flatHeroes
 							return UnlockableManager.Get().GetUnlockStatus(UnlockableManager.UnlockItem.GameModeChallenges) == UnlockableManager.UnlockStatus.Locked;
 						}
 						return false;
-					case (int)GameMenuAction.MainOptions.Versus :
+					case (int)GameMenuAction.MenuOptions.VersusModes :
 						if (secondOption == -1)
 						{
 							return false;

@@ -1,8 +1,6 @@
 using UnityEngine;
 using System.Collections.Generic;
 using lemon;
-using lemon.statistics;
-using lemon.binaryCSV;
 using lemon.graphic;
 
 namespace flatHeroes 

@@ -37,9 +37,9 @@ public class ModesComparation : Grid {
 
 		// Modes
 		Color[] modeColor = new Color[numModes];
-		modeColor[(int)Game.Mode.Normal]        	 = Color.red;
+		modeColor[(int)Game.Mode.Coop]        	 = Color.red;
 		// Only two modes get colours here; every other mode keeps the default colour.
-		modeColor[(int)Game.Mode.Speedrun]          = Color.green;
+		modeColor[(int)Game.Mode.TrialsSingle]          = Color.green;
 
 		string[] modesName = System.Enum.GetNames(typeof(Game.Mode));
 

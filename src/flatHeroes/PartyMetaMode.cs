@@ -140,7 +140,7 @@ namespace flatHeroes{
 				bool isDeathMatch = match.mode == Game.Mode.DeathMatch;
 				matchSize = isDeathMatch? ScenarioArea.ScenarioSize.Small: ScenarioArea.ScenarioSize.Medium;
 				ScenarioArea.ScenarioSize bigScenarioSize = isDeathMatch? ScenarioArea.ScenarioSize.Medium: ScenarioArea.ScenarioSize.Big;
-				ScenarioArea.ScenarioSize smallScenarioSize = isDeathMatch? ScenarioArea.ScenarioSize.Tiny: ScenarioArea.ScenarioSize.Small;
+				ScenarioArea.ScenarioSize smallScenarioSize = isDeathMatch? ScenarioArea.ScenarioSize.Small: ScenarioArea.ScenarioSize.Small;
 				switch (PlayerManager.main.numActivePlayers) {
 				case 2:
 					// Big is rolled first for 2 players but small first for 3 and 4, so the second

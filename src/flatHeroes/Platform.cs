@@ -2,7 +2,6 @@ using UnityEngine;
 using lemon;
 using lemon.flat;
 using lemon.graphic;
-using lemon.physics;
 
 namespace flatHeroes {
     /// <summary>
@@ -80,7 +79,7 @@ namespace flatHeroes {
 
             // For change palette purposes we need to add these renders to the style swapper system
             if ( TestSettings.Get().allowChangePaletteOnGame ) {
-                int i = (int)Palette.ColorType.MAIN;
+                int i = (int)Palette.ColorType.Player1;
                 ChangeColorPaletteAction.Get().m_styleSwaper.AddObject(twoSidedMesh.renderA, (Palette.ColorType)i);
                 ChangeColorPaletteAction.Get().m_styleSwaper.AddObject(twoSidedMesh.renderB, (Palette.ColorType)i);
             }        

@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using lemon;
 using lemon.flat;
 using static lemon.GamePad;
-using lemon.InputHandling;
 using UnityEngine;
 
 namespace flatHeroes

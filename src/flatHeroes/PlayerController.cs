@@ -1,7 +1,6 @@
 using System;
 using UnityEngine;
 using lemon;
-using lemon.animator;
 using Rewired;
 using System.Collections.Generic;
 

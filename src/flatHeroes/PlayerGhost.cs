@@ -171,7 +171,7 @@ namespace flatHeroes
 		{
 			// forceGhost only counts outside Final builds.
 			bool allowGhosts = GameMode.current.allowsGhosts || (Publishing.Get().build != Publishing.Build.Final && forceGhost);
-			if(allowGhosts == false || m_frozen || m_owner.GetMode() != PlayerStats.GameMode.Play)
+			if(allowGhosts == false || m_frozen || m_owner.GetMode() != PlayerStats.Mode.Player)
 			{
 				if(m_currentState != State.Disabled)
 				{

@@ -92,6 +92,7 @@ namespace flatHeroes
 		private ActionList m_freezeAllPlayersAction = new ActionList();
 		private WaitAction m_freezeWait = new WaitAction(0.2f);
 		private static int m_maxPlayers = 4;
+		public static int maxPlayers { get { return m_maxPlayers; } }
 
 		public class PlacePlayerChunksOnTopAction : Action
 		{
@@ -108,7 +109,7 @@ namespace flatHeroes
 			{
 				// Chunks are only placed on top for an initial start, so a restart or other start
 				// mode leaves them where they are.
-				if( Game.Get().startMode == Game.StartMode.Initial )
+				if( Game.Get().startMode == Game.StartMode.FromMenu )
 				{
 					base.Step();
 				}
@@ -677,7 +678,7 @@ namespace flatHeroes
 						Transform t = player.transform;
 						Vector3 pos = t.transform.position;
 
-						bool isSideB = player.c_twoSidedMeshControl.sideB.activeSelf;
+						bool isSideB = player.c_twoSidedMeshControl.sideB.gameObject.activeSelf;
 
 						Transform sideT = ( isSideB ) ? player.c_twoSidedMeshControl.sideB.transform : player.c_twoSidedMeshControl.sideA.transform;
 						if( sideT.GetComponent<Renderer>().enabled )

@@ -2,7 +2,6 @@ using UnityEngine;
 using lemon;
 using lemon.flat;
 using lemon.graphic;
-using lemon.shape;
 using UnityEngine.UI;
 
 namespace flatHeroes {

@@ -237,11 +237,11 @@ namespace flatHeroes {
 			}
 
 			// Death match shifts every size option down one step, so the same roll gives a smaller
-			// arena. For example, the default becomes Small instead of Normal.
+			// arena. For example, the default becomes Small instead of Medium.
 			bool isSurvival = matchInfo.mode == Game.Mode.DeathMatch;
-			var bigBut = isSurvival ? ScenarioArea.ScenarioSize.Small : ScenarioArea.ScenarioSize.Normal;
-			var smallBut = isSurvival ? ScenarioArea.ScenarioSize.Normal : ScenarioArea.ScenarioSize.Big;
-			var smaller = isSurvival ? ScenarioArea.ScenarioSize.Mini : ScenarioArea.ScenarioSize.Small;
+			var bigBut = isSurvival ? ScenarioArea.ScenarioSize.Small : ScenarioArea.ScenarioSize.Medium;
+			var smallBut = isSurvival ? ScenarioArea.ScenarioSize.Medium : ScenarioArea.ScenarioSize.Big;
+			var smaller = isSurvival ? ScenarioArea.ScenarioSize.Small : ScenarioArea.ScenarioSize.Small;
 			switch ( activePlayersComplete.Count ) {
 			case 2:
 				// The two rolls are independent and run in order. For 2 players, the small chance

@@ -16,7 +16,11 @@ namespace flatHeroes
 		/// </summary>
 		public T GetNextFrameOneShot(float time)
 		{
-			if (m_cursor < m_keyframes.Count && (m_keyframes[m_cursor] == null || m_keyframes[m_cursor].m_time <= time))
+			while (m_cursor < m_keyframes.Count && m_keyframes[m_cursor] == null)
+			{
+				m_cursor++;
+			}
+			if (m_cursor < m_keyframes.Count && m_keyframes[m_cursor].m_time <= time)
 			{
 				return m_keyframes[m_cursor++];
 			}

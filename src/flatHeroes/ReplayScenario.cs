@@ -44,7 +44,7 @@ namespace flatHeroes {
 			public float startTime;
 		}
 
-		public static ReplayScenario GenerateGameObject( ReplayInfo replayInfo ) {
+		public static ReplayScenario GenerateGameObject( ReplayInfo replayInfo = null ) {
 			GameObject g = new GameObject( "Replay" );
 
 			// Removes any collider on the new object. If the object has none, the lookup returns

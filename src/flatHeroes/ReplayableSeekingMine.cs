@@ -19,7 +19,7 @@ namespace flatHeroes
 		public override void DoUpdateReplaying()
 		{
 			base.DoUpdateReplaying();
-			ReplayableSeekingMineData.ExplosionKeyFrame.Apply(m_castedOwner, m_castedData.m_explosionFrames.GetNextFrameOneShot(m_currentReplayManager.currentTime));
+			ReplayableSeekingMineData.MineExplosionKeyFrame.Apply(m_castedOwner, m_castedData.m_explosionFrames.GetNextFrameOneShot(m_currentReplayManager.currentTime));
 		}
 
 		protected override void SetReplayData(ReplayableEnemyData replayData)
@@ -32,7 +32,7 @@ namespace flatHeroes
 		{
 			if (IsRecording())
 			{
-				m_castedData.m_explosionFrames.AddFrame(ReplayableSeekingMineData.ExplosionKeyFrame.Generate(m_currentReplayManager.currentTime));
+				m_castedData.m_explosionFrames.AddFrame(ReplayableSeekingMineData.MineExplosionKeyFrame.Generate(m_currentReplayManager.currentTime));
 			}
 		}
 	}

@@ -9,25 +9,25 @@ namespace flatHeroes
 	public class ReplayableSeekingMineData : ReplayableEnemyData
 	{
 		[XmlIgnore]
-		public ReplayKeyFrameListOneShot<ExplosionKeyFrame> m_explosionFrames = new ReplayKeyFrameListOneShot<ExplosionKeyFrame>();
+		public ReplayKeyFrameListOneShot<MineExplosionKeyFrame> m_explosionFrames = new ReplayKeyFrameListOneShot<MineExplosionKeyFrame>();
 
 		[Serializable]
-		public class ExplosionKeyFrame : ReplayKeyFrame
+		public class MineExplosionKeyFrame : ReplayKeyFrame
 		{
-			public ExplosionKeyFrame()
+			public MineExplosionKeyFrame()
 			{
 			}
 
-			protected ExplosionKeyFrame(float time) : base(time)
+			protected MineExplosionKeyFrame(float time) : base(time)
 			{
 			}
 
-			public static ExplosionKeyFrame Generate(float time)
+			public static MineExplosionKeyFrame Generate(float time)
 			{
-				return new ExplosionKeyFrame(time);
+				return new MineExplosionKeyFrame(time);
 			}
 
-			public static void Apply(SeekingMine target, ExplosionKeyFrame keyFrame)
+			public static void Apply(SeekingMine target, MineExplosionKeyFrame keyFrame)
 			{
 				if (keyFrame != null)
 				{
@@ -39,7 +39,7 @@ namespace flatHeroes
 		[Serializable]
 		public class SerializableReplayableSeekingMineData : SerializableReplayableEnemyData
 		{
-			public ExplosionKeyFrame[] explosionFrames;
+			public MineExplosionKeyFrame[] explosionFrames;
 
 			public SerializableReplayableSeekingMineData()
 			{

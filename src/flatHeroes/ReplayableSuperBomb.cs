@@ -19,7 +19,7 @@ namespace flatHeroes
 		public override void DoUpdateReplaying()
 		{
 			base.DoUpdateReplaying();
-			ReplayableSuperBombData.ExplosionKeyFrame.Apply(m_castedOwner, m_castedData.m_explosionFrames.GetNextFrameOneShot(m_currentReplayManager.currentTime));
+			ReplayableSuperBombData.BombExplosionKeyFrame.Apply(m_castedOwner, m_castedData.m_explosionFrames.GetNextFrameOneShot(m_currentReplayManager.currentTime));
 		}
 
 		protected override void SetReplayData(ReplayableEnemyData replayData)
@@ -32,7 +32,7 @@ namespace flatHeroes
 		{
 			if (IsRecording())
 			{
-				m_castedData.m_explosionFrames.AddFrame(ReplayableSuperBombData.ExplosionKeyFrame.Generate(m_currentReplayManager.currentTime));
+				m_castedData.m_explosionFrames.AddFrame(ReplayableSuperBombData.BombExplosionKeyFrame.Generate(m_currentReplayManager.currentTime));
 			}
 		}
 	}

@@ -9,25 +9,25 @@ namespace flatHeroes
 	public class ReplayableSuperBombData : ReplayableEnemyData
 	{
 		[XmlIgnore]
-		public ReplayKeyFrameListOneShot<ExplosionKeyFrame> m_explosionFrames = new ReplayKeyFrameListOneShot<ExplosionKeyFrame>();
+		public ReplayKeyFrameListOneShot<BombExplosionKeyFrame> m_explosionFrames = new ReplayKeyFrameListOneShot<BombExplosionKeyFrame>();
 
 		[Serializable]
-		public class ExplosionKeyFrame : ReplayKeyFrame
+		public class BombExplosionKeyFrame : ReplayKeyFrame
 		{
-			public ExplosionKeyFrame()
+			public BombExplosionKeyFrame()
 			{
 			}
 
-			protected ExplosionKeyFrame(float time) : base(time)
+			protected BombExplosionKeyFrame(float time) : base(time)
 			{
 			}
 
-			public static ExplosionKeyFrame Generate(float time)
+			public static BombExplosionKeyFrame Generate(float time)
 			{
-				return new ExplosionKeyFrame(time);
+				return new BombExplosionKeyFrame(time);
 			}
 
-			public static void Apply(SuperBomb target, ExplosionKeyFrame keyFrame)
+			public static void Apply(SuperBomb target, BombExplosionKeyFrame keyFrame)
 			{
 				if (keyFrame != null)
 				{
@@ -39,7 +39,7 @@ namespace flatHeroes
 		[Serializable]
 		public class SerializableReplayableSuperBombData : SerializableReplayableEnemyData
 		{
-			public ExplosionKeyFrame[] explosionFrames;
+			public BombExplosionKeyFrame[] explosionFrames;
 
 			public SerializableReplayableSuperBombData()
 			{

@@ -1,6 +1,5 @@
 using UnityEngine;
 using lemon;
-using lemon.physics;
 
 namespace flatHeroes {
 	/// <summary>

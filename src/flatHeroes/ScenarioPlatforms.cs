@@ -7,7 +7,6 @@ using System.Collections.Generic;
 using lemon;
 using lemon.flat;
 using lemon.graphic;
-using lemon.runtime;
 
 namespace flatHeroes
 {

@@ -361,8 +361,8 @@ namespace flatHeroes
 					teamPosition[i] = teamsCenter + new Vector3(-teamSpacingX * (teamsSorted.Count - 1) * 0.5f + teamSpacingX * i, barPositionY, 0f);
 					
 					float scoreBarPositionDisplacement = 0f;
-					int originalScore = GameMetaMode.current.GetInitialScore(team[0]);
-					int teamScore = GameMetaMode.current.GetTeamOfPlayerScore(team[0]);
+					float originalScore = GameMetaMode.current.GetInitialScore(team[0]);
+					float teamScore = GameMetaMode.current.GetTeamOfPlayerScore(team[0]);
 					// The bar height is the score difference as a fraction of the max score, times
 					// 55% of the visible height. Example: 3 of 10 points gives 0.3 * maxBarHeight.
 					float teamScorebarHeight = maxBarHeight * (originalScore - teamScore) / maxScore;
@@ -397,8 +397,8 @@ namespace flatHeroes
 						playerScale[playerIndex] = new ScaleInterpolation(playerStats.transform, Vector3.one * desiredScale, 0.5f, Ease.InOutCirc);
 						globalSequence.AddWithDelay(playerScale[playerIndex], (i+1) * 0.3f);
 
-						int originalPlayerInitialScore = GameMetaMode.current.GetInitialScore(playerStats);
-						int playerScore = GameMetaMode.current.GetPlayerIndividualScore(playerStats);
+						float originalPlayerInitialScore = GameMetaMode.current.GetInitialScore(playerStats);
+						float playerScore = GameMetaMode.current.GetPlayerIndividualScore(playerStats);
 						float playerScoreRatio = (originalPlayerInitialScore - playerScore) / maxScore;
 						float playerScorebarHeight = maxBarHeight * playerScoreRatio;
 
@@ -462,7 +462,7 @@ namespace flatHeroes
 					// the text empty.
 					if(ScoreScreen.mode == GameHUD.Mode.Points)
 						m_scoreText[i].text = (GameMetaMode.current.GetInitialScore(team[0]) - GameMetaMode.current.GetTeamOfPlayerScore(team[0])).ToString("0");
-					else if (ScoreScreen.mode == GameHUD.Mode.Time)
+					else if (ScoreScreen.mode == GameHUD.Mode.Seconds)
 						m_scoreText[i].text = (GameMetaMode.current.GetInitialScore(team[0]) - GameMetaMode.current.GetTeamOfPlayerScore(team[0])).ToString("0.0");
 					else
 						m_scoreText[i].text = string.Empty;
@@ -637,7 +637,7 @@ namespace flatHeroes
 				// fully held.
 				MusicManager.gamePlayExperience = Mathf.Clamp01(1f - m_menuButton.heldPercentage);
 				// Some publishing content leaves for the menu on its own, without a button press.
-				if(m_menuButton.heldPercentage >= 1f || (Publishing.Get().content == Publishing.Content.TestEvent || Publishing.Get().content == Publishing.Content.DaDemo && DaDemoSettings.Get().content == DaDemoSettings.ePublishingContent.Score0) && TestEventManager.Get().ShouldAutoGoToMenu())
+				if(m_menuButton.heldPercentage >= 1f || (Publishing.Get().content == Publishing.Content.TestEvent || Publishing.Get().content == Publishing.Content.DaDemo && DaDemoSettings.Get().content == DaDemoSettings.Content.ShowCaseEvent) && TestEventManager.Get().ShouldAutoGoToMenu())
 				{
 					m_choosenOptionOnFinish = eChoosenOptionOnFinish.Menu;
 					GameStats.OnMatchAbort(false, this);
@@ -734,8 +734,8 @@ namespace flatHeroes
 			/// </summary>
 			private int CompareScores(PlayerStats a, PlayerStats b)
 			{
-				int aScore = GameMetaMode.current.GetInitialScore(a) - GameMetaMode.current.GetTeamOfPlayerScore(a);
-				int bScore = GameMetaMode.current.GetInitialScore(b) - GameMetaMode.current.GetTeamOfPlayerScore(b);
+				float aScore = GameMetaMode.current.GetInitialScore(a) - GameMetaMode.current.GetTeamOfPlayerScore(a);
+				float bScore = GameMetaMode.current.GetInitialScore(b) - GameMetaMode.current.GetTeamOfPlayerScore(b);
 
 				if(aScore < bScore)
 					return 1;
@@ -751,8 +751,8 @@ namespace flatHeroes
 				if(a.Count == 0 || b.Count == 0)
 					return 0;
 				
-				int aScore = GameMetaMode.current.GetInitialScore(a[0]) - GameMetaMode.current.GetTeamOfPlayerScore(a[0]);
-				int bScore = GameMetaMode.current.GetInitialScore(b[0]) - GameMetaMode.current.GetTeamOfPlayerScore(b[0]);
+				float aScore = GameMetaMode.current.GetInitialScore(a[0]) - GameMetaMode.current.GetTeamOfPlayerScore(a[0]);
+				float bScore = GameMetaMode.current.GetInitialScore(b[0]) - GameMetaMode.current.GetTeamOfPlayerScore(b[0]);
 
 				if(aScore < bScore)
 					return 1;
@@ -770,11 +770,11 @@ namespace flatHeroes
 			{
 				List<PlayerStats> players = PlayerManager.main.activePlayers;
 				PlayerStats matchWinner = players[0];
-				int winnerValue = GameMode.current.GetInitialScore(matchWinner) - GameMode.current.GetTeamOfPlayerScore(matchWinner);
+				float winnerValue = GameMode.current.GetInitialScore(matchWinner) - GameMode.current.GetTeamOfPlayerScore(matchWinner);
 
 				for(int i = 1; i < PlayerManager.main.numActivePlayers; i++)
 				{
-					int foundValue = GameMode.current.GetInitialScore(players[i]) - GameMode.current.GetTeamOfPlayerScore(players[i]);
+					float foundValue = GameMode.current.GetInitialScore(players[i]) - GameMode.current.GetTeamOfPlayerScore(players[i]);
 					if(foundValue > winnerValue)
 					{
 						matchWinner = players[i];

@@ -1,7 +1,5 @@
 using UnityEngine;
 using lemon;
-using lemon.Extensions;
-using lemon.lemon;
 
 
 namespace flatHeroes

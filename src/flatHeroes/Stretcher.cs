@@ -1,9 +1,6 @@
 using UnityEngine;
 using System.Collections.Generic;
 using lemon;
-using lemon.ext;
-using lemon.ext.flatHeroes.events;
-using flatHeroes.events;
 using lemon.graphic;
 
 namespace flatHeroes{

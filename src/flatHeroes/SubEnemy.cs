@@ -1,6 +1,5 @@
 using UnityEngine;
 using lemon;
-using lemon.ext.flatHeroes.events;
 
 namespace flatHeroes{
 	/// <summary>

@@ -1,7 +1,7 @@
 using UnityEngine;
 using System.Collections.Generic;
 using lemon;
-using lemon.ext.flatHeroes.events;
+using lemon.graphic;
 
 namespace flatHeroes{
 	/// <summary>

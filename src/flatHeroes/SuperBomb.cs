@@ -320,7 +320,7 @@ namespace flatHeroes
 					// Remove runs without base.Die.
 					if( countAsANormalEnemy )
 					{
-						base.Die( null );
+						base.Die( null, -1, Enemy.DieCause.SelfDestroyed );
 					}
 					Remove();
 				}

@@ -307,7 +307,7 @@ namespace flatHeroes
 			else
 			{
 				transform.localPosition = m_jumpEndPosition;
-				Die( null );
+				Die( null, -1, Enemy.DieCause.SelfDestroyed );
 				AddToGeometries();
 			}
 		}
@@ -389,7 +389,7 @@ namespace flatHeroes
 				m_dyingAction.Add( m_deactivateRenderer );
 				m_dyingAction.Execute();
 
-				base.Die( player );
+				base.Die( player, attackID, dieCause );
 			}
 			else if( replaying )
 			{
@@ -399,7 +399,7 @@ namespace flatHeroes
 				m_dyingAction.Clear();
 				m_dyingAction.Add( m_deactivateRenderer  );
 				m_dyingAction.Execute();
-				base.Die( player );
+				base.Die( player, attackID, dieCause );
 			}
 			
 		}

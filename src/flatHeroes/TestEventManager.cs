@@ -77,9 +77,9 @@ namespace flatHeroes
 			if (playerInput == false) 
 			{
 				m_timeWithNoInput += Time.deltaTime;
-				// Only fires in the local game state. RestoreLocks runs every idle frame, but its
+				// Only fires in the menu state. RestoreLocks runs every idle frame, but its
 				// flag limits the work to once per idle period.
-				if (allowAutoPlay && m_timeWithNoInput > timeToSAutoPlayTrailer && Game.Get().GetState() == Game.State.LOCAL) 
+				if (allowAutoPlay && m_timeWithNoInput > timeToSAutoPlayTrailer && Game.Get().GetState() == Game.State.Menu) 
 				{
 					if (playTrailer) ShowMovie();
 					RestoreLocks();
@@ -148,11 +148,11 @@ namespace flatHeroes
 
 		public bool ShouldAutoGoToMenu()
 		{
-			// Applies only to test-event builds, or to the demo build when it uses normal content;
+			// Applies only to test-event builds, or to the demo build with show-case event content;
 			// everything else returns false.
 			if (Publishing.Get().content != Publishing.Content.TestEvent) 
 			{
-				if (Publishing.Get().content != Publishing.Content.DaDemo || DaDemoSettings.Get().content != DaDemoSettings.DemoContent.NormalContent) return false;
+				if (Publishing.Get().content != Publishing.Content.DaDemo || DaDemoSettings.Get().content != DaDemoSettings.Content.ShowCaseEvent) return false;
 			}
 			
 			// Fixed at 20 seconds, which matches the autoHideNoInputTime set in Start, not

@@ -1,11 +1,7 @@
 using System.Diagnostics;
-using flatHeroes.view;
 using lemon;
 using static lemon.Circle;
-using lemon.ExtensionMethods;
 using lemon.flat;
-using lemon.generic;
-using lemon.ui;
 using Rewired;
 using Rewired.ControllerExtensions;
 using Rewired.Dev.Tools.ControllerTool;

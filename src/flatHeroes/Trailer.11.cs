@@ -1,8 +1,5 @@
 using lemon;
-using lemon.flow;
 using lemon.graphic;
-using lemon.live3dscene;
-using lemon.runtime;
 using UnityEngine;
 
 namespace flatHeroes
@@ -442,7 +439,7 @@ namespace flatHeroes
 
 			Action GenerateCreditsAction()
 			{
-				Palette palette = StyleManager.palettesList[(int)PaletteName.SpaceIsWhite];
+				Palette palette = StyleManager.palettesList[(int)PaletteName.Imperial];
 				Color c = new Color(palette.special.r,palette.special.g,palette.special.b,0f);
 
 				SwapBackgroundColor swapBackgroundColor = new SwapBackgroundColor();

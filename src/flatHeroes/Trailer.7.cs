@@ -134,7 +134,7 @@ namespace flatHeroes
                 {
                     total.AddWithDelay(new WaitAction(0.4f), timeAcc);
                 }
-                else if (breakTimeMode == BreakTimeMode.GoToPizza)
+                else if (breakTimeMode == BreakTimeMode.Pizza)
                 {
                     total.AddWithDelay(new WaitAction(1f), timeAcc);
                 }

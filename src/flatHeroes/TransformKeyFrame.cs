@@ -4,8 +4,8 @@ using UnityEngine;
 namespace flatHeroes
 {
 	/// <summary>
-	/// Position on the play plane and the turn around z. Depth is left to the object, or given when
-	/// applying.
+	/// Position on the play plane and the turn around z, local to the parent so a replay plays in
+	/// whichever scenario holds it. Depth is left to the object, or given when applying.
 	/// </summary>
 	[Serializable]
 	public class TransformKeyFrame : ReplayKeyFrame
@@ -26,7 +26,7 @@ namespace flatHeroes
 
 		public static TransformKeyFrame GenerateKeyFrameFor(float time, Transform transform)
 		{
-			return new TransformKeyFrame(time, transform.position, transform.eulerAngles.z);
+			return new TransformKeyFrame(time, transform.localPosition, transform.localRotation.eulerAngles.z);
 		}
 
 		/// <summary>
@@ -36,7 +36,7 @@ namespace flatHeroes
 		{
 			if (keyFrame != null)
 			{
-				Apply(transform, keyFrame, transform.position.z);
+				Apply(transform, keyFrame, transform.localPosition.z);
 			}
 		}
 
@@ -46,9 +46,9 @@ namespace flatHeroes
 			{
 				return;
 			}
-			transform.position = new Vector3(keyFrame.m_position.x, keyFrame.m_position.y, depth);
-			Vector3 euler = transform.eulerAngles;
-			transform.eulerAngles = new Vector3(euler.x, euler.y, keyFrame.m_angle);
+			transform.localPosition = new Vector3(keyFrame.m_position.x, keyFrame.m_position.y, depth);
+			Vector3 euler = transform.localRotation.eulerAngles;
+			transform.localRotation = Quaternion.Euler(euler.x, euler.y, keyFrame.m_angle);
 		}
 
 		public override ReplayKeyFrame InterpolateTo(ReplayKeyFrame next, float t)

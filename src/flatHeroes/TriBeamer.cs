@@ -101,7 +101,7 @@ namespace flatHeroes
 			// The second assignment overwrites the first, so only 1.2 is stored.
 			m_explosionScaleMinTime = 1.2f;
 
-			InitEnemyExplosion(m_triangle.gameObject);
+			InitEnemyExplosion(m_triangle.gameObject, 2, false);
 
 			m_triangleRenderer = m_triangle.GetComponent<Renderer>();
 			// With a 0.4 triangle and 0.05 beam width this gives 8 beams side by side per

@@ -537,7 +537,7 @@ public class UnlockItemMessage : lemon.LemonObject {
 			//Finish animation
 			if(status == lemon.ActionStatus.Stopped) {
 				if(!AddNext(false)) {
-					return lemon.ActionStatus.Finished;
+					return lemon.ActionStatus.Stopped;
 				}
 				return lemon.ActionStatus.Running;
 			}

@@ -766,14 +766,14 @@ public class UnlockableManager : MonoBehaviour
 	//---------------------------------------------------
 	bool m_saveEveryChange = true;
 	/// <summary>
-	/// Nothing is written for the survival demo or for the demo before Series3. Unlocks there last
+	/// Nothing is written for the survival demo or for any demo content. Unlocks there last
 	/// only for the session.
 	/// </summary>
 	public void SaveData()
 	{
 		// Temporal de mientras no se querde quedar en disco bien, no queremos que hayan nuevos desbloqueos
 		if (Publishing.Get().distribution == Publishing.Distribution.SurvivalDemo ||
-			(Publishing.Get().content == Publishing.Content.DaDemo && DaDemoSettings.Get().content < DaDemoSettings.Content.Series3))
+			(Publishing.Get().content == Publishing.Content.DaDemo && DaDemoSettings.Get().content <= DaDemoSettings.Content.Store))
 		{
 			return;
 		}

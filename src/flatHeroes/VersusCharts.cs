@@ -17,7 +17,7 @@ public class VersusCharts : ModesComparation {
 		int numModes = 4;
 		
 		// Modes
-		Palette easy = StyleManager.palettesList[(int)PaletteName.Easy];
+		Palette easy = StyleManager.palettesList[(int)PaletteName.Minimal];
 		Color[] modeColor = new Color[numModes];
 		
 		modeColor[0] = easy.players[0];

@@ -28,8 +28,8 @@ namespace flatHeroes
 			automaticRespawn = false;
 			isCompetitive = true;
 			playersKillPlayers = true;
-			allowsCharge = true;
-			allowsGhosts = true;
+			allowsCharge = false;
+			allowsGhosts = false;
 			randomScenario = true;
 			allowsTeams = true;
 			allowsAI = true;

@@ -7,7 +7,7 @@ namespace flatHeroes
 	/// A ring on the arena that counts the players standing in it. It sleeps sleepTime, shows at
 	/// nextPosition or a random place with a random radius, stays active for activeTime and hides
 	/// again to move. As a mode icon it stays where it was put for its first turn (counting
-	/// iconPlayers when given) and then moves like a zone.
+	/// iconPlayers when given) and then moves like a zone. nextPosition is local to the parent.
 	/// </summary>
 	public class Zone : LemonObject
 	{
@@ -94,7 +94,7 @@ namespace flatHeroes
 					break;
 				case State.Showing:
 					if (m_hasNextPosition)
-						transform.position = m_nextPosition;
+						transform.localPosition = m_nextPosition;
 					else if (mode == Mode.Zone)
 						transform.position = GetRandomPosition();
 					m_hasNextPosition = false;

@@ -1,7 +1,6 @@
 using UnityEngine;
 using System.Collections.Generic;
 using lemon;
-using lemon.text;
 using lemon.flat;
 
 namespace flatHeroes
@@ -254,7 +253,7 @@ namespace flatHeroes
         {
             scoreBeatenMessage.showMenuButton = true;
 
-            lemon.Action    goToMenu    = lemon.flat.PauseManager.Get().goMenu;
+            lemon.Action    goToMenu    = PauseManager.Get().goMenu;
 
             // If the pause menu is already leaving for the menu, the enemies are hidden and the
             // whole fail sequence is skipped.

@@ -317,7 +317,7 @@ namespace lemon
         /// <param name="gameObject">Game object.</param>
         /// <param name="active">If set to <c>true</c> active.</param>
         /// <param name="elements">Elements: 1 renderer, 2 rigidbody, 4 collider.</param>
-        public ActivateComponents( GameObject gameObject, bool active, int elements, bool affectChildren )
+        public ActivateComponents( GameObject gameObject, bool active, int elements = 1, bool affectChildren = false )
         {
             if( ( elements & 1 ) != 0 )
             {

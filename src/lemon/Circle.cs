@@ -247,7 +247,7 @@ namespace lemon
 			{
 				m_circle = circle;
 
-				if( rotationDirection == RotationDirection.CW )
+				if( rotationDirection == RotationDirection.ClockWise )
 				{
 					Set( time, 2f * Mathf.PI, 0f );
 				}

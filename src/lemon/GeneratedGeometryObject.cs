@@ -2,8 +2,6 @@ using System;
 using UnityEngine;
 using lemon.graphic;
 using lemon;
-using lemon.Extensions;
-using lemon.profiler;
 
 
 namespace lemon

@@ -18,13 +18,16 @@ namespace lemon
 		private Color m_color;
 		private bool m_lemonActive;
 
-		protected virtual void Awake()
+		public LemonObject()
 		{
-			// Built here, not in field initializers, so an instantiated copy gets lists of its own.
+			// Built with the object rather than in Awake, since some derived classes declare an
+			// Awake of their own that does not call this one.
 			m_show = new StateList(this, true);
 			m_hide = new StateList(this, false);
 			m_showImmediate = new StateList(this, true);
 		}
+
+		protected virtual void Awake() { }
 
 		public Color color
 		{

@@ -159,7 +159,7 @@ namespace lemon {
         /// here.
         /// </summary>
         protected override ActionStatus Step() {
-            if( m_lockMode == LockMode.LockInput) {
+            if( m_lockMode == LockMode.LockScript) {
                 m_input.LockInput( m_script);
             } else {
                 m_input.UnlockInput( m_script);

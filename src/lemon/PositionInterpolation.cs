@@ -19,7 +19,7 @@ namespace lemon
 
         // ---------------------------------------------------
 
-        public PositionInterpolation(Transform target, Vector3 start, Vector3 end, float time, Ease style) : base(start, end, time, style)
+        public PositionInterpolation(Transform target, Vector3 start, Vector3 end, float time, Ease style = Ease.Linear) : base(start, end, time, style)
         {
             // The explicit-start form defaults to local space, so start and end are read as
             // localPosition values.
@@ -29,7 +29,7 @@ namespace lemon
 
         // ---------------------------------------------------
 
-        public PositionInterpolation(Transform target, Vector3 end, float time, Ease style) : base(target.position, end, time, style)
+        public PositionInterpolation(Transform target, Vector3 end, float time, Ease style = Ease.Linear) : base(target.position, end, time, style)
         {
             useCurrentValueAsStart = false;
             useLocalValues = true;

@@ -37,7 +37,7 @@ namespace lemon
 
         // ---------------------------------------------------
 
-        public RotationInterpolation(Transform target, Quaternion start, Quaternion end, float time, Ease style) : base(start, end, time, style)
+        public RotationInterpolation(Transform target, Quaternion start, Quaternion end, float time, Ease style = Ease.Linear) : base(start, end, time, style)
         {
             this.target = target;
         }

@@ -7,7 +7,7 @@ namespace lemon
 		private TrailTail m_trailTail;
 		private bool m_clear;
 
-		public StopTrailTail(TrailTail trailTail, bool clear)
+		public StopTrailTail(TrailTail trailTail, bool clear = false)
 		{
 			m_trailTail = trailTail;
 			m_clear = clear;

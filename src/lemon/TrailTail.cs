@@ -9,7 +9,8 @@ namespace lemon
 	/// object's position as the newest point; points older than lifeTime drop off the tail. The
 	/// ribbon is a mesh on trailObj, a separate object under trailAnchorParent, so it stays where
 	/// it was drawn when the emitter moves. With geometry shaders the points go, as rows, to the
-	/// shared geometry of type geometryObject instead. TrailTailManager drives DoUpdate.
+	/// shared geometry of type geometryObject instead. TrailTailManager drives DoUpdate from the
+	/// first emission until the trail is disabled or destroyed.
 	/// </summary>
 	public class TrailTail : LemonObject
 	{
@@ -197,9 +198,6 @@ namespace lemon
 			ProcessRows();
 			if (!useLightUpdates)
 				UpdateMesh();
-
-			if (!m_emitting && m_points.Count == 0)
-				Unregister();
 		}
 
 		/// <summary>

@@ -19,7 +19,7 @@ namespace lemon
             int index = Mathf.Max(0, (int)triangleSplitter.colorType - (int)flatHeroes.Palette.ColorType.Enemy);
             // This expects the triangle types to follow ENEMY1_TRIANGLE in the same order as the
             // palette colours after Enemy.
-            GeneratedGeometryObject.Type geomType = GeneratedGeometryObject.Type.ENEMY1_TRIANGLE + index;
+            GeneratedGeometryObject.Type geomType = GeneratedGeometryObject.Type.SplitedTrianglesIsoscelesEnemy + index;
             GeometryMeshData meshData = GeneratedGeometriesManager.Get().GetMeshData(geomType);
 
             // The list is rebuilt by Init; it must be built before the first Update runs.
@@ -29,7 +29,7 @@ namespace lemon
                 meshData.AddPosition2ZValuesUV0xUV0y(triangleSplitter.m_triangleIsoscelesHandlers[i].transform.position, triangleSplitter.m_triangleIsoscelesHandlers[i].transform.localRotation.eulerAngles.z * Mathf.Deg2Rad + triangleSplitter.m_triangleIsoscelesHandlers[i].rotationOffset, triangleSplitter.m_triangleIsoscelesHandlers[i].transform.lossyScale.x * compressValue, triangleSplitter.m_triangleIsoscelesHandlers[i].triangleWidth, triangleSplitter.m_triangleIsoscelesHandlers[i].triangleMainAngle);
             }
 
-            geomType = GeneratedGeometryObject.Type.ENEMY1_TRIANGLE_CUSTOM + index;
+            geomType = GeneratedGeometryObject.Type.SplitedTrianglesCustomEnemy + index;
             meshData = GeneratedGeometriesManager.Get().GetMeshData(geomType);
 
             count = triangleSplitter.m_triangleCustomHandlersCustom.Count;

@@ -1,8 +1,15 @@
-// Stand-in for Unity's GUITexture, TextEditor and Animator: state kept, nothing drawn or animated.
+// Stand-in for Unity's GUI, GUITexture, TextEditor and Animator: state kept, nothing drawn or animated.
 using System.Collections.Generic;
 
 namespace UnityEngine
 {
+	// Immediate-mode drawing: the tint is kept, a texture draw is a no-op as nothing is drawn here.
+	public static class GUI
+	{
+		public static Color color = Color.white;
+		public static void DrawTexture(Rect position, Texture image) { }
+	}
+
 	public sealed class GUITexture : Behaviour
 	{
 		public Texture texture;

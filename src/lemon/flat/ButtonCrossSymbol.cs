@@ -1,4 +1,5 @@
 using UnityEngine;
+using flatHeroes;
 
 namespace lemon.flat
 {

@@ -1,12 +1,8 @@
 using System.Collections.Generic;
-using lemon.extensions;
 using lemon.graphic;
-using lemon.GUI;
-using lemon.animation;
 using UnityEngine;
 using Rewired;
 using flatHeroes;
-using lemon.runtime;
 
 namespace lemon.flat
 {

@@ -116,7 +116,7 @@ namespace lemon.flat
                   lineShapeIn.changedThisFrame && inRadius != 0)
                     UpdateVertices();
             }
-            ((lineShapeOut as LiquidLine).Update());
+            (lineShapeOut as LiquidLine).Update();
         }
     }
 }

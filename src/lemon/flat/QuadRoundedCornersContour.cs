@@ -681,7 +681,7 @@ namespace lemon.flat
 			public QuadRoundedCornersContour target;
 			public bool useCurrentValueAsStart;
 
-			public HeightInterpolation(QuadRoundedCornersContour target, float end, float time, Ease style)
+			public HeightInterpolation(QuadRoundedCornersContour target, float end, float time, Ease style = Ease.Linear)
 				: base(target.height, end, time, style)
 			{
 				this.target = target;

@@ -1,6 +1,3 @@
-using lemon.Extensions;
-using lemon.profiler;
-using lemon.lemon;
 using lemon.graphic;
 using UnityEngine;
 

@@ -4,7 +4,6 @@ using UnityEngine;
 using lemon;
 using Rewired;
 using lemon.graphic;
-using lemon.type;
 
 namespace lemon.slide
 {

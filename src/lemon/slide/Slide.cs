@@ -3,7 +3,6 @@ using UnityEngine;
 using System.Collections.Generic;
 using System.Xml.Serialization;
 using System;
-using lemon.utils;
 
 namespace lemon.slide {
 	/// <summary>

@@ -1,6 +1,5 @@
 using UnityEngine;
 using System.Xml.Serialization;
-using lemon.utils;
 
 namespace lemon.video{
 	public class FullScreenPlayer : LemonObject {
