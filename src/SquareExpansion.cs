@@ -3,24 +3,18 @@ using lemon;
 using flatHeroes;
 
 /// <summary>
-/// Square outline that grows and fades out; builds its outline from SquareLines when the
-/// object has no renderer of its own.
+/// Square outline that grows and fades out; without renderers of its own its outline is built
+/// from SquareLines.
 /// </summary>
 public class SquareExpansion : ShapeExpansion
 {
-	public float thickness = 0.05f;
-
-	public override void Init()
+	protected override void BuildDefaultShape()
 	{
-		if (GetComponentInChildren<Renderer>() == null)
-		{
-			SquareLines lines = new GameObject("square expansion lines").AddComponent<SquareLines>();
-			lines.thickness = thickness;
-			lines.transform.SetParentAndReset(transform);
-			lines.Init();
-			lines.color = Color.white;
-		}
-		base.Init();
+		SquareLines lines = new GameObject("square expansion lines").AddComponent<SquareLines>();
+		lines.thickness = thickness;
+		lines.transform.SetParentAndReset(transform);
+		lines.Init();
+		lines.color = Color.white;
 	}
 
 	public Action Expand(float time, float initialSize, float expandSize, Ease ease)

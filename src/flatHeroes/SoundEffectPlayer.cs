@@ -64,7 +64,7 @@ namespace flatHeroes
                     m_source = soundEffectPlayer.PlaySound(effect, startTime, endTime, objectReference, positionEmitted);
                 }
 
-                return m_source.isPlaying ? ActionStatus.Working : ActionStatus.Stopped;
+                return m_source.isPlaying ? ActionStatus.Running : ActionStatus.Stopped;
 			}
 
 			public override ActionStatus Seek (float time, out float timeTaken)

@@ -545,7 +545,7 @@ namespace flatHeroes {
 
                 // If no source could be obtained (PlaySound returned null), the action ends
                 // immediately rather than waiting.
-                return m_source != null && m_source.isPlaying ? ActionStatus.Working : ActionStatus.Stopped;
+                return m_source != null && m_source.isPlaying ? ActionStatus.Running : ActionStatus.Stopped;
             }
 
             /// <summary>

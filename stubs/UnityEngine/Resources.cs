@@ -72,8 +72,14 @@ namespace UnityEngine
 
 		static string FindFile(string path)
 		{
-			string full = Path.Combine(dataFolder, path);
-			string dir = Path.GetDirectoryName(full), name = Path.GetFileName(full);
+			// Folder names match in any case, as on Unity's platforms.
+			string dir = dataFolder, name = Path.GetFileName(path);
+			foreach (string part in (Path.GetDirectoryName(path) ?? "").Split('/', StringSplitOptions.RemoveEmptyEntries))
+			{
+				if (!Directory.Exists(dir)) return null;
+				dir = Array.Find(Directory.GetDirectories(dir), d => Path.GetFileName(d).Equals(part, StringComparison.OrdinalIgnoreCase));
+				if (dir == null) return null;
+			}
 			if (!Directory.Exists(dir)) return null;
 			foreach (string file in Directory.GetFiles(dir, name + ".*"))
 				if (Path.GetFileNameWithoutExtension(file).Equals(name, StringComparison.OrdinalIgnoreCase) && !file.EndsWith(".meta")) return file;
@@ -100,7 +106,7 @@ namespace UnityEngine
 		// A blank asset of the asked type, named after its path; prefabs are kept out of the scene.
 		static Object Placeholder(Type type, string name)
 		{
-			if (type == null || type.IsAbstract || type == typeof(Object)) return null;
+			if (type == null || type.IsAbstract || type == typeof(Object) || type == typeof(TextAsset)) return null;
 			if (type == typeof(GameObject) || typeof(Component).IsAssignableFrom(type))
 			{
 				var go = new GameObject(name);

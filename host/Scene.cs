@@ -1,0 +1,287 @@
+using System;
+using System.Reflection;
+using UnityEngine;
+using UnityStandardAssets.ImageEffects;
+using lemon;
+using lemon.flat;
+using lemon.graphic;
+using flatHeroes;
+using Object = UnityEngine.Object;
+
+namespace Host
+{
+	// The scene Unity would load, built in code: prefabs are assets (never woken), scene objects are loaded from them
+	// (Instantiate: Unity's serialization defaults, then Awake in the order placed here).
+	public static class Scene
+	{
+		public static void Build(string testState)
+		{
+			GameObject camera = Asset("Main Camera", typeof(Camera), typeof(DropShadowAndPerpetua));
+			camera.tag = "MainCamera";
+			camera.transform.position = new Vector3(0f, 0f, -15f);
+			camera.GetComponent<Camera>().fieldOfView = 30f;
+			Load(camera);
+
+			Publishing publishing = Asset<Publishing>("Publishing");
+			TestSettings testSettings = Asset<TestSettings>("TestSettings");
+			if (testState != "")
+			{
+				publishing.build = Publishing.Build.Test;
+				testSettings.initialState = (TestSettings.InitialState)Enum.Parse(typeof(TestSettings.InitialState), testState);
+			}
+			Load(publishing);
+			Load(testSettings);
+			Load(Asset<SteamManager>("SteamManager"));
+
+			CommonObjectsLibrary common = Asset<CommonObjectsLibrary>("CommonObjectsLibrary");
+			GameObject[] commonPrefabs = { Asset("empty"), Asset("rigidbody", typeof(Rigidbody)), Asset("rigidbody box", typeof(Rigidbody), typeof(BoxCollider)),
+				Mesh<Circle>("circle").gameObject, Mesh<Shape>("shape").gameObject };
+			common.objectsToGenerateInfo = Array.ConvertAll(commonPrefabs, prefab => new CommonObjectsLibrary.ObjectToGenerateInfo { prefab = prefab, objectsArray = new GameObject[0] });
+			common.transformToGenerateInfo = new[] { new CommonObjectsLibrary.TransformGenerateInfo { prefab = commonPrefabs[0].transform, objectsArray = new Transform[0] } };
+			Load(common);
+
+			Register("circle", Mesh<Circle>("circle"));
+			Register("triangle", Mesh<Triangle>("triangle"));
+			Register("player", PlayerPrefab());
+			Register("PivotedQuad", Primitive(Asset("PivotedQuad"), PrimitiveType.Quad).transform.parent);
+			foreach (string plane in new[] { "simplePlane", "SimplePlane" })
+			{
+				GameObject asset = GameObject.CreatePrimitive(PrimitiveType.Plane);
+				asset.MarkAsAsset();
+				Register(plane, asset);
+			}
+			foreach (string text in new[] { "simple3DTextLight", "simple3DTextRegular", "simple3DTextSemiBold", "simple3DTextFancyFont" })
+				Register(text, Text(text, "fonts/OpenSans/OpenSans-Regular"));
+
+			GamePrefabs prefabs = Asset<GamePrefabs>("GamePrefabs");
+			prefabs.shape = Mesh<Shape>("shape");
+			prefabs.circlePrefab = Mesh<Circle>("circle");
+			prefabs.newCirclePrefab = Mesh<NewCircle>("new circle");
+			prefabs.circleElasticPrefab = Mesh<CircleElastic>("circle elastic");
+			prefabs.generatedGeometryObjectPrefab = Mesh<GeneratedGeometryObject>("generated geometry object");
+			prefabs.textMeshCorbetRegular = Text("text corbert regular", "fonts/Corbert-Regular_new");
+			prefabs.textOpenSansLight = Text("text open sans light", "fonts/OpenSans/OpenSans-Light");
+			prefabs.textMeshComicSans = Text("text comic sans", "fonts/ComicSans/ComicSans");
+			prefabs.textOpenSansLightTextObject = prefabs.textOpenSansLight.gameObject.AddComponent<TextObject>();
+			prefabs.textOpenSansLightTextObject.c_textMesh = prefabs.textOpenSansLight;
+			prefabs.textOpenSansLightTextObject.font = FontType.OpenSansLight;
+			prefabs.twoSidedMeshControlSansLight = TwoSidedText();
+			prefabs.playerPrefab = Resources.Load<PlayerStats>("player");
+			prefabs.scenarioPrefab = ScenarioAsset();
+			prefabs.gettingAwesomeParticle = Mesh<GettingAwesomeParticle>("getting awesome particle");
+			prefabs.playCountDown = PlayCountDownAsset(Asset("play count down"));
+			prefabs.quadBeam = Mesh<QuadBeam>("quad beam");
+			prefabs.quadrilateral = Mesh<Quadrilateral>("quadrilateral");
+			prefabs.triangle = Mesh<Triangle>("triangle");
+			prefabs.showLogo = LogoAsset();
+			prefabs.hearbeatAnimation = new AnimationCurve(new Keyframe(0f, 0f), new Keyframe(0.1f, 0.1f), new Keyframe(0.2f, 0f),
+				new Keyframe(0.3f, 0.06f), new Keyframe(0.45f, 0f), new Keyframe(1.63f, 0f));
+			prefabs.calreMexLogo = Load(Asset("calreMexLogo"));
+			Load(prefabs);
+
+			ShaderUtilsFlatHeroes shaders = Asset<ShaderUtilsFlatHeroes>("ShaderUtils");
+			shaders.defaultEnemies_FillEditor = new Material(Shader.Find("FlatHeroes/DefaultEnemies")) { name = "defaultEnemies" };
+			shaders.defaultDanger_FillEditor = new Material(Shader.Find("FlatHeroes/DefaultDanger")) { name = "defaultDanger" };
+			shaders.defaultEnemiesFaded_FillEditor = new Material(Shader.Find("FlatHeroes/DefaultEnemiesFaded")) { name = "defaultEnemiesFaded" };
+			Load(shaders);
+
+			// Pools (they publish themselves when constructed), then the managers, in the order their Awakes read each other.
+			Pool<ShapePoolManager, Shape>(prefabs.shape);
+			Pool<CirclePoolManager, Circle>(prefabs.circlePrefab);
+			Pool<ElasticCirclePoolManager, CircleElastic>(prefabs.circleElasticPrefab);
+			Pool<GettingAwesomeParticlePoolManager, GettingAwesomeParticle>(prefabs.gettingAwesomeParticle);
+			Pool<SpeedLinePoolManager, SpeedLine>(Mesh<SpeedLine>("speed line"));
+			Load(Asset<PoolPreloadManager>("PoolPreloadManager"));
+			Load(Asset<TimeManager>("TimeManager"));
+			Load(Asset<ActionTaskManager>("ActionTaskManager"));
+			Load(Asset<TrailTailManager>("TrailTailManager"));
+			Load(Asset<CameraManager>("CameraManager"));
+			Load(Asset<MenuInput>("MenuInput"));
+			ScenarioArea scenario = Load(ScenarioAsset());
+			Load(Asset("StyleManager", typeof(GeneratedGeometriesManager), typeof(StyleManager)));
+			Load(Asset<BackgroundFill>("BackgroundFill", typeof(MeshFilter), typeof(MeshRenderer)));
+			SoundLibrary sounds = Asset<SoundLibrary>("SoundLibrary");
+			for (int i = 0; i < sounds.soundEffects.Length; i++) sounds.soundEffects[i] = new SoundEffect();
+			Load(sounds);
+			Load(Asset<SoundEffectPlayer>("SoundEffectPlayer"));
+			Load(Asset<SongsLibrary>("SongsLibrary"));
+			Load(Asset<MusicManager>("MusicManager"));
+			Load(Asset<QualityManager>("QualityManager"));
+			Load(Asset<PostOnTwitter>("PostOnTwitter"));
+			Load(Asset<OnlineLeaderboards>("OnlineLeaderboards"));
+			Load(Asset<UnlockableManager>("UnlockableManager"));
+			Load(Asset<LevelManager>("LevelManager"));
+			Load(Asset<PlayerManager>("PlayerManager"));
+			Load(Asset<EnemyManager>("EnemyManager"));
+			Load(Asset<PauseManager>("PauseManager"));
+			Load(Asset<AddOnManager>("AddOnManager"));
+			Load(Asset<DaDemoSettings>("DaDemoSettings"));
+			Load(Asset<AutoTestManager>("AutoTestManager"));
+			Load(Asset<InGameMessageManager>("InGameMessageManager"));
+			Load(Asset<KonamiCode>("KonamiCode"));
+			Load(Asset<PromotionPrefabs>("PromotionPrefabs"));
+			Load(Asset<MenuButtonHints>("MenuButtonHints"));
+			Load(Asset<VersionLabel>("VersionLabel"));
+			Load(Asset<CreditsScreen>("CreditsScreen"));
+			Load(Asset<OptionsMenu>("OptionsMenu"));
+			FastForwardIconManager fastForward = Asset<FastForwardIconManager>("FastForwardIconManager");
+			fastForward.fastForwardIcon = Child(fastForward.gameObject, "fast forward icon").AddComponent<FastForwardIcon>();
+			Load(fastForward);
+			GameHUD hud = Load(Asset<GameHUD>("GameHUD"));
+
+			Game game = Asset<Game>("Game");
+			game.startCountDownPrefab = Asset<StartCountDown>("start count down");
+			game.startCountDownPrefab.playCountDownObject = PlayCountDownAsset(Child(game.startCountDownPrefab.gameObject, "play count down"));
+			SetPrivate(game, "m_scenarioArea", scenario);
+			SetPrivate(game, "m_gameHUD", hud);
+			Load(game);
+		}
+
+		// A prefab: an object kept out of the scene, so nothing on it wakes; its clones are live.
+		static GameObject Asset(string name, params Type[] components)
+		{
+			var go = new GameObject(name);
+			go.MarkAsAsset();
+			foreach (Type t in components) go.AddComponent(t);
+			return go;
+		}
+
+		static T Asset<T>(string name, params Type[] components) where T : Component
+		{
+			return Asset(name, components).AddComponent<T>();
+		}
+
+		static T Mesh<T>(string name) where T : Component
+		{
+			return Asset<T>(name, typeof(MeshFilter), typeof(MeshRenderer));
+		}
+
+		static GameObject Child(GameObject parent, string name, params Type[] components)
+		{
+			var go = new GameObject(name);
+			go.transform.SetParent(parent.transform, false);
+			foreach (Type t in components) go.AddComponent(t);
+			return go;
+		}
+
+		static GameObject Primitive(GameObject parent, PrimitiveType type)
+		{
+			GameObject primitive = GameObject.CreatePrimitive(type);
+			primitive.transform.SetParent(parent.transform, false);
+			return primitive;
+		}
+
+		static TextMesh Text(string name, string font)
+		{
+			TextMesh text = Asset<TextMesh>(name, typeof(MeshRenderer));
+			text.font = Resources.Load<Font>(font);
+			text.GetComponent<Renderer>().sharedMaterial = text.font.material;
+			return text;
+		}
+
+		// A scene object, loaded the way Unity loads one from the scene file.
+		static T Load<T>(T asset) where T : Object
+		{
+			T live = Object.Instantiate(asset);
+			live.name = asset.name;
+			if (live is Component c) c.gameObject.name = ((Component)(object)asset).gameObject.name;
+			return live;
+		}
+
+		static void Register(string path, Object asset)
+		{
+			Resources.Register(path, asset is Component c ? c.gameObject : asset);
+		}
+
+		static void Pool<TPool, T>(T prefab) where TPool : InstancePoolManager<T> where T : Component
+		{
+			TPool pool = Asset<TPool>(typeof(TPool).Name);
+			pool.m_prefab = prefab;
+			Load(pool);
+		}
+
+		static void SetPrivate(object target, string field, object value)
+		{
+			target.GetType().GetField(field, BindingFlags.Instance | BindingFlags.NonPublic).SetValue(target, value);
+		}
+
+		static TwoSidedWithTextControl TwoSidedText()
+		{
+			TwoSidedWithTextControl control = Asset<TwoSidedWithTextControl>("two sided text open sans light");
+			GameObject text = Child(control.gameObject, "text", typeof(MeshRenderer), typeof(TextMesh));
+			text.GetComponent<TextMesh>().font = Resources.Load<Font>("fonts/OpenSans/OpenSans-Light");
+			text.GetComponent<TextMesh>().anchor = TextAnchor.MiddleCenter;
+			text.GetComponent<TextMesh>().fontSize = 50;
+			text.transform.localScale = Vector3.one * 0.1f;
+			text.transform.Rotate(Vector3.down * 180);
+			control.renderA = text.GetComponent<Renderer>();
+			control.renderB = Primitive(control.gameObject, PrimitiveType.Plane).GetComponent<Renderer>();
+			return control;
+		}
+
+		static ScenarioArea ScenarioAsset()
+		{
+			return Asset<ScenarioArea>("ScenarioArea", typeof(ScenarioPlatforms), typeof(ScenarioBehaviour));
+		}
+
+		static PlayCountDown PlayCountDownAsset(GameObject go)
+		{
+			PlayCountDown countDown = go.AddComponent<PlayCountDown>();
+			countDown.m_playIcon = Child(go, "play icon", typeof(MeshFilter), typeof(MeshRenderer)).AddComponent<Shape>();
+			countDown.m_squareBoneA = Child(go, "bone A", typeof(MeshFilter), typeof(MeshRenderer)).AddComponent<Shape>();
+			countDown.m_squareBoneB = Child(go, "bone B", typeof(MeshFilter), typeof(MeshRenderer)).AddComponent<Shape>();
+			countDown.m_waveCircleA = Child(go, "wave circle", typeof(MeshFilter), typeof(MeshRenderer)).AddComponent<Circle>();
+			countDown.m_auxCircle = Child(go, "aux circle", typeof(MeshFilter), typeof(MeshRenderer)).AddComponent<Circle>();
+			return countDown;
+		}
+
+		static FlatHeroesLogo LogoAsset()
+		{
+			FlatHeroesLogo logo = Asset<FlatHeroesLogo>("flat heroes logo");
+			logo.introAnimator = logo.gameObject.AddComponent<Animator>();
+			logo.title = Primitive(logo.gameObject, PrimitiveType.Quad);
+			logo.titleRenderer = logo.title.GetComponent<Renderer>();
+			logo.playerParent = Child(logo.gameObject, "player parent");
+			logo.player = Primitive(logo.playerParent, PrimitiveType.Quad);
+			logo.playerRenderer = logo.player.GetComponent<Renderer>();
+			logo.fakeAttack = Child(logo.player, "fake attack", typeof(MeshFilter), typeof(MeshRenderer)).AddComponent<AttackCircleFake>();
+			logo.trailA = Child(logo.player, "trail A");
+			logo.trailB = Child(logo.player, "trail B");
+			logo.trailC = Child(logo.player, "trail C");
+			return logo;
+		}
+
+		// The player: its parts on the root, the attack circles on children, as PlayerStats.Init and the parts expect.
+		static PlayerStats PlayerPrefab()
+		{
+			GameObject go = Asset("player", typeof(Rigidbody), typeof(BoxCollider), typeof(MeshFilter), typeof(MeshRenderer));
+			go.layer = LayerMask.NameToLayer("Player");
+			PlayerStats p = go.AddComponent<PlayerStats>();
+			p.c_rigidBody = go.GetComponent<Rigidbody>();
+			p.c_playerInput = go.AddComponent<PlayerInput>();
+			p.c_playerController = go.AddComponent<PlayerController>();
+			p.c_playerMovement = go.AddComponent<PlayerMovement>();
+			p.c_charge = go.AddComponent<Charge>();
+			p.c_shield = go.AddComponent<Shield>();
+			p.c_speedLines = go.AddComponent<SpeedLines>();
+			p.c_dieAndRespawn = go.AddComponent<DieAndRespawn>();
+			p.c_multikillListener = go.AddComponent<MultikillListener>();
+			p.c_playerExperience = go.AddComponent<PlayerExperience>();
+			p.c_playerSymbolsManager = go.AddComponent<PlayerSymbolsManager>();
+			p.c_replayablePlayer = go.AddComponent<ReplayablePlayer>();
+			p.c_spawnPreview = go.AddComponent<SpawnPreview>();
+			p.c_playerPulseEffects = go.AddComponent<PlayerPulseEffects>();
+			p.c_playerRocket = go.AddComponent<PlayerRocket>();
+			p.c_playerSummoning = go.AddComponent<PlayerSummoning>();
+			p.c_playerTaunt = go.AddComponent<PlayerTaunt>();
+			p.c_playerGhost = go.AddComponent<PlayerGhost>();
+			p.c_playerScoreText = go.AddComponent<PlayerScoreText>();
+			p.c_getAwesomeLineEffect = go.AddComponent<GetAwesomeLineEffect>();
+			p.c_playerButtonHint = go.AddComponent<PlayerButtonHints>();
+			p.c_attackCircle = Child(go, "attack circle", typeof(MeshFilter), typeof(MeshRenderer)).AddComponent<AttackCircle>();
+			p.c_rangeAttack = Child(go, "range attack", typeof(MeshFilter), typeof(MeshRenderer)).AddComponent<RangeAttack>();
+			p.c_dashParticles = Child(go, "dash particles").AddComponent<ParticleSystem>();
+			return p;
+		}
+	}
+}
