@@ -56,8 +56,10 @@ namespace Host
 			LevelScheduler scheduler = gameMode != null ? gameMode.levelScheduler : null;
 			string level = scheduler != null ? scheduler.levelIndex + ":" + scheduler.currentlevelName : "-";
 			float score = players > 0 && gameMode != null ? gameMode.GetTeamOfPlayerScore(PlayerManager.main.activePlayers[0]) : 0f;
-			return string.Format(CultureInfo.InvariantCulture, "[state] t={0:0.0} game={1} mode={2} meta={3} players={4} enemies={5} level={6} score={7}",
-				t, state, mode, meta, players, enemies, level, score);
+			GameMenuAction menu = GameMenu.GetMenuAction();
+			string menuText = menu != null && menu.isActive ? string.Join("/", GameMenu.GetSelectedMenuOptions()) : "-";
+			return string.Format(CultureInfo.InvariantCulture, "[state] t={0:0.0} game={1} mode={2} meta={3} players={4} enemies={5} level={6} score={7} menu={8}",
+				t, state, mode, meta, players, enemies, level, score, menuText);
 		}
 	}
 

@@ -32,6 +32,7 @@ namespace Host
 			Load(publishing);
 			Load(testSettings);
 			Load(Asset<SteamManager>("SteamManager"));
+			Load(Asset<Lemon>("Lemon"));
 
 			CommonObjectsLibrary common = Asset<CommonObjectsLibrary>("CommonObjectsLibrary");
 			GameObject[] commonPrefabs = { Asset("empty"), Asset("rigidbody", typeof(Rigidbody)), Asset("rigidbody box", typeof(Rigidbody), typeof(BoxCollider)),
@@ -44,12 +45,13 @@ namespace Host
 			Register("triangle", Mesh<Triangle>("triangle"));
 			Register("player", PlayerPrefab());
 			Register("PivotedQuad", Primitive(Asset("PivotedQuad"), PrimitiveType.Quad).transform.parent);
-			foreach (string plane in new[] { "simplePlane", "SimplePlane" })
+			foreach (string plane in new[] { "simplePlane", "SimplePlane", "gamepadIcon", "toolIcon", "brush" })
 			{
-				GameObject asset = GameObject.CreatePrimitive(PrimitiveType.Plane);
-				asset.MarkAsAsset();
-				Register(plane, asset);
+				Register(plane, PrimitiveAsset(plane, plane.EndsWith("lane") ? PrimitiveType.Plane : PrimitiveType.Quad));
 			}
+			// Art the game loads untyped: blank images of the logo's shape.
+			Resources.Register("credits/flatHeroesLogo", new Texture2D(512, 256) { name = "flatHeroesLogo" });
+			Resources.Register("twitterLogo", new Texture2D(256, 256) { name = "twitterLogo" });
 			foreach (string text in new[] { "simple3DTextLight", "simple3DTextRegular", "simple3DTextSemiBold", "simple3DTextFancyFont" })
 				Register(text, Text(text, "fonts/OpenSans/OpenSans-Regular"));
 
@@ -91,6 +93,8 @@ namespace Host
 			Pool<ElasticCirclePoolManager, CircleElastic>(prefabs.circleElasticPrefab);
 			Pool<GettingAwesomeParticlePoolManager, GettingAwesomeParticle>(prefabs.gettingAwesomeParticle);
 			Pool<SpeedLinePoolManager, SpeedLine>(Mesh<SpeedLine>("speed line"));
+			Pool<MenuLabelPoolManager, MenuLabel>(Asset<MenuLabel>("menu label"));
+			Pool<InstancePoolManager<TwoSidedWithTextControl>, TwoSidedWithTextControl>(prefabs.twoSidedMeshControlSansLight);
 			Load(Asset<PoolPreloadManager>("PoolPreloadManager"));
 			Load(Asset<TimeManager>("TimeManager"));
 			Load(Asset<ActionTaskManager>("ActionTaskManager"));
@@ -114,6 +118,8 @@ namespace Host
 			Load(Asset<PlayerManager>("PlayerManager"));
 			Load(Asset<EnemyManager>("EnemyManager"));
 			Load(Asset<PauseManager>("PauseManager"));
+			Load(Asset<HotJoinHud>("HotJoinHud"));
+			Load(Asset<ReplayManager>("ReplayManager"));
 			Load(Asset<AddOnManager>("AddOnManager"));
 			Load(Asset<DaDemoSettings>("DaDemoSettings"));
 			Load(Asset<AutoTestManager>("AutoTestManager"));
@@ -164,9 +170,18 @@ namespace Host
 			return go;
 		}
 
-		static GameObject Primitive(GameObject parent, PrimitiveType type)
+		static GameObject PrimitiveAsset(string name, PrimitiveType type)
 		{
 			GameObject primitive = GameObject.CreatePrimitive(type);
+			primitive.MarkAsAsset();
+			primitive.name = name;
+			primitive.GetComponent<Renderer>().sharedMaterial = new Material(Shader.Find("Standard"));
+			return primitive;
+		}
+
+		static GameObject Primitive(GameObject parent, PrimitiveType type)
+		{
+			GameObject primitive = PrimitiveAsset(type.ToString(), type);
 			primitive.transform.SetParent(parent.transform, false);
 			return primitive;
 		}
@@ -265,6 +280,12 @@ namespace Host
 			p.c_shield = go.AddComponent<Shield>();
 			p.c_speedLines = go.AddComponent<SpeedLines>();
 			p.c_dieAndRespawn = go.AddComponent<DieAndRespawn>();
+			GameObject chunk = PrimitiveAsset("chunk", PrimitiveType.Cube);
+			chunk.AddComponent<Rigidbody>();
+			chunk.AddComponent<PlayerChunk>();
+			p.c_dieAndRespawn.chunkPrefab = chunk;
+			p.c_dieAndRespawn.chunkPrefabRounded = Asset("rounded chunk", typeof(MeshFilter), typeof(MeshRenderer), typeof(BoxCollider), typeof(Rigidbody),
+				typeof(RoundedQuad), typeof(PlayerChunk));
 			p.c_multikillListener = go.AddComponent<MultikillListener>();
 			p.c_playerExperience = go.AddComponent<PlayerExperience>();
 			p.c_playerSymbolsManager = go.AddComponent<PlayerSymbolsManager>();
@@ -278,9 +299,11 @@ namespace Host
 			p.c_playerScoreText = go.AddComponent<PlayerScoreText>();
 			p.c_getAwesomeLineEffect = go.AddComponent<GetAwesomeLineEffect>();
 			p.c_playerButtonHint = go.AddComponent<PlayerButtonHints>();
-			p.c_attackCircle = Child(go, "attack circle", typeof(MeshFilter), typeof(MeshRenderer)).AddComponent<AttackCircle>();
+			p.c_playerButtonHint.offsets = new[] { new Vector3(0.4f, 0.5f, 0f), new Vector3(0.4f, 0.5f, 0f) };
+			p.c_attackCircle = Child(go, "attack circle", typeof(MeshFilter), typeof(MeshRenderer), typeof(SphereCollider)).AddComponent<AttackCircle>();
+			p.c_attackCircle.GetComponent<Collider>().isTrigger = true;
 			p.c_rangeAttack = Child(go, "range attack", typeof(MeshFilter), typeof(MeshRenderer)).AddComponent<RangeAttack>();
-			p.c_dashParticles = Child(go, "dash particles").AddComponent<ParticleSystem>();
+			p.c_dashParticles = p.c_playerMovement.dashParticles = Child(go, "dash particles").AddComponent<ParticleSystem>();
 			return p;
 		}
 	}

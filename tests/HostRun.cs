@@ -1,0 +1,36 @@
+using System;
+using System.Diagnostics;
+using System.IO;
+
+namespace Tests
+{
+	// Runs the start (host/) in its own process, as the README's start command does, and returns what it printed.
+	public static class HostRun
+	{
+		public static string Run(float seconds, string keys = "", int pads = 0, string testState = "", string saveDir = null)
+		{
+			saveDir = saveDir ?? NewSaveDir();
+			ProcessStartInfo psi = new ProcessStartInfo("dotnet") { RedirectStandardOutput = true, RedirectStandardError = true, UseShellExecute = false };
+			psi.ArgumentList.Add(Path.Combine(AppContext.BaseDirectory, "Host.dll"));
+			psi.ArgumentList.Add(seconds.ToString(System.Globalization.CultureInfo.InvariantCulture));
+			psi.ArgumentList.Add(keys);
+			psi.ArgumentList.Add(pads.ToString());
+			psi.ArgumentList.Add(testState);
+			psi.ArgumentList.Add(saveDir);
+			using (Process p = Process.Start(psi))
+			{
+				var err = p.StandardError.ReadToEndAsync();
+				string output = p.StandardOutput.ReadToEnd();
+				p.WaitForExit();
+				return output + err.Result;
+			}
+		}
+
+		public static string NewSaveDir()
+		{
+			string dir = Path.Combine(Path.GetTempPath(), "game-tests", Guid.NewGuid().ToString("N"));
+			Directory.CreateDirectory(dir);
+			return dir;
+		}
+	}
+}
