@@ -7,7 +7,8 @@ namespace flatHeroes
 {
 	/// <summary>
 	/// Read-only, anonymous connection to a Twitch channel's chat (IRC). Lines are read on a
-	/// background thread and handed to the game thread through TryGetMessage.
+	/// background thread and handed to the game thread through TryGetMessage. The chat server is a
+	/// setting (TWITCH_CHAT_HOST, this machine by default).
 	/// </summary>
 	public class TwitchChatReader
 	{
@@ -29,7 +30,7 @@ namespace flatHeroes
 		{
 			try
 			{
-				m_client = new TcpClient("irc.chat.twitch.tv", 6667);
+				m_client = new TcpClient(System.Environment.GetEnvironmentVariable("TWITCH_CHAT_HOST") ?? "localhost", 6667);
 				StreamReader reader = new StreamReader(m_client.GetStream());
 				StreamWriter writer = new StreamWriter(m_client.GetStream());
 				writer.NewLine = "\r\n";
