@@ -7,7 +7,8 @@ using flatHeroes;
 namespace Host
 {
 	// Plays Unity's part: builds the scene objects in code, wakes them and runs frames at a fixed step.
-	// Arguments, all optional: seconds to run, key script, gamepads plugged in, a TestSettings initial state (makes a Test build), save folder.
+	// Arguments, all optional: seconds to run, key script, gamepads plugged in, a TestSettings initial state (makes a Test build), save folder,
+	// Publishing settings (content, distribution or build names, comma-separated).
 	public static class Program
 	{
 		public const float frameTime = 1f / 60f;
@@ -19,6 +20,7 @@ namespace Host
 			int pads = args.Length > 2 && args[2] != "" ? int.Parse(args[2]) : 0;
 			string testState = args.Length > 3 ? args[3] : "";
 			if (args.Length > 4 && args[4] != "") Application.persistentDataPath = args[4];
+			if (args.Length > 5) Scene.publishingSettings = args[5];
 			Run(seconds, keys, pads, testState);
 			return 0;
 		}
@@ -58,8 +60,10 @@ namespace Host
 			float score = players > 0 && gameMode != null ? gameMode.GetTeamOfPlayerScore(PlayerManager.main.activePlayers[0]) : 0f;
 			GameMenuAction menu = GameMenu.GetMenuAction();
 			string menuText = menu != null && menu.isActive ? string.Join("/", GameMenu.GetSelectedMenuOptions()) : "-";
-			return string.Format(CultureInfo.InvariantCulture, "[state] t={0:0.0} game={1} mode={2} meta={3} players={4} enemies={5} level={6} score={7} menu={8}",
-				t, state, mode, meta, players, enemies, level, score, menuText);
+			return string.Format(CultureInfo.InvariantCulture, "[state] t={0:0.0} game={1} mode={2} meta={3} players={4} enemies={5} level={6} score={7} menu={8} overlay={9} music={10:0.00}",
+				t, state, mode, meta, players, enemies, level, score, menuText, PauseManager.Get() != null && PauseManager.Get().isPaused ? "pause"
+				: OptionsMenu.Get() != null && OptionsMenu.Get().lemonActive ? "options" : CreditsScreen.Get() != null && CreditsScreen.Get().lemonActive ? "credits" : "-",
+				MusicManager.Get() != null ? MusicManager.Get().userVolume : 0f);
 		}
 	}
 
@@ -101,7 +105,7 @@ namespace Host
 			{
 				int pad = int.Parse(k.Key.Substring(0, k.Key.IndexOf(':')));
 				string key = k.Key.Substring(k.Key.IndexOf(':') + 1);
-				if (pad < 0) Input.SetKey((KeyCode)Enum.Parse(typeof(KeyCode), key), k.Value);
+				if (pad < 0) Input.SetKey((KeyCode)Enum.Parse(typeof(KeyCode), Enum.IsDefined(typeof(KeyCode), key) ? key : key + "Arrow"), k.Value); // "Down" names DownArrow
 				else if (pad < pads.Count) pads[pad].SetButton(key, k.Value);
 			}
 		}

@@ -14,8 +14,14 @@ namespace Host
 	// (Instantiate: Unity's serialization defaults, then Awake in the order placed here).
 	public static class Scene
 	{
+		// "TestEvent" or "SurvivalDemo,Release": Publishing's content, distribution or build for the run; its expiry settings stay the game's own.
+		public static string publishingSettings = "";
+
 		public static void Build(string testState)
 		{
+			// Unity's editor runs in the project folder; the save folder stands in for it, so what the game writes by relative path
+			// (replays, nets, gifs, screenshots) stays there.
+			System.IO.Directory.SetCurrentDirectory(Application.persistentDataPath);
 			GameObject camera = Asset("Main Camera", typeof(Camera), typeof(DropShadowAndPerpetua));
 			camera.tag = "MainCamera";
 			camera.transform.position = new Vector3(0f, 0f, -15f);
@@ -26,23 +32,35 @@ namespace Host
 			TestSettings testSettings = Asset<TestSettings>("TestSettings");
 			if (testState != "")
 			{
+				// "GameWaves,recordReplay,godMode": the initial state, then TestSettings' switches to turn on.
+				string[] test = testState.Split(',');
 				publishing.build = Publishing.Build.Test;
-				testSettings.initialState = (TestSettings.InitialState)Enum.Parse(typeof(TestSettings.InitialState), testState);
+				testSettings.initialState = (TestSettings.InitialState)Enum.Parse(typeof(TestSettings.InitialState), test[0]);
+				for (int i = 1; i < test.Length; i++) typeof(TestSettings).GetField(test[i]).SetValue(testSettings, true);
+			}
+			foreach (string setting in publishingSettings.Split(',', StringSplitOptions.RemoveEmptyEntries))
+			{
+				if (Enum.TryParse(setting, out Publishing.Content content)) publishing.content = content;
+				else if (Enum.TryParse(setting, out Publishing.Distribution distribution)) publishing.distribution = distribution;
+				else publishing.build = (Publishing.Build)Enum.Parse(typeof(Publishing.Build), setting);
 			}
 			Load(publishing);
 			Load(testSettings);
 			Load(Asset<SteamManager>("SteamManager"));
 			Load(Asset<Lemon>("Lemon"));
 
+			Circle circle = Mesh<Circle>("circle");
+			Shape shape = Mesh<Shape>("shape");
+			Triangle triangle = Mesh<Triangle>("triangle");
 			CommonObjectsLibrary common = Asset<CommonObjectsLibrary>("CommonObjectsLibrary");
 			GameObject[] commonPrefabs = { Asset("empty"), Asset("rigidbody", typeof(Rigidbody)), Asset("rigidbody box", typeof(Rigidbody), typeof(BoxCollider)),
-				Mesh<Circle>("circle").gameObject, Mesh<Shape>("shape").gameObject };
+				circle.gameObject, shape.gameObject };
 			common.objectsToGenerateInfo = Array.ConvertAll(commonPrefabs, prefab => new CommonObjectsLibrary.ObjectToGenerateInfo { prefab = prefab, objectsArray = new GameObject[0] });
 			common.transformToGenerateInfo = new[] { new CommonObjectsLibrary.TransformGenerateInfo { prefab = commonPrefabs[0].transform, objectsArray = new Transform[0] } };
 			Load(common);
 
-			Register("circle", Mesh<Circle>("circle"));
-			Register("triangle", Mesh<Triangle>("triangle"));
+			Register("circle", circle);
+			Register("triangle", triangle);
 			Register("player", PlayerPrefab());
 			Register("PivotedQuad", Primitive(Asset("PivotedQuad"), PrimitiveType.Quad).transform.parent);
 			foreach (string plane in new[] { "simplePlane", "SimplePlane", "gamepadIcon", "toolIcon", "brush" })
@@ -52,12 +70,13 @@ namespace Host
 			// Art the game loads untyped: blank images of the logo's shape.
 			Resources.Register("credits/flatHeroesLogo", new Texture2D(512, 256) { name = "flatHeroesLogo" });
 			Resources.Register("twitterLogo", new Texture2D(256, 256) { name = "twitterLogo" });
+			foreach (string logo in new[] { "miniFHLogo", "miniFHLogo_demo" }) Resources.Register(logo, new Texture2D(256, 128) { name = logo });
 			foreach (string text in new[] { "simple3DTextLight", "simple3DTextRegular", "simple3DTextSemiBold", "simple3DTextFancyFont" })
 				Register(text, Text(text, "fonts/OpenSans/OpenSans-Regular"));
 
 			GamePrefabs prefabs = Asset<GamePrefabs>("GamePrefabs");
-			prefabs.shape = Mesh<Shape>("shape");
-			prefabs.circlePrefab = Mesh<Circle>("circle");
+			prefabs.shape = shape;
+			prefabs.circlePrefab = circle;
 			prefabs.newCirclePrefab = Mesh<NewCircle>("new circle");
 			prefabs.circleElasticPrefab = Mesh<CircleElastic>("circle elastic");
 			prefabs.generatedGeometryObjectPrefab = Mesh<GeneratedGeometryObject>("generated geometry object");
@@ -74,7 +93,7 @@ namespace Host
 			prefabs.playCountDown = PlayCountDownAsset(Asset("play count down"));
 			prefabs.quadBeam = Mesh<QuadBeam>("quad beam");
 			prefabs.quadrilateral = Mesh<Quadrilateral>("quadrilateral");
-			prefabs.triangle = Mesh<Triangle>("triangle");
+			prefabs.triangle = triangle;
 			prefabs.showLogo = LogoAsset();
 			prefabs.hearbeatAnimation = new AnimationCurve(new Keyframe(0f, 0f), new Keyframe(0.1f, 0.1f), new Keyframe(0.2f, 0f),
 				new Keyframe(0.3f, 0.06f), new Keyframe(0.45f, 0f), new Keyframe(1.63f, 0f));
@@ -94,9 +113,115 @@ namespace Host
 			Pool<GettingAwesomeParticlePoolManager, GettingAwesomeParticle>(prefabs.gettingAwesomeParticle);
 			Pool<SpeedLinePoolManager, SpeedLine>(Mesh<SpeedLine>("speed line"));
 			Pool<MenuLabelPoolManager, MenuLabel>(Asset<MenuLabel>("menu label"));
+			Pool<DailyWinnersMenuLabelPoolManager, DailyWinnersMenuLabel>(Mesh<DailyWinnersMenuLabel>("daily winners label"));
+			Pool<MenuLevelCompleteRankPoolManager, MenuLevelCompleteRank>(Asset<MenuLevelCompleteRank>("level complete rank"));
+			Pool<BulletRepelEffectPoolManager, WaveExpansionEffect>(Asset<WaveExpansionEffect>("wave expansion effect"));
+			Pool<RescuePlayerPulsePoolManager, RescuePlayerPulse>(Mesh<RescuePlayerPulse>("rescue player pulse"));
+			Pool<CollisionParticlesPoolManager, CollisionParticles>(Asset<CollisionParticles>("collision particles"));
+			Pool<BulletCollisionParticlesPoolManager, BulletCollisionParticles>(Asset<BulletCollisionParticles>("bullet collision particles"));
+			Pool<PlayerCollisionParticlesPoolManager, PlayerCollisionParticles>(Asset<PlayerCollisionParticles>("player collision particles"));
+			Pool<AttackRepelParticlesPoolManager, AttackRepelParticles>(Asset<AttackRepelParticles>("attack repel particles"));
+			Pool<ExplosionParticlesPoolManager, ExplosionParticles>(Asset<ExplosionParticles>("explosion particles"));
+			Pool<ScenarioPulsePoolManager, ScenarioPulse>(Asset<ScenarioPulse>("scenario pulse"));
+			Pool<MissilePoolManager, Missile>(MissileAsset());
+			Pool<DasherBossPoolManager, DasherBoss>(EnemyAsset<DasherBoss>());
+			Pool<StandStillTargetPoolManager, StandStillTarget>(EnemyAsset<StandStillTarget>());
+			Pool<LongPlatformPoolManager, LongPlatform>(EnemyAsset<LongPlatform>());
+			Pool<TargetSurroundPoolManager, TargetSurround>(EnemyAsset<TargetSurround>());
+			Pool<GridderPoolManager, Gridder>(EnemyAsset<Gridder>());
+			Pool<JavelinPoolManager, Javelin>(EnemyAsset<Javelin>());
+			Pool<TierBossPoolManager, TierBoss>(EnemyAsset<TierBoss>());
+			Pool<NinjaPoolManager, Ninja>(EnemyAsset<Ninja>());
+			Pool<SwapperBossPoolManager, SwapperBoss>(EnemyAsset<SwapperBoss>());
+			Pool<HangingBossPoolManager, HangingBoss>(EnemyAsset<HangingBoss>());
+			Pool<ShotgunMinePoolManager, ShotgunMine>(EnemyAsset<ShotgunMine>());
+			Pool<MinigunSquaredPoolManager, MinigunSquared>(EnemyAsset<MinigunSquared>());
+			Pool<AttractorPoolManager, Attractor>(EnemyAsset<Attractor>());
+			Pool<HangingBossBombPoolManager, HangingBossBomb>(EnemyAsset<HangingBossBomb>());
+			Pool<BounceJumperPoolManager, BounceJumper>(EnemyAsset<BounceJumper>());
+			Pool<SuperBombPoolManager, SuperBomb>(EnemyAsset<SuperBomb>());
+			Pool<DashKnotBossPoolManager, DashKnotBoss>(EnemyAsset<DashKnotBoss>());
+			Pool<SnakePoolManager, Snake>(EnemyAsset<Snake>());
+			Pool<BarsBossBarPoolManager, BarsBossBar>(EnemyAsset<BarsBossBar>());
+			Pool<PlatformTrapPoolManager, PlatformTrap>(EnemyAsset<PlatformTrap>());
+			Pool<ShooterPoolManager, Shooter>(EnemyAsset<Shooter>());
+			Pool<TornadoBossSweeperPoolManager, TornadoBossSweeper>(EnemyAsset<TornadoBossSweeper>());
+			Pool<BomberBossBombPoolManager, BomberBossBomb>(EnemyAsset<BomberBossBomb>());
+			Pool<BubbleCellPoolManager, BubbleCell>(EnemyAsset<BubbleCell>());
+			Pool<FollowerTrailBossPoolManager, FollowerTrailBoss>(EnemyAsset<FollowerTrailBoss>());
+			Pool<HangingBossBallPoolManager, HangingBossBall>(EnemyAsset<HangingBossBall>());
+			Pool<BarsBossPoolManager, BarsBoss>(EnemyAsset<BarsBoss>());
+			Pool<BulletPoolManager, Bullet>(EnemyAsset<Bullet>());
+			Pool<TrialTargetPoolManager, TrialTarget>(EnemyAsset<TrialTarget>());
+			Pool<HookingClawPoolManager, HookingClaw>(EnemyAsset<HookingClaw>());
+			Pool<TriBeamerPoolManager, TriBeamer>(EnemyAsset<TriBeamer>());
+			Pool<FlockerPoolManager, Flocker>(EnemyAsset<Flocker>());
+			Pool<ShooterBossPoolManager, ShooterBoss>(EnemyAsset<ShooterBoss>());
+			Pool<CeilingBallPoolManager, CeilingBall>(EnemyAsset<CeilingBall>());
+			Pool<SuddenBombPoolManager, SuddenBomb>(EnemyAsset<SuddenBomb>());
+			Pool<PiercingArrowsPoolManager, PiercingArrows>(EnemyAsset<PiercingArrows>());
+			Pool<TornadoBossPoolManager, TornadoBoss>(EnemyAsset<TornadoBoss>());
+			Pool<StretcherPoolManager, Stretcher>(EnemyAsset<Stretcher>());
+			Pool<SwapperPoolManager, Swapper>(EnemyAsset<Swapper>());
+			Pool<SegmentMinePoolManager, SegmentMine>(EnemyAsset<SegmentMine>());
+			Pool<FollowerTrailWeakPointPoolManager, FollowerTrailWeakPoint>(EnemyAsset<FollowerTrailWeakPoint>());
+			Pool<RotorPoolManager, Rotor>(EnemyAsset<Rotor>());
+			Pool<MiniArrowPoolManager, MiniArrow>(EnemyAsset<MiniArrow>());
+			Pool<BombermanBossBombPoolManager, BombermanBossBomb>(EnemyAsset<BombermanBossBomb>());
+			Pool<MegaMissilePoolManager, MegaMissile>(EnemyAsset<MegaMissile>());
+			Pool<BombermanBossBettlePoolManager, BombermanBossBettle>(EnemyAsset<BombermanBossBettle>());
+			Pool<JailPoolManager, Jail>(EnemyAsset<Jail>());
+			Pool<SeekingMinePoolManager, SeekingMine>(EnemyAsset<SeekingMine>());
+			Pool<EnforcerPoolManager, Enforcer>(EnemyAsset<Enforcer>());
+			Pool<SuddenBombBossPoolManager, SuddenBombBoss>(EnemyAsset<SuddenBombBoss>());
+			Pool<BeamerPoolManager, Beamer>(EnemyAsset<Beamer>());
+			Pool<StomperPoolManager, Stomper>(EnemyAsset<Stomper>());
+			Pool<PulguerPoolManager, Pulguer>(EnemyAsset<Pulguer>());
+			Pool<BomberBossBulletPoolManager, BomberBossBullet>(EnemyAsset<BomberBossBullet>());
+			Pool<BombermanBossPoolManager, BombermanBoss>(EnemyAsset<BombermanBoss>());
+			Pool<GhostPoolManager, Ghost>(EnemyAsset<Ghost>());
+			Pool<KillPlayerCapsuleTriggerPoolManager, KillPlayerCapsuleTrigger>(EnemyAsset<KillPlayerCapsuleTrigger>());
+			Pool<BomberBossWavePulsePoolManager, BomberBossWavePulse>(EnemyAsset<BomberBossWavePulse>());
+			Pool<TargeterPoolManager, Targeter>(EnemyAsset<Targeter>());
+			Pool<HarmlessBulletPoolManager, HarmlessBullet>(EnemyAsset<HarmlessBullet>());
+			Pool<MegaNinjaPoolManager, MegaNinja>(EnemyAsset<MegaNinja>());
+			Pool<BomberBossPoolManager, BomberBoss>(EnemyAsset<BomberBoss>());
+			EnemyAsset<Ghost>().c_circle = Part<Circle>(EnemyAsset<Ghost>());
+			EnemyAsset<Ghost>().c_tail = Part<Triangle>(EnemyAsset<Ghost>());
+			EnemyAsset<Rotor>().c_circle = Part<Circle>(EnemyAsset<Rotor>());
+			EnemyAsset<BounceJumper>().c_circle = Part<Circle>(EnemyAsset<BounceJumper>());
+			EnemyAsset<SuperBomb>().c_circle = Part<Circle>(EnemyAsset<SuperBomb>());
+			EnemyAsset<SuddenBomb>().c_circle = Part<Circle>(EnemyAsset<SuddenBomb>());
+			EnemyAsset<SeekingMine>().m_circlePulse = Part<Circle>(EnemyAsset<SeekingMine>());
+			EnemyAsset<Ninja>().c_quad = Part<Quadrilateral>(EnemyAsset<Ninja>());
+			EnemyAsset<Ninja>().m_myTrail = Part<TrailTail>(EnemyAsset<Ninja>());
+			EnemyAsset<MegaNinja>().c_quad = Part<Quadrilateral>(EnemyAsset<MegaNinja>());
+			EnemyAsset<MegaNinja>().m_myTrail = Part<TrailTail>(EnemyAsset<MegaNinja>());
+			EnemyAsset<PiercingArrows>().c_quad = Part<Quadrilateral>(EnemyAsset<PiercingArrows>());
+			EnemyAsset<PiercingArrows>().m_trailTail = Part<TrailTail>(EnemyAsset<PiercingArrows>());
+			EnemyAsset<MiniArrow>().c_triangle = Part<Triangle>(EnemyAsset<MiniArrow>());
+			EnemyAsset<MiniArrow>().m_trailTail = Part<TrailTail>(EnemyAsset<MiniArrow>());
+			EnemyAsset<MiniArrow>().m_myRigidbody = EnemyAsset<MiniArrow>().GetComponent<Rigidbody>();
+			EnemyAsset<MinigunSquared>().minigunSubSquarePrefab = Mesh<MinigunSubSquare>("minigun sub square");
+			EnemyAsset<BubbleCell>().m_myParticleSystem = Part<ParticleSystem>(EnemyAsset<BubbleCell>());
+			EnemyAsset<KillPlayerCapsuleTrigger>().c_capsuleCollider = EnemyAsset<KillPlayerCapsuleTrigger>().gameObject.AddComponent<CapsuleCollider>();
+			EnemyAsset<SegmentMine>().c_boxCollider = EnemyAsset<SegmentMine>().gameObject.AddComponent<BoxCollider>();
+			EnemyAsset<Ninja>().pathPreviewMaterial = EnemyAsset<MegaNinja>().pathPreviewMaterial = EnemyAsset<Javelin>().pathPreviewMaterial = EnemyAsset<Javelin>().pathPreviewMaterialActive
+				= EnemyAsset<TrialTarget>().circleMaterial = EnemyAsset<SegmentMine>().enemyMaterial = EnemyAsset<SegmentMine>().lineMaterial = new Material(Shader.Find("Standard"));
+			Pool<AnticipationCirclePoolManager, AnticipationCircle>(Asset<AnticipationCircle>("anticipation circle"));
+			EnemyAsset<AnticipationCircle>().m_anticipationCircle = Part<Circle>(EnemyAsset<AnticipationCircle>());
+			EnemyAsset<LongPlatform>().tag = Platform.platformTag;
+			EnemyAsset<LongPlatform>().gameObject.layer = LayerMask.NameToLayer("PlatformLayer");
+			EnemyAsset<CollisionParticles>().wallCollisionParticles = Part<ParticleSystem>(EnemyAsset<CollisionParticles>());
+			EnemyAsset<ExplosionParticles>().wallCollisionParticles = Part<ParticleSystem>(EnemyAsset<ExplosionParticles>());
+			EnemyAsset<PlayerCollisionParticles>().particles = Part<ParticleSystem>(EnemyAsset<PlayerCollisionParticles>());
+			EnemyAsset<AttackRepelParticles>().particles = Part<ParticleSystem>(EnemyAsset<AttackRepelParticles>());
 			Pool<InstancePoolManager<TwoSidedWithTextControl>, TwoSidedWithTextControl>(prefabs.twoSidedMeshControlSansLight);
+			Pool<PlatformPoolManager, Platform>(PlatformPrefab());
 			Load(Asset<PoolPreloadManager>("PoolPreloadManager"));
 			Load(Asset<TimeManager>("TimeManager"));
+			// Ahead of the actions (script execution order): a recording flag an action sets lasts until ReplayManager's next Update.
+			Load(Asset<ReplayManager>("ReplayManager"));
 			Load(Asset<ActionTaskManager>("ActionTaskManager"));
 			Load(Asset<TrailTailManager>("TrailTailManager"));
 			Load(Asset<CameraManager>("CameraManager"));
@@ -119,13 +244,13 @@ namespace Host
 			Load(Asset<EnemyManager>("EnemyManager"));
 			Load(Asset<PauseManager>("PauseManager"));
 			Load(Asset<HotJoinHud>("HotJoinHud"));
-			Load(Asset<ReplayManager>("ReplayManager"));
 			Load(Asset<AddOnManager>("AddOnManager"));
 			Load(Asset<DaDemoSettings>("DaDemoSettings"));
 			Load(Asset<AutoTestManager>("AutoTestManager"));
+			Load(Asset<TestEventManager>("TestEventManager"));
 			Load(Asset<InGameMessageManager>("InGameMessageManager"));
 			Load(Asset<KonamiCode>("KonamiCode"));
-			Load(Asset<PromotionPrefabs>("PromotionPrefabs"));
+			Load(PromotionAsset());
 			Load(Asset<MenuButtonHints>("MenuButtonHints"));
 			Load(Asset<VersionLabel>("VersionLabel"));
 			Load(Asset<CreditsScreen>("CreditsScreen"));
@@ -140,6 +265,8 @@ namespace Host
 			game.startCountDownPrefab.playCountDownObject = PlayCountDownAsset(Child(game.startCountDownPrefab.gameObject, "play count down"));
 			SetPrivate(game, "m_scenarioArea", scenario);
 			SetPrivate(game, "m_gameHUD", hud);
+			// The achievements read the modes, so their manager joins once the game has loaded them.
+			Game.onLoadComplete.Subscribe(e => Load(Asset<FHAchievementManager>("FHAchievementManager")));
 			Load(game);
 		}
 
@@ -234,9 +361,62 @@ namespace Host
 			return control;
 		}
 
+		// A pooled body (enemies and their shots): a mesh with a body on the enemy layer that the game's own code shapes and moves.
+		// Once its pool exists, the pool's prefab.
+		static T EnemyAsset<T>() where T : Component
+		{
+			if (InstancePoolManager<T>.Get() != null) return InstancePoolManager<T>.Get().m_prefab;
+			GameObject go = Asset(typeof(T).Name, typeof(MeshFilter), typeof(MeshRenderer), typeof(Rigidbody), typeof(SphereCollider));
+			go.tag = Enemy.enemyTag;
+			go.layer = LayerMask.NameToLayer("Enemy");
+			go.GetComponent<Rigidbody>().useGravity = false;
+			return go.AddComponent<T>();
+		}
+
+		// A part of a pooled body, on a child of its own.
+		static T Part<T>(Component body) where T : Component
+		{
+			return Child(body.gameObject, typeof(T).Name, typeof(MeshFilter), typeof(MeshRenderer)).AddComponent<T>();
+		}
+
 		static ScenarioArea ScenarioAsset()
 		{
 			return Asset<ScenarioArea>("ScenarioArea", typeof(ScenarioPlatforms), typeof(ScenarioBehaviour));
+		}
+
+		// A missile: its head triangle and its trail on children.
+		static Missile MissileAsset()
+		{
+			Missile missile = EnemyAsset<Missile>();
+			missile.c_triangle = Child(missile.gameObject, "triangle", typeof(MeshFilter), typeof(MeshRenderer)).AddComponent<lemon.Triangle>();
+			missile.m_trailTail = Child(missile.gameObject, "trail").AddComponent<TrailTail>();
+			return missile;
+		}
+
+		// A platform of the scenario: a pinned body (PlatformPoolManager adds its DynamicJoint); Init makes its two-sided mesh.
+		static Platform PlatformPrefab()
+		{
+			GameObject go = Asset("platform", typeof(Rigidbody), typeof(BoxCollider));
+			go.tag = Platform.platformTag;
+			go.layer = LayerMask.NameToLayer("PlatformLayer");
+			go.GetComponent<Rigidbody>().useGravity = false;
+			return go.AddComponent<Platform>();
+		}
+
+		// Trailer art: the movies (state only) and the console models the presentations turn and zoom, on a pivot.
+		static PromotionPrefabs PromotionAsset()
+		{
+			PromotionPrefabs promotion = Asset<PromotionPrefabs>("PromotionPrefabs");
+			promotion.gifMovie = new MovieTexture { name = "gifMovie", width = 1920, height = 1080 };
+			promotion.trailerMovie = new MovieTexture { name = "trailerMovie", width = 1920, height = 1080 };
+			promotion.demoTrailer = new MovieTexture { name = "demoTrailer", width = 1920, height = 1080 };
+			GameObject console = Child(Child(promotion.gameObject, "switch console pivot"), "switch console");
+			Child(console, "screen", typeof(Animator));
+			Child(console, "JoyConLeft");
+			Child(console, "JoyConRight");
+			promotion.switchConsole = console.transform;
+			promotion.switchProControllerConsole = Child(promotion.gameObject, "switch pro controller", typeof(Animator)).transform;
+			return promotion;
 		}
 
 		static PlayCountDown PlayCountDownAsset(GameObject go)
@@ -273,6 +453,7 @@ namespace Host
 			go.layer = LayerMask.NameToLayer("Player");
 			PlayerStats p = go.AddComponent<PlayerStats>();
 			p.c_rigidBody = go.GetComponent<Rigidbody>();
+			p.c_rigidBody.constraints = RigidbodyConstraints.FreezePositionZ | RigidbodyConstraints.FreezeRotation; // the players move in the plane
 			p.c_playerInput = go.AddComponent<PlayerInput>();
 			p.c_playerController = go.AddComponent<PlayerController>();
 			p.c_playerMovement = go.AddComponent<PlayerMovement>();
@@ -297,7 +478,7 @@ namespace Host
 			p.c_playerTaunt = go.AddComponent<PlayerTaunt>();
 			p.c_playerGhost = go.AddComponent<PlayerGhost>();
 			p.c_playerScoreText = go.AddComponent<PlayerScoreText>();
-			p.c_getAwesomeLineEffect = go.AddComponent<GetAwesomeLineEffect>();
+			p.c_getAwesomeLineEffect = Child(go, "get awesome line").AddComponent<GetAwesomeLineEffect>(); // it hides its own object on Start
 			p.c_playerButtonHint = go.AddComponent<PlayerButtonHints>();
 			p.c_playerButtonHint.offsets = new[] { new Vector3(0.4f, 0.5f, 0f), new Vector3(0.4f, 0.5f, 0f) };
 			p.c_attackCircle = Child(go, "attack circle", typeof(MeshFilter), typeof(MeshRenderer), typeof(SphereCollider)).AddComponent<AttackCircle>();

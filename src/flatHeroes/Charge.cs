@@ -23,6 +23,7 @@ namespace flatHeroes
 		public void Init(PlayerStats player)
 		{
 			m_owner = player;
+			player.c_playerController.RegisterInput(this);
 			if (m_ring == null)
 			{
 				m_ring = Circle.GenerateGameObject();

@@ -19,6 +19,9 @@ namespace flatHeroes
 		ColorObjectInterpolation m_reactIn;
 		ColorObjectInterpolation m_reactOut;
 		public float updateTime = 0.3f;
+		ButtonIcon m_button;
+		ActivateAndShowAction m_showButton;
+		HideAndDeactivateAction m_hideButton;
 
 		public static CountDownRoundedQuad GenerateObject(ButtonIcon button)
 		{
@@ -29,6 +32,9 @@ namespace flatHeroes
 
 		void Init(ButtonIcon button)
 		{
+			m_button = button;
+			m_showButton = new ActivateAndShowAction(button);
+			m_hideButton = new HideAndDeactivateAction(button);
 			transform.localScale = button.transform.localScale;
 			m_ring = RoundedQuad.GenerateGameObject();
 			m_ring.name = "count down ring";
@@ -87,7 +93,28 @@ namespace flatHeroes
 			ActionParallelList update = new ActionParallelList();
 			update.Add(new DelegateAction(UpdateForegroundText));
 			update.Add(new StageSpaceInterpolation(this, updateTime));
+			update.Add(new DelegateAction(UpdateButton));
 			return update;
+		}
+
+		/// <summary>
+		/// The button stands in the ring once no stage is left, and goes when one comes back.
+		/// </summary>
+		void UpdateButton()
+		{
+			if (currentStage <= 0)
+			{
+				if (!m_button.gameObject.activeSelf || !m_button.lemonActive)
+				{
+					m_hideButton.Stop();
+					m_showButton.Execute();
+				}
+			}
+			else if (m_button.gameObject.activeSelf)
+			{
+				m_showButton.Stop();
+				m_hideButton.Execute();
+			}
 		}
 
 		public void UpdateReactColor(Color color)

@@ -969,6 +969,9 @@ public class Intro : lemon.ActionList
 
         if (Publishing.Get().distribution == Publishing.Distribution.SurvivalDemo)
         {
+            animatedTitleLogo = ((FlatHeroesLogo)GameObject.Instantiate(GamePrefabs.Get().showLogo)).GetComponent<FlatHeroesLogo>();
+            animatedTitleLogo.labelText = FlatHeroesLogo.LabelText.SurvivalDemo;
+            animatedTitleLogo.Init();
         }
         else
         {

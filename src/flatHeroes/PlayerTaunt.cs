@@ -18,6 +18,7 @@ namespace flatHeroes
 		public void Init(PlayerStats player)
 		{
 			m_owner = player;
+			player.c_playerController.RegisterInput(this);
 		}
 
 		void Update()

@@ -58,6 +58,12 @@ namespace flatHeroes
 			if (replayManager.startRecording && !m_recording)
 			{
 				StartRecording(replayManager);
+				// The players too: they may not be spawned (active) yet, and then miss the one-frame flag.
+				PlayerManager playerManager = GameManagersSet.main.playerManager;
+				for (int i = 0; i < playerManager.numPlayers2; i++)
+				{
+					playerManager.allPlayers[i].c_replayablePlayer.StartRecording(replayManager);
+				}
 			}
 			else if (replayManager.stopRecording && m_recording)
 			{
@@ -67,7 +73,7 @@ namespace flatHeroes
 		}
 
 		/// <summary>
-		/// Hands the finished recording of the players and the enemies to the ReplayManager and writes
+		/// Ends the players' recordings, hands them and the enemies' to the ReplayManager and writes
 		/// it to its replays folder.
 		/// </summary>
 		private void SaveRecording(ReplayManager replayManager)
@@ -76,6 +82,7 @@ namespace flatHeroes
 			PlayerManager playerManager = GameManagersSet.main.playerManager;
 			for (int i = 0; i < playerManager.numPlayers2; i++)
 			{
+				playerManager.allPlayers[i].c_replayablePlayer.StopRecording();
 				dataSet.AddPlayerData(playerManager.allPlayers[i].c_replayablePlayer.GetRecordedData());
 			}
 			dataSet.SetEnemyManagerData(m_data);

@@ -30,43 +30,14 @@ namespace flatHeroes
 		}
 
 		/// <summary>
-		/// The ReplayManager's start and stop flags last one frame at most, so both updates look.
-		/// </summary>
-		void Update()
-		{
-			CheckRecordingFlags();
-		}
-
-		/// <summary>
-		/// While recording outside a replay the ReplayManager does not drive this, so it samples
-		/// itself once a frame.
+		/// The game's ReplayableEnemyManager starts and ends the recording. While recording outside a
+		/// replay the ReplayManager does not drive this, so it samples itself once a frame.
 		/// </summary>
 		void LateUpdate()
 		{
-			CheckRecordingFlags();
 			if (m_recording && m_replayManager.state == ReplayManager.State.Off)
 			{
 				DoUpdate();
-			}
-		}
-
-		/// <summary>
-		/// Only the game's own players record; the ones of replay scenarios only play back.
-		/// </summary>
-		private void CheckRecordingFlags()
-		{
-			ReplayManager replayManager = ReplayManager.main;
-			if (replayManager == null || owner.playerManager != PlayerManager.main)
-			{
-				return;
-			}
-			if (replayManager.startRecording && !m_recording)
-			{
-				StartRecording(replayManager);
-			}
-			else if (replayManager.stopRecording && m_recording)
-			{
-				StopRecording();
 			}
 		}
 

@@ -21,6 +21,10 @@ namespace flatHeroes
 		public void Init()
 		{
 			playCountDownObject.Init();
+			// Modes that move players in late spawn them on the play burst, where the preview showed.
+			playCountDownObject.onStartList.Add(new IsLatePlatyersSpawnModeConditinalAction(new SpawnPlayersAction(), Action.dummy));
+			// The attacks blocked at the match start come back on the play burst.
+			playCountDownObject.onStartList.Add(new UnblockActivePlayersAtackAction());
 
 			ActionParallelList countDown = new ActionParallelList();
 			countDown.Add(new QuickStartConditionalAction(playCountDownObject.QuickShow(), playCountDownObject.Show()));

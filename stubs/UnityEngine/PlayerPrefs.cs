@@ -45,11 +45,12 @@ namespace UnityEngine
 			return sb.ToString();
 		}
 
-		public static void SetInt(string key, int value) { Values[key] = value; }
+		// Unity takes a null key as the empty one.
+		public static void SetInt(string key, int value) { Values[key ?? ""] = value; }
 		public static void SetFloat(string key, float value) { Values[key] = value; }
 		public static void SetString(string key, string value) { Values[key] = value ?? ""; }
 		public static int GetInt(string key) { return GetInt(key, 0); }
-		public static int GetInt(string key, int defaultValue) { return Values.TryGetValue(key, out object v) && v is int i ? i : defaultValue; }
+		public static int GetInt(string key, int defaultValue) { return Values.TryGetValue(key ?? "", out object v) && v is int i ? i : defaultValue; }
 		public static float GetFloat(string key) { return GetFloat(key, 0f); }
 		public static float GetFloat(string key, float defaultValue) { return Values.TryGetValue(key, out object v) && v is float f ? f : defaultValue; }
 		public static string GetString(string key) { return GetString(key, ""); }

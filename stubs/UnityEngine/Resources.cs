@@ -70,10 +70,16 @@ namespace UnityEngine
 			return placeholder;
 		}
 
+		// The data folder, then the editor's asset folder under the working directory, where editor-side code writes (replays, nets).
 		static string FindFile(string path)
 		{
+			return FindFile(dataFolder, path) ?? FindFile(Path.Combine(Directory.GetCurrentDirectory(), "Assets", "Resources"), path);
+		}
+
+		static string FindFile(string dir, string path)
+		{
 			// Folder names match in any case, as on Unity's platforms.
-			string dir = dataFolder, name = Path.GetFileName(path);
+			string name = Path.GetFileName(path);
 			foreach (string part in (Path.GetDirectoryName(path) ?? "").Split('/', StringSplitOptions.RemoveEmptyEntries))
 			{
 				if (!Directory.Exists(dir)) return null;
