@@ -27,9 +27,10 @@ namespace Host
 
 		public static void Run(float seconds, string keys, int pads, string testState)
 		{
-			Scene.Build(testState);
+			// Pads plugged in at launch are there before the scene wakes (the game counts them when it starts).
 			KeyScript script = new KeyScript(keys);
 			for (int i = 0; i < pads; i++) script.pads.Add(Rewired.ReInput.PlugVirtualJoystick());
+			Scene.Build(testState);
 			float t = 0f;
 			float nextReport = 1f;
 			while (t < seconds && !EngineLoop.quitRequested)
@@ -60,10 +61,12 @@ namespace Host
 			float score = players > 0 && gameMode != null ? gameMode.GetTeamOfPlayerScore(PlayerManager.main.activePlayers[0]) : 0f;
 			GameMenuAction menu = GameMenu.GetMenuAction();
 			string menuText = menu != null && menu.isActive ? string.Join("/", GameMenu.GetSelectedMenuOptions()) : "-";
-			return string.Format(CultureInfo.InvariantCulture, "[state] t={0:0.0} game={1} mode={2} meta={3} players={4} enemies={5} level={6} score={7} menu={8} overlay={9} music={10:0.00}",
+			return string.Format(CultureInfo.InvariantCulture, "[state] t={0:0.0} game={1} mode={2} meta={3} players={4} enemies={5} level={6} score={7} menu={8} overlay={9} music={10:0.00} replay={11} wave={12}",
 				t, state, mode, meta, players, enemies, level, score, menuText, PauseManager.Get() != null && PauseManager.Get().isPaused ? "pause"
-				: OptionsMenu.Get() != null && OptionsMenu.Get().lemonActive ? "options" : CreditsScreen.Get() != null && CreditsScreen.Get().lemonActive ? "credits" : "-",
-				MusicManager.Get() != null ? MusicManager.Get().userVolume : 0f);
+				: OptionsMenu.Get() != null && OptionsMenu.Get().lemonActive ? "options" : CreditsScreen.Get() != null && CreditsScreen.Get().lemonActive ? "credits"
+				: ScoreScreen.Get() != null && ScoreScreen.Get().isActive ? "scores" : "-",
+				MusicManager.Get() != null ? MusicManager.Get().userVolume : 0f, ReplayManager.main != null ? ReplayManager.main.state.ToString() : "-",
+				scheduler != null && SaveGameManager.Get() != null ? SaveGameManager.Get().GetWavesLevelState(System.IO.Path.GetFileName(scheduler.currentlevelName), false).ToString() : "-");
 		}
 	}
 

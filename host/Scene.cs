@@ -14,7 +14,8 @@ namespace Host
 	// (Instantiate: Unity's serialization defaults, then Awake in the order placed here).
 	public static class Scene
 	{
-		// "TestEvent" or "SurvivalDemo,Release": Publishing's content, distribution or build for the run; its expiry settings stay the game's own.
+		// "TestEvent" or "SurvivalDemo,Release,autoTest": Publishing's content, distribution or build for the run (its expiry settings stay
+		// the game's own), and autoTest to turn on AutoTestManager.
 		public static string publishingSettings = "";
 
 		public static void Build(string testState)
@@ -42,7 +43,7 @@ namespace Host
 			{
 				if (Enum.TryParse(setting, out Publishing.Content content)) publishing.content = content;
 				else if (Enum.TryParse(setting, out Publishing.Distribution distribution)) publishing.distribution = distribution;
-				else publishing.build = (Publishing.Build)Enum.Parse(typeof(Publishing.Build), setting);
+				else if (setting != "autoTest") publishing.build = (Publishing.Build)Enum.Parse(typeof(Publishing.Build), setting);
 			}
 			Load(publishing);
 			Load(testSettings);
@@ -123,7 +124,7 @@ namespace Host
 			Pool<AttackRepelParticlesPoolManager, AttackRepelParticles>(Asset<AttackRepelParticles>("attack repel particles"));
 			Pool<ExplosionParticlesPoolManager, ExplosionParticles>(Asset<ExplosionParticles>("explosion particles"));
 			Pool<ScenarioPulsePoolManager, ScenarioPulse>(Asset<ScenarioPulse>("scenario pulse"));
-			Pool<MissilePoolManager, Missile>(MissileAsset());
+			Pool<MissilePoolManager, Missile>(EnemyAsset<Missile>());
 			Pool<DasherBossPoolManager, DasherBoss>(EnemyAsset<DasherBoss>());
 			Pool<StandStillTargetPoolManager, StandStillTarget>(EnemyAsset<StandStillTarget>());
 			Pool<LongPlatformPoolManager, LongPlatform>(EnemyAsset<LongPlatform>());
@@ -186,6 +187,8 @@ namespace Host
 			Pool<HarmlessBulletPoolManager, HarmlessBullet>(EnemyAsset<HarmlessBullet>());
 			Pool<MegaNinjaPoolManager, MegaNinja>(EnemyAsset<MegaNinja>());
 			Pool<BomberBossPoolManager, BomberBoss>(EnemyAsset<BomberBoss>());
+			EnemyAsset<Missile>().c_triangle = Part<Triangle>(EnemyAsset<Missile>());
+			EnemyAsset<Missile>().m_trailTail = Part<TrailTail>(EnemyAsset<Missile>());
 			EnemyAsset<Ghost>().c_circle = Part<Circle>(EnemyAsset<Ghost>());
 			EnemyAsset<Ghost>().c_tail = Part<Triangle>(EnemyAsset<Ghost>());
 			EnemyAsset<Rotor>().c_circle = Part<Circle>(EnemyAsset<Rotor>());
@@ -216,7 +219,7 @@ namespace Host
 			EnemyAsset<ExplosionParticles>().wallCollisionParticles = Part<ParticleSystem>(EnemyAsset<ExplosionParticles>());
 			EnemyAsset<PlayerCollisionParticles>().particles = Part<ParticleSystem>(EnemyAsset<PlayerCollisionParticles>());
 			EnemyAsset<AttackRepelParticles>().particles = Part<ParticleSystem>(EnemyAsset<AttackRepelParticles>());
-			Pool<InstancePoolManager<TwoSidedWithTextControl>, TwoSidedWithTextControl>(prefabs.twoSidedMeshControlSansLight);
+			Pool<TwoSidedWithTextControlPoolManager, TwoSidedWithTextControl>(prefabs.twoSidedMeshControlSansLight);
 			Pool<PlatformPoolManager, Platform>(PlatformPrefab());
 			Load(Asset<PoolPreloadManager>("PoolPreloadManager"));
 			Load(Asset<TimeManager>("TimeManager"));
@@ -246,10 +249,13 @@ namespace Host
 			Load(Asset<HotJoinHud>("HotJoinHud"));
 			Load(Asset<AddOnManager>("AddOnManager"));
 			Load(Asset<DaDemoSettings>("DaDemoSettings"));
-			Load(Asset<AutoTestManager>("AutoTestManager"));
+			AutoTestManager autoTest = Asset<AutoTestManager>("AutoTestManager");
+			autoTest.doAutoTest = Array.IndexOf(publishingSettings.Split(','), "autoTest") >= 0;
+			Load(autoTest);
 			Load(Asset<TestEventManager>("TestEventManager"));
 			Load(Asset<InGameMessageManager>("InGameMessageManager"));
 			Load(Asset<KonamiCode>("KonamiCode"));
+			Load(Asset<ControllerManager>("ControllerManager"));
 			Load(PromotionAsset());
 			Load(Asset<MenuButtonHints>("MenuButtonHints"));
 			Load(Asset<VersionLabel>("VersionLabel"));
@@ -382,15 +388,6 @@ namespace Host
 		static ScenarioArea ScenarioAsset()
 		{
 			return Asset<ScenarioArea>("ScenarioArea", typeof(ScenarioPlatforms), typeof(ScenarioBehaviour));
-		}
-
-		// A missile: its head triangle and its trail on children.
-		static Missile MissileAsset()
-		{
-			Missile missile = EnemyAsset<Missile>();
-			missile.c_triangle = Child(missile.gameObject, "triangle", typeof(MeshFilter), typeof(MeshRenderer)).AddComponent<lemon.Triangle>();
-			missile.m_trailTail = Child(missile.gameObject, "trail").AddComponent<TrailTail>();
-			return missile;
 		}
 
 		// A platform of the scenario: a pinned body (PlatformPoolManager adds its DynamicJoint); Init makes its two-sided mesh.

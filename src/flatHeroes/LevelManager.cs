@@ -85,6 +85,11 @@ namespace flatHeroes
                     Game.Get().SetMode(Game.Mode.TrialsSingle);
                     GameMode.current.levelScheduler.LoadLevel(TestSettings.Get().levelIndex, GameManagersSet.main);
                 }
+                else if (TestSettings.Get().initialState == TestSettings.InitialState.GameSurvival)
+                {
+                    Game.Get().SetMode(Game.Mode.Challenges);
+                    GameMode.current.levelScheduler.LoadLevel(TestSettings.Get().levelIndex, GameManagersSet.main);
+                }
                 else if (TestSettings.Get().initialState == TestSettings.InitialState.GameWaves)
                 {
                     Game.Get().SetMode(Game.Mode.Coop);

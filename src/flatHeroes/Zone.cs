@@ -128,7 +128,7 @@ namespace flatHeroes
 			ScenarioArea area = Game.Get().GetScenarioArea();
 			float halfWidth = Mathf.Max(0.0f, area.GetWidth() * 0.5f - maxRadius - 0.2f);
 			float halfHeight = Mathf.Max(0.0f, area.GetHeight() * 0.5f - maxRadius - 0.2f);
-			return area.transform.position + new Vector3(Random.Range(-halfWidth, halfWidth), Random.Range(-halfHeight, halfHeight), transform.position.z - area.transform.position.z);
+			return area.transform.position + new Vector3(Random.Range(-halfWidth, halfWidth), Random.Range(-halfHeight, halfHeight), 0.0f);
 		}
 
 		void ClearPlayersInArea()

@@ -270,6 +270,14 @@ namespace lemon
 				Put(m_in ? m_rest - m_offset * (1f - t) : m_rest + m_offset * t);
 			}
 
+			// The same way back: a move in becomes a move out to where it came from, and the other way round.
+			public override Action GenerateInverse()
+			{
+				Action inverse = new OffsetMove(m_target, -m_offset, m_time, Easings.GetOpposite(m_ease), !m_in, m_world);
+				inverse.CopyAttributes(this);
+				return inverse;
+			}
+
 			private void Put(Vector3 p)
 			{
 				if (m_world)
@@ -331,6 +339,13 @@ namespace lemon
 			{
 				base.OnFinish();
 				m_target.SetAlpha(val);
+			}
+
+			public override Action GenerateInverse()
+			{
+				ColorAlphaObjectInterpolation inverse = new ColorAlphaObjectInterpolation(m_target, m_end, m_start, GetTime(), Easings.GetOpposite(m_ease));
+				inverse.CopyAttributes(this);
+				return inverse;
 			}
 		}
 

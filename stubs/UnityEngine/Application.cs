@@ -43,8 +43,9 @@ namespace UnityEngine
 
 	public static class SystemInfo
 	{
-		// The stand-in's device has no geometry-shader stage (shader model 3.0); the host may set another level.
-		public static int graphicsShaderLevel { get; set; } = 30;
+		// A desktop device of the game's targets: shader model 5.0, so geometry shaders are on, the path the game's drawing takes
+		// (ScenarioReplica and TriangleSlpitterGeometryUpdater use the generated geometries unconditionally).
+		public static int graphicsShaderLevel { get; set; } = 50;
 		public static OperatingSystemFamily operatingSystemFamily
 		{
 			get

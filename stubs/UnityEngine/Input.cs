@@ -29,6 +29,14 @@ namespace UnityEngine
 			foreach (KeyCode k in s_prev) if (!s_held.Contains(k)) s_up.Add(k);
 			s_prev.Clear();
 			s_prev.UnionWith(s_held);
+			foreach (KeyCode k in s_down) if (Typed(k) != '\0') s_inputString += Typed(k);
+		}
+		// The character a key types into inputString: printable ASCII, '\b' for backspace, '\n' for return or enter.
+		static char Typed(KeyCode k)
+		{
+			if (k == KeyCode.Return || k == KeyCode.KeypadEnter) return '\n';
+			if (k == KeyCode.Backspace || (k >= KeyCode.Space && k <= KeyCode.Z)) return (char)k;
+			return k >= KeyCode.Keypad0 && k <= KeyCode.Keypad9 ? (char)('0' + (k - KeyCode.Keypad0)) : '\0';
 		}
 		internal static void EndFrame() { s_inputString = ""; }
 

@@ -70,10 +70,10 @@ namespace UnityEngine
 			return placeholder;
 		}
 
-		// The data folder, then the editor's asset folder under the working directory, where editor-side code writes (replays, nets).
+		// The editor's asset folder under the working directory, where editor-side code writes (replays, nets), then the data folder.
 		static string FindFile(string path)
 		{
-			return FindFile(dataFolder, path) ?? FindFile(Path.Combine(Directory.GetCurrentDirectory(), "Assets", "Resources"), path);
+			return FindFile(Path.Combine(Directory.GetCurrentDirectory(), "Assets", "Resources"), path) ?? FindFile(dataFolder, path);
 		}
 
 		static string FindFile(string dir, string path)

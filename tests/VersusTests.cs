@@ -1,0 +1,77 @@
+using flatHeroes;
+using Xunit;
+
+namespace Tests
+{
+	// Versus modes, player selection with AI bots, the party screen, through the start; and the arena size rules of MatchSetup.
+	public class VersusTests
+	{
+		[Theory]
+		[InlineData("GameZones", "Zones", "zones")]
+		[InlineData("GameBattle", "DeathMatch", "battles")]
+		[InlineData("GameRunner", "Runner", "runner")]
+		[InlineData("GameCatch", "Catch", "catch")]
+		public void VersusModeStartsItsArenaFromItsTestState(string testState, string mode, string folder)
+		{
+			string output = HostRun.Run(12, "", 0, testState);
+			Assert.Matches(@"\[state\] t=12\.0 game=InGame mode=" + mode + " .*players=2 .*level=0:" + folder + "/", output);
+			// Every part of the player that reads input has registered it (charge, taunt).
+			Assert.DoesNotContain("KeyNotFoundException", output);
+		}
+
+		[Fact]
+		public void MenuVersusZonesWithKeyboardPlayerAndTwoBotsStartsAMatchOfThree()
+		{
+			// Right twice: Versus; Return: its modes; Return: Zones; Space joins the keyboard player, I adds a bot twice, Return starts.
+			string output = HostRun.Run(20, "3:RightArrow 4:RightArrow 5:Return 8:Return 10:Space 11:I 12:I 13:Return+1", 0, "Menu");
+			Assert.Matches(@"menu=Versus/Zones", output);
+			Assert.Matches(@"\[state\] t=20\.0 game=InGame mode=Zones .*players=3 .*level=1:zones/", output);
+		}
+
+		[Fact]
+		public void PadHotJoinsAMatchRunningWithFreeSlots()
+		{
+			// Keyboard player and one bot start Zones; the first pad, unused, holds A in the match and joins as a third player.
+			string output = HostRun.Run(26, "3:RightArrow 4:RightArrow 5:Return 8:Return 10:Space 11:I 13:Return+1 19:pad1:A+3", 1, "Menu");
+			Assert.Matches(@"\[state\] t=18\.0 game=InGame mode=Zones .*players=2 ", output);
+			Assert.Matches(@"\[state\] t=26\.0 game=InGame mode=Zones .*players=3 ", output);
+		}
+
+		[Fact]
+		public void MenuPlayerSelectionWithoutEnoughPlayersDoesNotStart()
+		{
+			// Only the keyboard player joins: Zones needs two, so Return shakes the count down instead of starting.
+			string output = HostRun.Run(18, "3:RightArrow 4:RightArrow 5:Return 8:Return 10:Space 13:Return+1", 0, "Menu");
+			Assert.Matches(@"\[state\] t=18\.0 game=Menu mode=Zones ", output);
+		}
+
+		[Fact]
+		public void PartyScreenStateOpensThePartyStagesScreen()
+		{
+			string output = HostRun.Run(4, "", 0, "PartyScreen");
+			Assert.DoesNotContain("at flatHeroes.Game.Start()", output);
+			Assert.DoesNotContain("at ScenarioReplica", output);
+			Assert.Matches(@"\[state\] t=4\.0 game=Menu ", output);
+		}
+
+		[Theory]
+		[InlineData(ArenaSize.Small, Game.Mode.DeathMatch, ScenarioArea.ScenarioSize.Small)]
+		[InlineData(ArenaSize.Big, Game.Mode.DeathMatch, ScenarioArea.ScenarioSize.Big)]
+		[InlineData(ArenaSize.Small, Game.Mode.Zones, ScenarioArea.ScenarioSize.Medium)]
+		[InlineData(ArenaSize.Big, Game.Mode.Catch, ScenarioArea.ScenarioSize.Huge)]
+		[InlineData(ArenaSize.Big, Game.Mode.Coop, ScenarioArea.ScenarioSize.Small)]
+		[InlineData(ArenaSize.Count, Game.Mode.Runner, ScenarioArea.ScenarioSize.Medium)]
+		public void ArenaSizeMapsToScenarioSizeByMode(ArenaSize arena, Game.Mode mode, ScenarioArea.ScenarioSize expected)
+		{
+			// Non-versus modes take Small whatever the arena; the three objective modes go one size up; Count falls back to Medium.
+			Assert.Equal(expected, MatchSetup.GetScenarioSize(arena, mode, 2));
+		}
+
+		[Fact]
+		public void PlayerSidesSwapTheMiddleSlots()
+		{
+			Assert.Equal(new[] { 0, 2, 1, 3, 0 }, new[] { PlayerManager.GetPlayerBySide(0), PlayerManager.GetPlayerBySide(1),
+				PlayerManager.GetPlayerBySide(2), PlayerManager.GetPlayerBySide(3), PlayerManager.GetPlayerBySide(7) });
+		}
+	}
+}

@@ -1,0 +1,75 @@
+using System.Globalization;
+using System.IO;
+using System.Text.RegularExpressions;
+using flatHeroes;
+using Xunit;
+
+namespace Tests
+{
+	public class WavesTests
+	{
+		// Job 2: the first level of world 1 loads with its waves, the players clear it (the clear screen), a held Next loads the
+		// second level, and the cleared level is saved: a second run over the same save folder reads it back as completed.
+		[Fact]
+		public void WavesLevelIsClearedSavedAndTheNextLevelLoads()
+		{
+			string saveDir = HostRun.NewSaveDir();
+			string output = HostRun.Run(24, "18:Return+2.5", 0, "GameWaves", saveDir);
+			Assert.Matches(@"t=3\.0 game=InGame mode=Coop .* enemies=5 level=0:waves/world1/w1FirstSteps .* wave=NotCompleted", output);
+			Assert.Matches(@"game=Results mode=Coop .* level=0:waves/world1/w1FirstSteps .* wave=CompletedSquare", output);
+			Assert.Matches(@"t=2[0-4]\.0 game=InGame mode=Coop .* enemies=7 level=1:waves/world1/w1DashAttackTutorial ", output);
+			Assert.True(File.Exists(Path.Combine(saveDir, "steam", "remote", "saveGame.dat")));
+
+			string again = HostRun.Run(2, "", 0, "GameWaves", saveDir);
+			Assert.Matches(@"t=1\.0 game=InGame mode=Coop .* level=0:waves/world1/w1FirstSteps .* wave=CompletedSquare", again);
+		}
+
+		// Job 3: a survival challenge loads its level, its players move in on the count-down and its endless waves keep spawning.
+		[Fact]
+		public void SurvivalChallengeSpawnsItsWaves()
+		{
+			string output = HostRun.Run(10, "", 0, "GameSurvival");
+			Assert.Matches(@"t=10\.0 game=InGame mode=Challenges .* enemies=500 level=0:challenges/easyChallenge ", output);
+			Assert.DoesNotMatch(@"game=Results|Exception: .*ChallengeMode", output);
+		}
+
+		// Job 5: a trial loads its targets and its clock runs while they stand.
+		[Fact]
+		public void TrialLoadsItsTargetsAndRunsTheClock()
+		{
+			string output = HostRun.Run(6, "", 0, "GameTrials");
+			float early = Score(output, "2.0"), late = Score(output, "6.0");
+			Assert.Matches(@"t=6\.0 game=InGame mode=TrialsSingle .* enemies=3 level=0:trials/trialIntro ", output);
+			Assert.InRange(late - early, 3.5f, 4.5f);
+		}
+
+		static float Score(string output, string t)
+		{
+			return float.Parse(Regex.Match(output, @"t=" + Regex.Escape(t) + @" .* score=([0-9.]+) ").Groups[1].Value, CultureInfo.InvariantCulture);
+		}
+
+		// A list scheduler clamps an index to [0, Count] and wraps Count to the first level, and keeps the index it resolved.
+		[Fact]
+		public void LevelListIndexClampsAndWraps()
+		{
+			LevelSchedulerList trials = new LevelSchedulerList(null, "trials");
+			Assert.Equal(6, trials.numLevels);
+			Assert.Equal("trialPillars", trials.GetLevelName(2));
+			Assert.Equal(2, trials.levelIndex);
+			Assert.Equal("trialIntro", trials.GetLevelName(6));
+			Assert.Equal("trialIntro", trials.GetLevelName(9));
+			Assert.Equal("trialIntro", trials.GetLevelName(-2));
+			Assert.Equal(0, trials.levelIndex);
+		}
+
+		// The clear screen treats the last level of a world as its boss (and as the credits level of the last world).
+		[Fact]
+		public void EveryWorldEndsWithItsBoss()
+		{
+			LevelSchedulerListWorlds waves = new LevelSchedulerListWorlds(null, "waves");
+			for (int world = 1; world <= 10; world++) waves.AddWorld("world" + world, PaletteName.Minimal);
+			for (int world = 0; world < 10; world++)
+				Assert.EndsWith("Boss", waves.GetLevelName(world, waves.GetNumLevelsInWorld(world) - 1));
+		}
+	}
+}
