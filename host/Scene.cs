@@ -252,7 +252,8 @@ namespace Host
 			AutoTestManager autoTest = Asset<AutoTestManager>("AutoTestManager");
 			autoTest.doAutoTest = Array.IndexOf(publishingSettings.Split(','), "autoTest") >= 0;
 			Load(autoTest);
-			Load(Asset<TestEventManager>("TestEventManager"));
+			// Only the event builds that read it carry the idle watcher: idle in a menu, it relocks progress and clears the play time.
+			if (publishing.content == Publishing.Content.TestEvent || publishing.content == Publishing.Content.DaDemo) Load(Asset<TestEventManager>("TestEventManager"));
 			Load(Asset<InGameMessageManager>("InGameMessageManager"));
 			Load(Asset<KonamiCode>("KonamiCode"));
 			Load(Asset<ControllerManager>("ControllerManager"));
@@ -448,6 +449,7 @@ namespace Host
 		{
 			GameObject go = Asset("player", typeof(Rigidbody), typeof(BoxCollider), typeof(MeshFilter), typeof(MeshRenderer));
 			go.layer = LayerMask.NameToLayer("Player");
+			go.tag = PlayerStats.playerTag;
 			PlayerStats p = go.AddComponent<PlayerStats>();
 			p.c_rigidBody = go.GetComponent<Rigidbody>();
 			p.c_rigidBody.constraints = RigidbodyConstraints.FreezePositionZ | RigidbodyConstraints.FreezeRotation; // the players move in the plane

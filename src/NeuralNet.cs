@@ -1,7 +1,7 @@
 using UnityEngine;
 
 /// <summary>
-/// Small fully connected feed-forward net with tanh units. Public fields only, so that
+/// Small fully connected feed-forward net: its layer sizes and weights. Public fields only, so that
 /// SaveLoadNeuralNet can write and read it as XML.
 /// </summary>
 public class NeuralNet
@@ -27,27 +27,5 @@ public class NeuralNet
 		{
 			weights[i] = Random.Range(-1.0f, 1.0f);
 		}
-	}
-
-	public float[] FeedForward(float[] inputs)
-	{
-		float[] values = inputs;
-		int w = 0;
-		for (int l = 1; l < layers.Length; l++)
-		{
-			float[] next = new float[layers[l]];
-			for (int n = 0; n < next.Length; n++)
-			{
-				float sum = 0;
-				for (int p = 0; p < values.Length; p++)
-				{
-					sum += values[p] * weights[w++];
-				}
-				sum += weights[w++];
-				next[n] = (float)System.Math.Tanh(sum);
-			}
-			values = next;
-		}
-		return values;
 	}
 }

@@ -2,6 +2,9 @@ using System;
 using System.Diagnostics;
 using System.IO;
 
+// Tests that call the game in-process share its static state (save folder, PlayerPrefs, singletons): they run one at a time.
+[assembly: Xunit.CollectionBehavior(DisableTestParallelization = true)]
+
 namespace Tests
 {
 	// Runs the start (host/) in its own process, as the README's start command does, and returns what it printed.

@@ -2,6 +2,7 @@ using System;
 using System.Diagnostics;
 using System.IO;
 using System.Text.RegularExpressions;
+using System.Threading.Tasks;
 using flatHeroes;
 using UnityEngine;
 using Xunit;
@@ -37,22 +38,31 @@ namespace Tests
 			return output.Substring(output.IndexOf("[state]"));
 		}
 
-		// Job 15: a trailer waits 52.5 s on the title, then plays its level; the logo stage plays a match at once.
+		// Job 15: a trailer waits 52.5 s on the title, then plays its level; the switch and "feel like this" presentations start at
+		// 63 s and silence the game's music for their own; the logo stage plays a match at once.
 		[Fact]
 		public void TrailerStatesStartAndRunWithoutExceptions()
 		{
-			foreach (string state in new[] { "NeatTrailer", "TrailerMinimal" })
-			{
-				string output = HostRun.Run(62, "", 0, state);
-				Assert.Contains("game=Menu mode=Coop", StateAt(output, 50));
-				Assert.Contains("game=InGame mode=Coop", StateAt(output, 60));
-				Assert.DoesNotContain("Exception: ", AfterStart(output));
-				if (state == "NeatTrailer") Assert.Matches(@"enemies=[1-9].*level=0:waves/trailer/neatTrailer", StateAt(output, 60));
-			}
+			// The runs are independent processes: run them side by side.
+			var runs = new[] { Task.Run(() => HostRun.Run(62, "", 0, "NeatTrailer")), Task.Run(() => HostRun.Run(62, "", 0, "TrailerVersus")),
+				Task.Run(() => HostRun.Run(90, "", 0, "TrailerSwitchAnnouncement")), Task.Run(() => HostRun.Run(72, "", 0, "TrailerFeelLikeThis")),
+				Task.Run(() => HostRun.Run(8, "", 0, "LogoStageSmash")) };
+			string neat = runs[0].Result, versus = runs[1].Result, presentation = runs[2].Result, feel = runs[3].Result, logo = runs[4].Result;
+			Assert.Contains("game=Menu mode=Coop", StateAt(neat, 50));
+			Assert.Matches(@"game=InGame mode=Coop .*enemies=[1-9].*level=0:waves/trailer/neatTrailer", StateAt(neat, 60));
 
-			string logo = HostRun.Run(8, "", 0, "LogoStageSmash");
+			Assert.Contains("game=Menu mode=Coop", StateAt(versus, 50));
+			Assert.Matches(@"game=InGame mode=DeathMatch .*level=0:battles/trailer/trailerArena", StateAt(versus, 60));
+
+			Assert.Contains("music=0.23", StateAt(presentation, 62));
+			Assert.Contains("music=0.00", StateAt(presentation, 90));
+			Assert.Contains("music=0.23", StateAt(feel, 62));
+			Assert.Contains("music=0.00", StateAt(feel, 72));
+
 			Assert.Contains("game=InGame mode=DeathMatch", StateAt(logo, 8));
-			Assert.DoesNotContain("Exception: ", AfterStart(logo));
+
+			foreach (string output in new[] { neat, versus, presentation, feel, logo })
+				Assert.DoesNotContain("Exception: ", AfterStart(output));
 		}
 
 		// Job 19: a Final build of the test event content is past its limit date: the title never offers the start, so the same

@@ -16,7 +16,7 @@ namespace Tests
 			string saveDir = HostRun.NewSaveDir();
 			string output = HostRun.Run(24, "18:Return+2.5", 0, "GameWaves", saveDir);
 			Assert.Matches(@"t=3\.0 game=InGame mode=Coop .* enemies=5 level=0:waves/world1/w1FirstSteps .* wave=NotCompleted", output);
-			Assert.Matches(@"game=Results mode=Coop .* level=0:waves/world1/w1FirstSteps .* wave=CompletedSquare", output);
+			Assert.Matches(@"game=Menu mode=Coop .* level=0:waves/world1/w1FirstSteps .* wave=CompletedSquare", output);
 			Assert.Matches(@"t=2[0-4]\.0 game=InGame mode=Coop .* enemies=7 level=1:waves/world1/w1DashAttackTutorial ", output);
 			Assert.True(File.Exists(Path.Combine(saveDir, "steam", "remote", "saveGame.dat")));
 

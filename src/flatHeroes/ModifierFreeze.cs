@@ -1,5 +1,4 @@
 using UnityEngine;
-using lemon;
 using System.Collections.Generic;
 
 namespace flatHeroes
@@ -7,9 +6,8 @@ namespace flatHeroes
 	/// <summary>
 	/// Freezes the other players for a moment every few seconds while in use.
 	/// </summary>
-	public class ModifierFreeze : Modifier
+	public class ModifierFreeze : ModifierWithIcon
 	{
-		TextObject m_icon;
 		public float freezeTime = 1.2f;
 		public float freezePeriod = 4.0f;
 		List<PlayerStats> m_frozen = new List<PlayerStats>();
@@ -17,37 +15,7 @@ namespace flatHeroes
 
 		public override void Init()
 		{
-			base.Init();
-			probability = AppearProbability.Exotic;
-			totalTime = 10.0f;
-			m_icon = TextObject.GenerateObject(FontType.CorbertRegular);
-			m_icon.name = "ModifierFreeze icon";
-			m_icon.text = "*";
-			m_icon.transform.SetParent(m_iconNode.transform, false);
-			m_icon.transform.localScale *= 10.0f;
-			m_icon.gameObject.SetActive(false);
-		}
-
-		public override void Trigger(PlayerStats player, bool pin)
-		{
-			base.Trigger(player, pin);
-			ModifierManager.Get().Run(this);
-			m_icon.gameObject.SetActive(true);
-			Apply(true);
-		}
-
-		public override void UnTrigger()
-		{
-			Apply(false);
-			m_icon.gameObject.SetActive(false);
-			base.UnTrigger();
-		}
-
-		public override void Stop()
-		{
-			Apply(false);
-			m_icon.gameObject.SetActive(false);
-			base.Stop();
+			InitWithIcon(AppearProbability.Exotic, 10.0f, "*");
 		}
 
 		/// <summary>
@@ -95,7 +63,7 @@ namespace flatHeroes
 			}
 		}
 
-		void Apply(bool on)
+		protected override void Apply(bool on)
 		{
 			if (on)
 			{
@@ -106,11 +74,6 @@ namespace flatHeroes
 			{
 				Freeze(false);
 			}
-		}
-
-		public override void SetColor(Color color)
-		{
-			m_icon.SetColor(color);
 		}
 	}
 }

@@ -1,4 +1,3 @@
-using UnityEngine;
 using lemon;
 
 namespace flatHeroes
@@ -6,57 +5,21 @@ namespace flatHeroes
 	/// <summary>
 	/// Speeds the whole game up while in use.
 	/// </summary>
-	public class ModifierIncreaseSpeed : Modifier
+	public class ModifierIncreaseSpeed : ModifierWithIcon
 	{
-		TextObject m_icon;
 		public float speedMultiplier = 1.4f;
 
 		public override void Init()
 		{
-			base.Init();
-			probability = AppearProbability.Common;
-			totalTime = 12.0f;
-			m_icon = TextObject.GenerateObject(FontType.CorbertRegular);
-			m_icon.name = "ModifierIncreaseSpeed icon";
-			m_icon.text = ">>";
-			m_icon.transform.SetParent(m_iconNode.transform, false);
-			m_icon.transform.localScale *= 10.0f;
-			m_icon.gameObject.SetActive(false);
+			InitWithIcon(AppearProbability.Common, 12.0f, ">>");
 		}
 
-		public override void Trigger(PlayerStats player, bool pin)
-		{
-			base.Trigger(player, pin);
-			ModifierManager.Get().Run(this);
-			m_icon.gameObject.SetActive(true);
-			Apply(true);
-		}
-
-		public override void UnTrigger()
-		{
-			Apply(false);
-			m_icon.gameObject.SetActive(false);
-			base.UnTrigger();
-		}
-
-		public override void Stop()
-		{
-			Apply(false);
-			m_icon.gameObject.SetActive(false);
-			base.Stop();
-		}
-
-		void Apply(bool on)
+		protected override void Apply(bool on)
 		{
 			if (on)
 				TimeManager.Get().MultiplyTime(m_iconNode, speedMultiplier);
 			else
 				TimeManager.Get().FinishMultiplier(m_iconNode);
-		}
-
-		public override void SetColor(Color color)
-		{
-			m_icon.SetColor(color);
 		}
 	}
 }

@@ -1,14 +1,12 @@
 using UnityEngine;
-using lemon;
 
 namespace flatHeroes
 {
 	/// <summary>
 	/// Turns gravity upside down when triggered and every switchTime seconds after, restoring it at the end.
 	/// </summary>
-	public class ModifierSwitchGravity : Modifier
+	public class ModifierSwitchGravity : ModifierWithIcon
 	{
-		TextObject m_icon;
 		public float switchTime = 4.0f;
 		Vector3 m_savedGravity;
 		float m_switchTimer;
@@ -16,37 +14,7 @@ namespace flatHeroes
 
 		public override void Init()
 		{
-			base.Init();
-			probability = AppearProbability.Normal;
-			totalTime = 12.0f;
-			m_icon = TextObject.GenerateObject(FontType.CorbertRegular);
-			m_icon.name = "ModifierSwitchGravity icon";
-			m_icon.text = "^v";
-			m_icon.transform.SetParent(m_iconNode.transform, false);
-			m_icon.transform.localScale *= 10.0f;
-			m_icon.gameObject.SetActive(false);
-		}
-
-		public override void Trigger(PlayerStats player, bool pin)
-		{
-			base.Trigger(player, pin);
-			ModifierManager.Get().Run(this);
-			m_icon.gameObject.SetActive(true);
-			Apply(true);
-		}
-
-		public override void UnTrigger()
-		{
-			Apply(false);
-			m_icon.gameObject.SetActive(false);
-			base.UnTrigger();
-		}
-
-		public override void Stop()
-		{
-			Apply(false);
-			m_icon.gameObject.SetActive(false);
-			base.Stop();
+			InitWithIcon(AppearProbability.Normal, 12.0f, "^v");
 		}
 
 		/// <summary>
@@ -62,7 +30,7 @@ namespace flatHeroes
 			}
 		}
 
-		void Apply(bool on)
+		protected override void Apply(bool on)
 		{
 			if (on && !m_applied)
 			{
@@ -75,11 +43,6 @@ namespace flatHeroes
 				Physics.gravity = m_savedGravity;
 			}
 			m_applied = on;
-		}
-
-		public override void SetColor(Color color)
-		{
-			m_icon.SetColor(color);
 		}
 	}
 }

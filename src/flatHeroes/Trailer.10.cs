@@ -194,7 +194,7 @@ namespace flatHeroes
 					delay += increment;
 				}
 
-				title = FlatHeroesTitle.GenerateGameObject();
+				title = FlatHeroesTitle.GenerateGameObject(StyleManager.titleStyle, false, FlatHeroesTitle.LabelText.WavesMode);
 				title.transform.localScale = Vector3.one*3;
 				title.winnerSquare.SetScale( 1 );
 				title.winnerSquare.Show().Execute();
@@ -526,7 +526,7 @@ namespace flatHeroes
 					labelMoves[i] = new PositionInterpolation( labels[i].transform , labelTo + labelStartOffset , labelTo , labelTime , labelEase );
 				}
 
-				title = FlatHeroesTitle.GenerateGameObject();
+				title = FlatHeroesTitle.GenerateGameObject(StyleManager.titleStyle, false, FlatHeroesTitle.LabelText.WavesMode);
 				title.transform.localScale = Vector3.one*3;
 				title.winnerSquare.SetScale( 1 );
 				title.winnerSquare.Show().Execute();

@@ -9,7 +9,7 @@ namespace flatHeroes
 	/// The dead come back for the next round, and the first team to win scoreGoal rounds wins the
 	/// match. The score shown is the rounds still needed.
 	/// </summary>
-	public class VersusMultiplayer : CompetitiveGameMode
+	public class VersusMultiplayer : VersusGameMode
 	{
 		public LevelSchedulerProgessiveArenas levelSchedulerProgessiveArenas;
 		public float timeBetweenRounds = 1.5f;
@@ -21,31 +21,11 @@ namespace flatHeroes
 		float m_roundTimer;
 
 		public VersusMultiplayer()
+			: base(false, GameHUD.Mode.Points)
 		{
 			levelSchedulerProgessiveArenas = new LevelSchedulerProgessiveArenas(this, "battles");
 			levelScheduler = levelSchedulerProgessiveArenas;
-
-			automaticRespawn = false;
-			isCompetitive = true;
-			playersKillPlayers = true;
-			allowsCharge = false;
-			allowsGhosts = false;
-			randomScenario = true;
-			allowsTeams = true;
-			allowsAI = true;
-			numRankLevels = 0;
-			quickRestart = false;
-			HUDMode = GameHUD.Mode.Points;
-
 			m_roundsWon = new int[Mathf.Max(4, PlayerManager.numPlayers)];
-			winningTeam = new GameMode.Team();
-		}
-
-		public GameMode.Team winningTeam { get; private set; }
-
-		public override int GetMinNumPlayers()
-		{
-			return 2;
 		}
 
 		protected override void OnStart()
@@ -72,12 +52,6 @@ namespace flatHeroes
 			}
 
 			MusicManager.Get().SetGameExperience(0f, 0.4f, Ease.InQuad);
-		}
-
-		public override void OnRestart()
-		{
-			base.OnRestart();
-			levelScheduler.LoadNextLevel(GameManagersSet.main);
 		}
 
 		/// <summary>
@@ -198,42 +172,6 @@ namespace flatHeroes
 		}
 
 		/// <summary>
-		/// The squares go to the team with most rounds won, once some round has been won.
-		/// </summary>
-		public override void UpdateSquareMark(PlayerStats killer)
-		{
-			List<PlayerStats> players = PlayerManager.main.activePlayers;
-			if (!m_squareMarks[0].enabled || players.Count == 0)
-				return;
-
-			PlayerStats leader = (m_markedPlayer == null) ? players[0] : m_markedPlayer;
-			for (int i = 0; i < players.Count; ++i)
-			{
-				if (GetTeamOfPlayerScore(players[i]) < GetTeamOfPlayerScore(leader))
-					leader = players[i];
-			}
-			if (GetTeamOfPlayerScore(leader) >= m_scoreGoal)
-				return;
-
-			if (m_markedPlayer == null || m_markedPlayer.GetTeam() != leader.GetTeam())
-			{
-				SoundLibrary.Get().PlaySound(SoundLibrary.EffectList.GainWinnerSquare, leader.gameObject);
-				FindWinningSquaresAndGiveToTeam(leader.GetTeam());
-			}
-			m_markedPlayer = leader;
-			UpdateSquareMarkOffset();
-		}
-
-		protected override void OnFinish()
-		{
-			if (finishMode == FinishMode.Won)
-			{
-				GenerateFinishActions(winningTeam, m_slowMoDummy).Execute();
-			}
-			base.OnFinish();
-		}
-
-		/// <summary>
 		/// The end of a versus match: block attacks, slow time down on the winners' pulse, then go
 		/// to the next match or to the score screen.
 		/// </summary>
@@ -273,11 +211,6 @@ namespace flatHeroes
 			return m_scoreGoal - m_roundsWon[player.GetPlayerIndex()];
 		}
 
-		public override float GetInitialScore(PlayerStats player)
-		{
-			return m_scoreGoal;
-		}
-
 		public override bool IsMatchPoint()
 		{
 			List<PlayerStats> players = PlayerManager.main.activePlayers;
@@ -308,14 +241,6 @@ namespace flatHeroes
 					return true;
 				}
 			}
-			return false;
-		}
-
-		/// <summary>
-		/// A match ends only when a team wins enough rounds.
-		/// </summary>
-		public override bool CheckFailCondition()
-		{
 			return false;
 		}
 

@@ -9,28 +9,16 @@ namespace flatHeroes
 	/// for their team while no other team is inside. The first team to gather scoreGoal seconds
 	/// wins; the score shown is the seconds still needed.
 	/// </summary>
-	public class ZonesVersus : CompetitiveGameMode
+	public class ZonesVersus : VersusGameMode
 	{
 		float[] m_playerTimes;
 
 		public ZonesVersus()
+			: base(true, GameHUD.Mode.Seconds)
 		{
 			levelScheduler = new LevelSchedulerProgessiveArenas(this, "zones");
 
-			automaticRespawn = true;
-			isCompetitive = true;
-			playersKillPlayers = true;
-			allowsCharge = false;
-			allowsGhosts = false;
-			randomScenario = true;
-			allowsTeams = true;
-			allowsAI = true;
-			numRankLevels = 0;
-			quickRestart = false;
-			HUDMode = GameHUD.Mode.Seconds;
-
 			m_playerTimes = new float[Mathf.Max(4, PlayerManager.numPlayers)];
-			winningTeam = new GameMode.Team();
 
 			zone = Zone.GenerateGameObject();
 			zone.name = "versus zone";
@@ -43,16 +31,6 @@ namespace flatHeroes
 		}
 
 		public Zone zone { get; private set; }
-
-		/// <summary>
-		/// The team ahead in time; empty until somebody scores.
-		/// </summary>
-		public GameMode.Team winningTeam { get; private set; }
-
-		public override int GetMinNumPlayers()
-		{
-			return 2;
-		}
 
 		protected override void OnStart()
 		{
@@ -96,12 +74,6 @@ namespace flatHeroes
 			}
 
 			MusicManager.Get().SetGameExperience(0f, 0.4f, Ease.InQuad);
-		}
-
-		public override void OnRestart()
-		{
-			base.OnRestart();
-			levelScheduler.LoadNextLevel(GameManagersSet.main);
 		}
 
 		/// <summary>
@@ -150,40 +122,11 @@ namespace flatHeroes
 		}
 
 		/// <summary>
-		/// The squares and winningTeam follow the team with most time.
+		/// winningTeam follows the squares: the team ahead in time, empty until somebody scores.
 		/// </summary>
-		public override void UpdateSquareMark(PlayerStats killer)
+		protected override void OnLeaderMarked(PlayerStats leader)
 		{
-			List<PlayerStats> players = PlayerManager.main.activePlayers;
-			if (!m_squareMarks[0].enabled || players.Count == 0)
-				return;
-
-			PlayerStats leader = (m_markedPlayer == null) ? players[0] : m_markedPlayer;
-			for (int i = 0; i < players.Count; ++i)
-			{
-				if (GetTeamOfPlayerScore(players[i]) < GetTeamOfPlayerScore(leader))
-					leader = players[i];
-			}
-			if (GetTeamOfPlayerScore(leader) >= m_scoreGoal)
-				return;
-
-			if (m_markedPlayer == null || m_markedPlayer.GetTeam() != leader.GetTeam())
-			{
-				SoundLibrary.Get().PlaySound(SoundLibrary.EffectList.GainWinnerSquare, leader.gameObject);
-				FindWinningSquaresAndGiveToTeam(leader.GetTeam());
-			}
-			m_markedPlayer = leader;
 			winningTeam = teams[leader.GetTeam()];
-			UpdateSquareMarkOffset();
-		}
-
-		protected override void OnFinish()
-		{
-			if (finishMode == FinishMode.Won)
-			{
-				VersusMultiplayer.GenerateFinishActions(winningTeam, m_slowMoDummy).Execute();
-			}
-			base.OnFinish();
 		}
 
 		public override float GetTeamOfPlayerScore(PlayerStats player)
@@ -194,11 +137,6 @@ namespace flatHeroes
 		public override float GetPlayerIndividualScore(PlayerStats player)
 		{
 			return Mathf.Max(0, m_scoreGoal - m_playerTimes[player.GetPlayerIndex()]);
-		}
-
-		public override float GetInitialScore(PlayerStats player)
-		{
-			return m_scoreGoal;
 		}
 
 		/// <summary>
@@ -233,11 +171,6 @@ namespace flatHeroes
 					return true;
 				}
 			}
-			return false;
-		}
-
-		public override bool CheckFailCondition()
-		{
 			return false;
 		}
 

@@ -45,7 +45,7 @@ namespace UnityEngine
 		public void AddForce(Vector3 force, ForceMode mode)
 		{
 			if (isKinematic) return;
-			m_sleeping = false;
+			WakeUp();
 			switch (mode)
 			{
 				case ForceMode.Force: m_acc += force / m_mass; break;

@@ -1,0 +1,54 @@
+using System.Collections.Generic;
+using System.IO;
+using System.Runtime.Serialization.Formatters.Binary;
+using flatHeroes;
+using UnityEngine;
+using Xunit;
+
+namespace Tests
+{
+	[CollectionDefinition("InProcessScene", DisableParallelization = true)]
+	public class InProcessSceneCollection { }
+
+	// An unlock earned in play: a Zones match's time passes the death match threshold, the score screen's check unlocks it,
+	// the unlock message and the mode's cutscene run. The scene is the start's own (host Scene.Build), run in this process.
+	[Collection("InProcessScene")]
+	public class UnlocksTests
+	{
+		[Fact]
+		public void ZonesPlayTimeUnlocksTheDeathMatchWithMessageAndCutscene()
+		{
+			// Earlier sessions left 115 s of competitive play in the save; the death match opens past 120 s.
+			Application.persistentDataPath = HostRun.NewSaveDir();
+			string file = Path.Combine(Application.persistentDataPath, "steam", "remote", "saveGame.dat");
+			Directory.CreateDirectory(Path.GetDirectoryName(file));
+			using (FileStream f = File.Create(file))
+				new BinaryFormatter().Serialize(f, new Dictionary<string, int> { { "Unlocks_timeInCompetitiveModes", 115000 } });
+			Host.Scene.Build("GameZones");
+			UnlockableManager unlocks = null;
+			bool cutscene = false;
+			for (int frame = 1; frame <= 65 * 60; frame++)
+			{
+				EngineLoop.Step(Host.Program.frameTime);
+				unlocks = UnlockableManager.Get();
+				if (frame == 45 * 60)
+				{
+					// Ten seconds into the match the clock has run and nothing is unlocked yet; the match then ends in a win
+					// (the players stand idle here) and the finish runs on to the score screen.
+					System.Console.WriteLine("PROBE before " + GameStats.GetTotalTimeInCompetitiveModes());
+					Assert.Equal(UnlockableManager.UnlockStatus.Locked, unlocks.GetUnlockStatus(UnlockableManager.UnlockItem.GameModeDeathMatch));
+					GameMode.current.SetFinishMode(GameMode.FinishMode.Won);
+				}
+				cutscene |= UnlockItemMessage.Get().lemonActive && Game.Get().GetMode() == Game.Mode.DeathMatch;
+			}
+			System.Console.WriteLine("PROBE after " + GameStats.GetTotalTimeInCompetitiveModes() + " saved=" + SaveGameManager.Get().GetTimeInCompetitiveMode() + " dm=" + unlocks.GetUnlockStatus(UnlockableManager.UnlockItem.GameModeDeathMatch));
+			Assert.Equal(UnlockableManager.UnlockStatus.Unlocked, unlocks.GetUnlockStatus(UnlockableManager.UnlockItem.GameModeDeathMatch));
+			Assert.InRange(SaveGameManager.Get().GetTimeInCompetitiveMode(), 124.5f, 125.5f);
+			// The battle cutscene plays its replay in the death match while the message shows, then gives the mode back.
+			Assert.True(cutscene);
+			Assert.False(UnlockItemMessage.Get().lemonActive);
+			Assert.Equal(Game.Mode.Zones, Game.Get().GetMode());
+			Assert.True(ScoreScreen.Get().isActive);
+		}
+	}
+}
