@@ -61,12 +61,13 @@ namespace Host
 			float score = players > 0 && gameMode != null ? gameMode.GetTeamOfPlayerScore(PlayerManager.main.activePlayers[0]) : 0f;
 			GameMenuAction menu = GameMenu.GetMenuAction();
 			string menuText = menu != null && menu.isActive ? string.Join("/", GameMenu.GetSelectedMenuOptions()) : "-";
-			return string.Format(CultureInfo.InvariantCulture, "[state] t={0:0.0} game={1} mode={2} meta={3} players={4} enemies={5} level={6} score={7} menu={8} overlay={9} music={10:0.00} replay={11} wave={12}",
+			return string.Format(CultureInfo.InvariantCulture, "[state] t={0:0.0} game={1} mode={2} meta={3} players={4} enemies={5} level={6} score={7} menu={8} overlay={9} music={10:0.00} replay={11} wave={12} rank={13}",
 				t, state, mode, meta, players, enemies, level, score, menuText, PauseManager.Get() != null && PauseManager.Get().isPaused ? "pause"
 				: OptionsMenu.Get() != null && OptionsMenu.Get().lemonActive ? "options" : CreditsScreen.Get() != null && CreditsScreen.Get().lemonActive ? "credits"
 				: ScoreScreen.Get() != null && ScoreScreen.Get().isActive ? "scores" : CoopFailScreen.Get() != null && CoopFailScreen.Get().isActive ? "fail" : "-",
 				MusicManager.Get() != null ? MusicManager.Get().userVolume : 0f, ReplayManager.main != null ? ReplayManager.main.state.ToString() : "-",
-				scheduler != null && SaveGameManager.Get() != null ? SaveGameManager.Get().GetWavesLevelState(System.IO.Path.GetFileName(scheduler.currentlevelName), false).ToString() : "-");
+				scheduler != null && SaveGameManager.Get() != null ? SaveGameManager.Get().GetWavesLevelState(System.IO.Path.GetFileName(scheduler.currentlevelName), false).ToString() : "-",
+				gameMode == Game.trialsSingle && state != "InGame" && LevelManager.current != null ? LevelManager.current.DetermineRank(Game.trialsSingle.GetTimeScoreInt()).ToString() : "-"); // the rank a trial's clear screen shows
 		}
 	}
 

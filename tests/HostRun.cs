@@ -10,7 +10,7 @@ namespace Tests
 	// Runs the start (host/) in its own process, as the README's start command does, and returns what it printed.
 	public static class HostRun
 	{
-		public static string Run(float seconds, string keys = "", int pads = 0, string testState = "", string saveDir = null)
+		public static string Run(float seconds, string keys = "", int pads = 0, string testState = "", string saveDir = null, string publishing = "")
 		{
 			saveDir = saveDir ?? NewSaveDir();
 			ProcessStartInfo psi = new ProcessStartInfo("dotnet") { RedirectStandardOutput = true, RedirectStandardError = true, UseShellExecute = false };
@@ -20,6 +20,7 @@ namespace Tests
 			psi.ArgumentList.Add(pads.ToString());
 			psi.ArgumentList.Add(testState);
 			psi.ArgumentList.Add(saveDir);
+			psi.ArgumentList.Add(publishing);
 			using (Process p = Process.Start(psi))
 			{
 				var err = p.StandardError.ReadToEndAsync();

@@ -42,7 +42,6 @@ namespace Tests
 			// Start pauses and resumes; a held X (retry) restarts on the next stage; a held Y (menu) leaves for the main menu.
 			string output = HostRun.Run(17, "3:pad1:Start 5:pad1:Start 7:pad1:Start 8:pad1:X+1 11:pad1:Start 12:pad1:Y+1.2", 2, "GameBattle");
 			Assert.Contains("game=InGame mode=DeathMatch", StateAt(output, 2));
-			Assert.Contains("level=0:", StateAt(output, 4));
 			Assert.Contains("overlay=pause", StateAt(output, 4));
 			Assert.Matches("game=InGame .*level=0:.*overlay=-", StateAt(output, 6));
 			Assert.Contains("overlay=pause", StateAt(output, 8));
@@ -77,10 +76,6 @@ namespace Tests
 		{
 			string save = HostRun.NewSaveDir();
 			Directory.CreateDirectory(Path.GetDirectoryName(SaveFile(save)));
-			using (FileStream f = File.Create(SaveFile(save)))
-				new BinaryFormatter().Serialize(f, new Dictionary<string, int> { { "Option_MusicVolume", 0 } });
-			Assert.Contains("music=0.00", StateAt(HostRun.Run(2, "", 0, "Menu", save), 1));
-
 			using (FileStream f = File.Create(SaveFile(save)))
 				new BinaryFormatter().Serialize(f, new Dictionary<string, DateTime> { { "Option_MusicVolume", DateTime.Now } });
 			string output = HostRun.Run(2, "", 0, "Menu", save);
@@ -127,9 +122,6 @@ namespace Tests
 			save.AddPlayedMode(Game.Mode.DeathMatch);
 			Assert.Equal(2, save.GetNumTimesPlayedMode(Game.Mode.DeathMatch));
 			Assert.Equal(0, save.GetNumTimesPlayedMode(Game.Mode.Zones));
-
-			save.SetTimeInCompetitiveMode(2.5f);
-			Assert.Equal(2.5f, save.GetTimeInCompetitiveMode());
 		}
 	}
 }

@@ -19,6 +19,7 @@ namespace Tests
 		public void ZonesPlayTimeUnlocksTheDeathMatchWithMessageAndCutscene()
 		{
 			// Earlier sessions left 115 s of competitive play in the save; the death match opens past 120 s.
+			string otherTestsSaves = Application.persistentDataPath;
 			Application.persistentDataPath = HostRun.NewSaveDir();
 			string file = Path.Combine(Application.persistentDataPath, "steam", "remote", "saveGame.dat");
 			Directory.CreateDirectory(Path.GetDirectoryName(file));
@@ -33,17 +34,17 @@ namespace Tests
 				unlocks = UnlockableManager.Get();
 				if (frame == 45 * 60)
 				{
-					// Ten seconds into the match the clock has run and nothing is unlocked yet; the match then ends in a win
-					// (the players stand idle here) and the finish runs on to the score screen.
-					System.Console.WriteLine("PROBE before " + GameStats.GetTotalTimeInCompetitiveModes());
+					// 45 s into the match (nobody touched a key, longer than an event build's idle watcher waits) the clock has run
+					// and nothing is unlocked yet; the match then ends in a win and the finish runs on to the score screen.
+					Assert.InRange(GameStats.GetTotalTimeInCompetitiveModes(), 44.5f, 45.5f);
 					Assert.Equal(UnlockableManager.UnlockStatus.Locked, unlocks.GetUnlockStatus(UnlockableManager.UnlockItem.GameModeDeathMatch));
 					GameMode.current.SetFinishMode(GameMode.FinishMode.Won);
 				}
 				cutscene |= UnlockItemMessage.Get().lemonActive && Game.Get().GetMode() == Game.Mode.DeathMatch;
 			}
-			System.Console.WriteLine("PROBE after " + GameStats.GetTotalTimeInCompetitiveModes() + " saved=" + SaveGameManager.Get().GetTimeInCompetitiveMode() + " dm=" + unlocks.GetUnlockStatus(UnlockableManager.UnlockItem.GameModeDeathMatch));
+			Application.persistentDataPath = otherTestsSaves;
 			Assert.Equal(UnlockableManager.UnlockStatus.Unlocked, unlocks.GetUnlockStatus(UnlockableManager.UnlockItem.GameModeDeathMatch));
-			Assert.InRange(SaveGameManager.Get().GetTimeInCompetitiveMode(), 124.5f, 125.5f);
+			Assert.InRange(SaveGameManager.Get().GetTimeInCompetitiveMode(), 159.5f, 160.5f);
 			// The battle cutscene plays its replay in the death match while the message shows, then gives the mode back.
 			Assert.True(cutscene);
 			Assert.False(UnlockItemMessage.Get().lemonActive);

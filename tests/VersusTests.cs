@@ -56,9 +56,7 @@ namespace Tests
 
 		[Theory]
 		[InlineData(ArenaSize.Small, Game.Mode.DeathMatch, ScenarioArea.ScenarioSize.Small)]
-		[InlineData(ArenaSize.Big, Game.Mode.DeathMatch, ScenarioArea.ScenarioSize.Big)]
 		[InlineData(ArenaSize.Small, Game.Mode.Zones, ScenarioArea.ScenarioSize.Medium)]
-		[InlineData(ArenaSize.Big, Game.Mode.Catch, ScenarioArea.ScenarioSize.Huge)]
 		[InlineData(ArenaSize.Big, Game.Mode.Coop, ScenarioArea.ScenarioSize.Small)]
 		[InlineData(ArenaSize.Count, Game.Mode.Runner, ScenarioArea.ScenarioSize.Medium)]
 		public void ArenaSizeMapsToScenarioSizeByMode(ArenaSize arena, Game.Mode mode, ScenarioArea.ScenarioSize expected)

@@ -102,7 +102,7 @@ namespace flatHeroes
 				if(!TestSettings.Get().trailerStageHowTo)
 				{
 					LevelSchedulerListWorlds levelSchedulerList = Game.coopWaves.levelSchedulerListWorlds;
-					mode_isBossLevel = levelSchedulerList.levelIndex == (levelSchedulerList.GetNumLevelsInWorld(levelSchedulerList.worldIndex) - 1);
+					mode_isBossLevel = levelSchedulerList.worldIndex >= 0 && levelSchedulerList.levelIndex == (levelSchedulerList.GetNumLevelsInWorld(levelSchedulerList.worldIndex) - 1);
 				}
 
 				// Per-step stamp callbacks run until the stamp animation has started and then

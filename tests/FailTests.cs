@@ -1,0 +1,29 @@
+using Xunit;
+
+namespace Tests
+{
+	// Job 2's failure path and the campaign started from the main menu, through the start.
+	public class FailTests
+	{
+		// Idle players in the first waves level are hit by its missiles; with every player dead the co-op fail screen shows
+		// and the level restarts.
+		[Fact]
+		public void IdlePlayersAreKilledAndTheFailScreenShows()
+		{
+			string output = HostRun.Run(12, "", 0, "GameWaves");
+			Assert.Matches(@"t=5\.0 game=InGame mode=Coop .*players=2 .*level=0:waves/world1/w1FirstSteps .*overlay=- ", output);
+			Assert.Matches(@"t=[89]\.0 game=InGame mode=Coop .*level=0:waves/world1/w1FirstSteps .*overlay=fail ", output);
+			Assert.Matches(@"t=12\.0 game=InGame mode=Coop .*overlay=- .*wave=NotCompleted", output);
+			Assert.DoesNotContain("Exception:", output);
+		}
+
+		// Campaign, world 1, level 1, then the keyboard player joins with Space and Return starts the level with that one player.
+		[Fact]
+		public void MenuCampaignLevelStartsWithTheKeyboardPlayer()
+		{
+			string output = HostRun.Run(16, "5:Return 8:Return 10:Return 12:Space 13:Return+1", 0, "Menu");
+			Assert.Matches(@"menu=Campaign/World 1/1 ", output);
+			Assert.Matches(@"\[state\] t=16\.0 game=InGame mode=Coop .*players=1 enemies=7 level=1:waves/world1/w1DashAttackTutorial ", output);
+		}
+	}
+}
