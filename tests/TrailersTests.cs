@@ -78,7 +78,7 @@ namespace Tests
 		[Fact]
 		public void AutoTestPlaysOnThroughTheWaves()
 		{
-			string auto = Run(40, "", "GameWaves,godMode", "autoTest");
+			string auto = Run(40, "", "GameWaves", "autoTest");
 			Assert.Contains("game=InGame mode=Coop", StateAt(auto, 10));
 			Assert.Contains("level=0:waves/world1/", StateAt(auto, 10));
 			Assert.Matches(@"game=InGame .*level=1:waves/world1/", auto);

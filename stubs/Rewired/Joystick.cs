@@ -1,4 +1,4 @@
-// Stand-in for Rewired's Joystick: a virtual gamepad whose buttons and sticks the host sets (SetButton/SetAxis by pad element name).
+// Stand-in for Rewired's Joystick: a virtual gamepad whose buttons the host sets (SetButton by pad element name).
 using System.Collections.Generic;
 using Rewired.ControllerExtensions;
 
@@ -21,11 +21,6 @@ namespace Rewired
 		public void SetButton(string element, bool pressed)
 		{
 			m_elements[element] = pressed ? 1f : 0f;
-		}
-
-		public void SetAxis(string element, float value)
-		{
-			m_elements[element] = UnityEngine.Mathf.Clamp(value, -1f, 1f);
 		}
 
 		public T GetExtension<T>() where T : ControllerExtension

@@ -21,7 +21,6 @@ namespace UnityEngine
 			}
 			set { s_persistentDataPath = value; }
 		}
-		public static bool isEditor { get { return false; } }
 		public static bool isPlaying { get { return true; } }
 		public static string version { get; set; } = "1.0";
 		public static SystemLanguage systemLanguage { get; set; } = SystemLanguage.English;

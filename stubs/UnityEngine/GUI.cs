@@ -31,6 +31,5 @@ namespace UnityEngine
 	{
 		readonly Dictionary<string, bool> m_bools = new Dictionary<string, bool>();
 		public void SetBool(string name, bool value) { m_bools[name] = value; }
-		public bool GetBool(string name) { bool v; return m_bools.TryGetValue(name, out v) && v; }
 	}
 }

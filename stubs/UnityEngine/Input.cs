@@ -18,8 +18,6 @@ namespace UnityEngine
 		{
 			if (held) s_held.Add(key); else s_held.Remove(key);
 		}
-		public static void SetMouseButton(int button, bool held) { SetKey(KeyCode.Mouse0 + button, held); }
-		public static void SetMousePosition(Vector3 position) { mousePosition = position; }
 
 		internal static void BeginFrame()
 		{

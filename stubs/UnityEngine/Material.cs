@@ -34,7 +34,6 @@ namespace UnityEngine
 		public float GetFloat(string n) { return Get(Shader.PropertyToID(n), 0f); }
 		public void SetVector(string n, Vector4 v) { m_props[Shader.PropertyToID(n)] = v; }
 		public void SetVector(int id, Vector4 v) { m_props[id] = v; }
-		public Vector4 GetVector(string n) { return Get(Shader.PropertyToID(n), Vector4.zero); }
 		public void SetTexture(string n, Texture t) { m_props[Shader.PropertyToID(n)] = t; }
 		public void SetTexture(int id, Texture t) { m_props[id] = t; }
 		public Texture GetTexture(string n) { return Get<Texture>(Shader.PropertyToID(n), null); }

@@ -7,7 +7,6 @@ namespace UnityEngine
 	{
 		Vector3[] m_vertices = new Vector3[0];
 		Vector3[] m_normals = new Vector3[0];
-		Vector4[] m_tangents = new Vector4[0];
 		Color[] m_colors = new Color[0];
 		Vector2[][] m_uvs = { new Vector2[0], new Vector2[0], new Vector2[0], new Vector2[0] };
 		List<int[]> m_indices = new List<int[]> { new int[0] };
@@ -23,7 +22,7 @@ namespace UnityEngine
 			Mesh m = new Mesh();
 			m.name = name; m.bounds = bounds;
 			m.m_vertices = (Vector3[])m_vertices.Clone(); m.m_normals = (Vector3[])m_normals.Clone();
-			m.m_tangents = (Vector4[])m_tangents.Clone(); m.m_colors = (Color[])m_colors.Clone();
+			m.m_colors = (Color[])m_colors.Clone();
 			for (int i = 0; i < 4; i++) m.m_uvs[i] = (Vector2[])m_uvs[i].Clone();
 			m.m_indices = new List<int[]>(); foreach (int[] a in m_indices) m.m_indices.Add((int[])a.Clone());
 			m.m_topologies = new List<MeshTopology>(m_topologies);
@@ -34,7 +33,6 @@ namespace UnityEngine
 
 		public Vector3[] vertices { get { return Copy(m_vertices); } set { m_vertices = Copy(value); } }
 		public Vector3[] normals { get { return Copy(m_normals); } set { m_normals = Copy(value); } }
-		public Vector4[] tangents { get { return Copy(m_tangents); } set { m_tangents = Copy(value); } }
 		public Color[] colors { get { return Copy(m_colors); } set { m_colors = Copy(value); } }
 		public Color32[] colors32
 		{
@@ -78,7 +76,7 @@ namespace UnityEngine
 
 		public void Clear()
 		{
-			m_vertices = new Vector3[0]; m_normals = new Vector3[0]; m_tangents = new Vector4[0]; m_colors = new Color[0];
+			m_vertices = new Vector3[0]; m_normals = new Vector3[0]; m_colors = new Color[0];
 			for (int i = 0; i < 4; i++) m_uvs[i] = new Vector2[0];
 			m_indices = new List<int[]> { new int[0] }; m_topologies = new List<MeshTopology> { MeshTopology.Triangles };
 			bounds = new Bounds(Vector3.zero, Vector3.zero);

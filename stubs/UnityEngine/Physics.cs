@@ -11,8 +11,6 @@ namespace UnityEngine
 		public static float bounceThreshold = 2f;
 		const float c_contactOffset = 0.01f;
 
-		static readonly HashSet<long> s_ignored = new HashSet<long>();
-		static readonly int[] s_layerIgnore = new int[32];
 		static Dictionary<long, Contact> s_contacts = new Dictionary<long, Contact>();
 
 		class Contact { public Collider a, b; public bool trigger; public Vector3 normal, point, relativeVelocity; public float depth; }
@@ -23,14 +21,6 @@ namespace UnityEngine
 			int x = a.GetInstanceID(), y = b.GetInstanceID();
 			return x < y ? ((long)x << 32) | (uint)y : ((long)y << 32) | (uint)x;
 		}
-		public static void IgnoreCollision(Collider a, Collider b, bool ignore = true) { if (ignore) s_ignored.Add(Key(a, b)); else s_ignored.Remove(Key(a, b)); }
-		public static void IgnoreLayerCollision(int layer1, int layer2, bool ignore = true)
-		{
-			if (ignore) { s_layerIgnore[layer1] |= 1 << layer2; s_layerIgnore[layer2] |= 1 << layer1; }
-			else { s_layerIgnore[layer1] &= ~(1 << layer2); s_layerIgnore[layer2] &= ~(1 << layer1); }
-		}
-		public static bool GetIgnoreLayerCollision(int layer1, int layer2) { return (s_layerIgnore[layer1] & (1 << layer2)) != 0; }
-
 		static bool Dynamic(Rigidbody rb) { return rb != null && !rb.isKinematic; }
 		static Vector3 VelocityOf(Rigidbody rb) { return rb != null ? rb.velocity : Vector3.zero; }
 
@@ -63,7 +53,6 @@ namespace UnityEngine
 					if (A.rb == null && B.rb == null || A.rb == B.rb) continue;
 					bool trigger = A.c.isTrigger || B.c.isTrigger;
 					if (!trigger && !Dynamic(A.rb) && !Dynamic(B.rb)) continue;
-					if (GetIgnoreLayerCollision(A.c.gameObject.layer, B.c.gameObject.layer) || s_ignored.Contains(Key(A.c, B.c))) continue;
 					Bounds ab = A.bounds;
 					ab.Expand(c_contactOffset * 2f);
 					if (!ab.Intersects(B.bounds)) continue;

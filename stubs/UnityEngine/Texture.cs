@@ -1,8 +1,5 @@
 // Stand-in for Unity's Texture, Texture2D, RenderTexture, MovieTexture and Sprite: sizes and pixels kept, nothing uploaded.
 using System;
-using System.Buffers.Binary;
-using System.IO;
-using System.IO.Compression;
 
 namespace UnityEngine
 {
@@ -47,51 +44,6 @@ namespace UnityEngine
 
 		// Uploads the pixels to the GPU in Unity; there is none here, the pixels are already current.
 		public void Apply() { }
-
-		// A real PNG of the pixels (8-bit RGB or RGBA, rows stored top-down as PNG wants).
-		public byte[] EncodeToPNG()
-		{
-			bool rgb = format == TextureFormat.RGB24;
-			int bpp = rgb ? 3 : 4;
-			MemoryStream raw = new MemoryStream();
-			using (ZLibStream z = new ZLibStream(raw, CompressionLevel.Optimal, true))
-				for (int y = height - 1; y >= 0; y--)
-				{
-					z.WriteByte(0);
-					for (int x = 0; x < width; x++)
-					{
-						Color32 c = m_pixels[y * width + x];
-						z.WriteByte(c.r); z.WriteByte(c.g); z.WriteByte(c.b);
-						if (!rgb) z.WriteByte(c.a);
-					}
-				}
-			MemoryStream png = new MemoryStream();
-			png.Write(new byte[] { 137, 80, 78, 71, 13, 10, 26, 10 }, 0, 8);
-			byte[] header = new byte[13];
-			BinaryPrimitives.WriteInt32BigEndian(header, width);
-			BinaryPrimitives.WriteInt32BigEndian(header.AsSpan(4), height);
-			header[8] = 8; header[9] = (byte)(rgb ? 2 : 6);
-			PngChunk(png, "IHDR", header);
-			PngChunk(png, "IDAT", raw.ToArray());
-			PngChunk(png, "IEND", new byte[0]);
-			return png.ToArray();
-		}
-
-		static void PngChunk(Stream s, string type, byte[] data)
-		{
-			byte[] buf = new byte[12 + data.Length];
-			BinaryPrimitives.WriteInt32BigEndian(buf, data.Length);
-			for (int i = 0; i < 4; i++) buf[4 + i] = (byte)type[i];
-			data.CopyTo(buf, 8);
-			uint crc = 0xFFFFFFFF;
-			for (int i = 4; i < 8 + data.Length; i++)
-			{
-				crc ^= buf[i];
-				for (int k = 0; k < 8; k++) crc = (crc >> 1) ^ (0xEDB88320u & (uint)-(int)(crc & 1));
-			}
-			BinaryPrimitives.WriteUInt32BigEndian(buf.AsSpan(8 + data.Length), ~crc);
-			s.Write(buf, 0, buf.Length);
-		}
 
 		// Reads from the active RenderTexture (or the screen); nothing is ever drawn, so the region comes back blank.
 		public void ReadPixels(Rect source, int destX, int destY)
