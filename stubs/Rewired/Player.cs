@@ -107,6 +107,11 @@ namespace Rewired
 				m_joysticks.Add(joystick);
 			}
 
+			internal bool RemoveJoystick(Joystick joystick)
+			{
+				return m_joysticks.Remove(joystick);
+			}
+
 			internal IEnumerable<Controller> All()
 			{
 				if (m_keyboard != null) yield return m_keyboard;

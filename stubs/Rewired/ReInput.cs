@@ -1,5 +1,5 @@
 // Stand-in for Rewired's ReInput: the players (0-3 for gamepads, 4 with the keyboard, plus the system player), the connected
-// controllers and their events. Stand-in only: PlugVirtualJoystick, which the host uses for pads.
+// controllers and their events. Stand-in only: PlugVirtualJoystick/UnplugVirtualJoystick, which the host uses for pads.
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
@@ -56,6 +56,16 @@ namespace Rewired
 			}
 			ControllerConnectedEvent?.Invoke(new ControllerStatusChangedEventArgs(joystick.name, joystick.id, ControllerType.Joystick));
 			return joystick;
+		}
+
+		public static void UnplugVirtualJoystick(Joystick joystick)
+		{
+			if (!s_joysticks.Contains(joystick)) return;
+			var args = new ControllerStatusChangedEventArgs(joystick.name, joystick.id, ControllerType.Joystick);
+			ControllerPreDisconnectEvent?.Invoke(args);
+			foreach (Player p in players.AllPlayers) p.controllers.RemoveJoystick(joystick);
+			s_joysticks.Remove(joystick);
+			ControllerDisconnectedEvent?.Invoke(args);
 		}
 
 		public sealed class PlayerHelper
