@@ -320,7 +320,7 @@ namespace flatHeroes
 			if (data == null)
 				return;
 			SetStatus(ms_status);
-			string json = System.Text.Json.JsonSerializer.Serialize(data, new System.Text.Json.JsonSerializerOptions { IncludeFields = true, NumberHandling = System.Text.Json.Serialization.JsonNumberHandling.AllowNamedFloatingPointLiterals });
+			string json = JsonUtility.ToJson(data);
 			string folder = System.IO.Path.Combine(Application.persistentDataPath, "stats");
 			System.IO.Directory.CreateDirectory(folder);
 			System.IO.File.WriteAllText(System.IO.Path.Combine(folder, "session_" + data.sesion + ".json"), json);

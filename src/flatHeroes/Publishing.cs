@@ -41,7 +41,6 @@ namespace flatHeroes
 
 		[Header("Outside services")]
 		public string twitterServiceUrl = string.Empty;
-		public string analyticsServiceUrl = string.Empty;
 
 		private static Publishing ms_instance;
 

@@ -4,8 +4,8 @@ using Steamworks;
 
 public class SteamManager : MonoBehaviour
 {
-	// The app id from the store address noted in src/flatHeroes/RequestSteamGameStats.cs.
-	public static uint s_appID = 228280;
+	// The game's own app id, from the store page that src/flatHeroes/PauseManager.cs opens.
+	public static uint s_appID = 508790;
 
 	private static SteamManager s_instance;
 
