@@ -35,10 +35,11 @@ namespace Tests
 		{
 			string dir = HostRun.NewSaveDir();
 			HostRun.Run(20, "", 0, "GameWaves,recordReplay", dir);
-			string file = Directory.GetFiles(Path.Combine(dir, "Assets", "Resources", "NotGameStuff", "Replays"), "w1FirstSteps - *.txt").First();
-
-			ReplayDataSet set;
-			using (StreamReader reader = File.OpenText(file)) set = (ReplayDataSet)new XmlSerializer(typeof(ReplayDataSet)).Deserialize(reader);
+			ReplayDataSet[] sets = Directory.GetFiles(Path.Combine(dir, "Assets", "Resources", "NotGameStuff", "Replays"), "w1FirstSteps - *.txt").Order().Select(file =>
+			{
+				using (StreamReader reader = File.OpenText(file)) return (ReplayDataSet)new XmlSerializer(typeof(ReplayDataSet)).Deserialize(reader);
+			}).ToArray();
+			ReplayDataSet set = sets[0];
 			set.AfterSerializeOut();
 			Assert.True(set.replayDuration > 1f);
 			ReplayablePlayerData player = set.GetPlayerData(0);
@@ -47,6 +48,13 @@ namespace Tests
 			Assert.NotNull(middle);
 			Assert.True(middle.m_position.y < 0f); // the first players stand on the level's bottom platform
 			Assert.Null(set.GetPlayerData(4)); // four players were recorded: a fifth live one gets no data
+
+			// The players' next attempt is a second recording; its times count from its own start, as playback's clock does, so it plays
+			// from its first frame.
+			ReplayDataSet second = sets[1];
+			second.AfterSerializeOut();
+			Assert.InRange(second.GetPlayerData(0).m_transformFrames.keyframes[0].m_time, 0f, 0.1f);
+			Assert.InRange(second.replayDuration, 1f, 10f);
 		}
 
 		// The helper keeps the best score by the board's order, and the player count rides in the one detail slot.

@@ -57,18 +57,22 @@ namespace flatHeroes
 			}
 			if (replayManager.startRecording && !m_recording)
 			{
-				StartRecording(replayManager);
+				// The main clock runs on through the session, but ReplayFromSave plays from 0: each recording keeps the times of a
+				// clock of its own, a ReplayManager that stays Off and counts from now.
+				ReplayManager clock = ReplayManager.GenerateGameObject();
+				StartRecording(clock);
 				// The players too: they may not be spawned (active) yet, and then miss the one-frame flag.
 				PlayerManager playerManager = GameManagersSet.main.playerManager;
 				for (int i = 0; i < playerManager.numPlayers2; i++)
 				{
-					playerManager.allPlayers[i].c_replayablePlayer.StartRecording(replayManager);
+					playerManager.allPlayers[i].c_replayablePlayer.StartRecording(clock);
 				}
 			}
 			else if (replayManager.stopRecording && m_recording)
 			{
 				StopRecording();
 				SaveRecording(replayManager);
+				Destroy(m_replayManager.gameObject);
 			}
 		}
 
@@ -86,7 +90,7 @@ namespace flatHeroes
 				dataSet.AddPlayerData(playerManager.allPlayers[i].c_replayablePlayer.GetRecordedData());
 			}
 			dataSet.SetEnemyManagerData(m_data);
-			dataSet.replayDuration = replayManager.currentTime;
+			dataSet.replayDuration = m_replayManager.currentTime;
 			replayManager.replayDataSet = dataSet;
 
 			Directory.CreateDirectory("Assets/Resources/NotGameStuff/Replays");
