@@ -259,6 +259,8 @@ namespace Host
 			Load(Asset<ControllerManager>("ControllerManager"));
 			Load(PromotionAsset());
 			Load(Asset<MenuButtonHints>("MenuButtonHints"));
+			// The gamepad advice's Start reads the save and builds its pop-up, so it joins once the game has loaded them.
+			Game.onLoadComplete.Subscribe(e => Load(Asset<KeyboardWarning>("KeyboardWarning")));
 			Load(Asset<VersionLabel>("VersionLabel"));
 			Load(Asset<CreditsScreen>("CreditsScreen"));
 			Load(Asset<OptionsMenu>("OptionsMenu"));

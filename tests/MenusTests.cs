@@ -25,12 +25,15 @@ namespace Tests
 		public void OptionsMenuSavesItsSettingsForTheNextRun()
 		{
 			string save = HostRun.NewSaveDir();
-			// O opens the options, Down selects the music volume, Left lowers it from 2 to 1 of 3 squares, O closes and saves.
-			string first = HostRun.Run(8, "3:O 4:DownArrow 5:LeftArrow 6:O", 0, "Menu", save);
+			// O opens the options, Down selects the music volume, Left lowers it from 2 to 1 of 3 squares; Up four times reaches the
+			// Twitch channel, Space edits it (held, it also answers the gamepad advice that the typed O brought up), D E V type the
+			// name, Return ends the entry, O closes and saves; the palette change then writes the player preferences.
+			string first = HostRun.Run(17, "3:O 4:DownArrow 5:LeftArrow 6:UpArrow 7:UpArrow 8:UpArrow 9:UpArrow 10:Space+1 12:D 12.3:E 12.6:V 13:Return 14:O 15:LeftShift+1", 0, "Menu", save);
 			Assert.Contains("overlay=- music=0.23", StateAt(first, 2));
 			Assert.Contains("overlay=options", StateAt(first, 4));
-			Assert.Contains("overlay=- music=0.12", StateAt(first, 8));
+			Assert.Contains("overlay=- music=0.12", StateAt(first, 15));
 			Assert.True(File.Exists(SaveFile(save)));
+			Assert.Contains("s\tTwitchChannel\tdev\n", File.ReadAllText(Path.Combine(save, "PlayerPrefs.txt")));
 
 			string second = HostRun.Run(2, "", 0, "Menu", save);
 			Assert.Contains("music=0.12", StateAt(second, 1));
@@ -39,8 +42,9 @@ namespace Tests
 		[Fact]
 		public void PauseMenuResumesRestartsAndQuitsToTheMenu()
 		{
-			// Start pauses and resumes; a held X (retry) restarts on the next stage; a held Y (menu) leaves for the main menu.
-			string output = HostRun.Run(17, "3:pad1:Start 5:pad1:Start 7:pad1:Start 8:pad1:X+1 11:pad1:Start 12:pad1:Y+1.2", 2, "GameBattle");
+			// Start pauses and resumes; a held X (retry) restarts on the next stage; the keyboard player (P1) pauses with P and holds
+			// Esc, as the pause screen labels its Menu, to leave for the main menu.
+			string output = HostRun.Run(17, "3:pad1:Start 5:pad1:Start 7:pad1:Start 8:pad1:X+1 11:P 12:Escape+1.2", 2, "GameBattle,keyboardControlP1");
 			Assert.Contains("game=InGame mode=DeathMatch", StateAt(output, 2));
 			Assert.Contains("overlay=pause", StateAt(output, 4));
 			Assert.Matches("game=InGame .*level=0:.*overlay=-", StateAt(output, 6));
@@ -54,8 +58,8 @@ namespace Tests
 		[Fact]
 		public void CreditsOpenFromTheOptionsAndAnyKeySkipsThem()
 		{
-			// Up from the first option wraps to Credits; Return closes the options and opens the credits.
-			string output = HostRun.Run(10, "3:O 4:UpArrow 5:Return 8:Space", 0, "Menu");
+			// Up from the first option wraps to Credits; Space closes the options and opens the credits.
+			string output = HostRun.Run(10, "3:O 4:UpArrow 5:Space 8:Space", 0, "Menu");
 			Assert.Contains("overlay=options", StateAt(output, 4));
 			Assert.Contains("overlay=credits", StateAt(output, 7));
 			Assert.Contains("overlay=-", StateAt(output, 9));
@@ -86,19 +90,19 @@ namespace Tests
 		[Fact]
 		public void LockedModeStaysLockedUntilTheSavedUnlocksOpenIt()
 		{
-			// Right twice reaches Versus, Return opens it on Zones, Right moves to Battle (the death match), locked on a
-			// fresh save: selecting it keeps the menu.
-			const string keys = "3:RightArrow 4:RightArrow 6:Return 8:RightArrow 10:Return";
-			string locked = HostRun.Run(12, keys, 0, "Menu");
-			Assert.Matches("mode=Coop .*menu=Versus/Battle", StateAt(locked, 12));
+			// Right twice reaches Versus; the first Space brings up the gamepad advice, a held Space answers it; Space opens Versus on
+			// Zones, Right moves to Battle (the death match), locked on a fresh save: selecting it keeps the menu.
+			const string keys = "3:RightArrow 4:RightArrow 6:Space 8:Space+1 11:Space 13:RightArrow 15:Space";
+			string locked = HostRun.Run(17, keys, 0, "Menu");
+			Assert.Matches("mode=Coop .*menu=Versus/Battle", StateAt(locked, 17));
 
 			// The unlock as UnlockableManager saves it once earned opens the same entry.
 			string save = HostRun.NewSaveDir();
 			Directory.CreateDirectory(Path.GetDirectoryName(SaveFile(save)));
 			using (FileStream f = File.Create(SaveFile(save)))
 				new BinaryFormatter().Serialize(f, new Dictionary<string, int> { { "Unlocks_GameModeDeathMatch", (int)UnlockableManager.UnlockStatus.Unlocked } });
-			string unlocked = HostRun.Run(12, keys, 0, "Menu", save);
-			Assert.Contains("mode=DeathMatch", StateAt(unlocked, 12));
+			string unlocked = HostRun.Run(17, keys, 0, "Menu", save);
+			Assert.Contains("mode=DeathMatch", StateAt(unlocked, 17));
 		}
 
 		[Fact]

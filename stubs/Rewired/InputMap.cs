@@ -7,6 +7,8 @@ namespace Rewired
 {
 	internal static class InputMap
 	{
+		// Keyboard keys as the game's key labels show them (Space "__" Select/Next/PlayerJoin, Esc Menu/Previous/Cancel, R Retry, Return
+		// StartGame, ...); unlabelled Pause is P, as the pause screen reads Esc as its Menu hold.
 		// Every map lives in the category "Default". A "-" before a key or pad element drives the action's negative side.
 		// Pad elements: A B X Y LB RB Back Start Up Down Left Right (buttons), LeftStickX LeftStickY RightStickX RightStickY (axes, -1..1).
 		private static readonly (string map, string action, string keys, string pad)[] s_table =
@@ -22,22 +24,22 @@ namespace Rewired
 			("Game", "Attack", "LeftShift", "X"),
 			("Game", "AttackAlt", "Z", ""),
 			("Game", "Charge", "LeftControl C", "Y"),
-			("Game", "Pause", "Escape", "Start"),
+			("Game", "Pause", "P", "Start"),
 			("Game", "Skip", "Space Return", "A"),
 
 			("Menu", "MoveHorizontal", "RightArrow -LeftArrow", "LeftStickX Right -Left"),
 			("Menu", "MoveVertical", "UpArrow -DownArrow", "LeftStickY Up -Down"),
 			("Menu", "MoveHorizontalRStick", "", "RightStickX"),
 			("Menu", "MoveVerticalRStick", "", "RightStickY"),
-			("Menu", "Select", "Space Return", "A"),
-			("Menu", "Next", "Space Return", "A"),
+			("Menu", "Select", "Space", "A"),
+			("Menu", "Next", "Space", "A"),
 			("Menu", "Previous", "Escape Backspace", "B"),
 			("Menu", "Cancel", "Escape", "B"),
 			("Menu", "Retry", "R", "X"),
 			("Menu", "Menu", "Escape", "Y"),
 			("Menu", "StartGame", "Return", "Start"),
 			("Menu", "OptionsMenu", "O", "Y"),
-			("Menu", "Pause", "Escape", "Start"),
+			("Menu", "Pause", "P", "Start"),
 			("Menu", "Skip", "Space Return", "A"),
 			("Menu", "ChangePaletteLeft", "LeftControl", "LB"),
 			("Menu", "ChangePaletteRight", "LeftShift", "RB"),
