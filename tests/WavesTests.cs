@@ -5,14 +5,14 @@ namespace Tests
 {
 	public class WavesTests
 	{
-		// Job 2: the first level of world 1 loads with its waves, the players (kept alive by TestSettings.godMode) outlast them (the clear screen), a held Next loads the
-		// second level, and the cleared level is saved: a second run over the same save folder reads it back as completed, and there the auto test (killing
+		// Job 2: the first level of world 1 loads with its waves, the players (kept alive by TestSettings.godMode) outlast them (the clear screen), the
+		// gamepad advice that the first typed key raises is dismissed, a held Next loads the second level, and the cleared level is saved: a second run over the same save folder reads it back as completed, and there the auto test (killing
 		// through each enemy's Die) plays on and clears the third level, whose waves hold only enemies that can end a stage.
 		[Fact]
 		public void WavesLevelIsClearedSavedAndTheNextLevelLoads()
 		{
 			string saveDir = HostRun.NewSaveDir();
-			string output = HostRun.Run(24, "18:Return+2.5", 0, "GameWaves,godMode", saveDir);
+			string output = HostRun.Run(24, "14:Space 16:Space+1 19:Space+2.5", 0, "GameWaves,godMode", saveDir);
 			Assert.Matches(@"t=3\.0 game=InGame mode=Coop .* enemies=5 level=0:waves/world1/w1FirstSteps .* wave=NotCompleted", output);
 			Assert.Matches(@"game=Menu mode=Coop .* level=0:waves/world1/w1FirstSteps .* wave=CompletedSquare", output);
 			Assert.Matches(@"t=2[0-4]\.0 game=InGame mode=Coop .* enemies=7 level=1:waves/world1/w1DashAttackTutorial ", output);
