@@ -26,6 +26,8 @@ namespace Tests
 			string output = HostRun.Run(20, "3:RightArrow 4:RightArrow 5:Return 8:Return 10:Space 11:I 12:I 13:Return+1", 0, "Menu");
 			Assert.Matches(@"menu=Versus/Zones", output);
 			Assert.Matches(@"\[state\] t=20\.0 game=InGame mode=Zones .*players=3 .*level=1:zones/", output);
+			// The HUD gets its first Update once the mode has handed it the teams.
+			Assert.DoesNotContain("at flatHeroes.GameHUD", output);
 		}
 
 		[Fact]

@@ -43,8 +43,9 @@ namespace UnityEngine
 			}
 			RunStarts();
 			all = s_behaviours.ToArray();
-			foreach (MonoBehaviour mb in all)
-				if (mb.m_update != null && mb.m_started && mb.isActiveAndEnabled) Messages.Run(mb.m_update);
+			// As in Unity, the pass updates the behaviours enabled as it begins: one enabled during it has its first Update next frame.
+			foreach (MonoBehaviour mb in System.Array.FindAll(all, b => b.m_started && b.isActiveAndEnabled))
+				if (mb.m_update != null && mb.isActiveAndEnabled) Messages.Run(mb.m_update);
 			Coroutine.RunPhase(Coroutine.Wait.NextFrame);
 			foreach (MonoBehaviour mb in all)
 				if (mb.m_lateUpdate != null && mb.m_started && mb.isActiveAndEnabled) Messages.Run(mb.m_lateUpdate);
