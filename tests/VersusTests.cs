@@ -1,3 +1,6 @@
+using System.Collections.Generic;
+using System.IO;
+using System.Runtime.Serialization.Formatters.Binary;
 using flatHeroes;
 using Xunit;
 
@@ -28,6 +31,24 @@ namespace Tests
 			Assert.Matches(@"\[state\] t=20\.0 game=InGame mode=Zones .*players=3 .*level=1:zones/", output);
 			// The HUD gets its first Update once the mode has handed it the teams.
 			Assert.DoesNotContain("at flatHeroes.GameHUD", output);
+		}
+
+		[Theory]
+		[InlineData("Runner", "8:RightArrow 9:RightArrow")]
+		[InlineData("Catch", "8:RightArrow 9:RightArrow 10:RightArrow")]
+		public void MenuRunnerAndCatchWithTwoBotsEndWithAWinnerOnTheScoreScreen(string mode, string toMode)
+		{
+			// The modes as unlocked by play; the keyboard player joins and stays still, the two bots chase the pickup.
+			string save = HostRun.NewSaveDir();
+			string file = Path.Combine(save, "steam", "remote", "saveGame.dat");
+			Directory.CreateDirectory(Path.GetDirectoryName(file));
+			using (FileStream f = File.Create(file))
+				new BinaryFormatter().Serialize(f, new Dictionary<string, int> { { "Unlocks_GameModeRunner", 2 }, { "Unlocks_GameModeCatch", 2 } });
+			// The bots are slow to reach a pickup high in the arena: a match takes 30 s to 2 min.
+			string output = HostRun.Run(240, "3:RightArrow 4:RightArrow 5:Return " + toMode + " 11:Return 13:Space 14:I 15:I 16:Return+1", 0, "Menu", save);
+			Assert.Matches(@"game=InGame mode=" + mode + " .*players=3 ", output);
+			Assert.Matches(@"game=Results mode=" + mode + " ", output);
+			Assert.Matches(@"game=Menu mode=" + mode + " .*overlay=scores ", output);
 		}
 
 		[Fact]

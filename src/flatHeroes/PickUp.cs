@@ -6,8 +6,8 @@ namespace flatHeroes
 	/// <summary>
 	/// A square that players hit to score (catch mode) or to trigger a moment of a cutscene. It
 	/// sleeps a random appear time, shows at nextPosition or a random place of the scenario, and
-	/// stays for activeTime (forever when not positive). As a mode icon it is hittable where the
-	/// count-down left it, then turns into modeAfterIcon.
+	/// stays for activeTime (forever when not positive). As a mode icon it leaves the count-down
+	/// once enabled and comes into play as modeAfterIcon.
 	/// </summary>
 	public class PickUp : LemonObject
 	{
@@ -97,6 +97,9 @@ namespace flatHeroes
 					if (transform.localScale.x > 0)
 						Hide().Execute();
 					break;
+				case Status.UnSetIcon:
+					Hide().Execute();
+					break;
 				case Status.Active:
 					transform.position = m_hasNextPosition ? m_nextPosition : GetRandomPosition();
 					m_hasNextPosition = false;
@@ -124,9 +127,17 @@ namespace flatHeroes
 			switch (status)
 			{
 				case Status.Deactive:
-					// A mode icon left on screen by the count-down becomes hittable once enabled.
+					// A mode icon left on screen by the count-down leaves it once enabled.
 					if (mode == Mode.Icon && transform.localScale.x > 0)
 						SetStatus(Status.UnSetIcon);
+					break;
+				case Status.UnSetIcon:
+					// Once the icon is gone the pickup comes into play in the arena.
+					if (!Hide().IsActive())
+					{
+						mode = modeAfterIcon;
+						SetStatus(Status.Active);
+					}
 					break;
 				case Status.Sleep:
 					m_timer -= Time.deltaTime;
