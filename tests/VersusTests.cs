@@ -25,17 +25,18 @@ namespace Tests
 		[Fact]
 		public void MenuVersusZonesWithKeyboardPlayerAndTwoBotsStartsAMatchOfThree()
 		{
-			// Right twice: Versus; Return: its modes; Return: Zones; Space joins the keyboard player, I adds a bot twice, Return starts.
-			string output = HostRun.Run(20, "3:RightArrow 4:RightArrow 5:Return 8:Return 10:Space 11:I 12:I 13:Return+1", 0, "Menu");
+			// Right twice: Versus; the first typed key raises the gamepad advice, a held Space dismisses it; Space: Versus' modes; Space: Zones;
+			// Space joins the keyboard player, I adds a bot twice, Return starts.
+			string output = HostRun.Run(24, "3:RightArrow 4:RightArrow 5:Space 7:Space+1 10:Space 12:Space 14:Space 15:I 16:I 17:Return+1", 0, "Menu");
 			Assert.Matches(@"menu=Versus/Zones", output);
-			Assert.Matches(@"\[state\] t=20\.0 game=InGame mode=Zones .*players=3 .*level=1:zones/", output);
+			Assert.Matches(@"\[state\] t=24\.0 game=InGame mode=Zones .*players=3 .*level=1:zones/", output);
 			// The HUD gets its first Update once the mode has handed it the teams.
 			Assert.DoesNotContain("at flatHeroes.GameHUD", output);
 		}
 
 		[Theory]
-		[InlineData("Runner", "8:RightArrow 9:RightArrow")]
-		[InlineData("Catch", "8:RightArrow 9:RightArrow 10:RightArrow")]
+		[InlineData("Runner", "13:RightArrow 14:RightArrow")]
+		[InlineData("Catch", "13:RightArrow 14:RightArrow 15:RightArrow")]
 		public void MenuRunnerAndCatchWithTwoBotsEndWithAWinnerOnTheScoreScreen(string mode, string toMode)
 		{
 			// The modes as unlocked by play; the keyboard player joins and stays still, the two bots chase the pickup.
@@ -45,7 +46,7 @@ namespace Tests
 			using (FileStream f = File.Create(file))
 				new BinaryFormatter().Serialize(f, new Dictionary<string, int> { { "Unlocks_GameModeRunner", 2 }, { "Unlocks_GameModeCatch", 2 } });
 			// The bots are slow to reach a pickup high in the arena: a match takes 30 s to 2 min.
-			string output = HostRun.Run(240, "3:RightArrow 4:RightArrow 5:Return " + toMode + " 11:Return 13:Space 14:I 15:I 16:Return+1", 0, "Menu", save);
+			string output = HostRun.Run(240, "3:RightArrow 4:RightArrow 5:Space 7:Space+1 10:Space " + toMode + " 16:Space 18:Space 19:I 20:I 21:Return+1", 0, "Menu", save);
 			Assert.Matches(@"game=InGame mode=" + mode + " .*players=3 ", output);
 			Assert.Matches(@"game=Results mode=" + mode + " ", output);
 			Assert.Matches(@"game=Menu mode=" + mode + " .*overlay=scores ", output);
@@ -55,17 +56,17 @@ namespace Tests
 		public void PadHotJoinsAMatchRunningWithFreeSlots()
 		{
 			// Keyboard player and one bot start Zones; the first pad, unused, holds A in the match and joins as a third player.
-			string output = HostRun.Run(26, "3:RightArrow 4:RightArrow 5:Return 8:Return 10:Space 11:I 13:Return+1 19:pad1:A+3", 1, "Menu");
-			Assert.Matches(@"\[state\] t=18\.0 game=InGame mode=Zones .*players=2 ", output);
-			Assert.Matches(@"\[state\] t=26\.0 game=InGame mode=Zones .*players=3 ", output);
+			string output = HostRun.Run(30, "3:RightArrow 4:RightArrow 5:Space 7:Space+1 10:Space 12:Space 14:Space 15:I 17:Return+1 23:pad1:A+3", 1, "Menu");
+			Assert.Matches(@"\[state\] t=22\.0 game=InGame mode=Zones .*players=2 ", output);
+			Assert.Matches(@"\[state\] t=30\.0 game=InGame mode=Zones .*players=3 ", output);
 		}
 
 		[Fact]
 		public void MenuPlayerSelectionWithoutEnoughPlayersDoesNotStart()
 		{
 			// Only the keyboard player joins: Zones needs two, so Return shakes the count down instead of starting.
-			string output = HostRun.Run(18, "3:RightArrow 4:RightArrow 5:Return 8:Return 10:Space 13:Return+1", 0, "Menu");
-			Assert.Matches(@"\[state\] t=18\.0 game=Menu mode=Zones ", output);
+			string output = HostRun.Run(22, "3:RightArrow 4:RightArrow 5:Space 7:Space+1 10:Space 12:Space 14:Space 17:Return+1", 0, "Menu");
+			Assert.Matches(@"\[state\] t=22\.0 game=Menu mode=Zones ", output);
 		}
 
 		[Fact]
