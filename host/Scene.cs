@@ -14,8 +14,9 @@ namespace Host
 	// (Instantiate: Unity's serialization defaults, then Awake in the order placed here).
 	public static class Scene
 	{
-		// "TestEvent" or "SurvivalDemo,Release,autoTest": Publishing's content, distribution or build for the run (its expiry settings stay
-		// the game's own), and autoTest to turn on AutoTestManager.
+		// "TestEvent" or "SurvivalDemo,Release,autoTest": Publishing's content, distribution or build for the run, and autoTest to turn on
+		// AutoTestManager. The expiry date and flag keep Publishing's values, and a teaser that expires (TestEvent content or the flag)
+		// stays a Final build whatever the build name or test state, so the game's own date check decides.
 		public static string publishingSettings = "";
 
 		public static void Build(string testState)
@@ -45,6 +46,7 @@ namespace Host
 				else if (Enum.TryParse(setting, out Publishing.Distribution distribution)) publishing.distribution = distribution;
 				else if (setting != "autoTest") publishing.build = (Publishing.Build)Enum.Parse(typeof(Publishing.Build), setting);
 			}
+			if (publishing.content == Publishing.Content.TestEvent || publishing.expiryDate) publishing.build = Publishing.Build.Final;
 			Load(publishing);
 			Load(testSettings);
 			Load(Asset<SteamManager>("SteamManager"));

@@ -53,15 +53,21 @@ namespace Tests
 		}
 
 		// Job 19: a Final build of the test event content is past its limit date: the title never offers the start, so the same
-		// presses that open the main menu of the complete game leave it on the title.
+		// presses that open the main menu of the complete game leave it on the title. A build name or a test state asked for
+		// beside it leaves the build Final, so neither gets past the title either.
 		[Fact]
 		public void ExpiredTestEventBuildDoesNotStartPlay()
 		{
 			const string keys = "4:Return 6:Return 8:Return 10:Return";
-			string testEvent = Run(14, keys, "", "TestEvent");
-			Assert.DoesNotMatch(@"menu=[^-\s]", testEvent);
-			Assert.DoesNotContain("game=InGame", testEvent);
-			Assert.Contains("game=Menu", StateAt(testEvent, 14));
+			var runs = new[] { Task.Run(() => Run(14, keys, "", "TestEvent")), Task.Run(() => Run(14, keys, "", "TestEvent,Release")),
+				Task.Run(() => Run(14, keys, "GameWaves", "TestEvent")) };
+			foreach (Task<string> run in runs)
+			{
+				string testEvent = run.Result;
+				Assert.DoesNotMatch(@"menu=[^-\s]", testEvent);
+				Assert.DoesNotContain("game=InGame", testEvent);
+				Assert.Contains("game=Menu", StateAt(testEvent, 14));
+			}
 		}
 
 		// The survival demo goes from its title straight into a survival run, with no main menu.
