@@ -93,6 +93,7 @@ namespace Host
 			prefabs.playerPrefab = Resources.Load<PlayerStats>("player");
 			prefabs.scenarioPrefab = ScenarioAsset();
 			prefabs.gettingAwesomeParticle = Mesh<GettingAwesomeParticle>("getting awesome particle");
+			prefabs.gettingAwesomeParticle.circleElastic = Part<CircleElastic>(prefabs.gettingAwesomeParticle);
 			prefabs.playCountDown = PlayCountDownAsset(Asset("play count down"));
 			prefabs.quadBeam = Mesh<QuadBeam>("quad beam");
 			prefabs.quadrilateral = Mesh<Quadrilateral>("quadrilateral");
@@ -117,7 +118,9 @@ namespace Host
 			Pool<SpeedLinePoolManager, SpeedLine>(Mesh<SpeedLine>("speed line"));
 			Pool<MenuLabelPoolManager, MenuLabel>(Asset<MenuLabel>("menu label"));
 			Pool<DailyWinnersMenuLabelPoolManager, DailyWinnersMenuLabel>(Mesh<DailyWinnersMenuLabel>("daily winners label"));
-			Pool<MenuLevelCompleteRankPoolManager, MenuLevelCompleteRank>(Asset<MenuLevelCompleteRank>("level complete rank"));
+			MenuLevelCompleteRank completeRank = Mesh<MenuLevelCompleteRank>("level complete rank");
+			completeRank.m_renderer = completeRank.GetComponent<Renderer>();
+			Pool<MenuLevelCompleteRankPoolManager, MenuLevelCompleteRank>(completeRank);
 			Pool<BulletRepelEffectPoolManager, WaveExpansionEffect>(Asset<WaveExpansionEffect>("wave expansion effect"));
 			Pool<RescuePlayerPulsePoolManager, RescuePlayerPulse>(Mesh<RescuePlayerPulse>("rescue player pulse"));
 			Pool<CollisionParticlesPoolManager, CollisionParticles>(Asset<CollisionParticles>("collision particles"));
@@ -165,12 +168,12 @@ namespace Host
 			Pool<PiercingArrowsPoolManager, PiercingArrows>(EnemyAsset<PiercingArrows>());
 			Pool<TornadoBossPoolManager, TornadoBoss>(EnemyAsset<TornadoBoss>());
 			Pool<StretcherPoolManager, Stretcher>(EnemyAsset<Stretcher>());
-			Pool<SwapperPoolManager, Swapper>(EnemyAsset<Swapper>());
+			Pool<SwapperPoolManager, Swapper>(EnemyAsset<Swapper>(typeof(BoxCollider)));
 			Pool<SegmentMinePoolManager, SegmentMine>(EnemyAsset<SegmentMine>());
 			Pool<FollowerTrailWeakPointPoolManager, FollowerTrailWeakPoint>(EnemyAsset<FollowerTrailWeakPoint>());
 			Pool<RotorPoolManager, Rotor>(EnemyAsset<Rotor>());
 			Pool<MiniArrowPoolManager, MiniArrow>(EnemyAsset<MiniArrow>());
-			Pool<BombermanBossBombPoolManager, BombermanBossBomb>(EnemyAsset<BombermanBossBomb>());
+			Pool<BombermanBossBombPoolManager, BombermanBossBomb>(EnemyAsset<BombermanBossBomb>(typeof(BoxCollider)));
 			Pool<MegaMissilePoolManager, MegaMissile>(EnemyAsset<MegaMissile>());
 			Pool<BombermanBossBettlePoolManager, BombermanBossBettle>(EnemyAsset<BombermanBossBettle>());
 			Pool<JailPoolManager, Jail>(EnemyAsset<Jail>());
@@ -207,7 +210,36 @@ namespace Host
 			EnemyAsset<MiniArrow>().c_triangle = Part<Triangle>(EnemyAsset<MiniArrow>());
 			EnemyAsset<MiniArrow>().m_trailTail = Part<TrailTail>(EnemyAsset<MiniArrow>());
 			EnemyAsset<MiniArrow>().m_myRigidbody = EnemyAsset<MiniArrow>().GetComponent<Rigidbody>();
-			EnemyAsset<MinigunSquared>().minigunSubSquarePrefab = Mesh<MinigunSubSquare>("minigun sub square");
+			MinigunSubSquare subSquare = Asset<MinigunSubSquare>("minigun sub square", typeof(MeshFilter), typeof(MeshRenderer), typeof(Rigidbody));
+			subSquare.GetComponent<Rigidbody>().useGravity = false;
+			subSquare.m_trailTail = Part<TrailTail>(subSquare);
+			EnemyAsset<MinigunSquared>().minigunSubSquarePrefab = subSquare;
+			EnemyAsset<Bullet>().c_circle = Part<Circle>(EnemyAsset<Bullet>());
+			EnemyAsset<Bullet>().m_trailTail = Part<TrailTail>(EnemyAsset<Bullet>());
+			EnemyAsset<BomberBoss>().c_circle = Part<Circle>(EnemyAsset<BomberBoss>());
+			EnemyAsset<BomberBossBomb>().c_circle = Part<Circle>(EnemyAsset<BomberBossBomb>());
+			EnemyAsset<BomberBossBullet>().c_circle = Part<Circle>(EnemyAsset<BomberBossBullet>());
+			EnemyAsset<BomberBossBullet>().c_trailTail = Part<TrailTail>(EnemyAsset<BomberBossBullet>());
+			EnemyAsset<BomberBossWavePulse>().c_circle = Part<Circle>(EnemyAsset<BomberBossWavePulse>());
+			EnemyAsset<DashKnotBoss>().c_trailTail = Part<TrailTail>(EnemyAsset<DashKnotBoss>());
+			EnemyAsset<Enforcer>().c_triangle = Part<Triangle>(EnemyAsset<Enforcer>());
+			EnemyAsset<Enforcer>().m_trailTail = Part<TrailTail>(EnemyAsset<Enforcer>());
+			EnemyAsset<Flocker>().c_quad = Part<Quadrilateral>(EnemyAsset<Flocker>());
+			EnemyAsset<Flocker>().m_trailTail = Part<TrailTail>(EnemyAsset<Flocker>());
+			EnemyAsset<HangingBossBall>().c_outterCircle = Part<Circle>(EnemyAsset<HangingBossBall>());
+			EnemyAsset<HangingBossBall>().innerCollider = Child(EnemyAsset<HangingBossBall>().gameObject, "inner collider").AddComponent<SphereCollider>();
+			EnemyAsset<HangingBossBomb>().c_circle = Part<Circle>(EnemyAsset<HangingBossBomb>());
+			EnemyAsset<HangingBossBomb>().c_trailTail = Part<TrailTail>(EnemyAsset<HangingBossBomb>());
+			EnemyAsset<MegaMissile>().c_triangle = Part<Triangle>(EnemyAsset<MegaMissile>());
+			EnemyAsset<MegaMissile>().m_trailTail = Part<TrailTail>(EnemyAsset<MegaMissile>());
+			EnemyAsset<SeekingMine>().m_trailTail = Part<TrailTail>(EnemyAsset<SeekingMine>());
+			EnemyAsset<SuddenBombBoss>().c_circle = Part<Circle>(EnemyAsset<SuddenBombBoss>());
+			EnemyAsset<ShooterBoss>().mainCircle = Part<CircleWobbly>(EnemyAsset<ShooterBoss>());
+			EnemyAsset<ShooterBoss>().liquidLinePrefab = ScriptableObject.CreateInstance<LiquidLine>();
+			// The legacy particles that the mini arrows and the harmless bullets emit where they hit.
+			EnemyAsset<MiniArrow>().collisionParticlesPrefab = EnemyAsset<HarmlessBullet>().collisionParticlesPrefab
+				= Asset<ParticleEmitter>("collision particles emitter", typeof(ParticleRenderer));
+			EnemyAsset<StandStillTarget>().GetComponent<Rigidbody>().isKinematic = EnemyAsset<TrialTarget>().GetComponent<Rigidbody>().isKinematic = true; // they stay where the level puts them
 			EnemyAsset<BubbleCell>().m_myParticleSystem = Part<ParticleSystem>(EnemyAsset<BubbleCell>());
 			EnemyAsset<KillPlayerCapsuleTrigger>().c_capsuleCollider = EnemyAsset<KillPlayerCapsuleTrigger>().gameObject.AddComponent<CapsuleCollider>();
 			EnemyAsset<SegmentMine>().c_boxCollider = EnemyAsset<SegmentMine>().gameObject.AddComponent<BoxCollider>();
@@ -218,6 +250,7 @@ namespace Host
 			EnemyAsset<LongPlatform>().tag = Platform.platformTag;
 			EnemyAsset<LongPlatform>().gameObject.layer = LayerMask.NameToLayer("PlatformLayer");
 			EnemyAsset<CollisionParticles>().wallCollisionParticles = Part<ParticleSystem>(EnemyAsset<CollisionParticles>());
+			EnemyAsset<BulletCollisionParticles>().wallCollisionParticles = Part<ParticleSystem>(EnemyAsset<BulletCollisionParticles>());
 			EnemyAsset<ExplosionParticles>().wallCollisionParticles = Part<ParticleSystem>(EnemyAsset<ExplosionParticles>());
 			EnemyAsset<PlayerCollisionParticles>().particles = Part<ParticleSystem>(EnemyAsset<PlayerCollisionParticles>());
 			EnemyAsset<AttackRepelParticles>().particles = Part<ParticleSystem>(EnemyAsset<AttackRepelParticles>());
@@ -315,9 +348,12 @@ namespace Host
 			return primitive;
 		}
 
+		// A quad or plane of art, as the game's own art parts are (TwoSidedMeshControl destroys its sides' colliders): none of these
+		// classes reads a collider, and the title's would stand as a wall in the middle of every arena.
 		static GameObject Primitive(GameObject parent, PrimitiveType type)
 		{
 			GameObject primitive = PrimitiveAsset(type.ToString(), type);
+			Object.DestroyImmediate(primitive.GetComponent<Collider>());
 			primitive.transform.SetParent(parent.transform, false);
 			return primitive;
 		}
@@ -372,10 +408,10 @@ namespace Host
 
 		// A pooled body (enemies and their shots): a mesh with a body on the enemy layer that the game's own code shapes and moves.
 		// Once its pool exists, the pool's prefab.
-		static T EnemyAsset<T>() where T : Component
+		static T EnemyAsset<T>(Type collider = null) where T : Component
 		{
 			if (InstancePoolManager<T>.Get() != null) return InstancePoolManager<T>.Get().m_prefab;
-			GameObject go = Asset(typeof(T).Name, typeof(MeshFilter), typeof(MeshRenderer), typeof(Rigidbody), typeof(SphereCollider));
+			GameObject go = Asset(typeof(T).Name, typeof(MeshFilter), typeof(MeshRenderer), typeof(Rigidbody), collider ?? typeof(SphereCollider));
 			go.tag = Enemy.enemyTag;
 			go.layer = LayerMask.NameToLayer("Enemy");
 			go.GetComponent<Rigidbody>().useGravity = false;
@@ -412,8 +448,8 @@ namespace Host
 			promotion.demoTrailer = new MovieTexture { name = "demoTrailer", width = 1920, height = 1080 };
 			GameObject console = Child(Child(promotion.gameObject, "switch console pivot"), "switch console");
 			Child(console, "screen", typeof(Animator));
-			Child(console, "JoyConLeft");
-			Child(console, "JoyConRight");
+			Child(console, "JoyConLeft", typeof(Animator));
+			Child(console, "JoyConRight", typeof(Animator));
 			promotion.switchConsole = console.transform;
 			promotion.switchProControllerConsole = Child(promotion.gameObject, "switch pro controller", typeof(Animator)).transform;
 			return promotion;
@@ -479,7 +515,8 @@ namespace Host
 			p.c_playerTaunt = go.AddComponent<PlayerTaunt>();
 			p.c_playerGhost = go.AddComponent<PlayerGhost>();
 			p.c_playerScoreText = go.AddComponent<PlayerScoreText>();
-			p.c_getAwesomeLineEffect = Child(go, "get awesome line").AddComponent<GetAwesomeLineEffect>(); // it hides its own object on Start
+			p.c_getAwesomeLineEffect = Child(go, "get awesome line", typeof(TrailTail)).AddComponent<GetAwesomeLineEffect>(); // it hides its own object on Start
+			p.c_getAwesomeLineEffect.trailTail = p.c_getAwesomeLineEffect.GetComponent<TrailTail>(); // the trail it leaves along its line
 			p.c_playerButtonHint = go.AddComponent<PlayerButtonHints>();
 			p.c_playerButtonHint.offsets = new[] { new Vector3(0.4f, 0.5f, 0f), new Vector3(0.4f, 0.5f, 0f) };
 			p.c_attackCircle = Child(go, "attack circle", typeof(MeshFilter), typeof(MeshRenderer), typeof(SphereCollider)).AddComponent<AttackCircle>();

@@ -1,3 +1,7 @@
+using System.Collections.Generic;
+using System.IO;
+using System.Runtime.Serialization.Formatters.Binary;
+using flatHeroes;
 using Xunit;
 
 namespace Tests
@@ -17,13 +21,18 @@ namespace Tests
 			Assert.DoesNotContain("Exception:", output);
 		}
 
-		// Campaign, world 1, level 1, then the keyboard player joins with Space and Return starts the level with that one player.
+		// Over the save an earlier run left with world 1's level 1 cleared (its menu entry carries the cleared mark): Campaign,
+		// world 1, on level 2, then the keyboard player joins with Space and Return starts the level with that one player.
 		[Fact]
 		public void MenuCampaignLevelStartsWithTheKeyboardPlayer()
 		{
-			string output = HostRun.Run(16, "5:Return 8:Return 10:Return 12:Space 13:Return+1", 0, "Menu");
-			Assert.Matches(@"menu=Campaign/World 1/1 ", output);
-			Assert.Matches(@"\[state\] t=16\.0 game=InGame mode=Coop .*players=1 enemies=7 level=1:waves/world1/w1DashAttackTutorial ", output);
+			string save = HostRun.NewSaveDir();
+			Directory.CreateDirectory(Path.Combine(save, "steam", "remote"));
+			using (FileStream f = File.Create(Path.Combine(save, "steam", "remote", "saveGame.dat")))
+				new BinaryFormatter().Serialize(f, new Dictionary<string, int> { { "WavesLevel_w1DashAttackTutorial", (int)SaveGameManager.WavesLevelsState.CompletedSquare } });
+			string output = HostRun.Run(16, "5:Return 8:Return 10:Return 12:Space 13:Return+1", 0, "Menu", save);
+			Assert.Matches(@"menu=Campaign/World 1/2 ", output);
+			Assert.Matches(@"\[state\] t=16\.0 game=InGame mode=Coop .*players=1 enemies=9 level=2:waves/world1/w1GhostHouse ", output);
 		}
 	}
 }

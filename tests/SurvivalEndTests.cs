@@ -1,5 +1,8 @@
+using System.Collections.Generic;
 using System.IO;
+using System.Runtime.Serialization.Formatters.Binary;
 using System.Text.RegularExpressions;
+using flatHeroes;
 using Xunit;
 
 namespace Tests
@@ -7,15 +10,17 @@ namespace Tests
 	// Jobs 12 and 17 at the end of a survival run, through the start.
 	public class SurvivalEndTests
 	{
-		// Idle players die in the easy survival level: the fail screen shows, the first (so record) time goes to the online
-		// leaderboard in milliseconds with the player count as detail, and the GIF tracker writes its best moments as
-		// gifs/survivalGif0.gif in the save folder (the working directory). The GIF is encoded on a thread, so the run goes
-		// on for a while after the fail (the file appears about 20 simulated seconds later).
+		// The players die in the easy survival level (the keyboard one strikes at the missiles until 6 s, so that the run
+		// outlasts the GIF tracker's window of 100 frames at 24 a second, which it needs full): the fail screen shows, the first
+		// (so record) time goes to the online leaderboard in milliseconds with the player count as detail, and the GIF tracker
+		// writes its best moments as gifs/survivalGif0.gif in the save folder (the working directory). The GIF is encoded on a
+		// thread, so the run goes on for a while after the fail (the file appears about 20 simulated seconds later).
 		[Fact]
 		public void SurvivalEndUploadsTheScoreAndWritesTheGif()
 		{
 			string save = HostRun.NewSaveDir();
-			string output = HostRun.Run(120, "", 0, "GameSurvival", save);
+			string output = HostRun.Run(120, "3.1:LeftShift 3.5:LeftShift 3.9:LeftShift 4.3:LeftShift 4.7:LeftShift 5.1:LeftShift 5.5:LeftShift 5.9:LeftShift",
+				0, "GameSurvival,keyboardControlP1", save);
 			Assert.Matches(@"t=5\.0 game=InGame mode=Challenges .*players=2 .*level=0:challenges/easyChallenge .*overlay=- ", output);
 			Assert.Matches(@"t=120\.0 game=Results mode=Challenges .*overlay=fail ", output);
 			Assert.DoesNotContain("Exception:", output);
@@ -29,6 +34,22 @@ namespace Tests
 			byte[] gif = File.ReadAllBytes(Path.Combine(save, "gifs", "survivalGif0.gif"));
 			Assert.Equal("GIF89a", System.Text.Encoding.ASCII.GetString(gif, 0, 6));
 			Assert.True(gif.Length > 1000);
+		}
+
+		// The daily survival, from the menu of a save where survival is open: its enemies come from the day's seed, the idle
+		// keyboard player dies, the fail screen shows and the time goes to the day's board.
+		[Fact]
+		public void DailySurvivalEndsWithItsFailScreen()
+		{
+			string save = HostRun.NewSaveDir();
+			Directory.CreateDirectory(Path.Combine(save, "steam", "remote"));
+			using (FileStream f = File.Create(Path.Combine(save, "steam", "remote", "saveGame.dat")))
+				new BinaryFormatter().Serialize(f, new Dictionary<string, int> { { "Unlocks_GameModeChallenges", (int)UnlockableManager.UnlockStatus.Shown } });
+			string output = HostRun.Run(30, "3:RightArrow 5:Return 7:LeftArrow 9:Return 11:Space 12:Return+1", 0, "Menu", save);
+			Assert.Matches(@"menu=Survival/Survival Daily ", output);
+			Assert.Matches(@"game=InGame mode=Challenges meta=Survival players=1 ", output);
+			Assert.Matches(@"t=30\.0 game=Results mode=Challenges meta=Survival .*overlay=fail ", output);
+			Assert.Matches(@"board\tdaily\d{8}\t\d+\t\d+\r?\nentry\t\d+\t\d+\t1\b", File.ReadAllText(Path.Combine(save, "steam", "leaderboards.txt")));
 		}
 	}
 }

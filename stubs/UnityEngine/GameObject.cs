@@ -54,11 +54,15 @@ namespace UnityEngine
 			PropagateActive();
 		}
 
-		internal void PropagateActive()
+		// Activation reaches an object's components, then its children's. A clone wakes as a whole before Instantiate returns, in
+		// an order Unity leaves open; the game's owners read the parts on their children in their own Awake (a Quadrilateral's mesh,
+		// a TrailTail's trail), so a clone wakes its children first.
+		internal void PropagateActive(bool childrenFirst = false)
 		{
 			if (m_destroyed) return;
+			if (childrenFirst) foreach (Transform child in m_transform.m_children.ToArray()) child.m_gameObject.PropagateActive(true);
 			foreach (Component c in m_components.ToArray()) c.RefreshActive();
-			foreach (Transform child in m_transform.m_children.ToArray()) child.m_gameObject.PropagateActive();
+			if (!childrenFirst) foreach (Transform child in m_transform.m_children.ToArray()) child.m_gameObject.PropagateActive();
 		}
 
 		public T AddComponent<T>() where T : Component { return (T)AddComponent(typeof(T)); }

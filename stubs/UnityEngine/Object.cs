@@ -122,7 +122,7 @@ namespace UnityEngine
 			if (!keepLocal && st.parent != null) { t.position = st.position; t.rotation = st.rotation; t.localScale = st.lossyScale; }
 			if (parent != null) t.SetParentRaw(parent, !keepLocal);
 			if (position != null) { t.position = position.Value; t.rotation = rotation.Value; }
-			root.PropagateActive();
+			root.PropagateActive(true);
 			return map[original];
 		}
 
