@@ -22,7 +22,8 @@ namespace Tests
 		}
 
 		// Over the save an earlier run left with world 1's level 1 cleared (its menu entry carries the cleared mark): Campaign,
-		// world 1, on level 2, then the keyboard player joins with Space and Return starts the level with that one player.
+		// world 1, on level 2 (Space selects, once the gamepad advice that the first typed key raises is dismissed), then the keyboard player
+		// joins with Space and Return starts the level with that one player.
 		[Fact]
 		public void MenuCampaignLevelStartsWithTheKeyboardPlayer()
 		{
@@ -30,9 +31,9 @@ namespace Tests
 			Directory.CreateDirectory(Path.Combine(save, "steam", "remote"));
 			using (FileStream f = File.Create(Path.Combine(save, "steam", "remote", "saveGame.dat")))
 				new BinaryFormatter().Serialize(f, new Dictionary<string, int> { { "WavesLevel_w1DashAttackTutorial", (int)SaveGameManager.WavesLevelsState.CompletedSquare } });
-			string output = HostRun.Run(16, "5:Return 8:Return 10:Return 12:Space 13:Return+1", 0, "Menu", save);
+			string output = HostRun.Run(20, "5:Space 7:Space+1 10:Space 12:Space 14:Space 16:Space 17:Return+1", 0, "Menu", save);
 			Assert.Matches(@"menu=Campaign/World 1/2 ", output);
-			Assert.Matches(@"\[state\] t=16\.0 game=InGame mode=Coop .*players=1 enemies=9 level=2:waves/world1/w1GhostHouse ", output);
+			Assert.Matches(@"\[state\] t=20\.0 game=InGame mode=Coop .*players=1 enemies=9 level=2:waves/world1/w1GhostHouse ", output);
 		}
 	}
 }

@@ -45,10 +45,10 @@ namespace Tests
 			Directory.CreateDirectory(Path.Combine(save, "steam", "remote"));
 			using (FileStream f = File.Create(Path.Combine(save, "steam", "remote", "saveGame.dat")))
 				new BinaryFormatter().Serialize(f, new Dictionary<string, int> { { "Unlocks_GameModeChallenges", (int)UnlockableManager.UnlockStatus.Shown } });
-			string output = HostRun.Run(30, "3:RightArrow 5:Return 7:LeftArrow 9:Return 11:Space 12:Return+1", 0, "Menu", save);
+			string output = HostRun.Run(35, "3:RightArrow 5:Space 7:Space+1 10:Space 12:LeftArrow 14:Space 16:Space 17:Return+1", 0, "Menu", save);
 			Assert.Matches(@"menu=Survival/Survival Daily ", output);
 			Assert.Matches(@"game=InGame mode=Challenges meta=Survival players=1 ", output);
-			Assert.Matches(@"t=30\.0 game=Results mode=Challenges meta=Survival .*overlay=fail ", output);
+			Assert.Matches(@"t=35\.0 game=Results mode=Challenges meta=Survival .*overlay=fail ", output);
 			Assert.Matches(@"board\tdaily\d{8}\t\d+\t\d+\r?\nentry\t\d+\t\d+\t1\b", File.ReadAllText(Path.Combine(save, "steam", "leaderboards.txt")));
 		}
 	}

@@ -70,12 +70,13 @@ namespace Tests
 			}
 		}
 
-		// The survival demo goes from its title straight into a survival run, with no main menu.
+		// The survival demo goes from its title straight into a survival run, with no main menu (once the gamepad advice that the first
+		// Return raises is dismissed: Return, Space joins, Return starts).
 		[Fact]
 		public void SurvivalDemoStartsStraightIntoSurvival()
 		{
-			string output = Run(14, "4:Return 6:Return 8:Return 10:Return", "", "SurvivalDemo");
-			Assert.Contains("game=InGame mode=Challenges meta=Survival", StateAt(output, 14));
+			string output = Run(18, "4:Return 6:Space+1 10:Return 12:Space 13:Return+1", "", "SurvivalDemo");
+			Assert.Contains("game=InGame mode=Challenges meta=Survival", StateAt(output, 18));
 			Assert.DoesNotMatch(@"menu=[^-\s]", output);
 		}
 
