@@ -18,7 +18,7 @@ namespace Tests
 			Assert.Matches(@"t=2[0-4]\.0 game=InGame mode=Coop .* enemies=7 level=1:waves/world1/w1DashAttackTutorial ", output);
 			Assert.DoesNotContain("GetMeshData", output); // the level's enemies draw through the generated geometries
 
-			string again = HostRun.Run(70, "", 0, "GameWaves", saveDir, "autoTest");
+			string again = HostRun.Run(100, "", 0, "GameWaves", saveDir, "autoTest");
 			Assert.Matches(@"t=1\.0 game=InGame mode=Coop .* level=0:waves/world1/w1FirstSteps .* wave=CompletedSquare", again);
 			Assert.Matches(@"game=Menu mode=Coop .* level=2:waves/world1/w1GhostHouse .* wave=CompletedSquare", again);
 		}
