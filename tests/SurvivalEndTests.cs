@@ -41,15 +41,31 @@ namespace Tests
 		[Fact]
 		public void DailySurvivalEndsWithItsFailScreen()
 		{
-			string save = HostRun.NewSaveDir();
-			Directory.CreateDirectory(Path.Combine(save, "steam", "remote"));
-			using (FileStream f = File.Create(Path.Combine(save, "steam", "remote", "saveGame.dat")))
-				new BinaryFormatter().Serialize(f, new Dictionary<string, int> { { "Unlocks_GameModeChallenges", (int)UnlockableManager.UnlockStatus.Shown } });
+			string save = SurvivalOpenSave();
 			string output = HostRun.Run(35, "3:RightArrow 5:Space 7:Space+1 10:Space 12:LeftArrow 14:Space 16:Space 17:Return+1", 0, "Menu", save);
 			Assert.Matches(@"menu=Survival/Survival Daily ", output);
 			Assert.Matches(@"game=InGame mode=Challenges meta=Survival players=1 ", output);
 			Assert.Matches(@"t=35\.0 game=Results mode=Challenges meta=Survival .*overlay=fail ", output);
 			Assert.Matches(@"board\tdaily\d{8}\t\d+\t\d+\r?\nentry\t\d+\t\d+\t1\b", File.ReadAllText(Path.Combine(save, "steam", "leaderboards.txt")));
+		}
+
+		// The Survival menu opens on the entry after the daily, the free mix, and starts the level that it names.
+		[Fact]
+		public void SurvivalMenuStartsTheMixItNames()
+		{
+			string output = HostRun.Run(21, "3:RightArrow 5:Space 7:Space+1 10:Space 12:Space 14:Space 15:Return+1", 0, "Menu", SurvivalOpenSave());
+			Assert.Matches(@"menu=Survival/Survival Mix ", output);
+			Assert.Matches(@"t=21\.0 game=InGame mode=Challenges meta=Survival players=1 .*level=2:challenges/easyChallenge ", output);
+			Assert.DoesNotContain("Exception:", output);
+		}
+
+		static string SurvivalOpenSave()
+		{
+			string save = HostRun.NewSaveDir();
+			Directory.CreateDirectory(Path.Combine(save, "steam", "remote"));
+			using (FileStream f = File.Create(Path.Combine(save, "steam", "remote", "saveGame.dat")))
+				new BinaryFormatter().Serialize(f, new Dictionary<string, int> { { "Unlocks_GameModeChallenges", (int)UnlockableManager.UnlockStatus.Shown } });
+			return save;
 		}
 	}
 }
