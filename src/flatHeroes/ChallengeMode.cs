@@ -551,7 +551,7 @@ namespace flatHeroes
             if (Game.Get().GetState() == Game.State.Menu)
             {
                 int numChallenges = levelSchedulerList.numLevels;
-                for (int i = 0; i < numChallenges; i++)
+                for (int i = 1; i < numChallenges; i++)
                 {
                     String levelName = levelSchedulerList.GetLevelName(i);
                     if (m_challengeInfos.ContainsKey(levelName) && leaderboardId == m_challengeInfos[levelName].leaderboardId)
