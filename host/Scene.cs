@@ -39,6 +39,12 @@ namespace Host
 				publishing.build = Publishing.Build.Test;
 				testSettings.initialState = (TestSettings.InitialState)Enum.Parse(typeof(TestSettings.InitialState), test[0]);
 				for (int i = 1; i < test.Length; i++) typeof(TestSettings).GetField(test[i]).SetValue(testSettings, true);
+				// The trailers stage four heroes (their set-ups place and drive allPlayers 0 to 3), the count TestSettings' Reset gives.
+				if (testSettings.trailerStage) testSettings.defaultNumberOfPlayers = 4;
+				// LevelManager.Init has no path for a logo stage: its first round plays the level the versus scheduler's logo list
+				// holds at levelIndex, as its next rounds do.
+				if (testSettings.logoStage)
+					Game.onLoadComplete.Subscribe(e => Game.versusBattles.levelSchedulerProgessiveArenas.LoadLevel(testSettings.levelIndex, GameManagersSet.main));
 			}
 			foreach (string setting in publishingSettings.Split(',', StringSplitOptions.RemoveEmptyEntries))
 			{
@@ -150,6 +156,9 @@ namespace Host
 			Pool<SnakePoolManager, Snake>(EnemyAsset<Snake>());
 			Pool<BarsBossBarPoolManager, BarsBossBar>(EnemyAsset<BarsBossBar>());
 			Pool<PlatformTrapPoolManager, PlatformTrap>(EnemyAsset<PlatformTrap>());
+			// A trap takes to the attacks once it wakes and holds its platform only once spawned: its prefab is kept inactive, so the
+			// pool's copies wake when first handed out, not when the pool fills.
+			EnemyAsset<PlatformTrap>().gameObject.SetActive(false);
 			Pool<ShooterPoolManager, Shooter>(EnemyAsset<Shooter>());
 			Pool<TornadoBossSweeperPoolManager, TornadoBossSweeper>(EnemyAsset<TornadoBossSweeper>());
 			Pool<BomberBossBombPoolManager, BomberBossBomb>(EnemyAsset<BomberBossBomb>());
@@ -426,9 +435,13 @@ namespace Host
 			return Child(body.gameObject, typeof(T).Name, typeof(MeshFilter), typeof(MeshRenderer)).AddComponent<T>();
 		}
 
+		// The arena's size before any level sets one: Medium's 6 (ScenarioArea.DetermineNextSize), the size MatchSetup falls back to and the
+		// Medium, trailer and logo arenas hold.
 		static ScenarioArea ScenarioAsset()
 		{
-			return Asset<ScenarioArea>("ScenarioArea", typeof(ScenarioPlatforms), typeof(ScenarioBehaviour));
+			ScenarioArea scenario = Asset<ScenarioArea>("ScenarioArea", typeof(ScenarioPlatforms), typeof(ScenarioBehaviour));
+			scenario.m_width = scenario.m_height = 6f;
+			return scenario;
 		}
 
 		// A platform of the scenario: a pinned body (PlatformPoolManager adds its DynamicJoint); Init makes its two-sided mesh.
