@@ -15,5 +15,15 @@ namespace Tests
 			Assert.Matches(@"t=17\.0 game=Menu .* menu=Campaign/", output);
 			Assert.Matches(@"t=20\.0 game=Menu .* menu=(?!Campaign/)[^-\s]", output);
 		}
+
+		// A Release build keeps TestSettings as the scene has them (only a Final build resets them): its start, up to the main menu
+		// and its daily leaderboard queries (today's and the previous day's winner), logs no exception.
+		[Fact]
+		public void ReleaseStartLogsNoException()
+		{
+			string output = HostRun.Run(18, "10:Return 12:Space+1", publishing: "Release");
+			Assert.Matches(@"t=18\.0 game=Menu .* menu=Campaign/", output);
+			Assert.DoesNotContain("Exception", output);
+		}
 	}
 }
