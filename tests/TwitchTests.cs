@@ -1,0 +1,57 @@
+using System;
+using System.Collections.Generic;
+using System.Diagnostics;
+using System.IO;
+using System.Runtime.Serialization.Formatters.Binary;
+using System.Text;
+using System.Text.RegularExpressions;
+using System.Threading;
+using System.Threading.Tasks;
+using flatHeroes;
+using Xunit;
+
+namespace Tests
+{
+	// Job 3's streamer survival through the start, its chat served by the Twitch chat stand-in (stubs/TwitchChat).
+	public class TwitchTests
+	{
+		// A save where survival is open and the options hold a Twitch channel; the keyboard player picks Survival Twitch in the menu,
+		// three pads join (four players) and Return starts it. Once the game has joined the channel, votes are typed into the stand-in:
+		// bob's second vote moves his vote from 3 to 2 and "3 rocks" is no vote, so the round ends 2 (two votes), 3 (one), 1 (none),
+		// and option 2's enemies, three of them, spawn (more if they are the missiles that the level's waves also send).
+		[Fact]
+		public void ChatVotesDecideWhichEnemiesTheCrowdSpawns()
+		{
+			string save = HostRun.NewSaveDir();
+			Directory.CreateDirectory(Path.Combine(save, "steam", "remote"));
+			using (FileStream f = File.Create(Path.Combine(save, "steam", "remote", "saveGame.dat")))
+				new BinaryFormatter().Serialize(f, new Dictionary<string, int> { { "Unlocks_GameModeChallenges", (int)UnlockableManager.UnlockStatus.Shown } });
+			File.WriteAllText(Path.Combine(save, "PlayerPrefs.txt"), "s\tTwitchChannel\tdevchan\n");
+
+			ProcessStartInfo psi = new ProcessStartInfo("dotnet") { RedirectStandardInput = true, RedirectStandardOutput = true, UseShellExecute = false };
+			psi.ArgumentList.Add(Path.Combine(AppContext.BaseDirectory, "TwitchChat.dll"));
+			StringBuilder chatOutput = new StringBuilder();
+			ManualResetEventSlim joined = new ManualResetEventSlim();
+			using (Process chat = Process.Start(psi))
+			{
+				chat.OutputDataReceived += (s, e) => { lock (chatOutput) chatOutput.AppendLine(e.Data); if (e.Data != null && e.Data.Contains(" joined #devchan")) joined.Set(); };
+				chat.BeginOutputReadLine();
+				Thread.Sleep(2000);
+				Task<string> run = Task.Run(() => HostRun.Run(43, "3:RightArrow 5:Space 7:Space+1 10:Space 12:RightArrow 13:RightArrow 14:RightArrow 15:RightArrow 16:RightArrow 18:Space 20:Space 21:pad1:A 21.5:pad2:A 22:pad3:A 24:Return+1", 3, "Menu", save));
+				Assert.True(joined.Wait(TimeSpan.FromSeconds(150)), chatOutput.ToString());
+				chat.StandardInput.Write("ann: 2\nbob: 3\ncat: 3\ndan: 3 rocks\nbob: 2\n");
+				chat.StandardInput.Flush();
+				string output = run.Result;
+				chat.Kill();
+				chat.WaitForExit();
+
+				Assert.Contains("PONG from justinfan", chatOutput.ToString());
+				Assert.Matches(@"game=InGame mode=Challenges meta=Survival players=4 .*level=7:challenges/twitchChallenge ", output);
+				Match votes = Regex.Match(output, @"crowd=1:\w+\(0\),2:(\w+)\(2\),3:\w+\(1\) ");
+				Assert.True(votes.Success, output);
+				Assert.Matches(@"crowd=1:\w+\(0\),2:\w+\(0\),3:\w+\(0\) alive=(\w+:\d+,)*" + votes.Groups[1].Value + @":([3-9]|\d\d)\b", output);
+				Assert.DoesNotContain("unavailable", output);
+			}
+		}
+	}
+}
