@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Globalization;
+using System.Linq;
 using UnityEngine;
 using flatHeroes;
 
@@ -59,15 +60,20 @@ namespace Host
 			LevelScheduler scheduler = gameMode != null ? gameMode.levelScheduler : null;
 			string level = scheduler != null ? scheduler.levelIndex + ":" + scheduler.currentlevelName : "-";
 			float score = players > 0 && gameMode != null ? gameMode.GetTeamOfPlayerScore(PlayerManager.main.activePlayers[0]) : 0f;
+			CrowdSpawning crowd = Game.challengeMode != null && state == "InGame" ? Game.challengeMode.GetCrowdSpawning() : null;
+			TextMesh votes = crowd != null ? crowd.GetComponentInChildren<TextMesh>() : null;
+			string alive = state == "InGame" && EnemyManager.main != null ? string.Join(",", EnemyManager.main.GetActiveEnemies().GroupBy(e => e.enemyType).Select(g => g.Key + ":" + g.Count())) : "";
 			GameMenuAction menu = GameMenu.GetMenuAction();
 			string menuText = menu != null && menu.isActive ? string.Join("/", GameMenu.GetSelectedMenuOptions()) : "-";
-			return string.Format(CultureInfo.InvariantCulture, "[state] t={0:0.0} game={1} mode={2} meta={3} players={4} enemies={5} level={6} score={7} menu={8} overlay={9} music={10:0.00} replay={11} wave={12} rank={13}",
+			return string.Format(CultureInfo.InvariantCulture, "[state] t={0:0.0} game={1} mode={2} meta={3} players={4} enemies={5} level={6} score={7} menu={8} overlay={9} music={10:0.00} replay={11} wave={12} rank={13} crowd={14} alive={15} trailer={16}",
 				t, state, mode, meta, players, enemies, level, score, menuText, PauseManager.Get() != null && PauseManager.Get().isPaused ? "pause"
 				: OptionsMenu.Get() != null && OptionsMenu.Get().lemonActive ? "options" : CreditsScreen.Get() != null && CreditsScreen.Get().lemonActive ? "credits"
 				: ScoreScreen.Get() != null && ScoreScreen.Get().isActive ? "scores" : CoopFailScreen.Get() != null && CoopFailScreen.Get().isActive ? "fail" : "-",
 				MusicManager.Get() != null ? MusicManager.Get().userVolume : 0f, ReplayManager.main != null ? ReplayManager.main.state.ToString() : "-",
 				scheduler != null && SaveGameManager.Get() != null ? SaveGameManager.Get().GetWavesLevelState(System.IO.Path.GetFileName(scheduler.currentlevelName), false).ToString() : "-",
-				gameMode == Game.trialsSingle && state != "InGame" && LevelManager.current != null ? LevelManager.current.DetermineRank(Game.trialsSingle.GetTimeScoreInt()).ToString() : "-"); // the rank a trial's clear screen shows
+				gameMode == Game.trialsSingle && state != "InGame" && LevelManager.current != null ? LevelManager.current.DetermineRank(Game.trialsSingle.GetTimeScoreInt()).ToString() : "-", // the rank a trial's clear screen shows
+				votes != null ? votes.text.Replace("   ", ",").Replace(" ", "").TrimEnd(',') : "-", alive != "" ? alive : "-", // the crowd's votes as its screen shows them; the live enemies by type
+				lemon.ActionTaskManager.Get() != null && lemon.ActionTaskManager.Get().m_activeActions.Exists(a => a is Trailer) ? "on" : "off"); // whether a trailer still runs
 		}
 	}
 

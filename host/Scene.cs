@@ -32,6 +32,9 @@ namespace Host
 
 			Publishing publishing = Asset<Publishing>("Publishing");
 			TestSettings testSettings = Asset<TestSettings>("TestSettings");
+			// As the editor left the component when it was added (its Reset): the game loads inside Game.Start, before the first frame's
+			// Updates (OnlineLeaderboards, ScenarioArea) that read what it loads. A Final build's own Reset sets the same.
+			testSettings.avoidParallelLoad = true;
 			if (testState != "")
 			{
 				// "GameWaves,recordReplay,godMode": the initial state, then TestSettings' switches to turn on.

@@ -27,24 +27,26 @@ namespace Tests
 
 		// Job 15: a trailer waits 52.5 s on the title, then plays its level with the four heroes it stages; the switch and "feel like
 		// this" presentations start at 63 s and silence the game's music for their own; the logo stages play a match on a logo arena at
-		// once. The arena has its size before the trailers build their platforms, so the game start they launch runs through: the
+		// once. The arena has its size before the trailers build their platforms, so the game start they launch runs through to its end (the state line's trailer=off): the
 		// first trailer goes on from its heroes to its last screen, the enemies' (world 6's traps, the three other heroes gone), and
 		// the minimal versus trailer's scripted heroes jump and shoot.
 		[Fact]
 		public void TrailerStatesStartAndRunWithoutExceptions()
 		{
 			// The runs are independent processes: run them side by side.
-			var runs = new[] { Task.Run(() => HostRun.Run(62, "", 0, "NeatTrailer")), Task.Run(() => HostRun.Run(62, "", 0, "TrailerVersus")),
+			var runs = new[] { Task.Run(() => HostRun.Run(85, "", 0, "NeatTrailer")), Task.Run(() => HostRun.Run(88, "", 0, "TrailerVersus")),
 				Task.Run(() => HostRun.Run(90, "", 0, "TrailerSwitchAnnouncement")), Task.Run(() => HostRun.Run(72, "", 0, "TrailerFeelLikeThis")),
 				Task.Run(() => HostRun.Run(8, "", 0, "LogoStageSmash")), Task.Run(() => HostRun.Run(8, "", 0, "LogoStageFriends")),
-				Task.Run(() => HostRun.Run(72, "", 0, "Trailer")), Task.Run(() => HostRun.Run(80, "", 0, "TrailerMinimalVersus")) };
+				Task.Run(() => HostRun.Run(76, "", 0, "Trailer")), Task.Run(() => HostRun.Run(80, "", 0, "TrailerMinimalVersus")) };
 			string neat = runs[0].Result, versus = runs[1].Result, presentation = runs[2].Result, feel = runs[3].Result, logo = runs[4].Result,
 				logoFriends = runs[5].Result, trailer = runs[6].Result, minimalVersus = runs[7].Result;
 			Assert.Contains("game=Menu mode=Coop", StateAt(neat, 50));
-			Assert.Matches(@"game=InGame mode=Coop .*players=4 enemies=[1-9].*level=0:waves/trailer/neatTrailer", StateAt(neat, 60));
+			Assert.Matches(@"game=InGame mode=Coop .*players=4 enemies=[1-9].*level=0:waves/trailer/neatTrailer .*trailer=on", StateAt(neat, 60));
+			Assert.Contains("trailer=off", StateAt(neat, 85));
 
 			Assert.Contains("game=Menu mode=Coop", StateAt(versus, 50));
-			Assert.Matches(@"game=InGame mode=DeathMatch .*players=4 .*level=0:battles/trailer/trailerArena", StateAt(versus, 60));
+			Assert.Matches(@"game=InGame mode=DeathMatch .*players=4 .*level=0:battles/trailer/trailerArena .*trailer=on", StateAt(versus, 60));
+			Assert.Contains("trailer=off", StateAt(versus, 88));
 
 			Assert.Contains("music=0.23", StateAt(presentation, 62));
 			Assert.Contains("music=0.00", StateAt(presentation, 90));
@@ -55,9 +57,9 @@ namespace Tests
 			Assert.Matches(@"game=InGame mode=DeathMatch .*level=0:battles/logo/logoArena ", StateAt(logoFriends, 8));
 
 			Assert.Matches(@"game=InGame mode=Coop .*players=4 .*level=1:waves/", StateAt(trailer, 60));
-			Assert.Matches(@"game=InGame mode=Coop .*players=1 .*level=2:waves/world6/w6Traps .*replay=Replaying", StateAt(trailer, 72));
+			Assert.Matches(@"game=InGame mode=Coop .*players=1 .*level=2:waves/world6/w6Traps .*replay=Replaying .*trailer=off", StateAt(trailer, 76));
 
-			Assert.Matches(@"game=InGame mode=DeathMatch .*players=4 .*level=0:battles/trailer/trailerArena", StateAt(minimalVersus, 80));
+			Assert.Matches(@"game=InGame mode=DeathMatch .*players=4 .*level=0:battles/trailer/trailerArena .*trailer=off", StateAt(minimalVersus, 80));
 
 			foreach (string output in new[] { neat, versus, presentation, feel, logo, logoFriends, trailer, minimalVersus })
 				Assert.DoesNotContain("Exception: ", AfterStart(output));

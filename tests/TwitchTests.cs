@@ -37,7 +37,7 @@ namespace Tests
 				chat.OutputDataReceived += (s, e) => { lock (chatOutput) chatOutput.AppendLine(e.Data); if (e.Data != null && e.Data.Contains(" joined #devchan")) joined.Set(); };
 				chat.BeginOutputReadLine();
 				Thread.Sleep(2000);
-				Task<string> run = Task.Run(() => HostRun.Run(43, "3:RightArrow 5:Space 7:Space+1 10:Space 12:RightArrow 13:RightArrow 14:RightArrow 15:RightArrow 16:RightArrow 18:Space 20:Space 21:pad1:A 21.5:pad2:A 22:pad3:A 24:Return+1", 3, "Menu", save));
+				Task<string> run = Task.Run(() => HostRun.Run(43, "3:RightArrow 5:Space 7:Space+1 10:Space 12:RightArrow 13:RightArrow 14:RightArrow 15:RightArrow 16:RightArrow 17:RightArrow 18:Space 20:Space 21:pad1:A 21.5:pad2:A 22:pad3:A 24:Return+1", 3, "Menu", save));
 				Assert.True(joined.Wait(TimeSpan.FromSeconds(150)), chatOutput.ToString());
 				chat.StandardInput.Write("ann: 2\nbob: 3\ncat: 3\ndan: 3 rocks\nbob: 2\n");
 				chat.StandardInput.Flush();
@@ -46,7 +46,7 @@ namespace Tests
 				chat.WaitForExit();
 
 				Assert.Contains("PONG from justinfan", chatOutput.ToString());
-				Assert.Matches(@"game=InGame mode=Challenges meta=Survival players=4 .*level=7:challenges/twitchChallenge ", output);
+				Assert.Matches(@"game=InGame mode=Challenges meta=Survival players=4 .*level=8:challenges/twitchChallenge ", output);
 				Match votes = Regex.Match(output, @"crowd=1:\w+\(0\),2:(\w+)\(2\),3:\w+\(1\) ");
 				Assert.True(votes.Success, output);
 				Assert.Matches(@"crowd=1:\w+\(0\),2:\w+\(0\),3:\w+\(0\) alive=(\w+:\d+,)*" + votes.Groups[1].Value + @":([3-9]|\d\d)\b", output);
