@@ -9,8 +9,10 @@ namespace flatHeroes
 	/// Posts to Twitter through the sign-in service at Publishing.twitterServiceUrl, using WWW:
 	/// request_token gives the page where the player authorises the game and gets a PIN,
 	/// access_token trades the PIN for the account, and tweet posts a message with an encoded GIF.
-	/// The account is kept in PlayerPrefs. Without an address, or when a request fails, the state
-	/// falls back and the failure is logged. Get() returns the instance set in Awake.
+	/// The account is kept in PlayerPrefs. NeedsAccess: no account, sign-in can start; Initial: a
+	/// sign-in request is under way, nothing to do but wait. When a request fails, or a PIN is
+	/// refused, the state falls back to NeedsAccess and the failure is logged. Get() returns the
+	/// instance set in Awake.
 	/// </summary>
 	public class PostOnTwitter : MonoBehaviour
 	{
@@ -36,7 +38,7 @@ namespace flatHeroes
 			m_accessToken = PlayerPrefs.GetString("TwitterAccessToken", string.Empty);
 			userID = PlayerPrefs.GetString("TwitterUserID", string.Empty);
 			userHandle = PlayerPrefs.GetString("TwitterHandle", string.Empty);
-			currentState = m_accessToken.Length > 0 ? State.CanTweet : State.Initial;
+			currentState = m_accessToken.Length > 0 ? State.CanTweet : State.NeedsAccess;
 		}
 
 		/// <summary>
@@ -44,6 +46,7 @@ namespace flatHeroes
 		/// </summary>
 		public void RequestAccess()
 		{
+			currentState = State.Initial;
 			Send("request_token", string.Empty, answer =>
 			{
 				m_requestToken = Read(answer, "oauth_token");
@@ -54,6 +57,7 @@ namespace flatHeroes
 
 		public void EnterPIN(string pin)
 		{
+			currentState = State.Initial;
 			Send("access_token", "oauth_token=" + Escape(m_requestToken) + "&oauth_verifier=" + Escape(pin), answer =>
 			{
 				m_accessToken = Read(answer, "access_token");
@@ -63,7 +67,7 @@ namespace flatHeroes
 				PlayerPrefs.SetString("TwitterUserID", userID);
 				PlayerPrefs.SetString("TwitterHandle", userHandle);
 				currentState = State.CanTweet;
-			}, error => currentState = State.NeedsPIN);
+			}, error => currentState = State.NeedsAccess);
 		}
 
 		/// <summary>
@@ -90,7 +94,7 @@ namespace flatHeroes
 			PlayerPrefs.DeleteKey("TwitterAccessToken");
 			PlayerPrefs.DeleteKey("TwitterUserID");
 			PlayerPrefs.DeleteKey("TwitterHandle");
-			currentState = State.Initial;
+			currentState = State.NeedsAccess;
 		}
 
 		void Send(string endpoint, string form, System.Action<Dictionary<string, string>> onSuccess, System.Action<string> onError)

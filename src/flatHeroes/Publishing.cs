@@ -40,7 +40,10 @@ namespace flatHeroes
 		public string limitDateText = "2019-01-01";
 
 		[Header("Outside services")]
-		public string twitterServiceUrl = string.Empty;
+		/// <summary>
+		/// The Twitter sign-in service: a setting (TWITTER_SERVICE_HOST, host and port), this machine by default.
+		/// </summary>
+		public string twitterServiceUrl = "http://" + (Environment.GetEnvironmentVariable("TWITTER_SERVICE_HOST") ?? "localhost:8770") + "/";
 
 		private static Publishing ms_instance;
 

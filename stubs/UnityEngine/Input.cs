@@ -1,6 +1,9 @@
-// Stand-in for Unity's Input: key and mouse state that the host sets each frame (stand-in-only setters).
+// Stand-in for Unity's Input: key and mouse state that the host sets each frame (stand-in-only setters); text typed into the
+// console (standard input, a line at a time) reaches inputString as the keyboard's typing does.
 using System;
+using System.Collections.Concurrent;
 using System.Collections.Generic;
+using System.Threading;
 
 namespace UnityEngine
 {
@@ -9,6 +12,8 @@ namespace UnityEngine
 		static readonly HashSet<KeyCode> s_held = new HashSet<KeyCode>(), s_prev = new HashSet<KeyCode>();
 		static readonly HashSet<KeyCode> s_down = new HashSet<KeyCode>(), s_up = new HashSet<KeyCode>();
 		static string s_inputString = "";
+		static readonly ConcurrentQueue<char> s_console = new ConcurrentQueue<char>();
+		static Thread s_consoleReader;
 
 		public static Vector3 mousePosition { get; private set; }
 		public static string inputString { get { return s_inputString; } set { s_inputString = value ?? ""; } }
@@ -28,6 +33,18 @@ namespace UnityEngine
 			s_prev.Clear();
 			s_prev.UnionWith(s_held);
 			foreach (KeyCode k in s_down) if (Typed(k) != '\0') s_inputString += Typed(k);
+			if (s_consoleReader == null)
+			{
+				s_consoleReader = new Thread(ReadConsole) { IsBackground = true };
+				s_consoleReader.Start();
+			}
+			while (s_console.TryDequeue(out char c)) s_inputString += c;
+		}
+		static void ReadConsole()
+		{
+			using (System.IO.Stream stdin = Console.OpenStandardInput())
+				for (int b = stdin.ReadByte(); b >= 0; b = stdin.ReadByte())
+					if (b != '\r') s_console.Enqueue((char)b);
 		}
 		// The character a key types into inputString: printable ASCII, '\b' for backspace, '\n' for return or enter.
 		static char Typed(KeyCode k)
