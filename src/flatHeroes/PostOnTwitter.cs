@@ -66,6 +66,7 @@ namespace flatHeroes
 				PlayerPrefs.SetString("TwitterAccessToken", m_accessToken);
 				PlayerPrefs.SetString("TwitterUserID", userID);
 				PlayerPrefs.SetString("TwitterHandle", userHandle);
+				PlayerPrefs.Save();
 				currentState = State.CanTweet;
 			}, error => currentState = State.NeedsAccess);
 		}
