@@ -5,8 +5,9 @@ using lemon;
 namespace flatHeroes
 {
 	/// <summary>
-	/// Scene-wide map of the active platforms for the bots: one node a platform, linked to the
-	/// platforms a jump can reach. Rebuilt every second so moving platforms keep it current.
+	/// Scene-wide map of the active platforms for the bots: one node a platform (and the arena's floor and
+	/// sides), linked to the platforms a jump can reach. Rebuilt every second so moving platforms keep it
+	/// current.
 	/// </summary>
 	public class AIHelper : MonoBehaviour
 	{
@@ -98,8 +99,16 @@ namespace flatHeroes
 		{
 			ms_mask = (1 << LayerMask.NameToLayer("PlatformLayer")) | (1 << LayerMask.NameToLayer("WallLayer"));
 			List<PathNode> nodes = new List<PathNode>();
-			Platform[] platforms = Object.FindObjectsOfType<Platform>();
-			for (int i = 0; i < platforms.Length; i++)
+			List<Component> platforms = new List<Component>(Object.FindObjectsOfType<Platform>());
+			// The arena's floor and sides, unless deadly, are nodes as well: a bot on the floor, with every
+			// platform above it, enters the map there, and climbs a side to what a jump can't reach.
+			for (int i = 0; i < 4; i++)
+			{
+				Wall wall = Game.Get().GetScenarioArea().GetWall(i);
+				if (Vector3.Dot(wall.transform.up, Physics.gravity.normalized) > -0.5f && !wall.c_dangerObject.m_active)
+					platforms.Add(wall);
+			}
+			for (int i = 0; i < platforms.Count; i++)
 			{
 				Transform t = platforms[i].transform;
 				if (!platforms[i].gameObject.activeInHierarchy)
