@@ -23,6 +23,7 @@ namespace UnityEngine
 		}
 		static bool Dynamic(Rigidbody rb) { return rb != null && !rb.isKinematic; }
 		static Vector3 VelocityOf(Rigidbody rb) { return rb != null ? rb.velocity : Vector3.zero; }
+		static Vector3 MovedOf(Rigidbody rb) { return rb != null ? rb.m_moved : Vector3.zero; }
 
 		public static void Simulate(float dt)
 		{
@@ -30,6 +31,7 @@ namespace UnityEngine
 			foreach (Rigidbody rb in Rigidbody.s_all.ToArray())
 			{
 				if (!rb || !rb.gameObject.activeInHierarchy) continue;
+				rb.m_moved = Vector3.zero;
 				if (rb.isKinematic) { rb.m_dv = rb.m_acc = rb.m_dw = Vector3.zero; continue; }
 				if (!rb.CheckAwake()) continue;
 				rb.Integrate(dt);
@@ -58,7 +60,7 @@ namespace UnityEngine
 					if (!ab.Intersects(B.bounds)) continue;
 					Vector3 n, point;
 					float depth;
-					if (!A.shape.Overlap(B.shape, trigger ? 0f : c_contactOffset, out n, out depth, out point)) continue;
+					if (!A.shape.Overlap(B.shape, trigger ? 0f : c_contactOffset, MovedOf(A.rb) - MovedOf(B.rb), out n, out depth, out point)) continue;
 					var ct = new Contact { a = A.c, b = B.c, trigger = trigger, normal = n, point = point, depth = depth, relativeVelocity = VelocityOf(B.rb) - VelocityOf(A.rb) };
 					current[Key(A.c, B.c)] = ct;
 					if (!trigger) Resolve(A, B, n, depth);

@@ -62,12 +62,13 @@ namespace UnityEngine
 		}
 
 		// Overlap of this (A) and o (B) with a margin: normal points from B to A, depth > 0 when they interpenetrate.
-		public bool Overlap(PhysicsShape o, float margin, out Vector3 normal, out float depth, out Vector3 point)
+		// moved is how far A moved against B this step: two boxes part along the axis on which they last came to overlap.
+		public bool Overlap(PhysicsShape o, float margin, Vector3 moved, out Vector3 normal, out float depth, out Vector3 point)
 		{
-			if (box && o.box) return BoxBox(o, margin, out normal, out depth, out point);
+			if (box && o.box) return BoxBox(o, margin, moved, out normal, out depth, out point);
 			if (box)
 			{
-				bool hit = o.Overlap(this, margin, out normal, out depth, out point);
+				bool hit = o.Overlap(this, margin, -moved, out normal, out depth, out point);
 				normal = -normal;
 				return hit;
 			}
@@ -89,13 +90,14 @@ namespace UnityEngine
 			return depth > -margin;
 		}
 
-		bool BoxBox(PhysicsShape o, float margin, out Vector3 normal, out float depth, out Vector3 point)
+		bool BoxBox(PhysicsShape o, float margin, Vector3 moved, out Vector3 normal, out float depth, out Vector3 point)
 		{
 			Vector3[] ua = { Axis(0), Axis(1), Axis(2) }, ub = { o.Axis(0), o.Axis(1), o.Axis(2) };
 			Vector3 t = c - o.c;
 			normal = Vector3.up;
 			depth = float.MaxValue;
 			point = Vector3.zero;
+			float entered = -1f;
 			for (int k = 0; k < 15; k++)
 			{
 				Vector3 l = k < 3 ? ua[k] : k < 6 ? ub[k - 3] : Vector3.Cross(ua[(k - 6) / 3], ub[(k - 6) % 3]);
@@ -105,7 +107,8 @@ namespace UnityEngine
 				for (int i = 0; i < 3; i++) { ra += he[i] * Math.Abs(Vector3.Dot(ua[i], l)); rb += o.he[i] * Math.Abs(Vector3.Dot(ub[i], l)); }
 				float dist = Vector3.Dot(t, l), ov = ra + rb - Math.Abs(dist);
 				if (ov <= -margin) return false;
-				if (ov < depth) { depth = ov; normal = dist >= 0f ? l : -l; }
+				float before = ra + rb - Math.Abs(dist - Vector3.Dot(moved, l)), f = ov <= 0f ? 2f : before < 0f ? -before / (ov - before) : -1f;
+				if (f > entered || f == entered && ov < depth) { entered = f; depth = ov; normal = dist >= 0f ? l : -l; }
 			}
 			Vector3 pa, pb, n;
 			o.Distance(c, out pb, out n);
