@@ -59,7 +59,8 @@ namespace Tests
 			Assert.DoesNotContain("Exception:", output);
 		}
 
-		static string SurvivalOpenSave()
+		// A save where the campaign has opened survival.
+		internal static string SurvivalOpenSave()
 		{
 			string save = HostRun.NewSaveDir();
 			Directory.CreateDirectory(Path.Combine(save, "steam", "remote"));

@@ -1,13 +1,10 @@
 using System;
-using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
-using System.Runtime.Serialization.Formatters.Binary;
 using System.Text;
 using System.Text.RegularExpressions;
 using System.Threading;
 using System.Threading.Tasks;
-using flatHeroes;
 using Xunit;
 
 namespace Tests
@@ -22,10 +19,7 @@ namespace Tests
 		[Fact]
 		public void ChatVotesDecideWhichEnemiesTheCrowdSpawns()
 		{
-			string save = HostRun.NewSaveDir();
-			Directory.CreateDirectory(Path.Combine(save, "steam", "remote"));
-			using (FileStream f = File.Create(Path.Combine(save, "steam", "remote", "saveGame.dat")))
-				new BinaryFormatter().Serialize(f, new Dictionary<string, int> { { "Unlocks_GameModeChallenges", (int)UnlockableManager.UnlockStatus.Shown } });
+			string save = SurvivalEndTests.SurvivalOpenSave();
 			File.WriteAllText(Path.Combine(save, "PlayerPrefs.txt"), "s\tTwitchChannel\tdevchan\n");
 
 			ProcessStartInfo psi = new ProcessStartInfo("dotnet") { RedirectStandardInput = true, RedirectStandardOutput = true, UseShellExecute = false };
