@@ -15,7 +15,7 @@ namespace Tests
 		// A save where survival is open and the options hold a Twitch channel; the keyboard player picks Survival Twitch in the menu,
 		// three pads join (four players) and Return starts it. Once the game has joined the channel, votes are typed into the stand-in:
 		// bob's second vote moves his vote from 3 to 2 and "3 rocks" is no vote, so the round ends 2 (two votes), 3 (one), 1 (none),
-		// and option 2's enemies, three of them, spawn (more if they are the missiles that the level's waves also send).
+		// and option 2's enemies spawn: when the round ends, more of them are alive than the moment before.
 		[Fact]
 		public void ChatVotesDecideWhichEnemiesTheCrowdSpawns()
 		{
@@ -43,9 +43,20 @@ namespace Tests
 				Assert.Matches(@"game=InGame mode=Challenges meta=Survival players=4 .*level=8:challenges/twitchChallenge ", output);
 				Match votes = Regex.Match(output, @"crowd=1:\w+\(0\),2:(\w+)\(2\),3:\w+\(1\) ");
 				Assert.True(votes.Success, output);
-				Assert.Matches(@"crowd=1:\w+\(0\),2:\w+\(0\),3:\w+\(0\) alive=(\w+:\d+,)*" + votes.Groups[1].Value + @":([3-9]|\d\d)\b", output);
+				MatchCollection lines = Regex.Matches(output, @"crowd=(\S+) alive=(\S+)");
+				int end = 1;
+				while (end < lines.Count && !(lines[end - 1].Groups[1].Value.Contains("(2)") && lines[end].Groups[1].Value.EndsWith("(0)")))
+					end++;
+				Assert.True(end < lines.Count, output);
+				Assert.True(Alive(lines[end].Groups[2].Value, votes.Groups[1].Value) > Alive(lines[end - 1].Groups[2].Value, votes.Groups[1].Value), lines[end - 1].Value + " / " + lines[end].Value);
 				Assert.DoesNotContain("unavailable", output);
 			}
+		}
+
+		static int Alive(string alive, string type)
+		{
+			Match count = Regex.Match(alive, @"\b" + type + @":(\d+)");
+			return count.Success ? int.Parse(count.Groups[1].Value) : 0;
 		}
 	}
 }

@@ -2162,7 +2162,13 @@ namespace flatHeroes
 
 		private void OnTwitterLogin (string userId, string userHandler, bool reupdateLeaderboards)
 		{
-
+			if (FHPlayerID.general.twitterID != null && FHPlayerID.general.twitterID.id == userId)
+				return;
+			FHPlayerID.general.SetTwitterHandle(userId, userHandler);
+			if (reupdateLeaderboards)
+			{
+				new UpdateScores (this, Game.challengeMode.GetCurrentLeaderboard ()).Execute();
+			}
 		}
 
 		private string GetScoreCode (float newHighScore)
