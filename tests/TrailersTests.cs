@@ -27,8 +27,8 @@ namespace Tests
 
 		// Job 15: a trailer waits 52.5 s on the title, then plays its level with the four heroes it stages; the switch and "feel like
 		// this" presentations start at 63 s and silence the game's music for their own; the logo stages play a match on a logo arena at
-		// once. The arena has its size before the trailers build their platforms, so the game start they launch runs through to its end (the state line's trailer=off): the
-		// first trailer goes on from its heroes to its last screen, the enemies' (world 6's traps, the three other heroes gone), and
+		// once. The arena has its size before the trailers build their platforms, so the game start they launch runs through to its
+		// end (the state line's trailer=off): the first trailer goes on from its heroes to its last screen, the enemies' (world 6's traps, the three other heroes gone), and
 		// the minimal versus trailer's scripted heroes jump and shoot.
 		[Fact]
 		public void TrailerStatesStartAndRunWithoutExceptions()

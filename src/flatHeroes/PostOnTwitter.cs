@@ -100,21 +100,9 @@ namespace flatHeroes
 
 		void Send(string endpoint, string form, System.Action<Dictionary<string, string>> onSuccess, System.Action<string> onError)
 		{
-			string url = Publishing.Get().twitterServiceUrl;
-			if (string.IsNullOrEmpty(url))
-			{
-				Fail(onError, "no twitter service address");
-				return;
-			}
 			m_onSuccess = onSuccess;
 			m_onError = onError;
-			m_request = new WWW(url.TrimEnd('/') + "/" + endpoint, Encoding.UTF8.GetBytes(form.Length > 0 ? form : "-"));
-		}
-
-		void Fail(System.Action<string> onError, string error)
-		{
-			Debug.LogWarning("Twitter: " + error);
-			onError(error);
+			m_request = new WWW(Publishing.Get().twitterServiceUrl.TrimEnd('/') + "/" + endpoint, Encoding.UTF8.GetBytes(form.Length > 0 ? form : "-"));
 		}
 
 		void Update()
@@ -125,7 +113,8 @@ namespace flatHeroes
 			m_request = null;
 			if (request.error != null)
 			{
-				Fail(m_onError, request.error);
+				Debug.LogWarning("Twitter: " + request.error);
+				m_onError(request.error);
 				return;
 			}
 			Dictionary<string, string> answer = new Dictionary<string, string>();
