@@ -111,7 +111,8 @@ namespace flatHeroes
 		}
 
 		/// <summary>
-		/// A point in the middle 70% of the scenario.
+		/// A point in the middle 70% of the scenario, outside the platforms, where no one could reach it
+		/// (the last of 20 tries if every one falls in a platform).
 		/// </summary>
 		Vector3 GetRandomPosition()
 		{
@@ -119,7 +120,12 @@ namespace flatHeroes
 			Vector3 center = area.transform.position;
 			float halfWidth = area.GetWidth() * 0.35f;
 			float halfHeight = area.GetHeight() * 0.35f;
-			return center + new Vector3(Random.Range(-halfWidth, halfWidth), Random.Range(-halfHeight, halfHeight), 0);
+			for (int i = 0; ; i++)
+			{
+				Vector3 position = center + new Vector3(Random.Range(-halfWidth, halfWidth), Random.Range(-halfHeight, halfHeight), 0);
+				if (i == 19 || !area.c_scenarioPlatforms.GetPlatforms().Exists(p => p.gameObject.activeInHierarchy && p.GetComponent<Collider>().bounds.Intersects(new Bounds(position, Vector3.zero))))
+					return position;
+			}
 		}
 
 		void Update()
