@@ -71,7 +71,7 @@ namespace flatHeroes
 
 			while (m_data.m_dieFrames.GetNextFrameOneShot(time) != null)
 			{
-				owner.c_dieAndRespawn.Die(null, PlayerStats.KillCause.Replay);
+				owner.c_dieAndRespawn.Die(owner, PlayerStats.KillCause.Replay);
 			}
 		}
 
