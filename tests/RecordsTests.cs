@@ -55,6 +55,15 @@ namespace Tests
 			second.AfterSerializeOut();
 			Assert.InRange(second.GetPlayerData(0).m_transformFrames.keyframes[0].m_time, 0f, 0.1f);
 			Assert.InRange(second.replayDuration, 1f, 10f);
+
+			// The first attempt ends in the players' deaths; played back as the Trailer state's enemies replay, it runs to its end,
+			// deaths and all, with no exception.
+			Assert.NotEmpty(player.m_dieFrames.keyframes);
+			string replays = Path.Combine(dir, "Assets", "Resources", "NotGameStuff", "Replays");
+			File.Copy(Directory.GetFiles(replays, "w1FirstSteps - *.txt").Order().First(), Path.Combine(replays, "replay5.txt"));
+			string playback = HostRun.Run(80, "", 0, "Trailer", dir);
+			Assert.Matches(@"\[state\] t=80\.0 .*level=2:waves/world6/w6Traps .*replay=Off", playback);
+			Assert.DoesNotContain("Exception: ", playback);
 		}
 
 		// The helper keeps the best score by the board's order, and the player count rides in the one detail slot.
