@@ -52,7 +52,7 @@ namespace flatHeroes
 		}
 
 		/// <summary>
-		/// The killer is not kept: a replayed death has no killer and the Replay cause.
+		/// The killer is not kept: a replayed death names the player itself as killer, with the Replay cause.
 		/// </summary>
 		[Serializable]
 		public class PlayerDieKeyFrame : ReplayKeyFrame
