@@ -57,11 +57,17 @@ namespace Tests
 			Assert.InRange(second.replayDuration, 1f, 10f);
 		}
 
-		// The helper keeps the best score by the board's order, and the player count rides in the one detail slot.
+		// The helper keeps the best score by the board's order, and the player count rides in the one detail slot. A first user's
+		// survival run (another start, Alice) leaves a score on the save folder: this user's board names her.
 		[Fact]
 		public void LeaderboardKeepsTheBestScoreWithItsPlayerCount()
 		{
-			Application.persistentDataPath = HostRun.NewSaveDir();
+			string save = HostRun.NewSaveDir(), id = Environment.GetEnvironmentVariable("STEAM_ID"), name = Environment.GetEnvironmentVariable("STEAM_PERSONA_NAME");
+			Environment.SetEnvironmentVariable("STEAM_ID", "1001");
+			Environment.SetEnvironmentVariable("STEAM_PERSONA_NAME", "Alice");
+			try { HostRun.Run(15, "", 0, "GameSurvival,keyboardControlP1", save); } // the start takes the test's environment
+			finally { Environment.SetEnvironmentVariable("STEAM_ID", id); Environment.SetEnvironmentVariable("STEAM_PERSONA_NAME", name); }
+			Application.persistentDataPath = save;
 			SteamLeaderboardsHelper helper = new SteamLeaderboardsHelper();
 			string board = "records" + Guid.NewGuid().ToString("N");
 			Assert.Equal(PetitionChecker<bool>.State.Failed, helper.UploadScore(1, 1).state); // no board found yet
@@ -75,6 +81,11 @@ namespace Tests
 			List<LeaderboardEntry_t> mine = Answer(helper.DownloadScores(ELeaderboardDataRequest.k_ELeaderboardDataRequestGlobalAroundUser, 0, 0)).result;
 			Assert.Equal(61500, Assert.Single(mine).m_nScore);
 			Assert.Equal(new[] { 3 }, helper.GetNumPlayersOfRequestedEntry(ELeaderboardDataRequest.k_ELeaderboardDataRequestGlobalAroundUser));
+
+			Assert.Equal(PetitionChecker<bool>.State.Succeeded, Answer(helper.FindLeaderboardIfNeeded("easyScores")).state);
+			LeaderboardEntry_t hers = Assert.Single(Answer(helper.DownloadScores(ELeaderboardDataRequest.k_ELeaderboardDataRequestGlobal, 1, 10)).result);
+			Assert.NotEqual(SteamUser.GetSteamID().m_SteamID, hers.m_steamIDUser.m_SteamID);
+			Assert.Equal("Alice", SteamFriends.GetFriendPersonaName(hers.m_steamIDUser));
 		}
 
 		static PetitionChecker<T> Answer<T>(PetitionChecker<T> petition)

@@ -1,5 +1,6 @@
 // Stand-in for Steamworks.NET's SteamUser, SteamFriends, SteamApps and SteamUtils: one local user (id and persona name
-// from the settings STEAM_ID and STEAM_PERSONA_NAME), no friends, the game language from STEAM_LANGUAGE, the machine clock.
+// from the settings STEAM_ID and STEAM_PERSONA_NAME), no friends, the names of the users in downloaded leaderboard entries,
+// the game language from STEAM_LANGUAGE, the machine clock.
 using System;
 
 namespace Steamworks
@@ -26,7 +27,8 @@ namespace Steamworks
 
 		public static string GetFriendPersonaName(CSteamID steamIDFriend)
 		{
-			return steamIDFriend.m_SteamID == SteamLocal.userId.m_SteamID ? SteamLocal.personaName : "[unknown]";
+			if (steamIDFriend.m_SteamID == SteamLocal.userId.m_SteamID) return SteamLocal.personaName;
+			return SteamLocal.names.TryGetValue(steamIDFriend.m_SteamID, out string name) ? name : "[unknown]";
 		}
 	}
 

@@ -16,6 +16,7 @@ namespace Steamworks
 			public ulong steamId;
 			public int score;
 			public int[] details;
+			public string name; // the user's persona name when the entry was written
 		}
 
 		internal class Board
@@ -33,7 +34,8 @@ namespace Steamworks
 		internal static readonly Dictionary<string, float> stats = new Dictionary<string, float>();
 		internal static readonly HashSet<string> achievements = new HashSet<string>();
 		internal static readonly List<Board> boards = new List<Board>();
-		private static bool s_loaded;
+		internal static readonly Dictionary<ulong, string> names = new Dictionary<ulong, string>(); // of the users in downloaded entries
+		private static string s_loaded;
 
 		private static string Setting(string name, string fallback)
 		{
@@ -52,11 +54,14 @@ namespace Steamworks
 		private static string StatsFile { get { return Path.Combine(Folder(), "stats.txt"); } }
 		private static string BoardsFile { get { return Path.Combine(Folder(), "leaderboards.txt"); } }
 
-		// Reads what earlier runs stored, once, before the first use.
+		// Reads what earlier runs stored in the save folder before the first use, and again once the folder changes (tests switch it).
 		internal static void Load()
 		{
-			if (s_loaded) return;
-			s_loaded = true;
+			if (s_loaded == Application.persistentDataPath) return;
+			s_loaded = Application.persistentDataPath;
+			stats.Clear();
+			achievements.Clear();
+			boards.Clear();
 			if (File.Exists(StatsFile))
 			{
 				foreach (string line in File.ReadAllLines(StatsFile))
@@ -77,10 +82,10 @@ namespace Steamworks
 						board = new Board { name = f[1], sort = (ELeaderboardSortMethod)int.Parse(f[2]), display = (ELeaderboardDisplayType)int.Parse(f[3]) };
 						boards.Add(board);
 					}
-					else if (f[0] == "entry" && f.Length == 4 && board != null)
+					else if (f[0] == "entry" && (f.Length == 4 || f.Length == 5) && board != null)
 					{
 						int[] details = f[3].Length == 0 ? new int[0] : Array.ConvertAll(f[3].Split(','), int.Parse);
-						board.entries.Add(new Entry { steamId = ulong.Parse(f[1]), score = int.Parse(f[2]), details = details });
+						board.entries.Add(new Entry { steamId = ulong.Parse(f[1]), score = int.Parse(f[2]), details = details, name = f.Length == 5 ? f[4] : null });
 					}
 				}
 			}
@@ -100,7 +105,7 @@ namespace Steamworks
 			foreach (Board b in boards)
 			{
 				lines.Add("board\t" + b.name + "\t" + (int)b.sort + "\t" + (int)b.display);
-				foreach (Entry e in b.entries) lines.Add("entry\t" + e.steamId + "\t" + e.score + "\t" + string.Join(",", e.details));
+				foreach (Entry e in b.entries) lines.Add("entry\t" + e.steamId + "\t" + e.score + "\t" + string.Join(",", e.details) + "\t" + e.name);
 			}
 			File.WriteAllLines(BoardsFile, lines);
 		}

@@ -99,6 +99,7 @@ namespace Steamworks
 				if (entry == null) board.entries.Add(entry = new SteamLocal.Entry { steamId = me });
 				int count = Math.Min(Math.Max(cScoreDetailsCount, 0), Math.Min(pScoreDetails?.Length ?? 0, 64));
 				entry.score = nScore;
+				entry.name = SteamLocal.personaName;
 				entry.details = new int[count];
 				if (count > 0) Array.Copy(pScoreDetails, entry.details, count);
 				SteamLocal.SaveBoards();
@@ -139,6 +140,7 @@ namespace Steamworks
 		private static (LeaderboardEntry_t, int[]) Snapshot(List<SteamLocal.Entry> ranked, int rank)
 		{
 			SteamLocal.Entry e = ranked[rank - 1];
+			if (!string.IsNullOrEmpty(e.name)) SteamLocal.names[e.steamId] = e.name;
 			var entry = new LeaderboardEntry_t { m_steamIDUser = new CSteamID(e.steamId), m_nGlobalRank = rank, m_nScore = e.score, m_cDetails = e.details.Length };
 			return (entry, (int[])e.details.Clone());
 		}
