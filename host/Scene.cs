@@ -281,6 +281,9 @@ namespace Host
 			Load(Asset<BackgroundFill>("BackgroundFill", typeof(MeshFilter), typeof(MeshRenderer)));
 			SoundLibrary sounds = Asset<SoundLibrary>("SoundLibrary");
 			for (int i = 0; i < sounds.soundEffects.Length; i++) sounds.soundEffects[i] = new SoundEffect();
+			// Missing audio is a blank placeholder: each clip list holds one blank clip, as the scene's hold theirs; Awake hands the lists to the entries.
+			foreach (FieldInfo list in typeof(SoundLibrary).GetFields())
+				if (list.FieldType == typeof(AudioClip[])) list.SetValue(sounds, new[] { AudioClip.Create(list.Name, 44100, 2, 44100, false) });
 			Load(sounds);
 			Load(Asset<SoundEffectPlayer>("SoundEffectPlayer"));
 			Load(Asset<SongsLibrary>("SongsLibrary"));

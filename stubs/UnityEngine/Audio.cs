@@ -18,6 +18,12 @@ namespace UnityEngine
 			samples = Mathf.RoundToInt(seconds * frequency);
 		}
 
+		// Unity's way to make a clip in code: a blank one of that many samples.
+		public static AudioClip Create(string name, int lengthSamples, int channels, int frequency, bool stream)
+		{
+			return new AudioClip(name, (float)lengthSamples / frequency, frequency, channels);
+		}
+
 		public bool LoadAudioData() { return true; }
 		public bool UnloadAudioData() { return true; }
 	}
