@@ -186,7 +186,7 @@ namespace lemon.flat
             if (m_verticesDistribution == VertexDistribution.Distributed)
             {
                 segmentExtraVertexCount = m_extraVerticesPerSegment;
-                if (m_indexToAddExtraVertex != 0 && (m_segmentCount % m_indexToAddExtraVertex) == 0)
+                if (m_indexToAddExtraVertex != 0 && (m_segmentCount % m_indexToAddExtraVertex) == 0 && m_numOfNotDistributedVertices > 0)
                 {
                     segmentExtraVertexCount += 1;
                 }
