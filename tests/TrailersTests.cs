@@ -94,14 +94,18 @@ namespace Tests
 		}
 
 		// The auto test keeps the players alive, kills the enemies every 15 s and presses Next on the clear screen, so a Test build
-		// plays on to the next level by itself.
+		// plays on to the next level by itself, through world 1's boss (its count-down shows the boss icon) and the world-cleared
+		// screen (it loads each level dot's sound) into world 2.
 		[Fact]
 		public void AutoTestPlaysOnThroughTheWaves()
 		{
-			string auto = Run(40, "", "GameWaves", "autoTest");
+			string auto = Run(600, "", "GameWaves", "autoTest");
 			Assert.Contains("game=InGame mode=Coop", StateAt(auto, 10));
 			Assert.Contains("level=0:waves/world1/", StateAt(auto, 10));
 			Assert.Matches(@"game=InGame .*level=1:waves/world1/", auto);
+			Assert.Matches(@"game=InGame .*level=15:waves/world1/w1SwapperBoss ", auto);
+			Assert.Matches(@"game=InGame .*level=\d+:waves/world2/", auto);
+			Assert.DoesNotMatch(@"at lemon\.flat\.Contour\.|at flatHeroes\.SoundEffectPlayer\.LoadSound", auto);
 		}
 
 		// The date limit applies to Final builds only, and there to the test event content or an expiry flag; the auto test never
