@@ -212,7 +212,7 @@ namespace lemon {
 			parent.transform.Copy(target.transform);
 
 			// Keep numPieces from the reference
-			m_numPieces = reference.pieces.Length;
+			m_numPieces = reference.m_numPieces;
 
 			// Register this object in the right arrays
             pieces = new GameObject[m_numPieces];
