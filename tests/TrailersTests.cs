@@ -84,13 +84,16 @@ namespace Tests
 		}
 
 		// The survival demo goes from its title straight into a survival run, with no main menu (once the gamepad advice that the first
-		// Return raises is dismissed: Return, Space joins, Return starts).
+		// Return raises is dismissed: Return, Space joins, Return starts). The idle players die and the fail screen shows, with no
+		// menu button in the demo.
 		[Fact]
 		public void SurvivalDemoStartsStraightIntoSurvival()
 		{
-			string output = Run(18, "4:Return 6:Space+1 10:Return 12:Space 13:Return+1", "", "SurvivalDemo");
+			string output = Run(60, "4:Return 6:Space+1 10:Return 12:Space 13:Return+1", "", "SurvivalDemo");
 			Assert.Contains("game=InGame mode=Challenges meta=Survival", StateAt(output, 18));
 			Assert.DoesNotMatch(@"menu=[^-\s]", output);
+			Assert.Matches(@"game=Results mode=Challenges meta=Survival .*overlay=fail ", StateAt(output, 60));
+			Assert.DoesNotContain("Exception:", output);
 		}
 
 		// The auto test keeps the players alive, kills the enemies every 15 s and presses Next on the clear screen, so a Test build

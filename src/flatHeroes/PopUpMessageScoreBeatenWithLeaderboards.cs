@@ -1823,7 +1823,7 @@ namespace flatHeroes
 
         public bool showMenuButton
         {
-            set { m_showMenuButton.condition = value; }
+            set { if (m_showMenuButton != null) m_showMenuButton.condition = value; }
             get { return m_showMenuButton.condition; }
         }
 		private GenericConditinalAction m_showMenuButton;
