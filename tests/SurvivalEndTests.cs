@@ -47,6 +47,7 @@ namespace Tests
 			Assert.Matches(@"game=InGame mode=Challenges meta=Survival players=1 ", output);
 			Assert.Matches(@"t=35\.0 game=Results mode=Challenges meta=Survival .*overlay=fail ", output);
 			Assert.Matches(@"board\tdaily\d{8}\t\d+\t\d+\r?\nentry\t\d+\t\d+\t1\b", File.ReadAllText(Path.Combine(save, "steam", "leaderboards.txt")));
+			Assert.DoesNotContain("Exception:", output);
 		}
 
 		// The Survival menu opens on the entry after the daily, the free mix, and starts the level that it names.
