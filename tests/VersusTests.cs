@@ -35,16 +35,17 @@ namespace Tests
 		}
 
 		[Theory]
+		[InlineData("DeathMatch", "13:RightArrow")]
 		[InlineData("Runner", "13:RightArrow 14:RightArrow")]
 		[InlineData("Catch", "13:RightArrow 14:RightArrow 15:RightArrow")]
-		public void MenuRunnerAndCatchWithTwoBotsEndWithAWinnerOnTheScoreScreen(string mode, string toMode)
+		public void MenuBattleRunnerAndCatchWithTwoBotsEndWithAWinnerOnTheScoreScreen(string mode, string toMode)
 		{
-			// The modes as unlocked by play; the keyboard player joins and stays still, the two bots chase the pickup.
+			// The modes as unlocked by play; the keyboard player joins and stays still, the two bots hunt it (Battle) or chase the pickup.
 			string save = HostRun.NewSaveDir();
 			string file = Path.Combine(save, "steam", "remote", "saveGame.dat");
 			Directory.CreateDirectory(Path.GetDirectoryName(file));
 			using (FileStream f = File.Create(file))
-				new BinaryFormatter().Serialize(f, new Dictionary<string, int> { { "Unlocks_GameModeRunner", 2 }, { "Unlocks_GameModeCatch", 2 } });
+				new BinaryFormatter().Serialize(f, new Dictionary<string, int> { { "Unlocks_GameModeDeathMatch", 2 }, { "Unlocks_GameModeRunner", 2 }, { "Unlocks_GameModeCatch", 2 } });
 			// The bots are slow to reach a pickup high in the arena: a match takes 30 s to 2 min.
 			string output = HostRun.Run(240, "3:RightArrow 4:RightArrow 5:Space 7:Space+1 10:Space " + toMode + " 16:Space 18:Space 19:I 20:I 21:Return+1", 0, "Menu", save);
 			Assert.Matches(@"game=InGame mode=" + mode + " .*players=3 ", output);

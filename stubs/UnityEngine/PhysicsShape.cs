@@ -62,7 +62,8 @@ namespace UnityEngine
 		}
 
 		// Overlap of this (A) and o (B) with a margin: normal points from B to A, depth > 0 when they interpenetrate.
-		// moved is how far A moved against B this step: two boxes part along the axis on which they last came to overlap.
+		// moved is how far A moved against B this step: two boxes part along the axis on which they last came to overlap, a pair that
+		// only touched on an axis (a body resting on the floor, against a side) coming to overlap on it as it presses further in.
 		public bool Overlap(PhysicsShape o, float margin, Vector3 moved, out Vector3 normal, out float depth, out Vector3 point)
 		{
 			if (box && o.box) return BoxBox(o, margin, moved, out normal, out depth, out point);
@@ -107,7 +108,7 @@ namespace UnityEngine
 				for (int i = 0; i < 3; i++) { ra += he[i] * Math.Abs(Vector3.Dot(ua[i], l)); rb += o.he[i] * Math.Abs(Vector3.Dot(ub[i], l)); }
 				float dist = Vector3.Dot(t, l), ov = ra + rb - Math.Abs(dist);
 				if (ov <= -margin) return false;
-				float before = ra + rb - Math.Abs(dist - Vector3.Dot(moved, l)), f = ov <= 0f ? 2f : before < 0f ? -before / (ov - before) : -1f;
+				float before = ra + rb - Math.Abs(dist - Vector3.Dot(moved, l)), f = ov <= 0f ? 2f : before < margin && ov > before ? Math.Max(0f, -before) / (ov - before) : -1f;
 				if (f > entered || f == entered && ov < depth) { entered = f; depth = ov; normal = dist >= 0f ? l : -l; }
 			}
 			Vector3 pa, pb, n;
