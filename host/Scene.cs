@@ -448,10 +448,10 @@ namespace Host
 		}
 
 		// A platform of the scenario: a pinned body (PlatformPoolManager adds its DynamicJoint); Init makes its two-sided mesh.
-		// ScenarioPlatforms sets its length (scale x) and keeps the prefab's thickness (scale y): a bar 0.1 thick, as the arena's walls
-		// are drawn. The bots' landing nodes, 0.1 over a platform's middle line, lie just above it, and a platform set low or high in an
-		// arena stays clear of the floor or ceiling (a unit-thick one reached into it and came to rest against it, a block that walled
-		// off a corner and that no bot got over).
+		// ScenarioPlatforms sets its length (scale x) and keeps the prefab's thickness (scale y): 0.1, as ReplaysCarrousel sets it when
+		// it rescales an arena and as the arena's walls are drawn. The bots' landing nodes, 0.1 over a platform's middle line, lie above
+		// it, and a platform set low or high in an arena stays clear of the floor or ceiling (a unit-thick one reached into it and came to
+		// rest against it, a block that walled off a corner and that no bot got over).
 		static Platform PlatformPrefab()
 		{
 			GameObject go = Asset("platform", typeof(Rigidbody), typeof(BoxCollider));
