@@ -40,32 +40,10 @@ namespace UnityEngine
 			foreach (Joint j in Joint.s_all.ToArray()) if (j && j.gameObject.activeInHierarchy) j.Apply(dt);
 			foreach (Rigidbody rb in bodies) if (rb) rb.Move(dt);
 
-			var entries = new List<Entry>();
-			foreach (Collider c in Collider.s_all.ToArray())
-				if (c.live) { PhysicsShape s = c.GetShape(); entries.Add(new Entry { c = c, rb = c.attachedRigidbody, shape = s, bounds = s.GetBounds() }); }
-			entries.Sort((p, q) => p.bounds.min.x.CompareTo(q.bounds.min.x));
-
 			var current = new Dictionary<long, Contact>();
-			for (int i = 0; i < entries.Count; i++)
-			{
-				Entry A = entries[i];
-				for (int k = i + 1; k < entries.Count && entries[k].bounds.min.x <= A.bounds.max.x + c_contactOffset; k++)
-				{
-					Entry B = entries[k];
-					if (A.rb == null && B.rb == null || A.rb == B.rb) continue;
-					bool trigger = A.c.isTrigger || B.c.isTrigger;
-					if (!trigger && !Dynamic(A.rb) && !Dynamic(B.rb)) continue;
-					Bounds ab = A.bounds;
-					ab.Expand(c_contactOffset * 2f);
-					if (!ab.Intersects(B.bounds)) continue;
-					Vector3 n, point;
-					float depth;
-					if (!A.shape.Overlap(B.shape, trigger ? 0f : c_contactOffset, MovedOf(A.rb) - MovedOf(B.rb), out n, out depth, out point)) continue;
-					var ct = new Contact { a = A.c, b = B.c, trigger = trigger, normal = n, point = point, depth = depth, relativeVelocity = VelocityOf(B.rb) - VelocityOf(A.rb) };
-					current[Key(A.c, B.c)] = ct;
-					if (!trigger) Resolve(A, B, n, depth);
-				}
-			}
+			// Three push-out passes, each from where the last left the bodies: a player pushed out of one body into another (squeezed
+			// into an arena corner by others) is pushed back out before the step ends, not left in a wall to leave by its far side.
+			for (int pass = 0; pass < 3; pass++) Collide(current, pass == 0);
 
 			foreach (Rigidbody rb in bodies) if (rb) rb.UpdateSleep(dt);
 			Dictionary<long, Contact> previous = s_contacts;
@@ -83,6 +61,37 @@ namespace UnityEngine
 					foreach (Collider c in new[] { pair.Value.a, pair.Value.b }) { Rigidbody rb = c ? c.attachedRigidbody : null; if (rb != null) rb.WakeUp(); }
 					Dispatch(pair.Value, "Exit");
 				}
+		}
+
+		// The contacts of the colliders as they stand, solid pairs pushed apart; the first pass also finds the triggers and gives each
+		// pair's contact, a later one only a pair it brought into contact.
+		static void Collide(Dictionary<long, Contact> current, bool first)
+		{
+			var entries = new List<Entry>();
+			foreach (Collider c in Collider.s_all.ToArray())
+				if (c.live) { PhysicsShape s = c.GetShape(); entries.Add(new Entry { c = c, rb = c.attachedRigidbody, shape = s, bounds = s.GetBounds() }); }
+			entries.Sort((p, q) => p.bounds.min.x.CompareTo(q.bounds.min.x));
+
+			for (int i = 0; i < entries.Count; i++)
+			{
+				Entry A = entries[i];
+				for (int k = i + 1; k < entries.Count && entries[k].bounds.min.x <= A.bounds.max.x + c_contactOffset; k++)
+				{
+					Entry B = entries[k];
+					if (A.rb == null && B.rb == null || A.rb == B.rb) continue;
+					bool trigger = A.c.isTrigger || B.c.isTrigger;
+					if (!trigger && !Dynamic(A.rb) && !Dynamic(B.rb) || trigger && !first) continue;
+					Bounds ab = A.bounds;
+					ab.Expand(c_contactOffset * 2f);
+					if (!ab.Intersects(B.bounds)) continue;
+					Vector3 n, point;
+					float depth;
+					if (!A.shape.Overlap(B.shape, trigger ? 0f : c_contactOffset, MovedOf(A.rb) - MovedOf(B.rb), out n, out depth, out point)) continue;
+					var ct = new Contact { a = A.c, b = B.c, trigger = trigger, normal = n, point = point, depth = depth, relativeVelocity = VelocityOf(B.rb) - VelocityOf(A.rb) };
+					if (first || !current.ContainsKey(Key(A.c, B.c))) current[Key(A.c, B.c)] = ct;
+					if (!trigger) Resolve(A, B, n, depth);
+				}
+			}
 		}
 
 		static void Resolve(Entry A, Entry B, Vector3 n, float depth)
