@@ -21,7 +21,10 @@ namespace lemon
 		public static int FloatToSign(float value) { return value >= 0f ? 1 : -1; }
 
 		public static int SideToSign(Horizontal side) { return side == Horizontal.Right ? 1 : -1; }
-		public static int VerticalToSign(Vertical vertical) { return vertical == Vertical.Top ? 1 : -1; }
+		/// <summary>
+		/// Top gives -1: ScenarioArea's corner for (Top, Left) is the arena's bottom left one, where its callers lay platforms from.
+		/// </summary>
+		public static int VerticalToSign(Vertical vertical) { return vertical == Vertical.Top ? -1 : 1; }
 
 		public static Direction OppositeDirection(Direction direction)
 		{
