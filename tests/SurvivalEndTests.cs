@@ -36,16 +36,16 @@ namespace Tests
 			Assert.True(gif.Length > 1000);
 		}
 
-		// The daily survival, from the menu of a save where survival is open: its enemies come from the day's seed, the idle
-		// keyboard player dies, the fail screen shows and the time goes to the day's board.
+		// The daily survival, from the menu of a save where survival is open: its arena and enemies come from the day's seed, the idle
+		// keyboard player dies (within about a minute), the fail screen shows and the time goes to the day's board.
 		[Fact]
 		public void DailySurvivalEndsWithItsFailScreen()
 		{
 			string save = SurvivalOpenSave();
-			string output = HostRun.Run(35, "3:RightArrow 5:Space 7:Space+1 10:Space 12:LeftArrow 14:Space 16:Space 17:Return+1", 0, "Menu", save);
+			string output = HostRun.Run(90, "3:RightArrow 5:Space 7:Space+1 10:Space 12:LeftArrow 14:Space 16:Space 17:Return+1", 0, "Menu", save);
 			Assert.Matches(@"menu=Survival/Survival Daily ", output);
 			Assert.Matches(@"game=InGame mode=Challenges meta=Survival players=1 ", output);
-			Assert.Matches(@"t=35\.0 game=Results mode=Challenges meta=Survival .*overlay=fail ", output);
+			Assert.Matches(@"t=90\.0 game=Results mode=Challenges meta=Survival .*overlay=fail ", output);
 			Assert.Matches(@"board\tdaily\d{8}\t\d+\t\d+\r?\nentry\t\d+\t\d+\t1\b", File.ReadAllText(Path.Combine(save, "steam", "leaderboards.txt")));
 			Assert.DoesNotContain("Exception:", output);
 		}
