@@ -13,14 +13,14 @@ namespace Tests
 	// The survival record's tweet, through the start with the Twitter stand-in (stubs/Twitter) running.
 	public class TwitterTests
 	{
-		// The keyboard player dodges and strikes the easy survival's missiles for 34 s (a record over the 25 s a tweet needs).
+		// The keyboard player dodges and strikes the easy survival's missiles for 26 s (a record over the 25 s a tweet needs).
 		const string Dodging =
 			"3.00:RightArrow+0.6 3.10:UpArrow+0.3 3.20:LeftShift+0.05 3.00:Space+0.2 3.60:RightArrow+0.6 3.70:UpArrow+0.3 "
 			+ "3.80:LeftShift+0.05 4.20:RightArrow+0.6 4.30:UpArrow+0.3 4.40:LeftShift+0.05 4.20:Space+0.2 4.80:RightArrow+0.6 "
 			+ "4.90:UpArrow+0.3 5.00:LeftShift+0.05 5.40:RightArrow+0.6 5.60:LeftShift+0.05 6.00:LeftArrow+0.6 6.10:UpArrow+0.3 "
 			+ "6.20:LeftShift+0.05 6.60:LeftArrow+0.6 6.80:LeftShift+0.05 7.20:LeftArrow+0.6 7.30:UpArrow+0.3 "
 			+ "7.40:LeftShift+0.05 7.80:RightArrow+0.6 8.00:LeftShift+0.05 7.80:Space+0.2 8.40:RightArrow+0.6 "
-			+ "8.60:LeftShift+0.05 9.00:RightArrow+0.6 9.20:LeftShift+0.05 9.60:RightArrow+0.6 9.70:UpArrow+0.3 "
+			+ "8.60:LeftShift+0.05 9.00:RightArrow+0.6 9.20:LeftShift+0.05 9.30:Space+0.2 9.60:RightArrow+0.6 9.70:UpArrow+0.3 "
 			+ "9.80:LeftShift+0.05 10.20:RightArrow+0.6 10.30:UpArrow+0.3 10.40:LeftShift+0.05 10.80:RightArrow+0.6 "
 			+ "10.90:UpArrow+0.3 11.00:LeftShift+0.05 10.80:Space+0.2 11.40:RightArrow+0.6 11.50:UpArrow+0.3 "
 			+ "11.60:LeftShift+0.05 12.00:RightArrow+0.6 12.10:UpArrow+0.3 12.20:LeftShift+0.05 12.60:RightArrow+0.6 "
@@ -31,22 +31,16 @@ namespace Tests
 			+ "16.70:LeftShift+0.05 16.50:Space+0.2 17.10:LeftArrow+0.6 17.20:UpArrow+0.3 17.30:LeftShift+0.05 "
 			+ "17.70:LeftArrow+0.6 17.90:LeftShift+0.05 17.70:Space+0.2 18.30:LeftArrow+0.6 18.50:LeftShift+0.05 "
 			+ "18.90:RightArrow+0.6 19.00:UpArrow+0.3 19.10:LeftShift+0.05 18.90:Space+0.2 19.50:RightArrow+0.6 "
-			+ "19.70:LeftShift+0.05 20.10:RightArrow+0.6 20.20:UpArrow+0.3 20.30:LeftShift+0.05 20.70:RightArrow+0.6 "
+			+ "19.70:LeftShift+0.05 20.10:RightArrow+0.6 20.20:UpArrow+0.3 20.30:LeftShift+0.05 20.40:Space+0.2 20.70:RightArrow+0.6 "
 			+ "20.90:LeftShift+0.05 21.30:RightArrow+0.6 21.40:UpArrow+0.3 21.50:LeftShift+0.05 21.90:RightArrow+0.6 "
 			+ "22.00:UpArrow+0.3 22.10:LeftShift+0.05 22.50:RightArrow+0.6 22.70:LeftShift+0.05 23.10:RightArrow+0.6 "
-			+ "23.20:UpArrow+0.3 23.30:LeftShift+0.05 23.70:RightArrow+0.6 23.90:LeftShift+0.05 24.30:LeftArrow+0.6 "
-			+ "24.40:UpArrow+0.3 24.50:LeftShift+0.05 24.30:Space+0.2 24.90:LeftArrow+0.6 25.00:UpArrow+0.3 "
+			+ "23.20:UpArrow+0.3 23.30:LeftShift+0.05 23.70:RightArrow+0.6 23.90:LeftShift+0.05 23.90:Space+0.2 24.30:LeftArrow+0.6 "
+			+ "24.40:UpArrow+0.3 24.50:LeftShift+0.05 24.30:Space+0.2 24.85:UpArrow+0.5 24.90:LeftArrow+0.6 25.00:UpArrow+0.3 "
 			+ "25.10:LeftShift+0.05 24.90:Space+0.2 25.50:LeftArrow+0.6 25.60:UpArrow+0.3 25.70:LeftShift+0.05 25.50:Space+0.2 "
 			+ "26.10:LeftArrow+0.6 26.20:UpArrow+0.3 26.30:LeftShift+0.05 26.10:Space+0.2 26.70:LeftArrow+0.6 26.80:UpArrow+0.3 "
 			+ "26.90:LeftShift+0.05 27.30:LeftArrow+0.6 27.50:LeftShift+0.05 27.90:LeftArrow+0.6 28.00:UpArrow+0.3 "
 			+ "28.10:LeftShift+0.05 28.50:LeftArrow+0.6 28.60:UpArrow+0.3 28.70:LeftShift+0.05 28.50:Space+0.2 "
-			+ "29.10:LeftArrow+0.6 29.30:LeftShift+0.05 29.10:Space+0.2 29.70:RightArrow+0.6 29.80:UpArrow+0.3 "
-			+ "29.90:LeftShift+0.05 30.30:RightArrow+0.6 30.40:UpArrow+0.3 30.50:LeftShift+0.05 30.90:LeftArrow+0.6 "
-			+ "31.00:UpArrow+0.3 31.10:LeftShift+0.05 31.50:LeftArrow+0.6 31.70:LeftShift+0.05 32.10:LeftArrow+0.6 "
-			+ "32.30:LeftShift+0.05 32.70:LeftArrow+0.6 32.80:UpArrow+0.3 32.90:LeftShift+0.05 33.30:LeftArrow+0.6 "
-			+ "33.40:UpArrow+0.3 33.50:LeftShift+0.05 33.90:LeftArrow+0.6 34.10:LeftShift+0.05 33.90:Space+0.2 "
-			+ "34.50:LeftArrow+0.6 34.60:UpArrow+0.3 34.70:LeftShift+0.05 35.10:LeftArrow+0.6 35.30:LeftShift+0.05 "
-			+ "35.70:LeftArrow+0.6 35.80:UpArrow+0.3 35.90:LeftShift+0.05 ";
+			+ "29.10:LeftArrow+0.6 29.30:LeftShift+0.05 29.10:Space+0.2 ";
 
 		// A new player: the fail screen's Tweet, held on the gamepad (after the keyboard advice that the first typed key brings up is
 		// closed), asks the stand-in for a token; a wrong PIN typed into the console is refused and a new token is asked for; its PIN
@@ -92,12 +86,12 @@ namespace Tests
 					twitter.Kill();
 				}
 			}
-			Assert.Matches(@"t=36\.0 game=InGame mode=Challenges .*level=0:challenges/easyChallenge ", output.ToString());
-			Assert.Matches(@"t=38\.0 game=Results mode=Challenges .*overlay=fail ", output.ToString());
+			Assert.Matches(@"t=29\.0 game=InGame mode=Challenges .*level=0:challenges/easyChallenge ", output.ToString());
+			Assert.Matches(@"t=31\.0 game=Results mode=Challenges .*overlay=fail ", output.ToString());
 			Assert.Contains("Warning: Twitter: 401 Unauthorized", output.ToString());
 			Assert.DoesNotContain("Exception:", output.ToString());
 			string text = File.ReadAllText(Assert.Single(Directory.GetFiles(tweets, "*.txt")));
-			Assert.Contains("33", text);
+			Assert.Contains("26", text);
 			byte[] gif = File.ReadAllBytes(Assert.Single(Directory.GetFiles(tweets, "*.gif")));
 			Assert.Equal("GIF89a", System.Text.Encoding.ASCII.GetString(gif, 0, 6));
 			Assert.True(gif.Length > 1000);
