@@ -23,7 +23,8 @@ namespace UnityEngine
 		}
 		static bool Dynamic(Rigidbody rb) { return rb != null && !rb.isKinematic; }
 		static Vector3 VelocityOf(Rigidbody rb) { return rb != null ? rb.velocity : Vector3.zero; }
-		static Vector3 MovedOf(Rigidbody rb) { return rb != null ? rb.m_moved : Vector3.zero; }
+		// How far a body has come since the step began, pushes by others included: the axis a pair came to overlap on.
+		static Vector3 MovedOf(Rigidbody rb) { return rb != null ? rb.transform.position - rb.m_start : Vector3.zero; }
 
 		public static void Simulate(float dt)
 		{
@@ -31,7 +32,7 @@ namespace UnityEngine
 			foreach (Rigidbody rb in Rigidbody.s_all.ToArray())
 			{
 				if (!rb || !rb.gameObject.activeInHierarchy) continue;
-				rb.m_moved = Vector3.zero;
+				rb.m_start = rb.transform.position;
 				if (rb.isKinematic) { rb.m_dv = rb.m_acc = rb.m_dw = Vector3.zero; continue; }
 				if (!rb.CheckAwake()) continue;
 				rb.Integrate(dt);
