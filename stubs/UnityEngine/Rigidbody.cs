@@ -8,7 +8,7 @@ namespace UnityEngine
 		internal static readonly List<Rigidbody> s_all = new List<Rigidbody>();
 
 		Vector3 m_velocity, m_angularVelocity;
-		internal Vector3 m_dv, m_acc, m_dw, m_start;
+		internal Vector3 m_dv, m_acc, m_dw, m_moved;
 		internal bool m_sleeping;
 		float m_stillTime;
 		Vector3 m_sleepPosition;
@@ -97,7 +97,8 @@ namespace UnityEngine
 		internal void Move(float dt)
 		{
 			Transform t = transform;
-			if (m_velocity != Vector3.zero) t.position += m_velocity * dt;
+			m_moved = m_velocity * dt;
+			if (m_velocity != Vector3.zero) t.position += m_moved;
 			float w = m_angularVelocity.magnitude;
 			if (w > 1E-06f) t.rotation = Quaternion.AngleAxis(w * dt * Mathf.Rad2Deg, m_angularVelocity) * t.rotation;
 		}
