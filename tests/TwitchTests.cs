@@ -13,7 +13,8 @@ namespace Tests
 	public class TwitchTests
 	{
 		// A save where survival is open and the options hold a Twitch channel; the keyboard player picks Survival Twitch in the menu,
-		// three pads join (four players) and Return starts it. Once the game has joined the channel, votes are typed into the stand-in:
+		// three pads join (four players) and Return starts it; the test build's god mode keeps the idle players alive to the round's
+		// end (with all dead the level retries and a new round starts before the votes count). Once the game has joined the channel, votes are typed into the stand-in:
 		// bob's second vote moves his vote from 3 to 2 and "3 rocks" is no vote, so the round ends 2 (two votes), 3 (one), 1 (none),
 		// and option 2's enemies spawn: when the round ends, more of them are alive than the moment before.
 		[Fact]
@@ -31,7 +32,7 @@ namespace Tests
 				chat.OutputDataReceived += (s, e) => { lock (chatOutput) chatOutput.AppendLine(e.Data); if (e.Data != null && e.Data.Contains(" joined #devchan")) joined.Set(); };
 				chat.BeginOutputReadLine();
 				Thread.Sleep(2000);
-				Task<string> run = Task.Run(() => HostRun.Run(43, "3:RightArrow 5:Space 7:Space+1 10:Space 12:RightArrow 13:RightArrow 14:RightArrow 15:RightArrow 16:RightArrow 17:RightArrow 18:Space 20:Space 21:pad1:A 21.5:pad2:A 22:pad3:A 24:Return+1", 3, "Menu", save));
+				Task<string> run = Task.Run(() => HostRun.Run(43, "3:RightArrow 5:Space 7:Space+1 10:Space 12:RightArrow 13:RightArrow 14:RightArrow 15:RightArrow 16:RightArrow 17:RightArrow 18:Space 20:Space 21:pad1:A 21.5:pad2:A 22:pad3:A 24:Return+1", 3, "Menu,godMode", save));
 				Assert.True(joined.Wait(TimeSpan.FromSeconds(150)), chatOutput.ToString());
 				chat.StandardInput.Write("ann: 2\nbob: 3\ncat: 3\ndan: 3 rocks\nbob: 2\n");
 				chat.StandardInput.Flush();
