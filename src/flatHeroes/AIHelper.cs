@@ -134,7 +134,8 @@ namespace flatHeroes
 					float distance = Mathf.Min(
 						Mathf.Min(MathUtils.DistanceSegmentPoint(a.end1, a.end2, b.end1), MathUtils.DistanceSegmentPoint(a.end1, a.end2, b.end2)),
 						Mathf.Min(MathUtils.DistanceSegmentPoint(b.end1, b.end2, a.end1), MathUtils.DistanceSegmentPoint(b.end1, b.end2, a.end2)));
-					float lowestA = Mathf.Min(Vector3.Dot(a.end1, up), Vector3.Dot(a.end2, up));
+					// A bot climbs a vertical node (a side, a post) to its top end and jumps from there.
+					float lowestA = a.isVertical ? Mathf.Max(Vector3.Dot(a.end1, up), Vector3.Dot(a.end2, up)) : Mathf.Min(Vector3.Dot(a.end1, up), Vector3.Dot(a.end2, up));
 					float lowestB = Mathf.Min(Vector3.Dot(b.end1, up), Vector3.Dot(b.end2, up));
 					if (distance < maxJumpDistance && lowestB - lowestA < maxJumpHeight)
 					{
