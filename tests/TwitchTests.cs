@@ -14,9 +14,10 @@ namespace Tests
 	{
 		// A save where survival is open and the options hold a Twitch channel; the keyboard player picks Survival Twitch in the menu,
 		// three pads join (four players) and Return starts it; the test build's god mode keeps the idle players alive to the round's
-		// end (with all dead the level retries and a new round starts before the votes count). Once the game has joined the channel, votes are typed into the stand-in:
-		// bob's second vote moves his vote from 3 to 2 and "3 rocks" is no vote, so the round ends 2 (two votes), 3 (one), 1 (none),
-		// and option 2's enemies spawn: when the round ends, more of them are alive than the moment before.
+		// end (with all dead the level retries and a new round starts before the votes count). Once the game has joined the channel,
+		// votes are typed into the stand-in: bob's second vote moves his vote from 3 to 2 and "3 rocks" is no vote, so the round ends
+		// 2 (two votes), 3 (one), 1 (none), and option 2's enemies spawn: when the round ends, more of them are alive than the moment
+		// before.
 		[Fact]
 		public void ChatVotesDecideWhichEnemiesTheCrowdSpawns()
 		{
