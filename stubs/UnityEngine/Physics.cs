@@ -14,7 +14,7 @@ namespace UnityEngine
 		static Dictionary<long, Contact> s_contacts = new Dictionary<long, Contact>();
 
 		class Contact { public Collider a, b; public bool trigger; public Vector3 normal, point, relativeVelocity; public float depth; }
-		struct Entry { public Collider c; public Rigidbody rb; public PhysicsShape shape; public Bounds bounds; }
+		struct Entry { public Collider c; public Rigidbody rb; public Bounds bounds; }
 
 		static long Key(Collider a, Collider b)
 		{
@@ -23,7 +23,8 @@ namespace UnityEngine
 		}
 		static bool Dynamic(Rigidbody rb) { return rb != null && !rb.isKinematic; }
 		static Vector3 VelocityOf(Rigidbody rb) { return rb != null ? rb.velocity : Vector3.zero; }
-		static Vector3 MovedOf(Rigidbody rb) { return rb != null ? rb.m_moved : Vector3.zero; }
+		// How far a body has come since the step began, pushes by others included: the axis a pair came to overlap on.
+		static Vector3 MovedOf(Rigidbody rb) { return rb != null ? rb.transform.position - rb.m_start : Vector3.zero; }
 
 		public static void Simulate(float dt)
 		{
@@ -31,7 +32,7 @@ namespace UnityEngine
 			foreach (Rigidbody rb in Rigidbody.s_all.ToArray())
 			{
 				if (!rb || !rb.gameObject.activeInHierarchy) continue;
-				rb.m_moved = Vector3.zero;
+				rb.m_start = rb.transform.position;
 				if (rb.isKinematic) { rb.m_dv = rb.m_acc = rb.m_dw = Vector3.zero; continue; }
 				if (!rb.CheckAwake()) continue;
 				rb.Integrate(dt);
@@ -43,7 +44,10 @@ namespace UnityEngine
 			var current = new Dictionary<long, Contact>();
 			// Three push-out passes, each from where the last left the bodies: a player pushed out of one body into another (squeezed
 			// into an arena corner by others) is pushed back out before the step ends, not left in a wall to leave by its far side.
-			for (int pass = 0; pass < 3; pass++) Collide(current, pass == 0);
+			for (int pass = 0; pass < 3; pass++) Collide(current, pass == 0, false);
+			// Then, as kinematic bodies take no push, the pairs with one only: a body that others pressed into a wall (a player
+			// under a dead one's chunks) leaves the step out of it, not pushed on through the wall's far side or the corner's seam.
+			Collide(current, false, true);
 
 			foreach (Rigidbody rb in bodies) if (rb) rb.UpdateSleep(dt);
 			Dictionary<long, Contact> previous = s_contacts;
@@ -64,12 +68,12 @@ namespace UnityEngine
 		}
 
 		// The contacts of the colliders as they stand, solid pairs pushed apart; the first pass also finds the triggers and gives each
-		// pair's contact, a later one only a pair it brought into contact.
-		static void Collide(Dictionary<long, Contact> current, bool first)
+		// pair's contact, a later one only a pair it brought into contact; a kinematic pass only the pairs with a kinematic body.
+		static void Collide(Dictionary<long, Contact> current, bool first, bool kinematic)
 		{
 			var entries = new List<Entry>();
 			foreach (Collider c in Collider.s_all.ToArray())
-				if (c.live) { PhysicsShape s = c.GetShape(); entries.Add(new Entry { c = c, rb = c.attachedRigidbody, shape = s, bounds = s.GetBounds() }); }
+				if (c.live) entries.Add(new Entry { c = c, rb = c.attachedRigidbody, bounds = c.GetShape().GetBounds() });
 			entries.Sort((p, q) => p.bounds.min.x.CompareTo(q.bounds.min.x));
 
 			for (int i = 0; i < entries.Count; i++)
@@ -80,13 +84,15 @@ namespace UnityEngine
 					Entry B = entries[k];
 					if (A.rb == null && B.rb == null || A.rb == B.rb) continue;
 					bool trigger = A.c.isTrigger || B.c.isTrigger;
-					if (!trigger && !Dynamic(A.rb) && !Dynamic(B.rb) || trigger && !first) continue;
+					if (!trigger && !Dynamic(A.rb) && !Dynamic(B.rb) || trigger && !first || kinematic && Dynamic(A.rb) && Dynamic(B.rb)) continue;
 					Bounds ab = A.bounds;
 					ab.Expand(c_contactOffset * 2f);
 					if (!ab.Intersects(B.bounds)) continue;
 					Vector3 n, point;
 					float depth;
-					if (!A.shape.Overlap(B.shape, trigger ? 0f : c_contactOffset, MovedOf(A.rb) - MovedOf(B.rb), out n, out depth, out point)) continue;
+					// The shapes as the pairs before left them: a body that many others overlap (a player in a dead one's chunks) is
+					// pushed out of each from where the last push left it, not by the sum of all their overlaps at once.
+					if (!A.c.GetShape().Overlap(B.c.GetShape(), trigger ? 0f : c_contactOffset, MovedOf(A.rb) - MovedOf(B.rb), out n, out depth, out point)) continue;
 					var ct = new Contact { a = A.c, b = B.c, trigger = trigger, normal = n, point = point, depth = depth, relativeVelocity = VelocityOf(B.rb) - VelocityOf(A.rb) };
 					if (first || !current.ContainsKey(Key(A.c, B.c))) current[Key(A.c, B.c)] = ct;
 					if (!trigger) Resolve(A, B, n, depth);

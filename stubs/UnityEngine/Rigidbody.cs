@@ -8,7 +8,7 @@ namespace UnityEngine
 		internal static readonly List<Rigidbody> s_all = new List<Rigidbody>();
 
 		Vector3 m_velocity, m_angularVelocity;
-		internal Vector3 m_dv, m_acc, m_dw, m_moved;
+		internal Vector3 m_dv, m_acc, m_dw, m_start;
 		internal bool m_sleeping;
 		float m_stillTime;
 		Vector3 m_sleepPosition;
@@ -97,8 +97,7 @@ namespace UnityEngine
 		internal void Move(float dt)
 		{
 			Transform t = transform;
-			m_moved = m_velocity * dt;
-			if (m_velocity != Vector3.zero) t.position += m_moved;
+			if (m_velocity != Vector3.zero) t.position += m_velocity * dt;
 			float w = m_angularVelocity.magnitude;
 			if (w > 1E-06f) t.rotation = Quaternion.AngleAxis(w * dt * Mathf.Rad2Deg, m_angularVelocity) * t.rotation;
 		}
