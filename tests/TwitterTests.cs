@@ -22,7 +22,7 @@ namespace Tests
 			+ "7.40:LeftShift+0.05 7.80:RightArrow+0.6 8.00:LeftShift+0.05 7.80:Space+0.2 8.40:RightArrow+0.6 "
 			+ "8.60:LeftShift+0.05 9.00:RightArrow+0.6 9.20:LeftShift+0.05 9.30:Space+0.2 9.60:RightArrow+0.6 9.70:UpArrow+0.3 "
 			+ "9.80:LeftShift+0.05 10.20:RightArrow+0.6 10.30:UpArrow+0.3 10.40:LeftShift+0.05 10.80:RightArrow+0.6 "
-			+ "10.90:UpArrow+0.3 11.00:LeftShift+0.05 10.80:Space+0.2 11.40:RightArrow+0.6 11.50:UpArrow+0.3 "
+			+ "10.90:UpArrow+0.3 11.00:LeftShift+0.05 10.80:Space+0.2 11.40:LeftArrow+0.4 11.40:Space+0.3 "
 			+ "11.60:LeftShift+0.05 12.00:RightArrow+0.6 12.10:UpArrow+0.3 12.20:LeftShift+0.05 12.60:RightArrow+0.6 "
 			+ "12.80:LeftShift+0.05 12.90:LeftArrow+0.6 13.10:LeftShift+0.05 12.90:Space+0.2 13.50:LeftArrow+0.6 "
 			+ "13.70:LeftShift+0.05 14.10:LeftArrow+0.6 14.20:UpArrow+0.3 14.30:LeftShift+0.05 14.10:Space+0.2 "
