@@ -107,17 +107,21 @@ namespace UnityEngine
 			Vector3 va = VelocityOf(A.rb), vb = VelocityOf(B.rb);
 			float vn = Vector3.Dot(va - vb, n);
 			if (vn >= 0f) return;
-			float e = -vn > bounceThreshold ? Bounciness(A.c.sharedMaterial, B.c.sharedMaterial) : 0f;
+			PhysicMaterial ma = A.c.sharedMaterial, mb = B.c.sharedMaterial;
+			float e = -vn > bounceThreshold ? Combine(ma != null ? ma.bounciness : 0f, mb != null ? mb.bounciness : 0f, ma != null ? ma.bounceCombine : PhysicMaterialCombine.Average, mb != null ? mb.bounceCombine : PhysicMaterialCombine.Average) : 0f;
 			float j = -(1f + e) * vn / sum;
-			if (ia > 0f) A.rb.velocity = A.rb.Mask(va + n * (j * ia), 0);
-			if (ib > 0f) B.rb.velocity = B.rb.Mask(vb - n * (j * ib), 0);
+			// Friction: the sliding along the contact is slowed by at most the friction times the push, as Unity's default material
+			// (0.6) holds a player who presses into a wall.
+			Vector3 vt = va - vb - n * vn;
+			float mu = Combine(ma != null ? ma.dynamicFriction : 0.6f, mb != null ? mb.dynamicFriction : 0.6f, ma != null ? ma.frictionCombine : PhysicMaterialCombine.Average, mb != null ? mb.frictionCombine : PhysicMaterialCombine.Average);
+			Vector3 jt = vt.magnitude > 1E-06f ? -vt.normalized * Math.Min(vt.magnitude / sum, mu * j) : Vector3.zero;
+			if (ia > 0f) A.rb.velocity = A.rb.Mask(va + (n * j + jt) * ia, 0);
+			if (ib > 0f) B.rb.velocity = B.rb.Mask(vb - (n * j + jt) * ib, 0);
 		}
 
 		static readonly int[] s_combineRank = { 0, 2, 1, 3 };
-		static float Bounciness(PhysicMaterial ma, PhysicMaterial mb)
+		static float Combine(float x, float y, PhysicMaterialCombine ca, PhysicMaterialCombine cb)
 		{
-			float x = ma != null ? ma.bounciness : 0f, y = mb != null ? mb.bounciness : 0f;
-			PhysicMaterialCombine ca = ma != null ? ma.bounceCombine : PhysicMaterialCombine.Average, cb = mb != null ? mb.bounceCombine : PhysicMaterialCombine.Average;
 			switch (s_combineRank[(int)ca] >= s_combineRank[(int)cb] ? ca : cb)
 			{
 				case PhysicMaterialCombine.Minimum: return Math.Min(x, y);
