@@ -13,34 +13,29 @@ namespace Tests
 	// The survival record's tweet, through the start with the Twitter stand-in (stubs/Twitter) running.
 	public class TwitterTests
 	{
-		// The keyboard player dodges and strikes the easy survival's missiles for 26 s (a record over the 25 s a tweet needs).
+		// The keyboard player dodges and strikes the easy survival's missiles until one hits it near 29.8 s: a record of 26 s (00:26.79,
+		// over the 25 s a tweet needs). Out of the right corner it jumps left over the missile, as a wall it jumps at now holds it.
 		const string Dodging =
 			"3.00:RightArrow+0.6 3.10:UpArrow+0.3 3.20:LeftShift+0.05 3.00:Space+0.2 3.60:RightArrow+0.6 3.70:UpArrow+0.3 "
 			+ "3.80:LeftShift+0.05 4.20:RightArrow+0.6 4.30:UpArrow+0.3 4.40:LeftShift+0.05 4.20:Space+0.2 4.80:RightArrow+0.6 "
 			+ "4.90:UpArrow+0.3 5.00:LeftShift+0.05 5.40:RightArrow+0.6 5.60:LeftShift+0.05 6.00:LeftArrow+0.6 6.10:UpArrow+0.3 "
 			+ "6.20:LeftShift+0.05 6.60:LeftArrow+0.6 6.80:LeftShift+0.05 7.20:LeftArrow+0.6 7.30:UpArrow+0.3 "
 			+ "7.40:LeftShift+0.05 7.80:RightArrow+0.6 8.00:LeftShift+0.05 7.80:Space+0.2 8.40:RightArrow+0.6 "
-			+ "8.60:LeftShift+0.05 9.00:RightArrow+0.6 9.20:LeftShift+0.05 9.30:Space+0.2 9.60:RightArrow+0.6 9.70:UpArrow+0.3 "
-			+ "9.80:LeftShift+0.05 10.20:RightArrow+0.6 10.30:UpArrow+0.3 10.40:LeftShift+0.05 10.80:RightArrow+0.6 "
-			+ "10.90:UpArrow+0.3 11.00:LeftShift+0.05 10.80:Space+0.2 11.40:LeftArrow+0.4 11.40:Space+0.3 "
-			+ "11.60:LeftShift+0.05 12.00:RightArrow+0.6 12.10:UpArrow+0.3 12.20:LeftShift+0.05 12.60:RightArrow+0.6 "
+			+ "8.60:LeftShift+0.05 9.00:RightArrow+0.3 9.20:LeftShift+0.05 9.30:Space+0.2 9.30:LeftArrow+0.5 10.20:RightArrow+0.6 "
+			+ "10.30:UpArrow+0.3 10.40:LeftShift+0.05 10.80:RightArrow+0.6 10.90:UpArrow+0.3 11.00:LeftShift+0.05 10.80:Space+0.2 "
+			+ "11.65:LeftArrow+0.6 11.65:Space+0.3 11.80:LeftShift+0.05 12.30:RightArrow+0.3 12.60:RightArrow+0.6 "
 			+ "12.80:LeftShift+0.05 12.90:LeftArrow+0.6 13.10:LeftShift+0.05 12.90:Space+0.2 13.50:LeftArrow+0.6 "
 			+ "13.70:LeftShift+0.05 14.10:LeftArrow+0.6 14.20:UpArrow+0.3 14.30:LeftShift+0.05 14.10:Space+0.2 "
-			+ "14.70:RightArrow+0.6 14.80:UpArrow+0.3 14.90:LeftShift+0.05 14.70:Space+0.2 15.30:RightArrow+0.6 "
-			+ "15.40:UpArrow+0.3 15.50:LeftShift+0.05 15.90:RightArrow+0.6 16.10:LeftShift+0.05 16.50:RightArrow+0.6 "
-			+ "16.70:LeftShift+0.05 16.50:Space+0.2 17.10:LeftArrow+0.6 17.20:UpArrow+0.3 17.30:LeftShift+0.05 "
-			+ "17.70:LeftArrow+0.6 17.90:LeftShift+0.05 17.70:Space+0.2 18.30:LeftArrow+0.6 18.50:LeftShift+0.05 "
-			+ "18.90:RightArrow+0.6 19.00:UpArrow+0.3 19.10:LeftShift+0.05 18.90:Space+0.2 19.50:RightArrow+0.6 "
-			+ "19.70:LeftShift+0.05 20.10:RightArrow+0.6 20.20:UpArrow+0.3 20.30:LeftShift+0.05 20.40:Space+0.2 20.70:RightArrow+0.6 "
-			+ "20.90:LeftShift+0.05 21.30:RightArrow+0.6 21.40:UpArrow+0.3 21.50:LeftShift+0.05 21.90:RightArrow+0.6 "
-			+ "22.00:UpArrow+0.3 22.10:LeftShift+0.05 22.50:RightArrow+0.6 22.70:LeftShift+0.05 23.10:RightArrow+0.6 "
-			+ "23.20:UpArrow+0.3 23.30:LeftShift+0.05 23.70:RightArrow+0.6 23.90:LeftShift+0.05 23.90:Space+0.2 24.30:LeftArrow+0.6 "
-			+ "24.40:UpArrow+0.3 24.50:LeftShift+0.05 24.30:Space+0.2 24.85:UpArrow+0.5 24.90:LeftArrow+0.6 25.00:UpArrow+0.3 "
-			+ "25.10:LeftShift+0.05 24.90:Space+0.2 25.50:LeftArrow+0.6 25.60:UpArrow+0.3 25.70:LeftShift+0.05 25.50:Space+0.2 "
-			+ "26.10:LeftArrow+0.6 26.20:UpArrow+0.3 26.30:LeftShift+0.05 26.10:Space+0.2 26.70:LeftArrow+0.6 26.80:UpArrow+0.3 "
-			+ "26.90:LeftShift+0.05 27.30:LeftArrow+0.6 27.50:LeftShift+0.05 27.90:LeftArrow+0.6 28.00:UpArrow+0.3 "
-			+ "28.10:LeftShift+0.05 28.50:LeftArrow+0.6 28.60:UpArrow+0.3 28.70:LeftShift+0.05 28.50:Space+0.2 "
-			+ "29.10:LeftArrow+0.6 29.30:LeftShift+0.05 29.10:Space+0.2 ";
+			+ "14.70:RightArrow+0.6 14.80:UpArrow+0.3 14.90:LeftShift+0.05 14.70:Space+0.2 15.30:RightArrow+0.6 15.40:UpArrow+0.3 "
+			+ "15.50:LeftShift+0.05 15.90:RightArrow+0.6 16.10:LeftShift+0.05 16.50:RightArrow+0.6 16.70:LeftShift+0.05 "
+			+ "17.30:LeftArrow+0.6 17.30:Space+0.3 17.45:LeftShift+0.05 17.70:LeftArrow+0.6 17.90:LeftShift+0.05 17.70:Space+0.2 "
+			+ "18.30:LeftArrow+0.6 18.50:LeftShift+0.05 18.90:RightArrow+0.6 19.00:UpArrow+0.3 19.10:LeftShift+0.05 "
+			+ "18.90:Space+0.2 19.50:RightArrow+0.6 19.70:LeftShift+0.05 20.10:RightArrow+0.25 20.20:UpArrow+0.15 "
+			+ "20.30:LeftShift+0.05 20.35:Space+0.2 20.35:LeftArrow+0.5 21.30:RightArrow+0.6 21.40:UpArrow+0.3 "
+			+ "21.50:LeftShift+0.05 21.90:RightArrow+0.6 22.00:UpArrow+0.3 22.10:LeftShift+0.05 22.50:RightArrow+0.6 "
+			+ "22.70:LeftShift+0.05 23.10:RightArrow+0.6 23.20:UpArrow+0.3 23.30:LeftShift+0.05 23.70:RightArrow+0.6 "
+			+ "23.90:LeftShift+0.05 23.90:Space+0.2 24.30:LeftArrow+0.6 24.40:UpArrow+0.3 24.50:LeftShift+0.05 24.30:Space+0.2 "
+			+ "24.90:LeftArrow+0.4 25.30:RightArrow+0.8 25.50:Space+0.2 28.55:Space+0.3 ";
 
 		// A new player: the fail screen's Tweet, held on the gamepad (after the keyboard advice that the first typed key brings up is
 		// closed), asks the stand-in for a token; a wrong PIN typed into the console is refused and a new token is asked for; its PIN
