@@ -100,6 +100,7 @@ namespace flatHeroes
 			ms_mask = (1 << LayerMask.NameToLayer("PlatformLayer")) | (1 << LayerMask.NameToLayer("WallLayer"));
 			List<PathNode> nodes = new List<PathNode>();
 			List<Component> platforms = new List<Component>(Object.FindObjectsOfType<Platform>());
+			Vector3 up = -Physics.gravity.normalized;
 			// The arena's floor and sides, unless deadly, are nodes as well: a bot on the floor, with every
 			// platform above it, enters the map there, and climbs a side to what a jump can't reach.
 			for (int i = 0; i < 4; i++)
@@ -119,10 +120,16 @@ namespace flatHeroes
 				PlatformNode p = new PlatformNode(t.position, vertical, new Vector2(Mathf.Abs(vertical ? scale.y : scale.x), Mathf.Abs(vertical ? scale.x : scale.y)));
 				p.end1 = t.position - along;
 				p.end2 = t.position + along;
+				// A side's lowest 1.5 is left to the floor: FindPathTo steps up to a node only for a target more than 1.5
+				// over it, and a bot only climbs a side, so one routed to a side for a target resting at its bottom
+				// climbed past it to the top.
+				if (vertical && platforms[i] is Wall)
+				{
+					if (Vector3.Dot(p.end1 - p.end2, up) < 0) p.end1 += up * 1.5f; else p.end2 += up * 1.5f;
+				}
 				nodes.Add(new PathNode(p));
 			}
 
-			Vector3 up = -Physics.gravity.normalized;
 			for (int i = 0; i < nodes.Count; i++)
 			{
 				PlatformNode a = nodes[i].platform;
