@@ -117,10 +117,12 @@ namespace UnityEngine
 			float e = -vn > bounceThreshold ? Combine(ma != null ? ma.bounciness : 0f, mb != null ? mb.bounciness : 0f, ma != null ? ma.bounceCombine : PhysicMaterialCombine.Average, mb != null ? mb.bounceCombine : PhysicMaterialCombine.Average) : 0f;
 			float j = -(1f + e) * vn / sum;
 			// Friction: the sliding along the contact is slowed by at most the friction times the push, as Unity's default material
-			// (0.6) holds a player who presses into a wall.
+			// (0.6) holds a player who presses into a wall; a slide within that is stopped whole, however slow (a body resting on a
+			// rotated wall, whose normal leans by a rounding, is not left creeping along it).
 			Vector3 vt = va - vb - n * vn;
 			float mu = Combine(ma != null ? ma.dynamicFriction : 0.6f, mb != null ? mb.dynamicFriction : 0.6f, ma != null ? ma.frictionCombine : PhysicMaterialCombine.Average, mb != null ? mb.frictionCombine : PhysicMaterialCombine.Average);
-			Vector3 jt = vt.magnitude > 1E-06f ? -vt.normalized * Math.Min(vt.magnitude / sum, mu * j) : Vector3.zero;
+			float vtm = vt.magnitude;
+			Vector3 jt = vtm > 0f ? -vt * Math.Min(1f / sum, mu * j / vtm) : Vector3.zero;
 			if (ia > 0f) A.rb.velocity = A.rb.Mask(va + (n * j + jt) * ia, 0);
 			if (ib > 0f) B.rb.velocity = B.rb.Mask(vb - (n * j + jt) * ib, 0);
 		}
