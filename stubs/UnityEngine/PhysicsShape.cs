@@ -13,7 +13,9 @@ namespace UnityEngine
 		public static PhysicsShape Capsule(Vector3 a, Vector3 b, float r) { return new PhysicsShape { a = a, b = b, r = r, c = (a + b) * 0.5f, rot = Quaternion.identity }; }
 		public static PhysicsShape Box(Vector3 c, Quaternion rot, Vector3 he) { return new PhysicsShape { box = true, c = c, rot = rot, he = he }; }
 
-		Vector3 Axis(int i) { Vector3 v = Vector3.zero; v[i] = 1f; return rot * v; }
+		// A box's axis, its rounding (a wall turned by 90 or 180 degrees leans by ~1e-8) dropped: a contact normal of it does not
+		// push a body resting on it sideways each step.
+		Vector3 Axis(int i) { Vector3 v = Vector3.zero; v[i] = 1f; v = rot * v; for (int k = 0; k < 3; k++) if (Math.Abs(v[k]) < 1E-06f) v[k] = 0f; return v; }
 
 		public Bounds GetBounds()
 		{
