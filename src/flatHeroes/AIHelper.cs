@@ -35,8 +35,9 @@ namespace flatHeroes
 			public bool IsEnd2Dangerous() { return CastFromEnd(end2, true); }
 
 			/// <summary>
-			/// Looks just past an end, along the platform. A wall or platform within 0.3 blocks it; an
-			/// active danger surface within 0.6 makes it dangerous.
+			/// Looks just past an end, along the platform. A wall or platform within a player's half width of where
+			/// PlayerAIBrain jumps round that end from blocks it (an air node 1.5 out from its landing step, which is
+			/// 0.4 of the length, at most 0.7, in from the end); an active danger surface within 0.6 makes it dangerous.
 			/// </summary>
 			bool CastFromEnd(Vector3 end, bool danger)
 			{
@@ -44,7 +45,7 @@ namespace flatHeroes
 				if (dir == Vector3.zero)
 					return false;
 				RaycastHit hit;
-				if (!Physics.Raycast(end + dir * 0.01f, dir, out hit, danger ? 0.6f : 0.3f, ms_mask))
+				if (!Physics.Raycast(end + dir * 0.01f, dir, out hit, danger ? 0.6f : 1.65f - Mathf.Min(0.7f, (end2 - end1).magnitude * 0.4f), ms_mask))
 					return false;
 				if (!danger)
 					return true;
