@@ -7,7 +7,7 @@ namespace Tests
 	{
 		// Job 2: the first level of world 1 loads with its waves, the players (kept alive by TestSettings.godMode) outlast them (the clear screen), the
 		// gamepad advice that the first typed key raises is dismissed, a held Next loads the second level, and the cleared level is saved: a second run over the same save folder reads it back as completed, and there the auto test (killing
-		// through each enemy's Die) plays on and clears the third level, whose waves hold only enemies that can end a stage.
+		// through each enemy's Die, each with a 72% chance every 15 s) plays on and clears the third level, whose waves hold only enemies that can end a stage.
 		[Fact]
 		public void WavesLevelIsClearedSavedAndTheNextLevelLoads()
 		{
@@ -18,7 +18,7 @@ namespace Tests
 			Assert.Matches(@"t=2[0-4]\.0 game=InGame mode=Coop .* enemies=7 level=1:waves/world1/w1DashAttackTutorial ", output);
 			Assert.DoesNotContain("GetMeshData", output); // the level's enemies draw through the generated geometries
 
-			string again = HostRun.Run(100, "", 0, "GameWaves", saveDir, "autoTest");
+			string again = HostRun.Run(130, "", 0, "GameWaves", saveDir, "autoTest");
 			Assert.Matches(@"t=1\.0 game=InGame mode=Coop .* level=0:waves/world1/w1FirstSteps .* wave=CompletedSquare", again);
 			Assert.Matches(@"game=Menu mode=Coop .* level=2:waves/world1/w1GhostHouse .* wave=CompletedSquare", again);
 		}
