@@ -23,6 +23,9 @@ namespace UnityEngine
 		}
 		static bool Dynamic(Rigidbody rb) { return rb != null && !rb.isKinematic; }
 		static Vector3 VelocityOf(Rigidbody rb) { return rb != null ? rb.velocity : Vector3.zero; }
+		// A collider without a material has Unity's default one.
+		static readonly PhysicMaterial s_defaultMaterial = new PhysicMaterial();
+		static PhysicMaterial MaterialOf(Collider c) { return c.sharedMaterial != null ? c.sharedMaterial : s_defaultMaterial; }
 		// How far a body has come since the step began, pushes by others included: the axis a pair came to overlap on.
 		static Vector3 MovedOf(Rigidbody rb) { return rb != null ? rb.transform.position - rb.m_start : Vector3.zero; }
 
@@ -113,14 +116,14 @@ namespace UnityEngine
 			Vector3 va = VelocityOf(A.rb), vb = VelocityOf(B.rb);
 			float vn = Vector3.Dot(va - vb, n);
 			if (vn >= 0f) return;
-			PhysicMaterial ma = A.c.sharedMaterial, mb = B.c.sharedMaterial;
-			float e = -vn > bounceThreshold ? Combine(ma != null ? ma.bounciness : 0f, mb != null ? mb.bounciness : 0f, ma != null ? ma.bounceCombine : PhysicMaterialCombine.Average, mb != null ? mb.bounceCombine : PhysicMaterialCombine.Average) : 0f;
+			PhysicMaterial ma = MaterialOf(A.c), mb = MaterialOf(B.c);
+			float e = -vn > bounceThreshold ? Combine(ma.bounciness, mb.bounciness, ma.bounceCombine, mb.bounceCombine) : 0f;
 			float j = -(1f + e) * vn / sum;
 			// Friction: the sliding along the contact is slowed by at most the friction times the push, as Unity's default material
 			// (0.6) holds a player who presses into a wall; a slide within that is stopped whole, however slow (a body resting on a
 			// rotated wall, whose normal leans by a rounding, is not left creeping along it).
 			Vector3 vt = va - vb - n * vn;
-			float mu = Combine(ma != null ? ma.dynamicFriction : 0.6f, mb != null ? mb.dynamicFriction : 0.6f, ma != null ? ma.frictionCombine : PhysicMaterialCombine.Average, mb != null ? mb.frictionCombine : PhysicMaterialCombine.Average);
+			float mu = Combine(ma.dynamicFriction, mb.dynamicFriction, ma.frictionCombine, mb.frictionCombine);
 			float vtm = vt.magnitude;
 			Vector3 jt = vtm > 0f ? -vt * Math.Min(1f / sum, mu * j / vtm) : Vector3.zero;
 			if (ia > 0f) A.rb.velocity = A.rb.Mask(va + (n * j + jt) * ia, 0);
