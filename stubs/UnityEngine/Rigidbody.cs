@@ -13,13 +13,17 @@ namespace UnityEngine
 		float m_stillTime;
 		Vector3 m_sleepPosition;
 		float m_mass = 1f;
+		bool m_kinematic;
 		public float drag, angularDrag = 0.05f, maxAngularVelocity = 7f;
-		public bool useGravity = true, isKinematic;
+		public bool useGravity = true;
 		public RigidbodyConstraints constraints;
 
 		internal override void OnAddedInternal() { s_all.Add(this); }
 		internal override void OnDestroyedInternal() { s_all.Remove(this); }
 
+		// Like Unity, a kinematic body is moved only by its script: switching it to kinematic drops its velocity, so a body
+		// switched kinematic and back (a player dead and respawned) starts from rest.
+		public bool isKinematic { get { return m_kinematic; } set { m_kinematic = value; if (value) m_velocity = m_angularVelocity = Vector3.zero; } }
 		public Vector3 velocity { get { return m_velocity; } set { m_velocity = value; m_sleeping = false; } }
 		public Vector3 angularVelocity { get { return m_angularVelocity; } set { m_angularVelocity = value; m_sleeping = false; } }
 		public float mass { get { return m_mass; } set { m_mass = Mathf.Max(value, 1E-07f); } }
