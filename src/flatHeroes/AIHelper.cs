@@ -128,6 +128,13 @@ namespace flatHeroes
 				{
 					if (Vector3.Dot(p.end1 - p.end2, up) < 0) p.end1 += up * 1.5f; else p.end2 += up * 1.5f;
 				}
+				// A post's top is a place a bot stands on, as a platform's walking surface is: PlayerAIBrain climbs and grabs a
+				// vertical node up to 0.4 under its top end, so a post's top end lies 0.4 over it and a bot climbs onto the top
+				// (to a target resting there) and jumps from there, not from 0.4 under it.
+				else if (vertical)
+				{
+					if (Vector3.Dot(p.end1 - p.end2, up) > 0) p.end1 += up * 0.4f; else p.end2 += up * 0.4f;
+				}
 				nodes.Add(new PathNode(p));
 			}
 
