@@ -14,7 +14,7 @@ namespace Tests
 	public class TwitterTests
 	{
 		// The keyboard player dodges and strikes the easy survival's missiles until one hits it near 29.8 s: a record of 26 s (00:26.79,
-		// over the 25 s a tweet needs). Out of the right corner it jumps left over the missile, as a wall it jumps at now holds it.
+		// over the 25 s a tweet needs). Out of the right corner it jumps left over the missile, as a wall it jumps at holds it.
 		const string Dodging =
 			"3.00:RightArrow+0.6 3.10:UpArrow+0.3 3.20:LeftShift+0.05 3.00:Space+0.2 3.60:RightArrow+0.6 3.70:UpArrow+0.3 "
 			+ "3.80:LeftShift+0.05 4.20:RightArrow+0.6 4.30:UpArrow+0.3 4.40:LeftShift+0.05 4.20:Space+0.2 4.80:RightArrow+0.6 "
