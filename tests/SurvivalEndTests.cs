@@ -60,6 +60,17 @@ namespace Tests
 			Assert.DoesNotContain("Exception:", output);
 		}
 
+		// The survival demo's Phases: the idle players die, and R held on the fail screen while the run's enemies still hide starts a
+		// new run whose players spawn on its count-down and play on.
+		[Fact]
+		public void SurvivalRetryWithEnemiesAliveBringsThePlayersBack()
+		{
+			string output = HostRun.Run(58, "3:Return 5:Space 7:Space+1 10:Space 12:Space 14:Space 15:Return+1 48:R+1.5", 0, "", null, "SurvivalDemo");
+			Assert.Matches(@"t=51\.0 game=InGame .*level=4:challenges/phasesChallenge .*alive=\w", output);
+			Assert.Matches(@"t=58\.0 game=InGame .*overlay=- ", output);
+			Assert.DoesNotContain("Exception:", output);
+		}
+
 		// A save where the campaign has opened survival.
 		internal static string SurvivalOpenSave()
 		{

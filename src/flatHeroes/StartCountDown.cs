@@ -100,11 +100,11 @@ namespace flatHeroes
 		}
 
 		/// <summary>
-		/// Ready for the next start: nothing of the previous count-down keeps running.
+		/// Ready for the next start: a running rewind stops; a count-down the next start already
+		/// runs goes on (Rewind and Deactivate stop one that a start abandons).
 		/// </summary>
 		public void Reset()
 		{
-			m_show.Stop();
 			m_rewind.Stop();
 		}
 	}
