@@ -508,7 +508,7 @@ namespace Host
 			return logo;
 		}
 
-		// The player: its parts on the root, the attack circles on children, as PlayerStats.Init and the parts expect.
+		// The player: its parts on the root, the attack circles and the charge on children, as PlayerStats.Init and the parts expect.
 		static PlayerStats PlayerPrefab()
 		{
 			GameObject go = Asset("player", typeof(Rigidbody), typeof(BoxCollider), typeof(MeshFilter), typeof(MeshRenderer));
@@ -520,7 +520,7 @@ namespace Host
 			p.c_playerInput = go.AddComponent<PlayerInput>();
 			p.c_playerController = go.AddComponent<PlayerController>();
 			p.c_playerMovement = go.AddComponent<PlayerMovement>();
-			p.c_charge = go.AddComponent<Charge>();
+			p.c_charge = Child(go, "charge").AddComponent<Charge>(); // the cutscenes switch its object off
 			p.c_shield = go.AddComponent<Shield>();
 			p.c_speedLines = go.AddComponent<SpeedLines>();
 			p.c_dieAndRespawn = go.AddComponent<DieAndRespawn>();

@@ -27,7 +27,8 @@ namespace Tests
 				new BinaryFormatter().Serialize(f, new Dictionary<string, int> { { "Unlocks_timeInCompetitiveModes", 115000 } });
 			Host.Scene.Build("GameZones");
 			UnlockableManager unlocks = null;
-			bool cutscene = false;
+			bool cutscene = false, playersActive = true, playersMoved = false;
+			Vector3[] firstPositions = null;
 			for (int frame = 1; frame <= 65 * 60; frame++)
 			{
 				EngineLoop.Step(Host.Program.frameTime);
@@ -40,13 +41,23 @@ namespace Tests
 					Assert.Equal(UnlockableManager.UnlockStatus.Locked, unlocks.GetUnlockStatus(UnlockableManager.UnlockItem.GameModeDeathMatch));
 					GameMode.current.SetFinishMode(GameMode.FinishMode.Won);
 				}
-				cutscene |= UnlockItemMessage.Get().lemonActive && Game.Get().GetMode() == Game.Mode.DeathMatch;
+				ReplayScenario replay = System.Array.Find(Object.FindObjectsOfType<ReplayScenario>(), r => r.name == "generic replay");
+				if (!UnlockItemMessage.Get().lemonActive || Game.Get().GetMode() != Game.Mode.DeathMatch || replay == null)
+					continue;
+				// The cutscene's replay players show and move as the replay has them.
+				cutscene = true;
+				Vector3[] positions = System.Array.ConvertAll(replay.playerManager.allPlayers, p => p.transform.position);
+				playersActive &= System.Array.TrueForAll(replay.playerManager.allPlayers, p => p.gameObject.activeInHierarchy);
+				playersMoved |= firstPositions != null && !System.Linq.Enumerable.SequenceEqual(positions, firstPositions);
+				firstPositions = firstPositions ?? positions;
 			}
 			Application.persistentDataPath = otherTestsSaves;
 			Assert.Equal(UnlockableManager.UnlockStatus.Unlocked, unlocks.GetUnlockStatus(UnlockableManager.UnlockItem.GameModeDeathMatch));
 			Assert.InRange(SaveGameManager.Get().GetTimeInCompetitiveMode(), 159.5f, 160.5f);
 			// The battle cutscene plays its replay in the death match while the message shows, then gives the mode back.
 			Assert.True(cutscene);
+			Assert.True(playersActive);
+			Assert.True(playersMoved);
 			Assert.False(UnlockItemMessage.Get().lemonActive);
 			Assert.Equal(Game.Mode.Zones, Game.Get().GetMode());
 			Assert.True(ScoreScreen.Get().isActive);
