@@ -17,6 +17,7 @@ namespace flatHeroes {
             }
 
             override protected ActionStatus Step () {
+                m_enemyManager.m_enemyStage.Start( m_enemyManager );
                 m_enemyManager.m_allowSpawning = true;
                 return ActionStatus.Stopped;
             }
@@ -205,9 +206,9 @@ namespace flatHeroes {
 
         public EnemyStage enemyStage {
             get { return m_enemyStage; } 
-            // Assigning a new stage resets the start counter; ResetCount then brings it to 1 on
-            // the first attempt.
-            set { m_enemyStage = value; m_timesStartedCurrentStage = 0; } 
+            // Assigning a new stage resets the start counter and gives the stage this manager;
+            // ResetCount then brings the counter to 1 on the first attempt.
+            set { m_enemyStage = value; m_timesStartedCurrentStage = 0; m_enemyStage.StopActiveOnes( this ); } 
         }
 
         public int timesTriedCurrentStage { get { return m_timesStartedCurrentStage; } } 
