@@ -6,8 +6,9 @@ namespace Tests
 {
 	public class TrialsTests
 	{
-		// Job 5: the keyboard player attacks the two targets beside the spawn, walks left and attacks the third; the clock stops,
-		// the clear screen comes with the level's rank for that time (4 s is under every threshold: all four squares) and the time is saved.
+		// Job 5: the trial's three targets stand, each once, from its start; the keyboard player attacks the two beside the spawn, walks
+		// left and attacks the third; the clock stops, the clear screen comes with the level's rank for that time (4 s is under every
+		// threshold: all four squares) and the time is saved.
 		// On the clear screen the first typed key raises the gamepad advice, a held Space dismisses it, and a held Next opens the second trial,
 		// whose targets sit above its steps where the level puts them. A wall holds a player who presses into it, so the arrow toward the wall
 		// is let go before each jump off it and only tapped to come back to it. From the left wall each time: a jump, a tap right and a hit beside
@@ -23,7 +24,7 @@ namespace Tests
 				+ "21.525:LeftArrow+1.4 23.025:Space+0.3 23.525:Space+0.3 23.55:LeftArrow+0.2 23.875:Space+0.3 24.025:RightArrow+1 24.475:LeftShift "
 				+ "25.425:LeftShift",
 				0, "GameTrials,keyboardControlP1", dir);
-			Assert.Matches(@"t=4\.0 game=InGame mode=TrialsSingle .* rank=-", output);
+			Assert.Matches(@"t=1\.0 game=InGame mode=TrialsSingle .* rank=- crowd=- alive=StandStillTarget:3 ", output);
 			Assert.Matches(@"t=6\.0 game=Menu mode=TrialsSingle .* score=(4\.\d+) .* rank=4", output);
 			Assert.Matches(@"t=17\.0 game=InGame mode=TrialsSingle .* level=1:trials/trialSteps .* rank=-", output);
 			Assert.Matches(@"t=30\.0 game=Menu mode=TrialsSingle .* level=1:trials/trialSteps .* rank=[1-4]", output);
