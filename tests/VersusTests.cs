@@ -46,8 +46,9 @@ namespace Tests
 			Directory.CreateDirectory(Path.GetDirectoryName(file));
 			using (FileStream f = File.Create(file))
 				new BinaryFormatter().Serialize(f, new Dictionary<string, int> { { "Unlocks_GameModeDeathMatch", 2 }, { "Unlocks_GameModeRunner", 2 }, { "Unlocks_GameModeCatch", 2 } });
-			// The bots are slow to reach a pickup high in the arena: a match takes 30 s to 2 min.
-			string output = HostRun.Run(240, "3:RightArrow 4:RightArrow 5:Space 7:Space+1 10:Space " + toMode + " 16:Space 18:Space 19:I 20:I 21:Return+1", 0, "Menu", save);
+			// The bots are slow to reach a pickup high in the arena: most matches take 30 s to 2 min, but one whose pickup
+			// sits where the bots' jumps keep missing it can take over 3 (the seed is the clock's minute times its second).
+			string output = HostRun.Run(480, "3:RightArrow 4:RightArrow 5:Space 7:Space+1 10:Space " + toMode + " 16:Space 18:Space 19:I 20:I 21:Return+1", 0, "Menu", save);
 			Assert.Matches(@"game=InGame mode=" + mode + " .*players=3 ", output);
 			Assert.Matches(@"game=Results mode=" + mode + " ", output);
 			Assert.Matches(@"game=Menu mode=" + mode + " .*overlay=scores ", output);
