@@ -138,6 +138,10 @@ public class AwesomeLight : MonoBehaviour{
 	}
 
 	void UpdateVertices(List<Vector3> vertices) {
+		if(vertices.Count == 0){
+			m_mesh.Clear();
+			return;
+		}
 		// Slot 0 is the fan centre at the owner; the sorted points follow from index 1.
 		Vector3[] newVertices = new Vector3[vertices.Count+1];
 		//Define the origin of the circle (local, model space, considering the light owner as origin,
