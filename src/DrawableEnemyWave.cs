@@ -42,9 +42,8 @@ public class DrawableEnemyWave : MonoBehaviour
 				int num = wave.enemySpawner.pointsAlongSpline;
 				for(int i = 0 ; i < num ; i++)
 				{
-					// Spawn points are spread evenly from t=0 to t=1 inclusive; with
-					// pointsAlongSpline of 1 the divisor is zero.
-					Vector3 pos = wave.enemySpawner.spawnSpline.GetPositionAt(1f*i/(num-1));
+					// Spawn points are spread evenly from t=0 to t=1 inclusive; a single point sits at the start.
+					Vector3 pos = wave.enemySpawner.spawnSpline.GetPositionAt(num > 1 ? 1f*i/(num-1) : 0f);
                     Gizmos.DrawWireSphere(pos, 0.06f);
 					
 					DrawEnemyGizmos(pos, wave.enemySpawner.spawnUp);
@@ -108,6 +107,7 @@ public class DrawableEnemyWave : MonoBehaviour
 		if(wave != null)
 		{
 			List<BezierPoint> points = wave.enemySpawner.spawnSpline.GetBezierPoints();
+			splinePoints.RemoveAll(p => p == null);
 			
 			            
             for(int i = 0 ; i < points.Count ; i++)
@@ -124,13 +124,13 @@ public class DrawableEnemyWave : MonoBehaviour
 				
 					point1.point = points[i];
 					point1.waveOwner = this;
-					// Adds to splinePoints without clearing it, so calling this again appends
-					// duplicates.
-					splinePoints.Add(point1);
+					// Adds to splinePoints only when it is not already held there.
+					if(!splinePoints.Contains(point1))
+						splinePoints.Add(point1);
 					
 					transform.position = point1.point.position;
 				}else{
-					DrawableEnemyWaveSplinePoint spi = AddPoint();
+					DrawableEnemyWaveSplinePoint spi = i < splinePoints.Count ? splinePoints[i] : AddPoint();
 					
 					spi.point = points[i]; 
 					spi.transform.position = spi.point.position;
