@@ -188,7 +188,7 @@ public class InstancePoolManager<T> : InstancePoolManagerBase where T : UnityEng
 	
 	private void AddInstanceToPoolNow( T obj )
 	{
-		AddInstanceToPoolNow(obj, false);
+		AddInstanceToPoolNow(obj, true);
 	}
 	
 	/// <summary>
