@@ -169,7 +169,7 @@ public class InstanceScriptableObjectPoolManager<T> : InstanceScriptableObjectPo
 	
 	private void AddInstanceToPoolNow( T obj )
 	{
-		AddInstanceToPoolNow(obj, false);
+		AddInstanceToPoolNow(obj, true);
 	}
 	
 	private void AddInstanceToPoolNow( T obj, bool removeFromActiveList)
