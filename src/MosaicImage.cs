@@ -53,9 +53,9 @@ public class MosaicImage : MonoBehaviour {
         Color lastColor = Color.black;
 
         // rows and columns use integer division before scaling, so with rows = 15 the offset is 7
-        // * -0.4 = -2.8, not -3.0. Note rows pairs with the x spacing here while the loop below
-        // places columns on x.
-        Vector3 centerOffset = new Vector3(rows/2 * -spaceBetweenElements, columns/2 * -spaceBetweenRows, 0);
+        // * -0.4 = -2.8, not -3.0. Columns pair with the x spacing and rows with the y spacing,
+        // matching the loop below.
+        Vector3 centerOffset = new Vector3(columns/2 * -spaceBetweenElements, rows/2 * -spaceBetweenRows, 0);
 
         for(int r=0; r<rows; ++r) {
             for(int c=0; c<columns; ++c) {
