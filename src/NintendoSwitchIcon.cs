@@ -131,7 +131,9 @@ public class NintendoSwitchIcon : LemonObject {
 		m_show.Add(m_iconRight.Show());
 		m_show.AddWithDelay(m_nintendo.Show(),delayNintendo);
 		m_show.AddWithDelay(m_switch.Show(),delaySwitch);
-		m_show.AddWithDelay(m_clickEffect,delayClick);
+		if(clickAnimationMode == ClickAnimationMode.OnShow){
+			m_show.AddWithDelay(m_clickEffect,delayClick);
+		}
 
 		m_hide.Add(m_iconLeft.Hide());
 		m_hide.Add(m_iconRight.Hide());
