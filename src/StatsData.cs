@@ -119,9 +119,9 @@ public class StatsData
 			return;
 		}
 
-		// Share of the existing data: with 3 merges here and 1 in other, mergeWeight = 3 / 4 =
-		// 0.75.
-		float mergeWeight = (float)m_numMerges / (float)(m_numMerges + other.m_numMerges);
+		// Share of the other data: with 3 merges here and 1 in other, mergeWeight = 1 / 4 =
+		// 0.25.
+		float mergeWeight = (float)other.m_numMerges / (float)(m_numMerges + other.m_numMerges);
 		// Updated before the children merge, but the children only receive mergeWeight, so the
 		// order has no effect on the result.
 		m_numMerges += other.m_numMerges;
@@ -298,6 +298,7 @@ public class StatsData
 						if (wavesStats.worldsStats[worldIndex].levelStats1P[levelIndex] == null)
 						{
 							wavesStats.worldsStats[worldIndex].levelStats1P[levelIndex] = new LevelStats();
+							wavesStats.worldsStats[worldIndex].levelStats1P[levelIndex].levelIndex = levelIndex;
 						}
 
 						return wavesStats.worldsStats[worldIndex].levelStats1P[levelIndex];
@@ -314,6 +315,7 @@ public class StatsData
 						if (wavesStats.worldsStats[worldIndex].levelStats2P[levelIndex] == null)
 						{
 							wavesStats.worldsStats[worldIndex].levelStats2P[levelIndex] = new LevelStats();
+							wavesStats.worldsStats[worldIndex].levelStats2P[levelIndex].levelIndex = levelIndex;
 						}
 
 						return wavesStats.worldsStats[worldIndex].levelStats2P[levelIndex];
@@ -330,6 +332,7 @@ public class StatsData
 						if (wavesStats.worldsStats[worldIndex].levelStats3P[levelIndex] == null)
 						{
 							wavesStats.worldsStats[worldIndex].levelStats3P[levelIndex] = new LevelStats();
+							wavesStats.worldsStats[worldIndex].levelStats3P[levelIndex].levelIndex = levelIndex;
 						}
 
 						return wavesStats.worldsStats[worldIndex].levelStats3P[levelIndex];
@@ -346,6 +349,7 @@ public class StatsData
 						if (wavesStats.worldsStats[worldIndex].levelStats4P[levelIndex] == null)
 						{
 							wavesStats.worldsStats[worldIndex].levelStats4P[levelIndex] = new LevelStats();
+							wavesStats.worldsStats[worldIndex].levelStats4P[levelIndex].levelIndex = levelIndex;
 						}
 						
 						return wavesStats.worldsStats[worldIndex].levelStats4P[levelIndex];
