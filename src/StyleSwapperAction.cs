@@ -394,7 +394,7 @@ public class StyleSwapperAction : lemon.Action {
 			break;
 		}
 
-		float aspect = 0;
+		float aspect = camera.aspect;
 
 		for (int i = 0; i < m_registeredObjects.Length; ++i)
 		{
@@ -799,7 +799,7 @@ public class StyleSwapperAction : lemon.Action {
 			for(int i = 0; i < n; ++i)
 			{
 				renderers[i].material = originalMaterials[i];
-				renderers[i].material = null;
+				originalMaterials[i] = null;
 			}
 		}
 
