@@ -35,9 +35,8 @@ public class TextObjectTransitioned : LemonObject {
         m_show.Add(textMeshMain.Show());        
 
         m_showImmediate.Add(textMeshMain.ShowInmediate());
-        // Hiding also runs the main text's immediate show, so hide does not make the text
-        // invisible.
-        m_hide.Add(textMeshMain.ShowInmediate());
+        // Hiding runs the main text's hide, so hide makes the text invisible.
+        m_hide.Add(textMeshMain.Hide());
 
         // The default transition is built once and reused; GetDefaultTransition only changes its
         // text.
