@@ -22,13 +22,16 @@ public class TwoSidedWithTextControl : TwoSidedMeshControl
 		//If the prefab is available, return a clone of it
 		TwoSidedWithTextControl prefab = GamePrefabs.Get().twoSidedMeshControlSansLight;
 
-		// The clone still needs InternalAwake so its text mesh and color action are wired before
-		// use.
+		// The clone needs InternalAwake only if its Awake has not already wired its text mesh and
+		// color action.
 		if(prefab != null)
 		{
 			TwoSidedWithTextControl clone = Instantiate(prefab) as TwoSidedWithTextControl;
 				
-			clone.InternalAwake();
+			if (clone.m_textMesh == null)
+			{
+				clone.InternalAwake();
+			}
 			return clone;
 		}
 
