@@ -174,6 +174,16 @@ namespace flatHeroes
 			m_hitBuzzList.Add(new SetPositionAction(m_skullNodeObject.transform, Vector3.zero, true));
 			m_hitBuzzList.Add(m_hitBuzz);
 		}
+
+		void OnDestroy()
+		{
+			CoopFailScreen.s_levelRestartEvent.Unsubscribe(OnLevelRestart);
+			Game.retryEvent.Unsubscribe(OnLevelRestart);
+			CoopClearScreen.s_levelRetryEvent.Unsubscribe(OnLevelRestart);
+			SaveLoadLevel.s_loadLevelEvent.Unsubscribe(OnLevelLoad);
+			GameMode.onGameModeStart.Unsubscribe(OnLevelRestart);
+			GameMode.onMatchCompletionChanged.Unsubscribe(OnEnemyAction);
+		}
 		/// <summary>
 		/// Applies the current boss's offsets, contours and extra actions; runs inside the show
 		/// sequence so each show picks up the boss active at that moment.

@@ -45,6 +45,16 @@ namespace flatHeroes
 			GameMode.onMatchCompletionChanged.Subscribe(OnEnemyAction);
 		}
 
+		void OnDestroy()
+		{
+			CoopFailScreen.s_levelRestartEvent.Unsubscribe(OnLevelRestart);
+			Game.retryEvent.Unsubscribe(OnLevelRestart);
+			CoopClearScreen.s_levelRetryEvent.Unsubscribe(OnLevelRestart);
+			SaveLoadLevel.s_loadLevelEvent.Unsubscribe(OnLevelLoad);
+			GameMode.onGameModeStart.Unsubscribe(OnLevelRestart);
+			GameMode.onMatchCompletionChanged.Unsubscribe(OnEnemyAction);
+		}
+
 		void OnEnemyAction(lemon.Event data)
 		{
 			float matchCompleted = GameMode.current.currentMatchCompleted;

@@ -18,6 +18,11 @@ namespace lemon
 			m_delegates.Add(handler);
 		}
 
+		public void Unsubscribe(EventDelegate handler)
+		{
+			m_delegates.Remove(handler);
+		}
+
 		public void Dispatch()
 		{
 			// A copy, so a handler that subscribes while dispatching is called from the next one.
