@@ -428,7 +428,7 @@ namespace flatHeroes
                 if (col.CompareTag(PlayerStats.playerTag))
                 {
 
-                    if (col.gameObject == m_owner)
+                    if (col.gameObject == m_owner.gameObject)
                     {
                         return;
                     }
@@ -685,7 +685,8 @@ namespace flatHeroes
                     // queued.
                     if (m_playerController.GetAttackDown(this))
                     {
-                        m_owner.playerManager.gameManagersSet.soundEffectPlayer.PlaySound(SoundLibrary.EffectList.CouldntAttackNow, m_owner.gameObject);
+                        SoundEffectPlayer sound = m_owner.playerManager != null ? m_owner.playerManager.gameManagersSet.soundEffectPlayer : SoundEffectPlayer.main;
+                        sound.PlaySound(SoundLibrary.EffectList.CouldntAttackNow, m_owner.gameObject);
                     }
                 }
             }
