@@ -225,6 +225,12 @@ public class AttackCircleFake : MonoBehaviour{
 	public void Restart() {
 		m_coolDownTimer = 0;
 		holdAttack = false;
+		m_attacking = false;
+		// A restart inside the slow-motion window ends it here, since Update no longer will.
+		if(despacico && !nodespacico){
+			nodespacico = true;
+			TimeManager.Get().FinishMultiplier(this);
+		}
 		transform.localScale = Vector3.one*m_inactiveScale;
 
 		m_scaleInterpolation.Stop();
