@@ -660,6 +660,7 @@ namespace flatHeroes
         /// </summary>
         public void BombHit(Vector3 hitPoint) {
             if (EnemyManager.HideAllAction.s_areEnemiesHiding) return;
+            if (m_state == eState.Dying) return;
             
             float maxYCoord = 4.5f; 
             // Clamps the hit height to ±4.5, which bounds how far the implode origin and shield
