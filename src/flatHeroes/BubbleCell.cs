@@ -197,7 +197,10 @@ namespace flatHeroes
             m_myCollider.enabled = true;
             m_currentState = State.Appearing;
             // Start invisible; the appear animation scales the circle up from zero.
-            m_circle.transform.localScale = Vector3.zero;
+            if (m_circle != null)
+            {
+                m_circle.transform.localScale = Vector3.zero;
+            }
             m_actionAnimation.Stop();
         }
 
