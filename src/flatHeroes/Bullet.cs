@@ -359,7 +359,7 @@ namespace flatHeroes
             {
                 TriggerExplosion(colPos);
                 SoundLibrary.Get().PlaySound(
-                    SoundLibrary.EffectList.BulletHitEnemy, owner.gameObject);
+                    SoundLibrary.EffectList.BulletHitEnemy, gameObject);
 
                 var subEnemy = (SubEnemy)(col.GetComponent(typeof(SubEnemy)));
                 if (subEnemy != null)
