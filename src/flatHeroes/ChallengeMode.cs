@@ -591,7 +591,7 @@ namespace flatHeroes
 
 		public float GetBestHighScoreForLevel(int levelIndex)
 		{
-			string levelName = modeSubFolder + '/' + levelSchedulerList.GetLevelName(levelIndex);
+			string levelName = levelSchedulerList.GetLevelName(levelIndex);
 			return SaveGameManager.Get().GetChallengeScore(levelName);
 		}
 
@@ -910,6 +910,10 @@ namespace flatHeroes
             if (levelIndex != m_lastLevelPlayed || (m_currentChallenge.leaderboardId == OnlineLeaderboards.LeaderboardId.Daily && GetRandomDailySeed() != m_dailySeedOnStart))
             {
                 highScoreTimer = 1f;
+                if (m_currentChallenge.survivalSeedType != SurvivalSeed.Daily && Publishing.Get().content != Publishing.Content.Demo)
+                {
+                    LoadHighScore();
+                }
                 m_timerText.gameObject.SetActive(false);
                 m_goalBarNode.gameObject.SetActive(false);
                 m_lastLevelPlayed = levelIndex;
@@ -1746,9 +1750,16 @@ namespace flatHeroes
 
         private void LoadHighScore()
         {
-            // The record is read only from the demo PlayerPrefs key, with 1 second when absent; it
-            // is loaded once, when the timer text is first created.
-            highScoreTimer = PlayerPrefs.GetFloat("demoHighScore", 1f);
+            // The demo content reads its shared PlayerPrefs record, with 1 second when absent;
+            // other builds read the per-level saved record.
+            if (Publishing.Get().content == Publishing.Content.Demo)
+            {
+                highScoreTimer = PlayerPrefs.GetFloat("demoHighScore", 1f);
+            }
+            else
+            {
+                highScoreTimer = Mathf.Max(1f, SaveGameManager.Get().GetChallengeScore(GetCurrentLevelName()));
+            }
         }
         
         public CrowdSpawning GetCrowdSpawning()
