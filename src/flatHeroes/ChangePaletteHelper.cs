@@ -190,10 +190,9 @@ namespace flatHeroes
             else
             {
                 hasToReachMinimumPoint = false;
-                // Decay depends on frame time: at 60 fps this scales by 52.8/60 = 0.88 per frame.
-                // At about 52.8 fps or slower the factor is 1 or more, so the value stops
-                // shrinking.
-                palleteTimePressed *= 52.8f * Time.deltaTime;
+                // Decay scales by 0.88 per 1/60 s of frame time, so the value shrinks at any
+                // frame rate.
+                palleteTimePressed *= Mathf.Pow(0.88f, Time.deltaTime * 60f);
             }
 
             // Under 5 ms of fill counts as empty: the value snaps to 0 and the loader is hidden.
@@ -243,10 +242,10 @@ namespace flatHeroes
                     var menuAction = GameMenu.GetMenuAction();
                     if (Game.Get().GetMode() == Game.Mode.Coop)
                     {
-                        // The right gauge queues the previous palette but stores
-                        // GetNextAvailablePalette, and the left gauge below does the reverse. The
-                        // immediate branch pairs next with next and previous with previous.
-                        menuAction.lastSelectedPalette = StyleManager.Get().GetNextAvailablePalette();
+                        // The right gauge queues and stores the previous palette, and the left
+                        // gauge below does the same with the next one. The immediate branch pairs
+                        // next with next and previous with previous.
+                        menuAction.lastSelectedPalette = StyleManager.Get().GetPreviousAvailablePalette();
                         menuAction.changedPaletteInWavesWorld = true;
                     }
                     cpAction.AddChangeRequestPrevious();
@@ -261,7 +260,7 @@ namespace flatHeroes
                     var menuAction = GameMenu.GetMenuAction();
                     if (Game.Get().GetMode() == Game.Mode.Coop)
                     {
-                        menuAction.lastSelectedPalette = StyleManager.Get().GetPreviousAvailablePalette();
+                        menuAction.lastSelectedPalette = StyleManager.Get().GetNextAvailablePalette();
                         menuAction.changedPaletteInWavesWorld = true;
                     }
                     cpAction.AddChangeRequestNext();
@@ -271,17 +270,16 @@ namespace flatHeroes
             }
             else
             {
-                // Grows the radius back towards the default with a frame-time factor: 84/60 = 1.4
-                // per frame at 60 fps. At about 84 fps or faster the factor drops below 1 and the
-                // radius shrinks instead of growing.
-                float desiredRightRadius = m_roundedQuadRight.leftSideRadius * 84 * Time.deltaTime;
+                // Grows the radius back towards the default by a factor of 1.4 per 1/60 s of frame
+                // time, so it grows at any frame rate.
+                float desiredRightRadius = m_roundedQuadRight.leftSideRadius * Mathf.Pow(1.4f, Time.deltaTime * 60f);
                 m_roundedQuadRight.leftSideRadius =  Mathf.Min(desiredRightRadius, defaultLoaderRadius);
                 // The exact equality holds only once Mathf.Min has clamped the radius to
                 // defaultLoaderRadius.
                 if (m_roundedQuadRight.leftSideRadius == defaultLoaderRadius)
                     m_changePaletteLoaderRight.gameObject.SetActive(false);
 
-                float desiredLeftRadius = m_roundedQuadLeft.rightSideRadius * 84 * Time.deltaTime;
+                float desiredLeftRadius = m_roundedQuadLeft.rightSideRadius * Mathf.Pow(1.4f, Time.deltaTime * 60f);
                 m_roundedQuadLeft.rightSideRadius = Mathf.Min(desiredLeftRadius, defaultLoaderRadius);
                 if (m_roundedQuadLeft.rightSideRadius == defaultLoaderRadius)
                     m_changePaletteLoaderLeft.gameObject.SetActive(false);
