@@ -280,8 +280,8 @@ namespace flatHeroes
 
             if (m_outterShields != null)
             {
-                // The loop bound uses the m_maxHitPoints just set, not m_outterShields.Length.
-                for (int i = 0; i < m_maxHitPoints - 1; i ++)
+                // The loop bound uses m_outterShields.Length, the number of shields built in Init.
+                for (int i = 0; i < m_outterShields.Length; i ++)
                 {
                     // This rotation is immediately overwritten by the identity localRotation
                     // below.
@@ -975,24 +975,30 @@ namespace flatHeroes
                 // max 3, losing the hit at 3 points drops shield 1 and at 2 points drops shield 0,
                 // so the outermost one goes first and matches the count used in
                 // UpdateShieldsAndEmitter.
-                Circle outterShield = m_outterShields[m_currentHitPoints - (m_maxHitPoints - 1)];
-                // The shield is detached so its pieces stay where they were hit while the boss
-                // moves on.
-                outterShield.transform.parent = null;
-                TriangleSplitter shieldSplitter = m_outterShieldSplitters[m_currentHitPoints - (m_maxHitPoints - 1)];
+                // In red mode (max 4) the two shields are gone by then, so the hit at 2 points has
+                // no shield to drop.
+                int shieldIndex = m_currentHitPoints - (m_maxHitPoints - 1);
+                if (shieldIndex >= 0)
+                {
+                    Circle outterShield = m_outterShields[shieldIndex];
+                    // The shield is detached so its pieces stay where they were hit while the boss
+                    // moves on.
+                    outterShield.transform.parent = null;
+                    TriangleSplitter shieldSplitter = m_outterShieldSplitters[shieldIndex];
 
-                ChunksImplodeAction splitAction = new ChunksImplodeAction(shieldSplitter, transform.position + dashDirection, 20f, 30f);
-                ActionParallelList shieldAllActions = new ActionParallelList();
-                shieldAllActions.Add(splitAction);
-                shieldAllActions.Add(shieldSplitter.GenerateScaleInterpolation(new Vector3(0.1f, 0.1f, 1f), 0.1f, 0.2f, 0.4f, 0.6f, Ease.InCubic));
+                    ChunksImplodeAction splitAction = new ChunksImplodeAction(shieldSplitter, transform.position + dashDirection, 20f, 30f);
+                    ActionParallelList shieldAllActions = new ActionParallelList();
+                    shieldAllActions.Add(splitAction);
+                    shieldAllActions.Add(shieldSplitter.GenerateScaleInterpolation(new Vector3(0.1f, 0.1f, 1f), 0.1f, 0.2f, 0.4f, 0.6f, Ease.InCubic));
 
-                ActionList everything = new ActionList();
-                everything.Add(new ActivateGameObject(shieldSplitter.parent, true));
-                everything.Add(new ActivateRenderer(outterShield.GetComponent<Renderer>(), false));
-                everything.Add(shieldAllActions);
-                everything.Add(new ActivateGameObject(shieldSplitter.parent, false));
+                    ActionList everything = new ActionList();
+                    everything.Add(new ActivateGameObject(shieldSplitter.parent, true));
+                    everything.Add(new ActivateRenderer(outterShield.GetComponent<Renderer>(), false));
+                    everything.Add(shieldAllActions);
+                    everything.Add(new ActivateGameObject(shieldSplitter.parent, false));
 
-                m_actionAnimation.Add(everything);
+                    m_actionAnimation.Add(everything);
+                }
 
                 m_gameManagersSet.soundEffectPlayer.PlaySound(SoundLibrary.EffectList.DasherDamage, gameObject);
                 Hit(0.32f, playerKiller, DieCause.Unknown);
