@@ -37,7 +37,7 @@ public class DynamicJoint : MonoBehaviour {
         if ( connectedBody == null ) {
             return originAnchor;
         }
-        return connectedBody.transform.InverseTransformPoint( originAnchor );
+        return connectedBody.transform.TransformPoint( originAnchor );
     }
 
     void OnDrawGizmosSelected() {
