@@ -329,11 +329,11 @@ public abstract class Enemy : LemonObject
         // the rigidbody, parent and collider before anything else happens.
         if (m_injectionTarget != null)
         {
-            // If the object was deactivated while latched, the target is dropped without restoring
-            // state. Reset later restores only when m_injectionTarget is still set, so the parent
-            // and collider are left as the injection made them.
+            // If the object was deactivated while latched, the state the injection changed is
+            // restored and the target is dropped.
             if (!gameObject.activeInHierarchy)
             {
+                RestoreAfterInjection();
                 m_injectionTarget = null;
                 return;
             }
@@ -783,8 +783,7 @@ public abstract class Enemy : LemonObject
 
 	public virtual void Hit(float damage, PlayerStats player, DieCause dieCause)
     {
-        // A single hit must stay below 1.0. A one-shot kill would skip AddDamageEnemy, and the
-        // RemoveDamageEnemy call in Die would then subtract more than was ever added.
+        // A single hit must stay below 1.0. A one-shot kill would skip AddDamageEnemy entirely.
         DebugTools.Assert(damage < 1.0f, "Hit damage have to be minor than 1.0");
         m_damageAdded += damage;
 
@@ -799,6 +798,7 @@ public abstract class Enemy : LemonObject
             {
                 // This dereferences player without a null check, so a lethal Hit needs a real
                 // player. Die itself accepts null.
+                m_damageAdded -= damage;
                 Die(player, player.c_attackCircle.attackId, dieCause);
             }
             else
