@@ -131,8 +131,8 @@ namespace flatHeroes {
         }
 
         private void SpawnEnemyOnSpline( float spawnedWithDelay ) {
-            // pointsAlongSpline of 1 divides 0 by 0, giving NaN for t.
-            float t = ( 1.0f * m_currentPointAlongSpline ) / ( pointsAlongSpline - 1 );
+            // A single point along the spline is placed at the start of the spline.
+            float t = pointsAlongSpline > 1 ? ( 1.0f * m_currentPointAlongSpline ) / ( pointsAlongSpline - 1 ) : 0.0f;
             Vector3 spawnPosition = spawnSpline.GetPositionAt( t );
 
             TryToSpawnEnemy( spawnPosition, spawnedWithDelay );
