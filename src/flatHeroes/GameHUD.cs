@@ -370,6 +370,8 @@ namespace flatHeroes
             public void UpdateSquares(GameMode.Team team)
             {
                 this.m_team = team;
+                // Player indices are refilled from the current members on every call.
+                this.m_playerIndices.Clear();
                 // Squares are rebuilt only when the team size changes; otherwise the existing
                 // squares are kept and only recoloured below.
                 if (this.m_squares.Count != this.m_team.Count)
@@ -379,10 +381,6 @@ namespace flatHeroes
                         UnityEngine.Object.Destroy(this.m_squares[i]);
                     }
                     this.m_squares.Clear();
-                    // Player indices are cleared only on a rebuild, yet one is added for every
-                    // member below on each call. When the size is unchanged, the list keeps
-                    // earlier entries, and LateUpdate reads only the first Count of them.
-                    this.m_playerIndices.Clear();
                     int numSquare = this.m_team.Count;
                     for (int i = 0; i < numSquare; i++)
                     {
@@ -430,6 +428,12 @@ namespace flatHeroes
                 return this.m_mainNode.transform;
             }
 
+            public void DestroyNodes()
+            {
+                UnityEngine.Object.Destroy(m_text.gameObject);
+                UnityEngine.Object.Destroy(m_mainNode);
+            }
+
             public lemon.Action DeactiveAction()
             {
                 return m_hideActionList;
@@ -450,6 +454,7 @@ namespace flatHeroes
                     // Lets the pulsing loop finish its current pass instead of cutting it off.
                     m_scoreActionActive.SetLooped(false);
                     m_text.text = string.Empty;
+                    m_lastScore = -1;
                 }
 
                 this.m_isActive = active;
@@ -772,6 +777,10 @@ namespace flatHeroes
             m_deactiveAction = new ActionParallelList();
             for (int i = 0; i < m_playerHuds.Length; i++)
             {
+                if (m_playerHuds[i] != null)
+                {
+                    m_playerHuds[i].DestroyNodes();
+                }
                 // Each slot index is cast to a corner, so slots 0 to 3 map to TOP_LEFT, TOP_RIGHT,
                 // BOT_LEFT and BOT_RIGHT, in enum order.
                 m_playerHuds[i] = new TeamHUD(this, (TeamHUDPosition)i);
