@@ -60,7 +60,7 @@ namespace flatHeroes
 						input = new Vector3(m_playerController.GetHorizontalInput(), m_playerController.GetVerticalInput());
 				}
                 // A valid spawn preview wins over any platform lookup.
-                if (m_playerController.m_owner.c_spawnPreview.validPos)
+                if (m_playerController != null && m_playerController.m_owner.c_spawnPreview.validPos)
                 {
                     platformPosition = m_playerController.m_owner.c_spawnPreview.spawnPosition;
                 }
