@@ -17,11 +17,11 @@ namespace flatHeroes
     public class HotButtonInfo
     {
       /// <summary>
-      /// Only valid for the frame it was set in, because m_notUsedControllers is rebuilt every
-      /// frame. It stays correct only while Rewired keeps listing the same players in the same
-      /// order.
+      /// Refreshed every frame from rewiredController, because m_notUsedControllers is rebuilt every
+      /// frame.
       /// </summary>
       public int notUsedControllerIndex; //this correspond to an index of the notUsedControllers list
+      public Rewired.Player rewiredController; //the controller that owns this hot button
       public int buttonIconIndex; //this correspond to an index of m_buttons
     }
 
@@ -159,6 +159,18 @@ namespace flatHeroes
         }
 
 
+        // Re-point each hot entry at its controller's position in the rebuilt list.
+        for (int i = 0; i < m_hotControllers.Count; i++)
+        {
+          int index = -1;
+          for (int j = 0; j < m_notUsedControllers.Count; j++)
+          {
+            if (m_notUsedControllers[j].rewiredController == m_hotControllers[i].rewiredController) { index = j; }
+          }
+          if (index < 0) { RemoveHotButton(i); i--; }
+          else { m_hotControllers[i].notUsedControllerIndex = index; }
+        }
+
         // Only a new press from an idle controller counts. Held buttons and players' own input
         // don't keep the prompts open.
         bool isAnyInput = false;
@@ -195,6 +207,7 @@ namespace flatHeroes
 
                   HotButtonInfo hotButtonInfo = new HotButtonInfo();
                   hotButtonInfo.notUsedControllerIndex = i;
+                  hotButtonInfo.rewiredController = rewiredController;
                   hotButtonInfo.buttonIconIndex = buttonIndex;
                   m_hotControllers.Add(hotButtonInfo);
                 }
