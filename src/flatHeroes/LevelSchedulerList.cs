@@ -292,6 +292,7 @@ namespace flatHeroes
                 if ((m_levelLists.Count - 1) > worldIndex)
                 {
                     worldIndex++;
+                    levelIndex = 1;
                 }
                 else
                 {
