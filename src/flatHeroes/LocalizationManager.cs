@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Globalization;
 using UnityEngine;
 using lemon;
 using ArabicSupport;
@@ -523,7 +524,7 @@ namespace flatHeroes
 				else if( splitProps.Length == 2 )
 				{
 					float scale;
-					if(float.TryParse( splitProps[1], out scale ))
+					if(float.TryParse( splitProps[1], NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out scale ))
 					{
 						gameText.SetTranslation((Language)lang, new TranslatedText(splitProps[0], scale, 0.0f));
 					}
@@ -532,7 +533,7 @@ namespace flatHeroes
 				{
 					float scale;
 					float offset;
-					if( float.TryParse( splitProps[1], out scale ) && float.TryParse( splitProps[2], out offset ) )
+					if( float.TryParse( splitProps[1], NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out scale ) && float.TryParse( splitProps[2], NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out offset ) )
 					{
 						gameText.SetTranslation((Language)lang, new TranslatedText(splitProps[0], scale, offset));
 					}
