@@ -39,7 +39,7 @@ public partial class MatchSetup {
 		// Nothing changed since the last Apply, so the current game setup is left as it is.
 		if(!m_modified) return;
 		if (metaMode == Game.MetaMode.Count) {
-			Game.Get ().SetMetaMode (Game.MetaMode.Transparent);
+			m_metaMode = Game.MetaMode.Transparent;
 		}
 		// Only an error log; execution continues and later sets whatever mode is stored, even
 		// Count.
