@@ -279,12 +279,13 @@ namespace flatHeroes
 
             ParallelLoadManager.Create();
             
-            // Only test builds with a non-Intro initial state load synchronously by default. Those
-            // branches call SetMode and StartGame right after, which need modes and m_startGame to
-            // be fully built by then; a coroutine would not have finished.
+            // Only test builds with a non-Intro initial state and the survival demo load
+            // synchronously by default. Those branches call SetMode (and StartGame) right after,
+            // which need modes, match setup and m_startGame to be fully built by then; a coroutine
+            // would not have finished.
             if (Publishing.Get().build != Publishing.Build.Test || TestSettings.Get().initialState == TestSettings.InitialState.Intro)
             {
-                if (!TestSettings.Get().avoidParallelLoad)
+                if (!TestSettings.Get().avoidParallelLoad && Publishing.Get().distribution != Publishing.Distribution.SurvivalDemo)
                 {
                     // The coroutine yields 0.1 s between chunks, so loading is not complete when
                     // Start continues. Code that needs modes, match setup or the actions must wait
