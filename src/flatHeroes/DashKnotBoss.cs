@@ -125,7 +125,7 @@ namespace flatHeroes
 		public override bool OnSpawn(float spawnedWithDelay)
 		{
 			// Seeds the previous position so the first ray cast covers only real movement.
-			m_lastPos = transform.localPosition;
+			m_lastPos = transform.position;
 			return base.OnSpawn(spawnedWithDelay);
 		}
 

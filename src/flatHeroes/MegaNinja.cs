@@ -102,7 +102,7 @@ public class MegaNinja : Enemy {
 			m_pathPreviewerTrail.StopEmitting();
 			m_pathPreviewerTrail.transform.parent = transform.parent;
 			m_pathPreviewerTrail.trailAnchorParent = transform.parent;
-			m_lastPos = transform.localPosition;
+			m_lastPos = transform.position;
 			
 			return base.OnSpawn( spawnedWithDelay );
 		}
@@ -163,8 +163,8 @@ public class MegaNinja : Enemy {
 			// Ray-casting for collisions
 			if ( m_state != eNinjaState.Dying && m_state != eNinjaState.Off && m_state != eNinjaState.Spawning ) {
 				// Rays go from last frame's position to the current one, so hits along a fast dash
-				// are not skipped between frames. m_lastPos is in world space here but in local
-				// space in OnSpawn and StartDashing.
+				// are not skipped between frames. m_lastPos is kept in world space everywhere,
+				// including OnSpawn and StartDashing.
 				Vector3 rayDir = transform.position - m_lastPos;
 				float distance = rayDir.magnitude;
 				
@@ -367,7 +367,7 @@ public class MegaNinja : Enemy {
 			
 			// Resetting the ray origin here stops the first collision ray from sweeping across the
 			// teleport to the dash start.
-			m_lastPos = transform.localPosition;
+			m_lastPos = transform.position;
 		}
 		
 		private void ComputePath() {

@@ -148,7 +148,7 @@ public class Ninja : Enemy
 		m_pathPreviewerTrail.transform.parent = transform.parent;
 		m_pathPreviewerTrail.trailAnchorParent = transform.parent;
 
-		m_lastPos = transform.localPosition;
+		m_lastPos = transform.position;
 
 		return base.OnSpawn(spawnedWithDelay);
 	}
@@ -539,7 +539,7 @@ public class Ninja : Enemy
 		m_bouncingAction.Execute();
 
 		
-		m_lastPos = transform.localPosition;
+		m_lastPos = transform.position;
 	}
 
 	private PositionInterpolation GetPositionInterpolationThatWillBeRecycled(Transform target, Vector3 start, Vector3 end, float time, Ease easing)
