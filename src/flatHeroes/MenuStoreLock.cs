@@ -354,6 +354,7 @@ namespace flatHeroes
 						// Unlocked
 						if (!Game.challengeMode.BuySurvivalLevel(id))
 						{
+							m_id = -1;
 							Hide().Execute();
 						}
 						else
