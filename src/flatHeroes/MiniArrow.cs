@@ -288,6 +288,7 @@ namespace flatHeroes
 				return;
 			}
 
+			m_myCollider.isTrigger = false;
 			m_dynamicTargettingTimer += myDeltaTime;
 			m_myRigidbody.angularVelocity -= m_myRigidbody.angularVelocity * friction * myDeltaTime;
 
