@@ -970,8 +970,9 @@ namespace flatHeroes
                 else
                     m_timeWithNoInput = 0f;
 
-                if (autoHideMenu && m_timeWithNoInput > autoHideNoInputTime)
+                if (autoHideMenu && lemonActive && m_timeWithNoInput > autoHideNoInputTime)
                 {
+                    m_timeWithNoInput = 0f;
                     CloseOptionsMenu();
                     return;
                 }
