@@ -320,6 +320,8 @@ namespace flatHeroes{
 				if(integerScore > maxIndividualScore) {
 					maxRivalScore = maxIndividualScore;
 					maxIndividualScore = integerScore;
+				} else if (integerScore > maxRivalScore && integerScore < maxIndividualScore) {
+					maxRivalScore = integerScore;
 				}
 			}
 			// Example: scores 5 and 3 give a gap of 2, so a tiebreak is played.
