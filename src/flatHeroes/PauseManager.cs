@@ -427,8 +427,8 @@ namespace flatHeroes
                     SetPaused(!isPaused, pauseInput.color, pauseInput.player);
                   else
                     SetPaused(!isPaused, StyleManager.currentPalette.special, null);
-                  m_pausedUser = a;
-                  m_lastPausedUser = m_pausedUser;
+                  m_pausedUser = isInActivePlayers ? a : -1;
+                  m_lastPausedUser = a;
                 }
               }
             }
