@@ -171,6 +171,11 @@ namespace flatHeroes
 			// pieces that were never shown. SetupCounter sets it to true, and the explode setups
 			// set it back to false once the pieces have burst.
 			m_explodeCountdownsOnHide.condition = false;
+			m_currentBoss = BossIconsInfo.BossName.Count;
+			if(LevelManager.current.isBoss && GameMode.current == Game.coopWaves)
+			{
+				m_currentBoss = BossIconsInfo.GetCurrentLevelBoss();
+			}
 			if(m_currentBoss != BossIconsInfo.BossName.Count)
 			{
 				BossIconsInfo.IconInfo bossIconInfo = BossIconsInfo.GetBossInfo(m_currentBoss);
@@ -522,8 +527,8 @@ namespace flatHeroes
 			hideAction.Add(boneHideMove);
 			
 			m_show.Add(new ExecuteAction( onShow ));
-			// AnimationSetup runs after onShow's listeners but before onStartAnimation, whose own
-			// OnStart has already chosen m_currentBoss. Each show therefore begins from a reset
+			// AnimationSetup runs after onShow's listeners but before onStartAnimation, and chooses
+			// m_currentBoss itself. Each show therefore begins from a reset
 			// state for the current mode.
 			m_show.Add(new DelegateAction(AnimationSetup));
 			m_show.Add(onStartAnimation);
