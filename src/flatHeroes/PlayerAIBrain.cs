@@ -541,9 +541,9 @@ namespace flatHeroes
                 }
 
                 Vector3 gravityUp = Physics.gravity.normalized;
-                // Height is measured along gravity's direction, not against it, so this value
-                // shrinks as the pickup gets higher. It is passed to the jump as is.
-                float pickUpHeight = Vector3.Dot(targetPosition, gravityUp);
+                // Height is measured against gravity's direction, so this value grows as the
+                // pickup gets higher. It is passed to the jump as is.
+                float pickUpHeight = Vector3.Dot(targetPosition, -gravityUp);
                 // When touching something the bot can jump, so it jumps, steers, dashes after 0.2
                 // seconds, then attacks. Airborne with a dash left, it only dashes and attacks.
                 if (player.c_playerMovement.IsColliding())
