@@ -222,7 +222,7 @@ namespace flatHeroes
 
 			// Every renderer except text gets its own material instance. This lets one player's
 			// fade alpha change without touching other players' hints.
-			foreach (var item in m_iconNode.GetComponentsInChildren<Renderer>(false))
+			foreach (var item in m_iconNode.GetComponentsInChildren<Renderer>(true))
 			{
 				if (item.gameObject.GetComponent<TextObject>() == null)
 				{
