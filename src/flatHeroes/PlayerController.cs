@@ -233,6 +233,7 @@ namespace flatHeroes
 			// Fades toward this player's palette colour.
 			m_gamepadAssignedColorLight.end = StyleManager.currentPalette.players[ m_owner.GetPlayerIndex() ];
 			m_gamepadAssignedIntensityLightIn.controllerIndex = gamepadIndex;
+			m_gamepadAssignedIntensityLightOut.controllerIndex = gamepadIndex;
 
 			m_onControllerAssigned.Execute();
 
