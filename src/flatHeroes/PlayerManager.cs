@@ -531,9 +531,9 @@ namespace flatHeroes
 
 		public void DeactivateIAPlayers()
 		{
-			// Deactivating removes from this same list, so the next entry moves into slot i and is
-			// never checked; two AI players next to each other leave the second one active.
-			for( int i = 0; i < activePlayers.Count; ++i )
+			// Deactivating removes from this same list, so the loop walks it from the end and a
+			// removal never shifts an entry that is still to be checked.
+			for( int i = activePlayers.Count - 1; i >= 0; --i )
 			{
 				if( activePlayers[i].c_playerController.IsAI() )
 				{
