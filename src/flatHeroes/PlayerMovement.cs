@@ -462,8 +462,8 @@ public class PlayerMovement : MonoBehaviour
         {
             // A levitation ends early only once the jump button is released and at least
             // m_minLevitationTime has passed. m_dashing counts down from m_maxLevitationTime, so
-            // "greater than" here means early in the hover.
-            if (m_dashingDirection.sqrMagnitude < 0.001f && !m_playerController.GetJump(this) && m_dashing > m_minLevitationTime)
+            // the time passed is m_maxLevitationTime minus m_dashing.
+            if (m_dashingDirection.sqrMagnitude < 0.001f && !m_playerController.GetJump(this) && m_dashing < m_maxLevitationTime - m_minLevitationTime)
             {
                 StopDashing();
                 return;
@@ -1572,7 +1572,12 @@ public class PlayerMovement : MonoBehaviour
             } else {
                 if (IsModeOrHigher(Mode.PresentationSoundEffects) || mode == Mode.Player || s_unlockAnimation)
                 {
-                    m_owner.playerManager.gameManagersSet.soundEffectPlayer.PlaySound(SoundLibrary.EffectList.DangerWallKill, col.transform.position);
+                    if (m_owner.playerManager != null) {
+                        m_owner.playerManager.gameManagersSet.soundEffectPlayer.PlaySound(SoundLibrary.EffectList.DangerWallKill, col.transform.position);
+                    }
+                    else {
+                        SoundEffectPlayer.main.PlaySound(SoundLibrary.EffectList.DangerWallKill, col.transform.position);
+                    }
                 }
             }
 
