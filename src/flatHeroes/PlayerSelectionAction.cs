@@ -1449,7 +1449,7 @@ public class PlayerSelectionAction : ActionList
 				// The fallback slot must be one the leaderboard never assigned. A human may also
 				// take over a slot remembered for an AI.
 				if ( m_leaderboard.GetPlayerGamepad(index) == -1 ||
-				    ( m_leaderboard.GetPlayerGamepad(index) <= -2 && gamepadIndex > 0 ) )
+				    ( m_leaderboard.GetPlayerGamepad(index) <= -2 && gamepadIndex >= 0 ) )
 				{
 					firstFree = index;
 				}
