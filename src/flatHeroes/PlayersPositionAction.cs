@@ -67,13 +67,13 @@ namespace flatHeroes
 
         /// <summary>
         /// The base OnStart is not called here; when useCurrentValueAsStart is set, the start value
-        /// is taken from val and written back to stickyOffset.
+        /// is read from stickyOffset.
         /// </summary>
         protected override void OnStart()
         {
             if(useCurrentValueAsStart)
             {
-                m_start = target.stickyOffset = val;
+                m_start = target.stickyOffset;
             }
         }
 
