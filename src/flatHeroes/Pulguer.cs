@@ -101,6 +101,7 @@ namespace flatHeroes
                             Vector3 backward = transform.position - m_currentTarget.transform.position;
 
                             m_currentState = ePulguerState.BulletForm;
+                            transform.parent = null;
                             GetComponent<Collider>().enabled = true;
                             GetComponent<Rigidbody>().isKinematic = false;
                             GetComponent<Rigidbody>().velocity = backward.normalized*speedAsBullet;
@@ -117,6 +118,7 @@ namespace flatHeroes
 
         void FixedUpdate()
         {
+            DoUpdate();
         }
 
         void OnCollisionEnter(Collision collision)
