@@ -41,7 +41,7 @@ namespace flatHeroes {
                     // Scale is 0.7 plus 0.3/distance; for example, at distance 1 the full force is
                     // used, and nearer players get more. A player exactly at the origin gives a
                     // zero direction.
-                    var dir = deltaVect.normalized * (0.7f + 0.3f * (1 / deltaVect.magnitude)) * force;
+                    var dir = deltaVect.sqrMagnitude > 0f ? deltaVect.normalized * (0.7f + 0.3f * (1 / deltaVect.magnitude)) * force : Vector3.zero;
                     // VelocityChange ignores mass, so every player gets the same speed change.
                     rigidBody.AddForce(dir, ForceMode.VelocityChange);
                 }
@@ -95,7 +95,7 @@ namespace flatHeroes {
                     // Dashing is stopped first so that the dash does not override the push.
                     player.c_playerMovement.StopDashing();
                     var rigidBody = player.GetComponent<Rigidbody>();
-                    var dir = deltaVect.normalized * (0.7f + 0.3f * (1 / deltaVect.magnitude)) * m_force;
+                    var dir = deltaVect.sqrMagnitude > 0f ? deltaVect.normalized * (0.7f + 0.3f * (1 / deltaVect.magnitude)) * m_force : Vector3.zero;
                     rigidBody.AddForce(dir, ForceMode.VelocityChange);
                 }
             }
