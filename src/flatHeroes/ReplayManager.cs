@@ -361,7 +361,7 @@ namespace flatHeroes
         {
             // A stop time above 0.1 holds the clock once it is reached. A stop time of 0.1 or less
             // counts as none. The clock may overshoot by one frame's deltaTime before holding.
-            if (m_pauseTime > 0.1f)
+            if (m_pauseTime > 0.1f && m_state != State.ReplayPaused)
             {
                 if (m_timer < m_pauseTime)
                 {
@@ -415,6 +415,7 @@ namespace flatHeroes
                                 replayablePlayers[i].StopReplaying();
                             replayableEnemyManager.StopReplaying();
                             m_timer = 0.0f;
+                            m_pauseTime = 0.0f;
                             m_state = State.Off;
                         }
                      break;
@@ -440,6 +441,7 @@ namespace flatHeroes
             replayableEnemyManager.StopRecording();
             replayableEnemyManager.StartReplaying(this, replayDataSet.GetEnemyManagerData());
             m_timer = 0.0f;
+            m_pauseTime = 0.0f;
             m_state = State.Replaying;
         }
 
