@@ -1136,7 +1136,7 @@ namespace flatHeroes
 			{
 				Platform platform = m_platformListHorizontal[i];
 				Vector3 posInPlatformSpace = platform.transform.InverseTransformPoint(pos);
-				if(Mathf.Abs(posInPlatformSpace.x) < platform.transform.localScale.x* 0.5f || Mathf.Abs(posInPlatformSpace.y) < platform.transform.localScale.y* 0.5f)
+				if(Mathf.Abs(posInPlatformSpace.x) < platform.transform.localScale.x* 0.5f && Mathf.Abs(posInPlatformSpace.y) < platform.transform.localScale.y* 0.5f)
 				{
 					return true;
 				}
@@ -1145,7 +1145,7 @@ namespace flatHeroes
 			{
 				Platform platform = m_platformListVertical[i];
 				Vector3 posInPlatformSpace = platform.transform.InverseTransformPoint(pos);
-				if(Mathf.Abs(posInPlatformSpace.x) < platform.transform.localScale.x* 0.5f || Mathf.Abs(posInPlatformSpace.y) < platform.transform.localScale.y* 0.5f)
+				if(Mathf.Abs(posInPlatformSpace.x) < platform.transform.localScale.x* 0.5f && Mathf.Abs(posInPlatformSpace.y) < platform.transform.localScale.y* 0.5f)
 				{
 					return true;
 				}
