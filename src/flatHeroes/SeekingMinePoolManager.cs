@@ -112,7 +112,7 @@ namespace flatHeroes
                     else
                     {
                         float scaleX = mine.gameObject.transform.localScale.x;
-                        float rotZ = mine.gameObject.transform.rotation.z * Mathf.Deg2Rad;
+                        float rotZ = mine.gameObject.transform.rotation.eulerAngles.z * Mathf.Deg2Rad;
                         float trailing = mine.GetColorProgress();
                         float scale = mine.GetScale();
 
