@@ -301,6 +301,7 @@ namespace flatHeroes {
             AudioDistortionFilter df = soundSource.distorsionFilter;
             AudioLowPassFilter lpf = soundSource.lowPassFilter;
             AudioHighPassFilter hpf = soundSource.highPassFilter;
+            m_muteAction.source = source;
 
             fadeActionAndMute.Stop();
             fadeAction.Stop();
@@ -329,8 +330,8 @@ namespace flatHeroes {
                     m_fadeVolumeAction.end = vol * fadeOutVolumeFactor;
                     m_fadeVolumeAction.time = fadeTime;
                     m_fadeVolumeAction.ease = fadeOutVolumeStyle;
-                    // Only this branch points the mute action at the source, so the mute step
-                    // affects the source set here.
+                    // The mute action points at this same source, so the mute step affects the
+                    // source set here.
                     m_muteAction.source = source;
 
                     fadeAction.Add( m_fadeVolumeAction );
