@@ -1000,6 +1000,7 @@ namespace flatHeroes {
             soundListWorldLevelComplete14 = soundEffects[(int)EffectList.WorldLevelComplete14].soundList;
             soundListWorldLevelComplete15 = soundEffects[(int)EffectList.WorldLevelComplete15].soundList;
             soundListWorldLevelComplete16 = soundEffects[(int)EffectList.WorldLevelComplete16].soundList;
+            soundListEnterScoreScreen = soundEffects[(int)EffectList.EnterScoreScreen].soundList;
             soundListFillBar = soundEffects[(int)EffectList.FillBar].soundList;
             soundListOnPressStart = soundEffects[(int)EffectList.OnPressStart].soundList;
             soundListCouldntStartGame = soundEffects[(int)EffectList.CouldntStartGame].soundList;
