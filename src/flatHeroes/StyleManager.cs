@@ -69,7 +69,7 @@ namespace flatHeroes {
 				ChangeColorPaletteAction action = ChangeColorPaletteAction.Get();
 				if (action.isActive) {
 					Color initialColor = action.previusPalette.GetColor(colorTypeEnd);
-					Color finalColor = action.previusPalette.GetColor(colorTypeEnd);
+					Color finalColor = action.palleteToChange.GetColor(colorTypeEnd);
 
 					// accumTime / transitionTime is 0 at the start of the transition and 1 at its
 					// end. transitionTime must not be zero.
@@ -1407,7 +1407,7 @@ namespace flatHeroes {
 		public PaletteName GetPaletteName(Palette palette) {
 			// Compares by reference. Returns PaletteName.Count when no palette in the scanned
 			// range matches.
-			for (int i = 0; i < 42; ++i) {
+			for (int i = 0; i < m_palettesList.Count; ++i) {
 				if (m_palettesList[i] == palette) {
 					return (PaletteName)i;
 				}
