@@ -78,7 +78,10 @@ namespace flatHeroes
             m_loadComplete = true;
             c_sphereCollider = GetComponent(typeof(SphereCollider)) as SphereCollider;
 
-            m_explosionCircle = Instantiate(Resources.Load("circle", typeof(Circle)), transform.position, Quaternion.identity) as Circle;
+            if (m_explosionCircle == null)
+            {
+                m_explosionCircle = Instantiate(Resources.Load("circle", typeof(Circle)), transform.position, Quaternion.identity) as Circle;
+            }
             m_explosionCircle.transform.position = transform.position;
             m_explosionCircle.transform.parent = transform;
             m_explosionCircle.GetComponent<Renderer>().material = GetComponent<Renderer>().material;
@@ -631,6 +634,10 @@ namespace flatHeroes
 
         private void Kill(PlayerStats playerKiller)
         {
+            if (playerKiller == null)
+            {
+                playerKiller = FindClosestPlayer();
+            }
             Vector3 killerPos = playerKiller.transform.position - transform.position;
             transform.rotation = Quaternion.LookRotation(Vector3.forward, killerPos.normalized);
 
