@@ -606,7 +606,7 @@ namespace flatHeroes
 				// active count is lowered.
 				if(m_usedPrevQuads > Mathf.CeilToInt(totalNumBars))
 				{
-					for(int i = Mathf.CeilToInt(totalNumBars); i < m_usedPrevQuads; i ++)
+					for(int i = Mathf.CeilToInt(totalNumBars); i < m_usedPrevQuads && i < m_maxPrevQuads; i ++)
 					{
 						m_previewQuads[i].gameObject.SetActive(false);
 					}
