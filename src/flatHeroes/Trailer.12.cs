@@ -31,7 +31,7 @@ namespace flatHeroes {
 
 			protected override void OnFinish() {
 				Game.coopWaves.shieldMode = Shield.Mode.AutoHide;
-				base.OnStop();
+				base.OnFinish();
 			}
 		}
 	}
@@ -57,6 +57,7 @@ namespace flatHeroes {
 			newText.SetOpaqueColor( StyleManager.currentPalette.special );
 			newText.transform.localScale = Vector3.one * 0.12f;
 			newText.transform.position = Vector3.zero;
+			m_textObjects[key] = newText;
 			return newText;
 		}
 
