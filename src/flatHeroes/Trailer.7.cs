@@ -215,8 +215,8 @@ namespace flatHeroes
                 myStepsCircle.borderCircle.gameObject.SetActive(true);
 
                 ActionParallelList total = new ActionParallelList();
-                total.Add(stepsCircle.Show());
-                total.Add(new Circle.FillCircleAction(stepsCircle.borderCircle, 0.31f, 0, 0.6f * Mathf.PI * 2, Ease.OutCubic));
+                total.Add(myStepsCircle.Show());
+                total.Add(new Circle.FillCircleAction(myStepsCircle.borderCircle, 0.31f, 0, 0.6f * Mathf.PI * 2, Ease.OutCubic));
 
                 m_cleanUpPizzaStuff = new ActionParallelList();
 
