@@ -548,7 +548,7 @@ namespace flatHeroes
 			protected override void OnFinish()
 			{
 				Game.coopWaves.shieldMode = Shield.Mode.AutoHide;
-				base.OnStop();
+				base.OnFinish();
 			}
 
             private float pickupAppear;

@@ -375,7 +375,7 @@ namespace flatHeroes
             {
                 Game.coopWaves.shieldMode = Shield.Mode.AutoHide;
 
-                base.OnStop();
+                base.OnFinish();
             }
         }
 

@@ -84,7 +84,7 @@ namespace flatHeroes
             protected override void OnFinish()
             {
                 Game.coopWaves.shieldMode = Shield.Mode.AutoHide;
-                base.OnStop();
+                base.OnFinish();
             }
             private abstract class NeatItem
             {

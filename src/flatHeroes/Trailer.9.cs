@@ -530,7 +530,7 @@ namespace flatHeroes {
 				// The shield mode is reset on the coop settings, while OnStart changed it on the
 				// versus settings.
 				Game.coopWaves.shieldMode = Shield.Mode.AutoHide;
-				base.OnStop ();
+				base.OnFinish ();
 			}
 		}
 

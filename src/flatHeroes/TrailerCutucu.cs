@@ -279,7 +279,7 @@ namespace flatHeroes
             protected override void OnFinish()
             {
                 Game.coopWaves.shieldMode = Shield.Mode.AutoHide;
-                base.OnStop();
+                base.OnFinish();
             }
         }
 
@@ -568,7 +568,7 @@ namespace flatHeroes
             protected override void OnFinish()
             {
                 Game.coopWaves.shieldMode = Shield.Mode.AutoHide;
-                base.OnStop();
+                base.OnFinish();
             }
 
         }

@@ -2340,7 +2340,7 @@ public class TrailerSwitchAnnouncement: TrailerBase
 	protected override void OnFinish ()
 	{
 		Game.coopWaves.shieldMode = Shield.Mode.AutoHide;
-		base.OnStop ();
+		base.OnFinish ();
 	}
 
 	class SetArrowFollowTargetX: lemon.Action
