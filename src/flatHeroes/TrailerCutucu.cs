@@ -337,7 +337,7 @@ namespace flatHeroes
                 minimal2.transform.parent = minimalParent;
                 minimal2.transform.localPosition = new Vector3(2.53f, -0.60f, 0.0f);
                 minimal2.transform.localScale = Vector3.one * 0.1f;
-                minimal2.textMesh.fontSize = 9;
+                minimal2.textMesh.fontSize = 86;
                 minimal2.GenerateFadeMovementShow(0.6f, 0.4f, Ease.OutCubic, Ease.OutCubic, blurDir, Vector3.up);
 
                 Transform simpleParent = new GameObject("simpleParent").transform;
