@@ -321,7 +321,7 @@ namespace flatHeroes
                 	if(UnlockableManager.IsPalette(itemToUnlock)) 
                 		return StepPaletteCutscene();
                 	else if(UnlockableManager.IsSpeedRun(itemToUnlock)) 
-                		return StepRunnerCutscene();
+                		return StepSpeedrunCutscene();
                 	else if(UnlockableManager.IsDarkWorld(itemToUnlock))
                 		return StepGenericCutscene(itemToUnlock);
                 	else Debug.LogError("Undefined item");
@@ -993,6 +993,7 @@ namespace flatHeroes
         {
             camera.fieldOfView = 30f;
             cameraManager.SetCameraPosition(m_world.transform.position + Vector3.back * 9.3f);
+            action = Action.dummy;
         }
 
         private ActionStatus StepPaletteCutscene()
