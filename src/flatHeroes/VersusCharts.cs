@@ -13,7 +13,7 @@ public class VersusCharts : ModesComparation {
 	
 	public override void Init(StatsData gameStats) {
 		
-		// Only slots 0 to 2 get colours, and the names come from the ScenarioSize values 0 to 3.
+		// Slots 0 to 3 get colours, and the names come from the ScenarioSize values 0 to 3.
 		int numModes = 4;
 		
 		// Modes
@@ -23,6 +23,7 @@ public class VersusCharts : ModesComparation {
 		modeColor[0] = easy.players[0];
 		modeColor[1] = easy.players[1];
 		modeColor[2] = easy.players[2];
+		modeColor[3] = easy.players[3];
 		
 		string[] modesName = new string[numModes];
 		for (int i = 0; i < modesName.Length; i++) {
