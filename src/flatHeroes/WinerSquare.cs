@@ -264,7 +264,9 @@ namespace flatHeroes
 
 		public Action Show(Color color)
 		{
+			m_hideAction.Stop ();
 			m_isHidden = false;
+            gameObject.SetActive(true);
 			
 			return sidedMesh.RotateToColor(color);
 		}
