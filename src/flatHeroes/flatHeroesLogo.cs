@@ -74,8 +74,8 @@ namespace flatHeroes
 			winnerSquare.gameObject.SetActive(false);
 
 
-			// LabelText.None creates no label, so textLabel stays null; SetMode and the TextLabel
-			// branch of Update then fail, while SetColor checks for null.
+			// LabelText.None creates no label, so textLabel stays null; SetMode, Update and
+			// SetColor check for null.
 			switch (labelText)
 			{
 			case LabelText.Demo:
@@ -203,7 +203,7 @@ namespace flatHeroes
 				} break;
 			case Mode.TextLabel:
 				{
-					if(textFollow)
+					if(textFollow && textLabel != null)
 					{
 						Vector3 dest = player.transform.position + labelPositionOffset;
 
@@ -243,7 +243,7 @@ namespace flatHeroes
 		}
 
 		/// <summary>
-		/// Both mode branches dereference textLabel, so a None label cannot switch modes.
+		/// Both mode branches skip textLabel when no label was created.
 		/// </summary>
 		public void SetMode(Mode mode)
 		{
@@ -252,13 +252,19 @@ namespace flatHeroes
 			{
 			case Mode.Pow:
 				{
-					textLabel.Hide().Execute();
+					if(textLabel != null)
+					{
+						textLabel.Hide().Execute();
+					}
 					winnerSquare.Show().Execute();
 				} break;
 			case Mode.TextLabel:
 				{
 					winnerSquare.Hide().Execute();
-					textLabel.Show().Execute();
+					if(textLabel != null)
+					{
+						textLabel.Show().Execute();
+					}
 				} break;
 			}
 		}
