@@ -219,7 +219,7 @@ namespace lemon
 				bool			currentIsValid		=   false;
 				m_status							=   ActionStatus.Stopped;
                 
-				if( m_currentActionIndex < m_actions.Count )
+				if( m_currentActionIndex < m_actions.Count && m_currentActionIndex >= 0 )
 				{
 					processTime		=   m_actions[ m_currentActionIndex ].GetAccumTime();
 					currentIsValid	=	true;
@@ -228,7 +228,7 @@ namespace lemon
 
 				// Add the current action's progress and remove the accumulated time.
 				time	+=	processTime;
-				time	-=	m_acccumTime;
+				time	-=	Mathf.Max( m_acccumTime, GetDelay() );
 
 				while( currentIsValid == true )
 				{
@@ -246,7 +246,7 @@ namespace lemon
 
 					// Each child gets the whole remaining time; whatever it reports taken is
 					// subtracted before moving to the next child.
-					ActionStatus	actionResult	=   currentAction.Seek( time + processTime, out internalTimeTaken );
+					ActionStatus	actionResult	=   currentAction.Seek( time, out internalTimeTaken );
 
 					if( actionResult != ActionStatus.Stopped )
 					{
