@@ -263,6 +263,7 @@ namespace lemon {
 				
 				OnStart(); // <- it "says" to the subactions that the parallel has been restarted.
 				Reset();
+				timeFactor = timeFactorCache;
 				if(wasPaused)
 				{
 					Pause();
