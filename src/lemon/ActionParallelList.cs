@@ -218,7 +218,7 @@ namespace lemon
 
 					// Paused children are neither seeked nor counted as stopped.
 					if(		o.Status() != ActionStatus.Paused
-						&&	o.Seek( time, out actionTimeTaken ) == ActionStatus.Stopped )
+						&&	o.Seek( time - GetDelay(), out actionTimeTaken ) == ActionStatus.Stopped )
 					{
 						++stoppedActions;
 					}
