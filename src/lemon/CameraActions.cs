@@ -64,9 +64,9 @@ namespace lemon
         protected override void OnFinish()
         {
             base.OnFinish();
-            // Builds on the camera's actual transform, which may include this frame's shake or
-            // offset, not only the base position.
-            Vector3 deltaPosition = Camera.main.transform.position - m_previousStepPosition + val;
+            // Builds on the camera's base position, so this frame's shake or offset is not
+            // written into it.
+            Vector3 deltaPosition = CameraManager.Get().GetCameraPosition() - m_previousStepPosition + val;
             CameraManager.Get().SetCameraPosition(deltaPosition);
         }
 
@@ -74,7 +74,7 @@ namespace lemon
         {
             ActionStatus status = base.Step();
 
-            Vector3 deltaPosition = Camera.main.transform.position - m_previousStepPosition + val;
+            Vector3 deltaPosition = CameraManager.Get().GetCameraPosition() - m_previousStepPosition + val;
             CameraManager.Get().SetCameraPosition(deltaPosition);
             m_previousStepPosition = val;
 
