@@ -929,10 +929,14 @@ namespace lemon
 				m_circleColliders.Add( GenerateSegmentCollider( "collider box " + i ) );
 			}
 
-			// Extra colliders are destroyed but stay in the list.
+			// Extra colliders are destroyed and taken out of the list.
 			for( int i = numSegments; i < m_circleColliders.Count; ++i )
 			{
 				Object.Destroy( m_circleColliders[ i ].gameObject );
+			}
+			if( m_circleColliders.Count > numSegments )
+			{
+				m_circleColliders.RemoveRange( numSegments, m_circleColliders.Count - numSegments );
 			}
 
 			UpdateCollidersPosition();
@@ -959,6 +963,10 @@ namespace lemon
 				Object.Destroy( m_circleColliders[ i ].gameObject );
 				if(i % 8 == 0)
 					yield return null;
+			}
+			if( m_circleColliders.Count > numSegments )
+			{
+				m_circleColliders.RemoveRange( numSegments, m_circleColliders.Count - numSegments );
 			}
 			
 			UpdateCollidersPosition();
@@ -989,7 +997,7 @@ namespace lemon
 
 			var segmentAngle = ( 2f * Mathf.PI - Mathf.Abs( space ) ) / numSegments;
 			// Half a segment added so each box centres on its segment, not on a spoke.
-			var currentAngle = space + segmentAngle / 2f;
+			var currentAngle = ( space < 0 && !THISISFUCKINGJOSE ? 0 : space ) + segmentAngle / 2f;
 			var maxY = cutAlpha * outRadius;
 			for( int i = 0; i < numSegments; i++ )
 			{
@@ -999,7 +1007,7 @@ namespace lemon
 				var sinCAIOR = Mathf.Sin( currentAngle + angleOffset ) ;
 				var cosCAIOR = Mathf.Cos( currentAngle + angleOffset );
 				m_circleColliders[ i ].transform.localPosition = (new Vector3( currentRadious * sinCAIOR, Mathf.Min( elipsoidFactor * currentRadious * cosCAIOR, maxY ), 0 ) + m_meshOffset); 
-				m_circleColliders[ i ].transform.rotation = Quaternion.LookRotation( Vector3.forward, new Vector3( sinCAIOR, cosCAIOR, 0 ) );
+				m_circleColliders[ i ].transform.localRotation = Quaternion.LookRotation( Vector3.forward, new Vector3( sinCAIOR, cosCAIOR, 0 ) );
 				// Width is the arc length at the box radius. Example: 16 segments, no gap, radius
 				// 1.5 give about 0.59 before scaling.
 				m_circleColliders[ i ].size = new Vector3( segmentAngle * currentRadious * m_colliderScale, circleHigh * m_colliderScale, 1f );
@@ -1035,12 +1043,12 @@ namespace lemon
 			{
 				return m_colliderScale;
 			}
-			// Rebuilds only on a real change; needs colliders to exist.
+			// Rebuilds only on a real change, and only where there are colliders.
 			set
 			{
 				var shouldUpdate = m_colliderScale != value;
 				m_colliderScale = value;
-				if( shouldUpdate )
+				if( shouldUpdate && hasColliders )
 				{
 					UpdateColliders();
 				}
