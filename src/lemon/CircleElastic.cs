@@ -106,7 +106,7 @@ namespace lemon
             Vector3 absLossyScale = transform.lossyScale;
             // Scale is floored before inversion to avoid dividing by zero; z keeps factor 1 since
             // the ring is flat.
-            absLossyScale = new Vector3(Mathf.Max(absLossyScale.x, 0.000001f), Mathf.Max(absLossyScale.y, 0.000001f), Mathf.Max(absLossyScale.z, 0.000001f));
+            absLossyScale = new Vector3(Mathf.Max(Mathf.Abs(absLossyScale.x), 0.000001f), Mathf.Max(Mathf.Abs(absLossyScale.y), 0.000001f), Mathf.Max(Mathf.Abs(absLossyScale.z), 0.000001f));
             absLossyScale = new Vector3(1f / absLossyScale.x, 1f / absLossyScale.y, 1f);
             // Tail offset in local units so it lines up with the unscaled mesh radii.
             var scaledPointA = Vector3.Scale( pointA, absLossyScale );
