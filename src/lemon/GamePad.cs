@@ -287,12 +287,12 @@ namespace lemon {
         /// Sets both the hardware gate and the public flag together.
         /// </summary>
         public static void AllowVibrate( bool allow) {
-            m_allowVibrate = allow;
-            vibrationEnabled = allow;
-
-            if( !m_allowVibrate) {
+            if( !allow) {
                 StopVibrate();
             }
+
+            m_allowVibrate = allow;
+            vibrationEnabled = allow;
         }
 
         /// <summary>
