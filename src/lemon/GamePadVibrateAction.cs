@@ -75,9 +75,9 @@ namespace lemon
             }
 
             float ttime = GetTime(); ;
-            // Mathf.Max means any positive seek lands at or beyond the full duration, so the
-            // status always becomes Stopped.
-            timeTaken = Mathf.Max(seekTime, ttime);
+            // Mathf.Min clamps the seek to the full duration, so only a seek at or beyond it
+            // makes the status Stopped.
+            timeTaken = Mathf.Min(seekTime, ttime);
 
             m_acccumTime = timeTaken;
 
