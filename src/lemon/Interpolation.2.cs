@@ -128,23 +128,23 @@ namespace lemon
             float delay = GetDelay();
             seekTime -= delay;
 
-            bool resetFlag = seekTime < delay;
+            bool resetFlag = seekTime < 0;
 
             bool previousPaused = Status() == ActionStatus.Paused;
 
-            // Elapsed time is kept within 0 to the duration, e.g. a duration of 2 and a seek of 5
-            // gives 2 and finishes.
-            m_acccumTime = Mathf.Clamp(seekTime, 0, tTime);
+            // Elapsed time after the delay is kept within 0 to the duration, e.g. a duration of 2
+            // and a seek of 5 gives 2 and finishes.
+            m_acccumTime = Mathf.Clamp(seekTime, 0, tTime) + delay;
             timeTaken = m_acccumTime;
 
             // At the full duration the end value is applied directly instead of stepping.
-            if (m_acccumTime == tTime)
+            if (m_acccumTime == tTime + delay)
             {
                 OnFinish();
 
                 m_status = ActionStatus.Stopped;
             }
-            else if (m_acccumTime > 0)
+            else if (m_acccumTime > delay)
             {
                 m_status = Step();
             }
