@@ -71,12 +71,12 @@ namespace lemon
             float randomRange = 0.5f;
             for (int i = 0; i < m_numPieces; ++i)
             {
-                // The jitter is added to the shared direction on every pass and is never reset, so
-                // each piece's direction includes the offsets of all earlier pieces.
-                direction += new Vector3(Random.Range(-randomRange, randomRange), Random.Range(-randomRange, randomRange), Random.Range(-randomRange, randomRange));
+                // Each piece gets its own jitter added to a copy of the shared direction, so
+                // the offsets of earlier pieces do not carry over.
+                Vector3 pieceDirection = direction + new Vector3(Random.Range(-randomRange, randomRange), Random.Range(-randomRange, randomRange), Random.Range(-randomRange, randomRange));
 
-                rigidbodies[i].velocity = direction * power;
-                rigidbodies[i].angularVelocity = new Vector3(0, 0, Random.Range(-randomRange, randomRange) * direction.sqrMagnitude * power * power);
+                rigidbodies[i].velocity = pieceDirection * power;
+                rigidbodies[i].angularVelocity = new Vector3(0, 0, Random.Range(-randomRange, randomRange) * pieceDirection.sqrMagnitude * power * power);
             }
         }
 
