@@ -31,7 +31,7 @@ namespace lemon
 
         // ---------------------------------------------------
 
-        public PositionInterpolationCurved(Transform target, Vector3 end, float time, Ease style, float curveStrength, Vector3 curveNormal) : base(target.position, end, time, style)
+        public PositionInterpolationCurved(Transform target, Vector3 end, float time, Ease style, float curveStrength, Vector3 curveNormal) : base(target.localPosition, end, time, style)
         {
             useCurrentValueAsStart = false;
             useLocalValues = true;
