@@ -172,9 +172,9 @@ namespace lemon
 
 			for (int ii = 0; ii < uvMap.Length; ii++)
 			{
-				// u spans 0..1 across the default width, while v takes y directly, so it spans
-				// -0.5..0.5.
-				uvMap[ii] = new Vector2(m_vertices[ii].x + 0.5f, m_vertices[ii].y);
+				// u spans 0..1 across the default width, and v spans 0..1 across the default
+				// height.
+				uvMap[ii] = new Vector2(m_vertices[ii].x + 0.5f, m_vertices[ii].y + 0.5f);
 			}
 
 			m_mesh.uv = uvMap;
