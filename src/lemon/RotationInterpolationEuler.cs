@@ -15,7 +15,7 @@ namespace lemon
 
         // ---------------------------------------------------
 
-        public RotationInterpolationEuler(Transform target, Vector3 end, float time, Ease style) : base(target.rotation.eulerAngles, end, time, style)
+        public RotationInterpolationEuler(Transform target, Vector3 end, float time, Ease style) : base(target.localRotation.eulerAngles, end, time, style)
         {
             m_target = target;
         }
@@ -31,7 +31,8 @@ namespace lemon
         
         public void Set(Transform target, Vector3 end, float time, Ease style)
         {
-            base.Set(target.rotation.eulerAngles, end, time, style);
+            m_target = target;
+            base.Set(isLocal ? target.localRotation.eulerAngles : target.rotation.eulerAngles, end, time, style);
         }
 
         // ---------------------------------------------------
@@ -84,10 +85,15 @@ namespace lemon
         protected override ActionStatus Step()
         {
             ActionStatus result = base.Step();
-            // Applied as a relative rotation of the difference from the current local Euler
-            // angles; Euler values wrap at 360, so differences near the wrap can be large.
-            Vector3 dif = val - m_target.localRotation.eulerAngles;
-            m_target.Rotate(dif);
+            // Applied directly in the space chosen by isLocal.
+            if (isLocal)
+            {
+                m_target.localRotation = Quaternion.Euler(val);
+            }
+            else
+            {
+                m_target.rotation = Quaternion.Euler(val);
+            }
             return result;
         }
 
@@ -96,9 +102,10 @@ namespace lemon
         public override Action GenerateInverse()
         {
             Ease newStyle = Easings.GetOpposite(m_ease);
-            // Swaps start and end with the opposite ease; isLocal is not carried across.
+            // Swaps start and end with the opposite ease and keeps isLocal.
             RotationInterpolationEuler action = new RotationInterpolationEuler(m_target, m_end, m_start, GetTime(), newStyle);
             action.CopyAttributes(this);
+            action.isLocal = isLocal;
             return action;
         }
     }
