@@ -44,8 +44,9 @@ namespace lemon
 
         public void Set(Transform target, Vector3 end, float time, Ease style)
         {
-            // Only start, end, time and ease change; the target field itself is not replaced, and
-            // the start is read from the given transform.
+            // The target, start, end, time and ease all change; the start is read from the given
+            // transform.
+            this.target = target;
             base.Set(target.localScale, end, time, style);
         }
         
