@@ -55,14 +55,15 @@ namespace lemon
         {
             if (m_target != null)
             {
-                // Reading material makes a per-renderer material copy; the object must have its
-                // own Renderer.
-                m_target.GetComponent<Renderer>().material.color = m_color;
+                // Reading material makes a per-renderer material copy; without children the object
+                // must have its own Renderer.
+                if (!m_includeChildrens)
+                    m_target.GetComponent<Renderer>().material.color = m_color;
 
                 if (m_includeChildrens)
                 {
                     // GetComponentsInChildren includes the object itself, so its own renderer is
-                    // set twice.
+                    // set here.
                     foreach (Renderer r in m_target.GetComponentsInChildren(typeof(Renderer)))
                     {
                         r.material.color = m_color;
