@@ -62,7 +62,7 @@ namespace lemon
             }
             override protected ActionStatus Step()
             {
-                squarePieces.ExplodePiece(rowIndex, index, force, radius);
+                squarePieces.ExplodePiece(rowIndex, index, radius, force);
                 return ActionStatus.Stopped;
             }
         }
