@@ -33,6 +33,7 @@ public class Touch : MonoBehaviour {
     public static float stopedTime{ get; private set; }
 
     static Vector3 lastFrameMousePos;
+    static float stillStartTime = 0f;
 
     void Update()
     {
@@ -50,12 +51,14 @@ public class Touch : MonoBehaviour {
 
         touchTime = 0f;
         stopedTime = 0f;
+        doubleClick = false;
 
         if(Input.GetMouseButtonDown(0))
         {
             // touchId changes once per press, which tells one drag apart from the next.
             touchId++;
             touchStartPos = Input.mousePosition;
+            stillStartTime = Time.unscaledTime;
             lastFrameMousePos = Input.mousePosition;
             
 
@@ -89,9 +92,9 @@ public class Touch : MonoBehaviour {
 
             Vector3 velDirection = dragVector.normalized;
             float distanceInch = (dragVector.magnitude / Screen.dpi);
-            // Dividing inches by 0.03937 gives centimetres: 100 px at 100 dpi is 1 inch, about
-            // 25.4 cm by this formula.
-            float distanceCm = distanceInch / 0.03937f;
+            // Multiplying inches by 2.54 gives centimetres: 100 px at 100 dpi is 1 inch, about
+            // 2.54 cm by this formula.
+            float distanceCm = distanceInch * 2.54f;
 
 
             // The axis locks once the drag passes 0.6 cm: horizontal when |dot| with right is over
@@ -112,21 +115,22 @@ public class Touch : MonoBehaviour {
                 clampedFrameDrag = new Vector3(dirMask.x * frameDragVector.x, dirMask.y * frameDragVector.y, dirMask.z * frameDragVector.z);
             }
 
-            // Pixels divided by dpi times 0.03937 gives the drag length in centimetres used by the
+            // Pixels divided by dpi times 0.3937 gives the drag length in centimetres used by the
             // distance check above.
-            dragVectorInCm = dragVector / (Screen.dpi * 0.03937f);
-            frameDragVectorInCM = frameDragVector / (Screen.dpi * 0.03937f);
+            dragVectorInCm = dragVector / (Screen.dpi * 0.3937f);
+            frameDragVectorInCM = frameDragVector / (Screen.dpi * 0.3937f);
 
-            clampedDragInCM = clampedDragVector / (Screen.dpi * 0.03937f);
-            clampedFrameDragInCM = clampedFrameDrag / (Screen.dpi * 0.03937f);
+            clampedDragInCM = clampedDragVector / (Screen.dpi * 0.3937f);
+            clampedFrameDragInCM = clampedFrameDrag / (Screen.dpi * 0.3937f);
 
 
             // Frame movement under about 0.7 px counts as standing still.
             if(frameDragVector.sqrMagnitude < 0.5f)
             {
-                stopedTime +=Time.unscaledTime;
+                stopedTime = Time.unscaledTime - stillStartTime;
             }else{
                 stopedTime = 0.0f;
+                stillStartTime = Time.unscaledTime;
             }
         }else{
             stopedTime = 0.0f;
