@@ -233,9 +233,13 @@ namespace lemon
 
                 if((componentBits & (int)ComponentBits.BIT_BOX_COLLIDER) != 0)
                 {
-                    // Objects from the library carry a BoxCollider whenever this bit is set; Z is
+                    // A BoxCollider is added when the library object has none; Z is
                     // forced to 1 so thin pieces still overlap in depth.
                     BoxCollider boxCollider = chunk.GetComponent<BoxCollider>();
+                    if (boxCollider == null)
+                    {
+                        boxCollider = chunk.AddComponent<BoxCollider>();
+                    }
                     boxCollider.size = new Vector3(boxCollider.size.x, boxCollider.size.y, 1);
                     if (GeneratedGeometriesManager.geometryShadersAvailable)
                     {
@@ -305,7 +309,7 @@ namespace lemon
 
         /// <summary>
         /// Picks a pooled template from the component bits; a collider without a rigidbody uses the
-        /// rigidbody-only template, which GenerateTriangle still expects to have a BoxCollider.
+        /// empty template, and GenerateTriangle adds the BoxCollider it needs.
         /// </summary>
         private GameObject GetTriangleObject(int componentBits)
         {
@@ -318,7 +322,7 @@ namespace lemon
             }
             else if (hasCollider)
             {
-                chunk = CommonObjectsLibrary.main.GetGameObject(CommonObjectsLibrary.ObjectType.GameObjectWithRigidBody);
+                chunk = CommonObjectsLibrary.main.GetGameObject(CommonObjectsLibrary.ObjectType.GameObjectEmpty);
             }
             else if (hasRigid)
             {
