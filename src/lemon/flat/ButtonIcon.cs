@@ -528,6 +528,7 @@ namespace lemon.flat
 				   || this.Show().isActive)
 				{
 					currentIconSet = toIconSet;
+					this.SetupSymbolActions();
 				}
 				else
 				{
