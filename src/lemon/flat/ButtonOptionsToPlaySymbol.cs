@@ -85,12 +85,12 @@ namespace lemon.flat
             GeneratePositionInterpolationAndRotate(m_transformToPlayIcon, m_lineB.transform, new Vector3(-0.5f, 0), Quaternion.identity, 0.2f);
             GeneratePositionInterpolationAndRotate(m_transformToPlayIcon, m_lineC.transform, new Vector3(0, 0.2f), Quaternion.identity, 0.2f);
 
-            m_transformToPlayIcon.Add(new StopAction(m_transformToOptionsIcon));
+            m_transformToOptionsIcon.Add(new StopAction(m_transformToPlayIcon));
             // Captures the lines' current local position and rotation at Init time as the target
             // layout.
-            GeneratePositionInterpolationAndRotate(m_transformToPlayIcon, m_lineA.transform, m_lineA.transform.localPosition, m_lineA.transform.localRotation, 0.2f);
-            GeneratePositionInterpolationAndRotate(m_transformToPlayIcon, m_lineB.transform, m_lineB.transform.localPosition, m_lineB.transform.localRotation, 0.2f);
-            GeneratePositionInterpolationAndRotate(m_transformToPlayIcon, m_lineC.transform, m_lineB.transform.localPosition, m_lineC.transform.localRotation, 0.2f);
+            GeneratePositionInterpolationAndRotate(m_transformToOptionsIcon, m_lineA.transform, m_lineA.transform.localPosition, m_lineA.transform.localRotation, 0.2f);
+            GeneratePositionInterpolationAndRotate(m_transformToOptionsIcon, m_lineB.transform, m_lineB.transform.localPosition, m_lineB.transform.localRotation, 0.2f);
+            GeneratePositionInterpolationAndRotate(m_transformToOptionsIcon, m_lineC.transform, m_lineC.transform.localPosition, m_lineC.transform.localRotation, 0.2f);
         }
 
         /// <summary>
@@ -99,8 +99,8 @@ namespace lemon.flat
         /// </summary>
         private void GeneratePositionInterpolationAndRotate(ActionParallelList listToAdd, Transform targetTrasnform, Vector3 finalLocalPosition, Quaternion finalRotation, float time)
         {
-            // This is a ScaleInterpolation, so finalLocalPosition is applied as a scale target.
-            ScaleInterpolation s1 = new ScaleInterpolation(targetTrasnform, finalLocalPosition, time, Ease.OutQuad);
+            // This is a PositionInterpolation, so finalLocalPosition is applied as a position target.
+            PositionInterpolation s1 = new PositionInterpolation(targetTrasnform, finalLocalPosition, time, Ease.OutQuad);
             s1.useCurrentValueAsStart = true;
             listToAdd.Add(s1);
             RotationInterpolation r1 = new RotationInterpolation(targetTrasnform, finalRotation, time, Ease.OutQuad);
