@@ -62,6 +62,11 @@ namespace lemon.flat
         private float m_radious = 1;
         private float m_elipsoidFactor = 1;
 
+        public CircleDashedContour() : base()
+        {
+            numShapeVertices = numSegments;
+        }
+
         /////////////////////////////////////////////////////////////////
 
 
