@@ -223,7 +223,7 @@ namespace lemon.flat {
             numStages = stages;
             //reset
             m_currentStage = numStages;
-            m_currentText.text = (numStages - 1).ToString();
+            m_textA.text = (numStages - 1).ToString();
             m_borderCircle.space = 2 * Mathf.PI;
             //reset show
             m_showForegroundText.condition = true;
