@@ -152,6 +152,8 @@ namespace lemon.flat
             m_pos[1] = new Vector3(horW, horH, 0);
             m_pos[2] = new Vector3(horW, -horH, 0);
             m_pos[3] = new Vector3(-horW, -horH, 0);
+
+            SetNeedToUpdate(true);
         }
 
         public void SetQuad(float width, float height, float cornerRadius)
@@ -159,6 +161,7 @@ namespace lemon.flat
             SetQuad(width, height);
 
             this.cornerRadius = cornerRadius;
+            SetNeedToUpdate(true);
         }
 
         public void SetArrow(float width, float height, float arrowHeight, float cornerRadius)
@@ -178,6 +181,7 @@ namespace lemon.flat
             m_pos[5] = new Vector3(-horW, -horH, 0);
 
             this.cornerRadius = cornerRadius;
+            SetNeedToUpdate(true);
         }
 
         public void SetNumShapePoints(int numPoints)
@@ -232,6 +236,7 @@ namespace lemon.flat
 
 
             angle = trueAngle / numSegmentsPerCorner;
+            if (Vector3.Cross(startPosition - cornerCenter, endPosition - cornerCenter).z > 0.0f) angle = -angle;
 
             Vector3 cornerStart = transform.TransformPoint(startPosition);
             
