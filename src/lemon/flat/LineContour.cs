@@ -80,9 +80,9 @@ namespace lemon.flat
 
                 Vector3 currSegmentPosWorld = transform.TransformPoint(currSegmentPos);
                 
-                // The first call passes the local start point, while later ones pass points
-                // chained from the previous iteration.
-                AddUniformSegment(bottomLeftLocal, currSegmentPosWorld);
+                // Each call passes the start point, chained from the previous iteration,
+                // transformed to world space like the end point.
+                AddUniformSegment(transform.TransformPoint(bottomLeftLocal), currSegmentPosWorld);
                 
                 Vector3 dir = (currSegmentPos - bottomLeftLocal).normalized;
                 Vector3 tan = Vector3.Cross(dir, normal);
