@@ -133,8 +133,8 @@ namespace lemon.flat
                 else
                 {
                     leftCol = Mathf.Max(0, index - halfHitSize);
-                    // Without looping the right edge stops at index + 1.
-                    rightCol = Mathf.Min(numColumns - 1, index + 1);
+                    // Without looping the right edge stops at index + halfHitSize, clamped to the array.
+                    rightCol = Mathf.Min(numColumns - 1, index + halfHitSize);
 
                     for (int i = leftCol; i < rightCol; i++)
                     {
