@@ -68,7 +68,7 @@ namespace lemon.flat
 			{
 				bool doUpdateColliders = m_colliderScale != value;
 				m_colliderScale = value;
-				if( doUpdateColliders )
+				if( doUpdateColliders && hasColliders )
 				{
 					UpdateColliders();
 				}
@@ -255,6 +255,7 @@ namespace lemon.flat
 					Destroy( m_circleColliders[ i ].gameObject );
 				}
 				m_circleColliders = null;
+				return;
 			}
 			UpdateColliders();
 		}
@@ -333,7 +334,7 @@ namespace lemon.flat
 			float angleSpacing = ( Mathf.PI * 2 - Mathf.Abs( space ) ) / numSegments;
 			// Half a step is added so each box sits at the middle of its segment rather than on a
 			// vertex pair.
-			float startAngle = space + angleSpacing * 0.5f;
+			float startAngle = ( space < 0 && ! THISISFUCKINGJOSE ? 0 : space ) + angleSpacing * 0.5f;
 
 			float cuttedOutRadius = cutAlpha * outRadius;
 			for( int i = 0; i < numSegments; ++i )
@@ -346,7 +347,7 @@ namespace lemon.flat
 				float sin = Mathf.Sin( startAngle + angleOffset );
 				float cos = Mathf.Cos( startAngle + angleOffset );
 				m_circleColliders[ i ].transform.localPosition = new Vector3( headCenter * sin, Mathf.Min(elipsoidFactor * headCenter * cos, cuttedOutRadius ) , 0 ) + m_meshOffset;
-				m_circleColliders[ i ].transform.rotation = Quaternion.LookRotation( Vector3.forward, new Vector3( sin, cos, 0 ) );
+				m_circleColliders[ i ].transform.localRotation = Quaternion.LookRotation( Vector3.forward, new Vector3( sin, cos, 0 ) );
 				// Box width is the arc length at the box centre, angleSpacing times headCenter,
 				// scaled by collidersScale.
 				m_circleColliders[ i ].size = new Vector3( angleSpacing * headCenter * m_colliderScale, height * m_colliderScale, 1 );
@@ -362,7 +363,7 @@ namespace lemon.flat
 		{
 			m_layerName = name;
 			gameObject.layer = LayerMask.NameToLayer( m_layerName );
-			for( int i = 0; i < m_circleColliders.Count; ++i )
+			for( int i = 0; m_circleColliders != null && i < m_circleColliders.Count; ++i )
 			{
 				m_circleColliders[ i ].gameObject.layer = LayerMask.NameToLayer( m_layerName );
 			}
