@@ -20,7 +20,7 @@ namespace lemon.flat {
         private float[] m_sideRadius = new float[] { 0,-4,0,0 };
 
         public QuadCircledContour() {
-            numShapeVertices = numSegmentsPerSide * 4 + 4;
+            UpdateNumVertices();
         }
 
         public float width {
@@ -153,7 +153,7 @@ namespace lemon.flat {
                 AddUniformSegment(transform.TransformPoint(rightDown), transform.TransformPoint(leftDown));
             }
             if(leftSideRadius != 0) {
-                GenerateCurveLine(leftSideRadius, leftDown, leftUp, false);
+                GenerateCurveLine(leftSideRadius, leftDown, leftUp, true);
             } else {
                 // A straight left side closes the loop back to the first vertex, leftUp.
                 AddLastUniformSegment(transform.TransformPoint(leftUp));
@@ -408,7 +408,7 @@ namespace lemon.flat {
             public bool useCurrentValueAsStart;
             public Side side;
 
-            public SideRadiusInterpolation(QuadCircledContour target, Side side, float end, float time, Ease style) : base(target.topSideRadius, end, time, style) {
+            public SideRadiusInterpolation(QuadCircledContour target, Side side, float end, float time, Ease style) : base(target.GetSideRadius(side), end, time, style) {
                 this.side = side;
                 this.target = target;
                 useCurrentValueAsStart = true;
