@@ -40,11 +40,11 @@ namespace lemon.flat
 			m_needToUpdate = true;
 			float hW = 0.5f * width;
 			float hH = 0.5f * height;
-			// These points pass through TransformPoint here and again in GenerateVertices.
-			m_quadVertices[ 0 ] = transform.TransformPoint( new Vector3( -hW, hH ) );
-			m_quadVertices[ 1 ] = transform.TransformPoint( new Vector3( hW, hH ) );
-			m_quadVertices[ 2 ] = transform.TransformPoint( new Vector3( -hW, -hH ) );
-			m_quadVertices[ 3 ] = transform.TransformPoint( new Vector3( hW, -hH ) );
+			// These points pass through TransformPoint in GenerateVertices.
+			m_quadVertices[ 0 ] = new Vector3( -hW, hH );
+			m_quadVertices[ 1 ] = new Vector3( hW, hH );
+			m_quadVertices[ 2 ] = new Vector3( -hW, -hH );
+			m_quadVertices[ 3 ] = new Vector3( hW, -hH );
 		}
 
 		public override void GenerateVertices( int numVertices )
