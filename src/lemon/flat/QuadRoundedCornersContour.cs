@@ -665,12 +665,12 @@ namespace lemon.flat
 			corner2.Normalize();
 
 			//Check each side the limits for the restrictions
-			ElementAngleLimits limits = m_cornerLimits[(int)line];
+			ElementAngleLimits limits = m_lineLimits[(int)line];
 
 			limits.min = Mathf.Acos(Vector3.Dot(cornerUp, corner1));
 			limits.max = Mathf.Acos(Vector3.Dot(cornerUp, corner2));
 
-			m_cornersHiddenStatus[(int)line] = CheckHiddenElement(limits);
+			m_linesHiddenStatus[(int)line] = CheckHiddenElement(limits);
 		}
 
 		/// <summary>
