@@ -180,7 +180,11 @@ namespace lemon.flat
 				UpdateVertices();
 			}
 
-			(lineShape as LiquidLine).Update();
+			LiquidLine liquidLine = lineShape as LiquidLine;
+			if (liquidLine != null)
+			{
+				liquidLine.Update();
+			}
 		}
 	} // class QuadWithCurve
 }
