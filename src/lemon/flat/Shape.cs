@@ -293,6 +293,7 @@ namespace lemon.flat
 				triangles [currTriangle + 4] = 1;
 				triangles [currTriangle + 5] = currVertex;
 
+				m_mesh.triangles = null;
 				m_mesh.vertices = m_shapeVertices;
 				m_mesh.triangles = triangles;
 
@@ -350,14 +351,14 @@ namespace lemon.flat
 				}
 			}
 
-			if (useContoursColor)
+			if (useContoursColor && HasHole())
 			{
 				m_mesh.colors = m_verticesColor;
 				SetMaterial (MaterialType.VertexColorBlended);
 			}
 			else
 			{
-				SetMaterial (MaterialType.VertexColorBlended);
+				SetMaterial (MaterialType.ObjectColor);
 			}
 			// UVs and normals follow the actual mesh vertex count, which doubles for shapes with a
 			// hole.
