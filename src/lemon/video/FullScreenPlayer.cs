@@ -127,6 +127,7 @@ namespace lemon.video{
 			onShowTrailer.name = "On Show Trailer";
 
 			m_show.Add( new DelegateAction( OnMovieStart ) );
+			m_show.Add( new ActivateGameObject( m_trailerQuadBackground, true ));
 			m_show.Add( new ColorAlphaMaterialInterpolation(m_trailerQuadBackground.GetComponent<Renderer>().material, 1, 1.2f, Ease.OutQuad));
 			m_show.Add( new ActivateAndShowAction( m_trailerQuad )  );
 			m_show.Add( new ActivateGameObject( m_trailerQuad.gameObject, true ));
