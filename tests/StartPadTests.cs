@@ -52,4 +52,29 @@ namespace Tests
 			}
 		}
 	}
+
+	// A pad plugged in this process, beside the in-process scenes.
+	[Collection("InProcessScene")]
+	public class PadVibrationTests
+	{
+		// Switching vibration off (the options' toggle) while a pad rumbles stops its motors.
+		[Fact]
+		public void SwitchingVibrationOffStopsARumblingPad()
+		{
+			GamePad.Init();
+			Rewired.Joystick pad = Rewired.ReInput.PlugVirtualJoystick();
+			try
+			{
+				GamePad.Vibrate(0, VibrateRotor.Strong, 1f);
+				Assert.True(pad.vibrationLeftMotor > 0f);
+				GamePad.AllowVibrate(false);
+				Assert.Equal(0f, pad.vibrationLeftMotor);
+			}
+			finally
+			{
+				GamePad.AllowVibrate(true);
+				Rewired.ReInput.UnplugVirtualJoystick(pad);
+			}
+		}
+	}
 }

@@ -71,6 +71,21 @@ namespace Tests
 			Assert.DoesNotContain("Exception:", output);
 		}
 
+		// A survival record saved earlier (1000 s on the easy level) is read back when the level starts, so the idle
+		// players' early deaths beat no record: the run restarts at once instead of ending on the results' fail screen.
+		[Fact]
+		public void SavedSurvivalRecordIsLoadedAtStart()
+		{
+			string save = HostRun.NewSaveDir();
+			Directory.CreateDirectory(Path.Combine(save, "steam", "remote"));
+			using (FileStream f = File.Create(Path.Combine(save, "steam", "remote", "saveGame.dat")))
+				new BinaryFormatter().Serialize(f, new Dictionary<string, int> { { "ChallengesScore_easyChallenge", 1000000 } });
+			string output = HostRun.Run(20, "", 0, "GameSurvival,keyboardControlP1", save);
+			Assert.Matches(@"t=20\.0 game=InGame mode=Challenges .*level=0:challenges/easyChallenge ", output);
+			Assert.DoesNotContain("game=Results", output);
+			Assert.DoesNotContain("Exception:", output);
+		}
+
 		// A save where the campaign has opened survival.
 		internal static string SurvivalOpenSave()
 		{

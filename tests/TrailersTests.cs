@@ -144,5 +144,17 @@ namespace Tests
 			publishing.build = Publishing.Build.Final;
 			Assert.False(autoTest.AreWeAutoTesting());
 		}
+
+		// A seek into an interpolation that waits a delay shows the progress made after the delay.
+		[Fact]
+		public void SeekPastTheDelayShowsTheInterpolatedValue()
+		{
+			lemon.FloatInterpolation move = new lemon.FloatInterpolation(0f, 10f, 2f, lemon.Ease.Linear);
+			move.SetDelay(1f);
+			float timeTaken;
+			move.Seek(1.5f, out timeTaken);
+			Assert.Equal(2.5f, move.val, 3);
+			Assert.Equal(lemon.ActionStatus.Running, move.status);
+		}
 	}
 }

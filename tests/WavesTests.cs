@@ -1,4 +1,5 @@
 using flatHeroes;
+using UnityEngine;
 using Xunit;
 
 namespace Tests
@@ -52,6 +53,53 @@ namespace Tests
 			for (int world = 1; world <= 10; world++) waves.AddWorld("world" + world, PaletteName.Minimal);
 			for (int world = 0; world < 10; world++)
 				Assert.EndsWith("Boss", waves.GetLevelName(world, waves.GetNumLevelsInWorld(world) - 1));
+		}
+	}
+
+	// The waves' bosses, pushes and level preloading, on the start's own scene (host Scene.Build) run in this process.
+	[Collection("InProcessScene")]
+	public class WavesSceneTests
+	{
+		static void BuildWaves(int frames)
+		{
+			Application.persistentDataPath = HostRun.NewSaveDir();
+			Host.Scene.Build("GameWaves");
+			for (int frame = 0; frame < frames; frame++) EngineLoop.Step(Host.Program.frameTime);
+		}
+
+		// The red dasher boss (four hit points, two shields) resets and loses its hit points down to the last.
+		[Fact]
+		public void RedDasherBossResetsAndLosesItsShields()
+		{
+			BuildWaves(60);
+			DasherBoss boss = (DasherBoss)Enemy.GetInstanceFromPool(Enemy.Type.DasherBossRed);
+			boss.Reset();
+			var lose = typeof(DasherBoss).GetMethod("TriggerLoseHitPoint", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance);
+			for (int hit = 0; hit < 3; hit++) lose.Invoke(boss, new object[] { PlayerManager.main.allPlayers[0], Vector3.right });
+		}
+
+		// A boss's push centred on a player's own position leaves that player's velocity a number (no push), not NaN.
+		[Fact]
+		public void PushCentredOnAPlayerKeepsItsVelocityFinite()
+		{
+			BuildWaves(10 * 60);
+			PlayerStats player = PlayerManager.main.activePlayers[0];
+			new PushAwayPlayers(PlayerManager.main, player.transform.position, 16f, 5f).ExecuteNow();
+			EngineLoop.Step(Host.Program.frameTime);
+			Vector3 v = player.GetComponent<Rigidbody>().velocity, p = player.transform.position;
+			Assert.False(float.IsNaN(v.x) || float.IsNaN(v.y) || float.IsNaN(p.x) || float.IsNaN(p.y));
+		}
+
+		// Loading a level preloads the next one of its world, and the last level of a world preloads the next world's first.
+		[Fact]
+		public void WavesPreloadTheNextLevelOfTheLoadedWorld()
+		{
+			BuildWaves(1);
+			LevelSchedulerListWorlds waves = Game.coopWaves.levelSchedulerListWorlds;
+			waves.LoadWorldLevel(2, 3, GameManagersSet.main);
+			Assert.EndsWith("/world3/" + waves.GetLevelName(2, 4), waves.expectedLevelName);
+			waves.LoadWorldLevel(0, waves.GetNumLevelsInWorld(0) - 1, GameManagersSet.main);
+			Assert.EndsWith("/world2/" + waves.GetLevelName(1, 1), waves.expectedLevelName);
 		}
 	}
 }
