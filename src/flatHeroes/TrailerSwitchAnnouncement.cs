@@ -593,8 +593,8 @@ public class TrailerSwitchAnnouncement: TrailerBase
 
 
 		Vector3 localGameplayScenarioDirection = Vector3.left * 20;
-		float xcvxvb = 0.8f;
-		Ease thingie = Ease.OutQuadCubic;
+		float moveOutTime = 0.8f;
+		Ease moveOutEase = Ease.OutQuadCubic;
 
 		ActionParallelList moveOutScenario = new ActionParallelList();
 		moveOutScenario.name = "moveOutScenario";
@@ -602,16 +602,16 @@ public class TrailerSwitchAnnouncement: TrailerBase
 		// relative layout.
 		moveOutScenario.Add(new PositionInterpolationRelative(Game.Get().GetScenarioArea().transform,
 															  localGameplayScenarioDirection,
-															  xcvxvb, thingie
+															  moveOutTime, moveOutEase
 															 ));
 		moveOutScenario.Add(new PositionInterpolationRelative(PlayerManager.main.transform,
 															  localGameplayScenarioDirection,
-															  xcvxvb, thingie
+															  moveOutTime, moveOutEase
 															 ));
 
 		moveOutScenario.Add(new PositionInterpolationRelative(EnemyManager.main.transform,
 															  localGameplayScenarioDirection,
-															  xcvxvb, thingie
+															  moveOutTime, moveOutEase
 															 ));
 
 
