@@ -6,7 +6,7 @@ using Xunit;
 
 namespace Tests
 {
-	// Job 2's failure path and the campaign started from the main menu, through the start.
+	// The waves' failure path and the campaign started from the main menu, through the start.
 	public class FailTests
 	{
 		// Idle players in the first waves level are hit by its missiles; with every player dead the co-op fail screen shows

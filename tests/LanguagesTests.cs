@@ -7,7 +7,7 @@ namespace Tests
 {
 	public class LanguagesTests
 	{
-		// Job 16: the localization manager loads the translations data; each language reads its own column, a text with no
+		// The localization manager loads the translations data; each language reads its own column, a text with no
 		// translation in a language reads the English one, and Arabic comes out reshaped for display.
 		[Fact]
 		public void TranslationsAreReadPerLanguageWithEnglishAsFallback()

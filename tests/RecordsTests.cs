@@ -12,7 +12,7 @@ using Xunit;
 
 namespace Tests
 {
-	// Jobs 11, 12, 13, 18: achievements and leaderboards through the Steam stand-in, replays, neural nets.
+	// Achievements and leaderboards through the Steam stand-in, replays, neural nets.
 	public class RecordsTests
 	{
 		// Jump, then three levitations chained in the multi-dash window: a triple dash, every 1.2 s.

@@ -7,7 +7,7 @@ namespace Tests
 {
 	public class StartPadTests
 	{
-		// Job 1 with gamepads plugged in: the title waits; A (Select) on a pad opens the main menu, and the pad moves through it.
+		// The start with gamepads plugged in: the title waits; A (Select) on a pad opens the main menu, and the pad moves through it.
 		// The title also builds the connect-gamepad pop-up, whose hide is the inverse of its show.
 		[Theory]
 		[InlineData("10:pad1:A 13:pad1:Right", 1)]

@@ -4,7 +4,7 @@ namespace Tests
 {
 	public class StartTests
 	{
-		// Job 1: the intro and title run by themselves; a press of Return on the title opens the main menu, and the arrows move through it.
+		// The intro and title run by themselves; a press of Return on the title opens the main menu, and the arrows move through it.
 		// On a fresh save that typed Return brings up the advice to play with a gamepad, which holds the title until its Ok (Space)
 		// is held; it shows once: the Return typed in the menu afterwards leaves the arrows working.
 		[Fact]

@@ -7,7 +7,7 @@ using Xunit;
 
 namespace Tests
 {
-	// Jobs 12 and 17 at the end of a survival run, through the start.
+	// Scores, GIFs and retries at the end of a survival run, through the start.
 	public class SurvivalEndTests
 	{
 		// The players die in the easy survival level (the keyboard one strikes at the missiles until 6 s, so that the run

@@ -25,7 +25,7 @@ namespace Tests
 			return output.Substring(output.IndexOf("[state]"));
 		}
 
-		// Job 15: a trailer waits 52.5 s on the title, then plays its level with the four heroes it stages; the switch and "feel like
+		// A trailer waits 52.5 s on the title, then plays its level with the four heroes it stages; the switch and "feel like
 		// this" presentations start at 63 s and silence the game's music for their own; the logo stages play a match on a logo arena at
 		// once. The arena has its size before the trailers build their platforms, so the game start they launch runs through to its
 		// end (the state line's trailer=off): the first trailer goes on from its heroes to its last screen, the enemies' (world 6's traps, the three other heroes gone), and
@@ -65,7 +65,7 @@ namespace Tests
 				Assert.DoesNotContain("Exception: ", AfterStart(output));
 		}
 
-		// Job 19: a Final build of the test event content is past its limit date: the title never offers the start, so the same
+		// A Final build of the test event content is past its limit date: the title never offers the start, so the same
 		// presses that open the main menu of the complete game leave it on the title. A build name or a test state asked for
 		// beside it leaves the build Final, so neither gets past the title either.
 		[Fact]

@@ -6,7 +6,7 @@ namespace Tests
 {
 	public class TrialsTests
 	{
-		// Job 5: the trial's three targets stand, each once, from its start; the keyboard player attacks the two beside the spawn, walks
+		// The trial's three targets stand, each once, from its start; the keyboard player attacks the two beside the spawn, walks
 		// left and attacks the third; the clock stops, the clear screen comes with the level's rank for that time (4 s is under every
 		// threshold: all four squares) and the time is saved.
 		// On the clear screen the first typed key raises the gamepad advice, a held Space dismisses it, and a held Next opens the second trial,

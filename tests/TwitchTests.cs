@@ -9,7 +9,7 @@ using Xunit;
 
 namespace Tests
 {
-	// Job 3's streamer survival through the start, its chat served by the Twitch chat stand-in (stubs/TwitchChat).
+	// The streamer survival through the start, its chat served by the Twitch chat stand-in (stubs/TwitchChat).
 	public class TwitchTests
 	{
 		// A save where survival is open and the options hold a Twitch channel; the keyboard player picks Survival Twitch in the menu,

@@ -6,7 +6,7 @@ namespace Tests
 {
 	public class WavesTests
 	{
-		// Job 2: the first level of world 1 loads with its waves, the players (kept alive by TestSettings.godMode) outlast them (the clear screen), the
+		// The first level of world 1 loads with its waves, the players (kept alive by TestSettings.godMode) outlast them (the clear screen), the
 		// gamepad advice that the first typed key raises is dismissed, a held Next loads the second level, and the cleared level is saved: a second run over the same save folder reads it back as completed, and there the auto test (killing
 		// through each enemy's Die, each with a 72% chance every 15 s) plays on and clears the third level, whose waves hold only enemies that can end a stage.
 		[Fact]
@@ -24,7 +24,7 @@ namespace Tests
 			Assert.Matches(@"game=Menu mode=Coop .* level=2:waves/world1/w1GhostHouse .* wave=CompletedSquare", again);
 		}
 
-		// Job 3: a survival challenge loads its level, its players move in on the count-down and its endless waves keep spawning.
+		// A survival challenge loads its level, its players move in on the count-down and its endless waves keep spawning.
 		[Fact]
 		public void SurvivalChallengeSpawnsItsWaves()
 		{
