@@ -88,7 +88,7 @@ public class AttackCircleFake : MonoBehaviour{
 		// outside ring and opens the band.
 		m_circleInterpolationInside.SetDelay(growTime*delayFactor);
 
-		Shader lol = Shader.Find("Transparent/Diffuse");
+		Shader transparentDiffuse = Shader.Find("Transparent/Diffuse");
 
 		m_secondaryCircle = Circle.GenerateGameObject();
 		m_secondaryCircle.name = "attack secondary circle";
@@ -98,7 +98,7 @@ public class AttackCircleFake : MonoBehaviour{
 		m_secondaryCircle.outRadius = 0;
 		m_secondaryCircle.Init();
 		
-		m_secondaryCircle.material.shader = lol;
+		m_secondaryCircle.material.shader = transparentDiffuse;
 		
 		m_secondaryCircle.transform.parent = player.transform;
 		m_secondaryCircle.transform.localPosition = Vector3.zero;

@@ -649,11 +649,11 @@ namespace flatHeroes
 		private float GetRotDir(Vector3 currentDir, Vector3 targetDir)
 		{
 			Vector3 cross1 = Vector3.Cross(currentDir, targetDir);
-			float bigRotAdvtbbbhsauhusdfas = Vector3.Dot(cross1, Vector3.forward);
+			float rotDir = Vector3.Dot(cross1, Vector3.forward);
 
-			if (Mathf.Abs(bigRotAdvtbbbhsauhusdfas) > 0.1f)
+			if (Mathf.Abs(rotDir) > 0.1f)
 			{
-				return bigRotAdvtbbbhsauhusdfas;
+				return rotDir;
 			}
 			else
 			{
