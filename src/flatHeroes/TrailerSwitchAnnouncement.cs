@@ -95,8 +95,8 @@ public class TrailerSwitchAnnouncement: TrailerBase
 
 		GameObject da = new GameObject();
 		AudioSource audioSource = da.AddComponent<AudioSource>();
-		AudioClip kajsdh = Resources.Load("NotGameStuff/promotion/trailer/FH_trailer_audio") as AudioClip;
-		audioSource.clip = kajsdh;
+		AudioClip trailerAudioClip = Resources.Load("NotGameStuff/promotion/trailer/FH_trailer_audio") as AudioClip;
+		audioSource.clip = trailerAudioClip;
 
 		// SAME AS MAIN GAME //
 		ScenarioArea scenario = Object.FindObjectOfType<ScenarioArea>();
@@ -185,15 +185,15 @@ public class TrailerSwitchAnnouncement: TrailerBase
 
 		// EPIC SLOW-MOTION //
 
-		GameObject donleGameObjectSlo = new GameObject();
+		GameObject arrowsSlowMoObject = new GameObject();
 
 		ActionList arrowsReplaySlo = new ActionList();
 		// The first slow-motion drops time to 0.12 and freezes the stopwatch. After the 0.4 s wait
 		// it restores the time scale.
-		arrowsReplaySlo.Add(new MultiplyTimeAction(donleGameObjectSlo, 0.12f));
+		arrowsReplaySlo.Add(new MultiplyTimeAction(arrowsSlowMoObject, 0.12f));
 		arrowsReplaySlo.Add(new DelegateAction(StopStopWatch));
 		arrowsReplaySlo.Add(new WaitAction(0.4f));
-		arrowsReplaySlo.Add(new FinishTimeMultiplierAction(donleGameObjectSlo));
+		arrowsReplaySlo.Add(new FinishTimeMultiplierAction(arrowsSlowMoObject));
 
 
 		// FINAL CAMERA //
@@ -202,7 +202,7 @@ public class TrailerSwitchAnnouncement: TrailerBase
 		float waitTime = 2.2f;
 		float cameraTransitionZoomOut = 0.6f;
 
-		Vector3 kjahsd = new Vector3(0,0,-66.72f);
+		Vector3 cameraZoomOffset = new Vector3(0,0,-66.72f);
 
 		ActionList consoleRotator = new ActionList();
 		// The turn goes to 359.9 rather than 360 so the Euler interpolation has a non-zero span.
@@ -217,12 +217,12 @@ public class TrailerSwitchAnnouncement: TrailerBase
 		// slow-motion it triggers itself.
 		p2.timeOptionsCanBeOverriden = false;
 		p2.timeMode = TimeMode.Real;
-		p2.Add(new PositionInterpolationRelative(presentationCamera.transform, kjahsd, cameraTransitionZoomIn, Ease.Explosion));
+		p2.Add(new PositionInterpolationRelative(presentationCamera.transform, cameraZoomOffset, cameraTransitionZoomIn, Ease.Explosion));
 		localTime += 0.1f;
 		p2.Add(new RotationInterpolation(PromotionPrefabs.Get().switchConsole, new Vector3(-17.69f, 0,0), cameraTransitionZoomIn * 0.8f, Ease.OutQuad));
 		// The 0.04 multiplier lands 0.1 s into the zoom and deepens the 0.12 slow-motion started
 		// by arrowsReplaySlo.
-		p2.AddWithDelay(new MultiplyTimeAction(donleGameObjectSlo, 0.04f), localTime);
+		p2.AddWithDelay(new MultiplyTimeAction(arrowsSlowMoObject, 0.04f), localTime);
 		localTime += 0.2f;
 		localTime += 0.7f; // EPIC CONSOLE MOVEMENT //
 		// The console turn and the replay pause both start at 1.0 s, after 0.1 + 0.2 + 0.7.
@@ -236,12 +236,12 @@ public class TrailerSwitchAnnouncement: TrailerBase
 		localTime += 0.1f;
 		// The zoom-out uses the negated zoom-in offset, so the camera returns exactly to where it
 		// started.
-		p2.AddWithDelay(new PositionInterpolationRelative(presentationCamera.transform, -kjahsd, cameraTransitionZoomOut, Ease.Explosion), localTime);
+		p2.AddWithDelay(new PositionInterpolationRelative(presentationCamera.transform, -cameraZoomOffset, cameraTransitionZoomOut, Ease.Explosion), localTime);
 		p2.AddWithDelay(new RotationInterpolation(PromotionPrefabs.Get().switchConsole, new Vector3(-17.69f, 0,0), Vector3.zero, cameraTransitionZoomOut, Ease.OutQuad), localTime);
 		localTime += 1.2f;
 		// Normal time is restored at 3.2 + 1.2 = 4.4 s, after the 0.6 s zoom-out has finished.
-		p2.AddWithDelay(new FinishTimeMultiplierAction(donleGameObjectSlo), localTime);
-		arrowsReplaySlo.Add(new FinishTimeMultiplierAction(donleGameObjectSlo));
+		p2.AddWithDelay(new FinishTimeMultiplierAction(arrowsSlowMoObject), localTime);
+		arrowsReplaySlo.Add(new FinishTimeMultiplierAction(arrowsSlowMoObject));
 
 		// titleGoDown starts from the title's current position and ends at y = -4.09. The later
 		// titleGoDownALittleBit starts explicitly from that same point.
@@ -422,15 +422,15 @@ public class TrailerSwitchAnnouncement: TrailerBase
 		// Starting from the current position lets the slide run from wherever the word-by-word
 		// layout put it.
 		untilInterpolator.useCurrentValueAsStart = true;
-		ActionParallelList suuuuuuurviiiiiiveInterpolator = new ActionParallelList();
-		suuuuuuurviiiiiiveInterpolator.Add(untilInterpolator);
+		ActionParallelList surviveFootnoteInterpolator = new ActionParallelList();
+		surviveFootnoteInterpolator.Add(untilInterpolator);
 		// Replaces the first word's text 0.15 s into the slide, while "until" moves out to x =
 		// 8.8.
-		suuuuuuurviiiiiiveInterpolator.AddWithDelay(new TextMeshSetText(becomeHeroText.textMesh, "Survive as many levels*"), 0.15f);
-		ActionList suuuuuuurviiiiiiveInterpolatorList = new ActionList();
-		suuuuuuurviiiiiiveInterpolatorList.Add(suuuuuuurviiiiiiveInterpolator);
-		suuuuuuurviiiiiiveInterpolatorList.Add(new WaitAction(0.1f));
-		suuuuuuurviiiiiiveInterpolatorList.Add(footnoteText.Show());
+		surviveFootnoteInterpolator.AddWithDelay(new TextMeshSetText(becomeHeroText.textMesh, "Survive as many levels*"), 0.15f);
+		ActionList surviveFootnoteInterpolatorList = new ActionList();
+		surviveFootnoteInterpolatorList.Add(surviveFootnoteInterpolator);
+		surviveFootnoteInterpolatorList.Add(new WaitAction(0.1f));
+		surviveFootnoteInterpolatorList.Add(footnoteText.Show());
 
 		PositionInterpolation untilInterpolator2 = new PositionInterpolation(untilText.transform, new Vector3(8.55f, 0, 0), 0.2f, Ease.OutQuad);
 		untilInterpolator2.useCurrentValueAsStart = true;
@@ -701,10 +701,10 @@ public class TrailerSwitchAnnouncement: TrailerBase
 		setToZero.Add(new Triangle.SetEdgeAction(arrow, Vertical.Top, 0));
 		setToZero.Add(new Triangle.SetEdgeAction(arrow, Vertical.Down, 0));
 		
-		ActionParallelList hihi = new ActionParallelList();
-		hihi.Add(setToZero);
-		hihi.Add(arrow.MoveTop(1.2f, 0.3f, Ease.OutBack));
-		hihi.Add(new DelayedAction(arrow.MoveDown(1.2f, 0.2f, Ease.InCirc), 0.4f));
+		ActionParallelList arrowAppear = new ActionParallelList();
+		arrowAppear.Add(setToZero);
+		arrowAppear.Add(arrow.MoveTop(1.2f, 0.3f, Ease.OutBack));
+		arrowAppear.Add(new DelayedAction(arrow.MoveDown(1.2f, 0.2f, Ease.InCirc), 0.4f));
 
 		time = 0;
 
@@ -796,44 +796,44 @@ public class TrailerSwitchAnnouncement: TrailerBase
 		circleSpace.Add(circleUp2);
 		circleSpace.Add(circleDown2);
 		
-		ActionParallelList huehuehue = new ActionParallelList();
+		ActionParallelList borderSpin = new ActionParallelList();
 		// The border turns 355 degrees while the gap opens and closes. Each half of the gap
 		// animation takes 0.32 s of the 0.8 s spin.
-		huehuehue.Add(new RotationInterpolationEuler(stepsCircle.borderCircle.transform, Vector3.zero, Vector3.forward * 355, timeUp, Ease.OutQuad));
-		huehuehue.Add(circleSpace);
+		borderSpin.Add(new RotationInterpolationEuler(stepsCircle.borderCircle.transform, Vector3.zero, Vector3.forward * 355, timeUp, Ease.OutQuad));
+		borderSpin.Add(circleSpace);
 
-		ActionList huehuehue2 = new ActionList();
-		huehuehue.timeOptionsCanBeOverriden = false;
-		huehuehue.timeMode = TimeMode.Real;
-		huehuehue2.Add(huehuehue);
+		ActionList borderSpinList = new ActionList();
+		borderSpin.timeOptionsCanBeOverriden = false;
+		borderSpin.timeMode = TimeMode.Real;
+		borderSpinList.Add(borderSpin);
 		// Snaps the border back to zero so a replayed spin starts from the same angle.
-		huehuehue2.Add(new SetRotationAction(stepsCircle.borderCircle.transform, Vector3.zero, true));
+		borderSpinList.Add(new SetRotationAction(stepsCircle.borderCircle.transform, Vector3.zero, true));
 
 		float tp = 0;
 		ActionList everythingFinal2 = new ActionList();
 		everythingFinal2.Add(new DelegateAction(OnNextStep));
 		everythingFinal2.Add(updateCountDownAction);
 
-		GameObject donleGameObjectSvvvvlo = new GameObject();
+		GameObject firstFreezeObject = new GameObject();
 		ActionList actionList = new ActionList();
-		actionList.Add(new MultiplyTimeAction(donleGameObjectSvvvvlo, 0.18f));
+		actionList.Add(new MultiplyTimeAction(firstFreezeObject, 0.18f));
 		actionList.Add(new DelegateAction(StopStopWatch));
 		actionList.Add(new WaitAction(0.12f));
-		actionList.Add(new FinishTimeMultiplierAction(donleGameObjectSvvvvlo));
+		actionList.Add(new FinishTimeMultiplierAction(firstFreezeObject));
 
-		GameObject donleGameObjectSvvvvlo2 = new GameObject();
+		GameObject secondFreezeObject = new GameObject();
 		ActionList actionList2 = new ActionList();
-		actionList2.Add(new MultiplyTimeAction(donleGameObjectSvvvvlo2, 0.18f));
+		actionList2.Add(new MultiplyTimeAction(secondFreezeObject, 0.18f));
 		actionList2.Add(new DelegateAction(StopStopWatch));
 		actionList2.Add(new WaitAction(0.1f));
-		actionList2.Add(new FinishTimeMultiplierAction(donleGameObjectSvvvvlo2));
+		actionList2.Add(new FinishTimeMultiplierAction(secondFreezeObject));
 
 		ActionParallelList super = new ActionParallelList();
 		super.AddWithDelay(everythingFinal2, tp);
 		super.AddWithDelay(hideDieCool, tp);
 		// The same spin instance is scheduled at 0, 2.42 and 4.91 s, so it must be able to run
 		// again after finishing.
-		super.Add(huehuehue2);
+		super.Add(borderSpinList);
 		super.AddWithDelay(repeatText.Show(), tp);
 		tp += 2.08f;
 		// The first freeze is at 2.08 s, the spin at 2.42 s and the swap to the second "Repeat" at
@@ -841,14 +841,14 @@ public class TrailerSwitchAnnouncement: TrailerBase
 		// 5.11 s.
 		super.AddWithDelay(actionList, tp);
 		tp += 0.34f;
-		super.AddWithDelay(huehuehue2, tp);
+		super.AddWithDelay(borderSpinList, tp);
 		tp += 0.2f;
 		super.AddWithDelay(repeatText.Hide(), tp);
 		super.AddWithDelay(repeatText2.Show(), tp);
 		tp += 1.69f;
 		super.AddWithDelay(actionList2, tp);
 		tp += 0.6f;
-		super.AddWithDelay(huehuehue2, tp);
+		super.AddWithDelay(borderSpinList, tp);
 		tp += 0.2f;
 		super.AddWithDelay(repeatText2.Hide(), tp);
 		super.AddWithDelay(repeatText3.Show(), tp);
@@ -918,12 +918,12 @@ public class TrailerSwitchAnnouncement: TrailerBase
 		PlayerStats recordPlayer = m_replaysCarrousel.GetReplayScenario(2).playerManager.allPlayers[0];
 
 
-		ActionParallelList awwwwwww = new ActionParallelList();
-		awwwwwww.Add(new LemonObject.ColorObjectInterpolation(m_timerTextB, StyleManager.currentPalette.attack, 0.4f, Ease.Explosion));
-		awwwwwww.Add(new DelegateAction(HackPow));
+		ActionParallelList winnerSquareGain = new ActionParallelList();
+		winnerSquareGain.Add(new LemonObject.ColorObjectInterpolation(m_timerTextB, StyleManager.currentPalette.attack, 0.4f, Ease.Explosion));
+		winnerSquareGain.Add(new DelegateAction(HackPow));
 		// The winner square has to be active first, which HackPow in this same parallel list does.
-		awwwwwww.Add(new WinnerSquareSetTargetAction(Game.Get().GetWinningSquares()[0], recordPlayer.transform));
-		awwwwwww.Add(new SoundLibrary.CallPlaySoundAction(SoundLibrary.EffectList.GainWinnerSquare));
+		winnerSquareGain.Add(new WinnerSquareSetTargetAction(Game.Get().GetWinningSquares()[0], recordPlayer.transform));
+		winnerSquareGain.Add(new SoundLibrary.CallPlaySoundAction(SoundLibrary.EffectList.GainWinnerSquare));
 
 		// OVER GAMEPLAY AREA //
 		QuadContour quadContour = new QuadContour();
@@ -944,8 +944,8 @@ public class TrailerSwitchAnnouncement: TrailerBase
 		bgShape.transform.localPosition = new Vector3(10, 0, -4);
 		bgShape.transform.localScale = new Vector3(1,1,1);
 
-		float timeXXX = 0.4f;
-		Ease easeLba = Ease.Explosion;
+		float panelSlideTime = 0.4f;
+		Ease panelSlideEase = Ease.Explosion;
 		float cameraOffset = -0.95f;
 		float cameraInTime = 2.8f;
 		float cameraOutTime = 0.8f;
@@ -953,7 +953,7 @@ public class TrailerSwitchAnnouncement: TrailerBase
 
 		// The panel slides in from x = 8.4 to x = -5 in 0.4 s. The exit later moves it a further
 		// 13.5 to -18.5.
-		PositionInterpolation leaderBoardsAppear = new PositionInterpolation(bgShape.transform, new Vector3(8.4f, 0,-4),new Vector3(-5 , 0, -4), timeXXX, easeLba);
+		PositionInterpolation leaderBoardsAppear = new PositionInterpolation(bgShape.transform, new Vector3(8.4f, 0,-4),new Vector3(-5 , 0, -4), panelSlideTime, panelSlideEase);
 
 		MovieTexture movie = PromotionPrefabs.Get().gifMovie;
 
@@ -1206,7 +1206,7 @@ public class TrailerSwitchAnnouncement: TrailerBase
 		gifSequence.AddWithDelay(barsClimb, time);
 
 		ActionParallelList leaderboardsOut = new ActionParallelList();
-		leaderboardsOut.Add(new PositionInterpolationRelative(bgShape.transform, new Vector3(-13.5f, 0, 0), timeXXX, easeLba));
+		leaderboardsOut.Add(new PositionInterpolationRelative(bgShape.transform, new Vector3(-13.5f, 0, 0), panelSlideTime, panelSlideEase));
 		leaderboardsOut.Add(new CameraPositionInterpolation(Vector3.back * (cameraFar - cameraOffset), cameraOutTime, Ease.OutQuad));
 		leaderboardsOut.Add(hideBeatYourRecord);
 		leaderboardsOut.Add(new PositionInterpolationRelative(stepsCircle.transform, Vector3.down, 0.2f, Ease.OutQuad));
@@ -1243,7 +1243,7 @@ public class TrailerSwitchAnnouncement: TrailerBase
 		ActionParallelList secondParallel = new ActionParallelList();
 		secondParallel.AddWithDelay(resumableActionOne, time);
 		secondParallel.AddWithDelay(hideRepeatText, time);
-		secondParallel.AddWithDelay(awwwwwww, time);
+		secondParallel.AddWithDelay(winnerSquareGain, time);
 		time += 0.2f;
 		secondParallel.AddWithDelay(actionList, time);
 		secondParallel.AddWithDelay(roundedAppearAction, time);
@@ -1770,10 +1770,10 @@ public class TrailerSwitchAnnouncement: TrailerBase
 		setToZero.Add(new Triangle.SetEdgeAction(arrow, Vertical.Top, 0));
 		setToZero.Add(new Triangle.SetEdgeAction(arrow, Vertical.Down, 0));
 
-		ActionParallelList hihi = new ActionParallelList();
-		hihi.Add(setToZero);
-		hihi.Add(arrow.MoveTop(1.2f, 0.3f, Ease.OutBack));
-		hihi.Add(new DelayedAction(arrow.MoveDown(1.2f, 0.2f, Ease.InCirc), 0.4f));
+		ActionParallelList arrowAppear = new ActionParallelList();
+		arrowAppear.Add(setToZero);
+		arrowAppear.Add(arrow.MoveTop(1.2f, 0.3f, Ease.OutBack));
+		arrowAppear.Add(new DelayedAction(arrow.MoveDown(1.2f, 0.2f, Ease.InCirc), 0.4f));
 
 		time = 0;
 
