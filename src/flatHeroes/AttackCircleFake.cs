@@ -227,8 +227,8 @@ public class AttackCircleFake : MonoBehaviour{
 		holdAttack = false;
 		m_attacking = false;
 		// A restart inside the slow-motion window ends it here, since Update no longer will.
-		if(despacico && !nodespacico){
-			nodespacico = true;
+		if(slowMoStarted && !slowMoFinished){
+			slowMoFinished = true;
 			TimeManager.Get().FinishMultiplier(this);
 		}
 		transform.localScale = Vector3.one*m_inactiveScale;
@@ -240,14 +240,14 @@ public class AttackCircleFake : MonoBehaviour{
 
 		// Shrinks the secondary circle from its current radii over .05s so a restart does not
 		// leave it visible.
-		Circle.ExpandCircleAction circleJoda = new Circle.ExpandCircleAction(m_secondaryCircle,m_secondaryCircle.inRadius,
+		Circle.ExpandCircleAction shrinkSecondaryCircle = new Circle.ExpandCircleAction(m_secondaryCircle,m_secondaryCircle.inRadius,
 															    m_secondaryCircle.outRadius,
 																m_secondaryCircle.outRadius,
 																m_secondaryCircle.outRadius,
 																.05f,1,
 																0,
 																Ease.InOutSin);
-		circleJoda.Execute();
+		shrinkSecondaryCircle.Execute();
 		
 		outsideRadius = 0.00000f;
 		insideRadius = 0.0f;
@@ -287,12 +287,12 @@ public class AttackCircleFake : MonoBehaviour{
 		float size = m_circleInterpolationOutside.end;
 
 		// The secondary ring overshoots to 1.2 times the final size; an end of 0.56 gives 0.672.
-		float holyshit = size*1.2f;
+		float overshootSize = size*1.2f;
 
 
 		m_secondaryCircle.UpdateVertices();
 		m_secondaryCircleAction.SetAction(
-		m_secondaryCircle.Expand(size,size,holyshit,holyshit,.2f,1.2f,.2f,Ease.OutBack,Ease.InSin));
+		m_secondaryCircle.Expand(size,size,overshootSize,overshootSize,.2f,1.2f,.2f,Ease.OutBack,Ease.InSin));
 
 		m_secondaryCircleAction.Execute();
 
@@ -304,21 +304,21 @@ public class AttackCircleFake : MonoBehaviour{
 	}
 
 
-	bool despacico;
-	bool nodespacico = false;
+	bool slowMoStarted;
+	bool slowMoFinished = false;
 	void Update () {
 		if(m_attacking){
 			
 			timeAttacking+=Time.deltaTime;
 			// Once .14s in, time is slowed to .02 unless fast-forward is at 1.8 or more. It is
 			// restored at .21s, below.
-			if(timeAttacking > .14f && !despacico && FastForwardIconManager.Get().timeFactor < 1.8f){
+			if(timeAttacking > .14f && !slowMoStarted && FastForwardIconManager.Get().timeFactor < 1.8f){
 				TimeManager.Get().MultiplyTime(this,.02f);
-				despacico = true;
+				slowMoStarted = true;
 			}
 
-			if(timeAttacking > .21f && despacico && !nodespacico){
-				nodespacico = true;
+			if(timeAttacking > .21f && slowMoStarted && !slowMoFinished){
+				slowMoFinished = true;
 				TimeManager.Get().FinishMultiplier(this);
 			}
 			m_scaleInterpolation.Update();

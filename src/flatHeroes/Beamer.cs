@@ -310,13 +310,13 @@ public class Beamer : Enemy {
 		m_actionAnimation.Stop();
 		m_actionAnimation.Clear();
 
-		ActionParallelList bladibladiList = new ActionParallelList();
-		bladibladiList.Add( new ScaleInterpolation( m_quadBeam.transform, new Vector3(m_beamWidth, 0, 1), 0.3f, Ease.InSin));
+		ActionParallelList dieAnimationList = new ActionParallelList();
+		dieAnimationList.Add( new ScaleInterpolation( m_quadBeam.transform, new Vector3(m_beamWidth, 0, 1), 0.3f, Ease.InSin));
 
 		float bigCircleFinalScale = m_innerCircleRadius*1.5f;
-		bladibladiList.AddWithDelay( m_circle.Expand(0, m_innerCircleRadius, bigCircleFinalScale, bigCircleFinalScale, 0.3f, 0.7f, 0.2f, Ease.Explosion), 0.4f );
-		bladibladiList.AddWithDelay( new ScaleInterpolation( m_quadPointer.transform, new Vector3(m_pointerWidth, 0, 1), 0.3f, Ease.InQuad), 0.1f);
-		m_actionAnimation.Add( bladibladiList );
+		dieAnimationList.AddWithDelay( m_circle.Expand(0, m_innerCircleRadius, bigCircleFinalScale, bigCircleFinalScale, 0.3f, 0.7f, 0.2f, Ease.Explosion), 0.4f );
+		dieAnimationList.AddWithDelay( new ScaleInterpolation( m_quadPointer.transform, new Vector3(m_pointerWidth, 0, 1), 0.3f, Ease.InQuad), 0.1f);
+		m_actionAnimation.Add( dieAnimationList );
 		m_actionAnimation.Execute();
 	}
 
@@ -373,11 +373,11 @@ public class Beamer : Enemy {
 
 						for(int i = 0; i < chunks.Length; ++i ){
 							Rigidbody childRBody = chunks[i].GetComponent<Rigidbody>();
-							Vector3 vecno = childRBody.transform.position - transform.position;
+							Vector3 chunkOffset = childRBody.transform.position - transform.position;
 
 		                    // Each body chunk is flung sideways, away from the beam line, plus a
 		                    // push along the beam.
-		                    childRBody.velocity += m_circle.transform.right * Mathf.Sign( Vector3.Dot(vecno.normalized, m_circle.transform.right) ) * power + upPush;
+		                    childRBody.velocity += m_circle.transform.right * Mathf.Sign( Vector3.Dot(chunkOffset.normalized, m_circle.transform.right) ) * power + upPush;
 
 						}
 					}

@@ -862,16 +862,16 @@ namespace flatHeroes
 
             m_actionAnimation.Execute();
 
-            ActionParallelList paath = new ActionParallelList();
+            ActionParallelList wallBreakParallel = new ActionParallelList();
             // The wall breaks at 4.492 s, just before the 0.5 s slide-in that starts after the 4 s
             // wait ends at 4.5 s. The hit therefore lands as the boss reaches its spot.
-            paath.AddWithDelay(m_breakWall, initialwait+0.492f);
-            paath.AddWithDelay(new DelegateAction(wall.DeactivateRender), initialwait+0.492f);
-            paath.AddWithDelay(new SetMinTimeAction(m_breakableWall, 0.02f), initialwait + 0.47f);
-            paath.AddWithDelay(new FinishMinTimeAction(m_breakableWall), initialwait+0.55f);
-            paath.AddWithDelay(new ShakeCameraAction(0.5f, 50, 0.3f), initialwait+0.5f);
-            paath.AddWithDelay(new VibrateAllActivePlayersController(VibrateRotor.Strong, 1f, 1f, 0.5f, Ease.Linear), initialwait+0.5f);
-            paath.Execute();
+            wallBreakParallel.AddWithDelay(m_breakWall, initialwait+0.492f);
+            wallBreakParallel.AddWithDelay(new DelegateAction(wall.DeactivateRender), initialwait+0.492f);
+            wallBreakParallel.AddWithDelay(new SetMinTimeAction(m_breakableWall, 0.02f), initialwait + 0.47f);
+            wallBreakParallel.AddWithDelay(new FinishMinTimeAction(m_breakableWall), initialwait+0.55f);
+            wallBreakParallel.AddWithDelay(new ShakeCameraAction(0.5f, 50, 0.3f), initialwait+0.5f);
+            wallBreakParallel.AddWithDelay(new VibrateAllActivePlayersController(VibrateRotor.Strong, 1f, 1f, 0.5f, Ease.Linear), initialwait+0.5f);
+            wallBreakParallel.Execute();
         }
         private void DoAppearAnimation() {
             Wall wall = m_gameManagersSet.scenarioArea.GetWall(1);
@@ -890,16 +890,16 @@ namespace flatHeroes
             m_actionAnimation.Add(new ExecuteAction(new SoundEffectPlayer.PlaySoundAction(m_gameManagersSet.soundEffectPlayer, SoundLibrary.EffectList.TargeterExplode, gameObject)));
             m_actionAnimation.Execute();
 
-            ActionParallelList paath = new ActionParallelList();
+            ActionParallelList wallBreakParallel = new ActionParallelList();
             // Same timing as the introduction without the 4 s wait: the slide ends at 0.5 s, just
             // after the wall breaks at 0.492 s.
-            paath.AddWithDelay(m_breakWall, 0.492f);
-            paath.AddWithDelay(new DelegateAction(wall.DeactivateRender), 0.492f);
-            paath.AddWithDelay(new SetMinTimeAction(m_breakableWall, 0.2f), 0.47f);
-            paath.AddWithDelay(new FinishMinTimeAction(m_breakableWall), 0.55f);
-            paath.AddWithDelay(new ShakeCameraAction(0.5f, 20, 0.2f), 0.5f);
-            paath.AddWithDelay(new VibrateAllActivePlayersController(VibrateRotor.Strong, 0.3f, 0.3f, 0.2f, Ease.Linear), 0.5f);
-            paath.Execute();
+            wallBreakParallel.AddWithDelay(m_breakWall, 0.492f);
+            wallBreakParallel.AddWithDelay(new DelegateAction(wall.DeactivateRender), 0.492f);
+            wallBreakParallel.AddWithDelay(new SetMinTimeAction(m_breakableWall, 0.2f), 0.47f);
+            wallBreakParallel.AddWithDelay(new FinishMinTimeAction(m_breakableWall), 0.55f);
+            wallBreakParallel.AddWithDelay(new ShakeCameraAction(0.5f, 20, 0.2f), 0.5f);
+            wallBreakParallel.AddWithDelay(new VibrateAllActivePlayersController(VibrateRotor.Strong, 0.3f, 0.3f, 0.2f, Ease.Linear), 0.5f);
+            wallBreakParallel.Execute();
         }
         
         private void DoDieAnimation(PlayerStats playerKiller) {

@@ -571,7 +571,7 @@ namespace flatHeroes {
                         }
                         // Unused, but it consumes a Random value, so seeded runs depend on it
                         // staying here.
-                        float sss = Random.value;
+                        float discardedRandom = Random.value;
                     }
 
                 } else{

@@ -340,22 +340,22 @@ namespace flatHeroes
 
 					Transform platformTransform = hit.collider.transform;
 					float halfScenarioWidth = m_gameManagersSet.scenarioArea.GetWidth() * 0.5f;
-					Vector3 xratis = platformTransform.position + platformTransform.right * platformTransform.localScale.x * 0.5f;
-					Vector3 yratis = platformTransform.position - platformTransform.right * platformTransform.localScale.x * 0.5f;
+					Vector3 platformRightEnd = platformTransform.position + platformTransform.right * platformTransform.localScale.x * 0.5f;
+					Vector3 platformLeftEnd = platformTransform.position - platformTransform.right * platformTransform.localScale.x * 0.5f;
 
 					// When one platform end is within 0.2 of the scenario edge, steer toward the
 					// other end, since there is no gap to pass on the edge side. The clamp keeps
 					// the turn factor in [0.1, 10].
-					if (xratis.x + 0.2f > halfScenarioWidth || xratis.y + 0.2f > halfScenarioWidth || xratis.x - 0.2f < -halfScenarioWidth || xratis.y - 0.2f < -halfScenarioWidth)
+					if (platformRightEnd.x + 0.2f > halfScenarioWidth || platformRightEnd.y + 0.2f > halfScenarioWidth || platformRightEnd.x - 0.2f < -halfScenarioWidth || platformRightEnd.y - 0.2f < -halfScenarioWidth)
 					{
-						dirToObstacle = yratis - hit.collider.transform.position;
+						dirToObstacle = platformLeftEnd - hit.collider.transform.position;
 
 						Vector3 dirToObstacle2 = dirToObstacle.normalized;
 						dirModifier = GetRotDir(transform.up, dirToObstacle2) * Mathf.Clamp(distToObstacleSqr + Vector3.Dot(transform.up, dirToObstacle2), 0.1f, 10.0f);
 					}
-					else if (yratis.x + 0.2f > halfScenarioWidth || yratis.y + 0.2f > halfScenarioWidth || yratis.x - 0.2f < -halfScenarioWidth || yratis.y - 0.2f < -halfScenarioWidth)
+					else if (platformLeftEnd.x + 0.2f > halfScenarioWidth || platformLeftEnd.y + 0.2f > halfScenarioWidth || platformLeftEnd.x - 0.2f < -halfScenarioWidth || platformLeftEnd.y - 0.2f < -halfScenarioWidth)
 					{
-						dirToObstacle = xratis - hit.collider.transform.position;
+						dirToObstacle = platformRightEnd - hit.collider.transform.position;
 
 						Vector3 dirToObstacle2 = dirToObstacle.normalized;
 						dirModifier = GetRotDir(transform.up, dirToObstacle2) * Mathf.Clamp(distToObstacleSqr + Vector3.Dot(transform.up, dirToObstacle2), 0.1f, 10.0f);
