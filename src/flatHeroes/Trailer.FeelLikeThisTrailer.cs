@@ -131,12 +131,12 @@ namespace flatHeroes
 
 
 
-				GenericShape yepa = GenericShape.GenerateGameObject();
-				yepa.name = "yepa";
-				yepa.SetArrowMode( 20.44f , 2.054f , 1 , 2.168f , 8 , Vector2.right * 5 );
-				yepa.transform.Rotate( Vector3.back * 90 );
-				yepa.transform.position = new Vector3(4.18f, 0f, 3.45f);
-				yepa.color = StyleManager.currentPalette.special;
+				GenericShape arrowShape = GenericShape.GenerateGameObject();
+				arrowShape.name = "yepa";
+				arrowShape.SetArrowMode( 20.44f , 2.054f , 1 , 2.168f , 8 , Vector2.right * 5 );
+				arrowShape.transform.Rotate( Vector3.back * 90 );
+				arrowShape.transform.position = new Vector3(4.18f, 0f, 3.45f);
+				arrowShape.color = StyleManager.currentPalette.special;
 
 
 				ActionParallelList hideHowToPlay = new ActionParallelList();
@@ -261,7 +261,7 @@ namespace flatHeroes
 
 				// The delays add up to 4.84 s for the arrow. The first caption shows at 2.1 s and
 				// the second at 3.54 s.
-				AddWithDelay( yepa.Show() , t );
+				AddWithDelay( arrowShape.Show() , t );
 
 				ActionList bigActionList = new ActionList();
 
@@ -418,7 +418,7 @@ namespace flatHeroes
 
 
 
-				GameObject wat = new GameObject();
+				GameObject timeMultiplierOwner = new GameObject();
 
 
 				new Game.SetStateAction( Game.State.InGame ).Execute();
@@ -430,7 +430,7 @@ namespace flatHeroes
 				introStuff.Add( new VolumeInterpolation( introClipAudioSource , 0f , 0.4f , Ease.Linear ) );
 
 				ActionParallelList finishTimeMultiplierAfterIntroClipFinishes = new ActionParallelList();
-				finishTimeMultiplierAfterIntroClipFinishes.Add( new FinishTimeMultiplierAction(wat) );
+				finishTimeMultiplierAfterIntroClipFinishes.Add( new FinishTimeMultiplierAction(timeMultiplierOwner) );
 
 				// An ActionList runs its steps one after another. Each step waits for the one
 				// before it to finish: set-up, flash reset, intro clip, heroes, music, flashes,

@@ -206,9 +206,9 @@ namespace flatHeroes
 					allFriends.AddWithDelay (new ActivateGameObject (PlayerManager.main.allPlayers [playerIndex].gameObject, true), delay + fromFadeInAndShowPlayerWait);
 
 
-					PositionInterpolation fuck1 = new PositionInterpolation (PlayerManager.main.allPlayers [playerIndex].transform, initPos, refPos, 0.3f, Ease.OutBackLight);
-					fuck1.useLocalValues = false;
-					allFriends.AddWithDelay (fuck1, delay + fromFadeInAndShowPlayerWait);
+					PositionInterpolation riseIntoFrame = new PositionInterpolation (PlayerManager.main.allPlayers [playerIndex].transform, initPos, refPos, 0.3f, Ease.OutBackLight);
+					riseIntoFrame.useLocalValues = false;
+					allFriends.AddWithDelay (riseIntoFrame, delay + fromFadeInAndShowPlayerWait);
 
 
 
@@ -222,7 +222,7 @@ namespace flatHeroes
 					float scaleAtPoint = 1f;
 					float finishAt = 0.7f;
 
-					float fuckYPos = 3f;
+					float midpointBackOffset = 3f;
 
 					Vector3 intoScaleMoveTowards = falls [i];
 
@@ -232,7 +232,7 @@ namespace flatHeroes
 
 					// The midpoint is 70% of the way to the target, pushed 3 units along
 					// Vector3.back.
-					Vector3 slow = refPos + (fullOffset) * scaleAtPoint * finishAt + Vector3.back * fuckYPos;
+					Vector3 slow = refPos + (fullOffset) * scaleAtPoint * finishAt + Vector3.back * midpointBackOffset;
 
 
 
@@ -271,22 +271,22 @@ namespace flatHeroes
 
 					// These run in order: move out, then move in while shrinking, then turn on the
 					// speed lines and deactivate the player figure.
-					ActionList fuckList = new ActionList ();
+					ActionList figureSequence = new ActionList ();
 		
-					fuckList.Add (scaleOutMovement);
-					fuckList.Add (parOut);
-					fuckList.Add (show);
+					figureSequence.Add (scaleOutMovement);
+					figureSequence.Add (parOut);
+					figureSequence.Add (show);
 
-					ActionParallelList omgParallel = new ActionParallelList ();
-					omgParallel.Add (fuckList);
-					omgParallel.Add (scaleOutMovementAfter);
+					ActionParallelList figureJoinIn = new ActionParallelList ();
+					figureJoinIn.Add (figureSequence);
+					figureJoinIn.Add (scaleOutMovementAfter);
 					// The shake starts at 1.2 * 0.96 = 1.152s, shortly before HackChunksReact
 					// fires at 1.2s.
-					omgParallel.AddWithDelay (new ShakeCameraAction (0.2f, 15f, 0.05f), applyScaleMovementToCursorTime * 0.96f);
-					omgParallel.AddWithDelay (new DelegateAction (HackChunksReact), applyScaleMovementToCursorTime);
+					figureJoinIn.AddWithDelay (new ShakeCameraAction (0.2f, 15f, 0.05f), applyScaleMovementToCursorTime * 0.96f);
+					figureJoinIn.AddWithDelay (new DelegateAction (HackChunksReact), applyScaleMovementToCursorTime);
 
 					// Each figure's sequence starts 0.4s after the previous one: 0, 0.4 and 0.8s.
-					m_playersJoinIn.AddWithDelay (omgParallel, initDelay);
+					m_playersJoinIn.AddWithDelay (figureJoinIn, initDelay);
 
 
 

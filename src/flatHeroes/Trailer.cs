@@ -321,12 +321,12 @@ namespace flatHeroes
 				Vector3 wordsDisplacement = new Vector3(0.6f, 0f, 0f);
 				Vector3 movementOffset = Vector3.up * 0.2f;
 				float moveTime = 0.4f;
-				TextObject thise = GetText("These");
-				thise.textMesh.anchor = TextAnchor.MiddleLeft;
-				thise.transform.position = new Vector3(-3.373f, 2.886f, 0f);
-				thise.transform.localScale = Vector3.one * 0.08f;
-				thise.GenerateFadeMovementShow(0.2f, moveTime, lemon.Ease.InCubic, lemon.Ease.InCubic, Vector3.down * 0.2f, movementOffset);
-				thise.transform.parent = m_guysParent.transform;
+				TextObject theseText = GetText("These");
+				theseText.textMesh.anchor = TextAnchor.MiddleLeft;
+				theseText.transform.position = new Vector3(-3.373f, 2.886f, 0f);
+				theseText.transform.localScale = Vector3.one * 0.08f;
+				theseText.GenerateFadeMovementShow(0.2f, moveTime, lemon.Ease.InCubic, lemon.Ease.InCubic, Vector3.down * 0.2f, movementOffset);
+				theseText.transform.parent = m_guysParent.transform;
 
 				TextObject awesome = GetText("awesome");
 				awesome.transform.position = new Vector3(0.232f, 2.886f, 0f);
@@ -462,7 +462,7 @@ namespace flatHeroes
 				// Each step adds to the running delay, so every item is timed from the start of
 				// the parallel list; for example "awesome" starts at 0.1 s and "guys" at 0.16 s.
 				float delayTime = 0.04f;
-				showParallelCredits.Add(thise.Show());
+				showParallelCredits.Add(theseText.Show());
 
 				delayTime += 0.06f;
 				showParallelCredits.AddWithDelay(awesome.Show(), delayTime);
