@@ -241,16 +241,16 @@ namespace flatHeroes
 				ChunksExplodeFromReferenceAction explodeFillingChumks = new ChunksExplodeFromReferenceAction(m_fillingSplitter, m_circleFilling.transform, 1f, 0.020f);
 				ChunksPreExplodeFromReferenceAction shrinksFillingChumks = new ChunksPreExplodeFromReferenceAction(m_fillingSplitter, m_circleFilling.transform, 0.100f);
 				ChunksExplodeFromReferenceAction explodeFillingAmmo = new ChunksExplodeFromReferenceAction(m_fillingSplitter, m_circleFilling.transform, 1f, 4f);
-				ActionParallelList bacoMomia = new ActionParallelList();
-				bacoMomia.Add(explodeFillingChumks);
-				bacoMomia.AddWithDelay(shrinksFillingChumks, 0.8f);
-				bacoMomia.AddWithDelay(explodeFillingAmmo, 1.0f);
-				bacoMomia.AddWithDelay(m_fillingSplitter.GenerateScaleInterpolation(new Vector3(0.1f, 0.1f, 1f), 0.1f, 0.15f, 0.2f, 0.3f, Ease.InCubic), 1.5f);
+				ActionParallelList fillingChunksExplosion = new ActionParallelList();
+				fillingChunksExplosion.Add(explodeFillingChumks);
+				fillingChunksExplosion.AddWithDelay(shrinksFillingChumks, 0.8f);
+				fillingChunksExplosion.AddWithDelay(explodeFillingAmmo, 1.0f);
+				fillingChunksExplosion.AddWithDelay(m_fillingSplitter.GenerateScaleInterpolation(new Vector3(0.1f, 0.1f, 1f), 0.1f, 0.15f, 0.2f, 0.3f, Ease.InCubic), 1.5f);
 
 				ActionList explodeFilling = new ActionList();
 				explodeFilling.Add(new ActivateGameObject(m_fillingSplitter.parent, true));
 				explodeFilling.Add(new ActivateRenderer(m_circleFilling.GetComponent<Renderer>(), false));
-				explodeFilling.Add(bacoMomia);
+				explodeFilling.Add(fillingChunksExplosion);
 				explodeFilling.Add(new ActivateGameObject(m_fillingSplitter.parent, false));
 
 				Circle.ExpandCircleAction explodeFrame = new Circle.ExpandCircleAction(m_circleFrame, m_radius, m_radius+m_frameThickness, m_radius+m_frameThickness, m_radius+m_frameThickness, 1.1f, 0.95f, 0.010f, Ease.Explosion);

@@ -417,38 +417,38 @@ public class UnlockItemMessage : lemon.LemonObject {
 		}
 
 		lemon.ActionParallelList GenerateTransitionAnimation(int from, int to) {
-			float mTow = 0.6f;
+			float slideTime = 0.6f;
 			lemon.Ease ease = lemon.Ease.OutCubic;
 			Vector3 outsideMessageWidth = new Vector3(m_message.messageWidth, 0 ,0);
 
 			lemon.PositionInterpolation backgroundFromOut  = new lemon.PositionInterpolation(
 					m_message.m_backgroundPlanes[from].transform,
 					Vector3.zero,
-					-outsideMessageWidth, mTow, ease); backgroundFromOut.useLocalValues = true;
+					-outsideMessageWidth, slideTime, ease); backgroundFromOut.useLocalValues = true;
 			lemon.PositionInterpolation backgroundToIn   = new lemon.PositionInterpolation(
 					m_message.m_backgroundPlanes[to].transform,
 					outsideMessageWidth,
-					Vector3.zero, mTow, ease); backgroundToIn.useLocalValues = true;
+					Vector3.zero, slideTime, ease); backgroundToIn.useLocalValues = true;
 
 			// Title and item-name slides get slightly different durations (0.66 s and 0.594 s) so
 			// the parts are staggered.
-			mTow *= 1.100f;
+			slideTime *= 1.100f;
 			Vector3 titleLocalPosition = m_message.unlockTextLocalPosition;
 			lemon.PositionInterpolation titleFromOut = new lemon.PositionInterpolation(
 					m_message.m_unlockText[from].transform,
-					-outsideMessageWidth + titleLocalPosition, mTow, ease); titleFromOut.useLocalValues = true; titleFromOut.useCurrentValueAsStart = true; 
+					-outsideMessageWidth + titleLocalPosition, slideTime, ease); titleFromOut.useLocalValues = true; titleFromOut.useCurrentValueAsStart = true; 
 			lemon.PositionInterpolation titleToIn  = new lemon.PositionInterpolation(
 					m_message.m_unlockText[to].transform,
-					outsideMessageWidth + titleLocalPosition, titleLocalPosition, mTow, ease); titleToIn.useLocalValues = true;
+					outsideMessageWidth + titleLocalPosition, titleLocalPosition, slideTime, ease); titleToIn.useLocalValues = true;
 
-			mTow *= 0.9f;
+			slideTime *= 0.9f;
 			Vector3 itemLocalPosition = m_message.itemTextLocalPosition;
 			lemon.PositionInterpolation itemFromOut = new lemon.PositionInterpolation(
 					m_message.m_itemName[from].transform,
-					-outsideMessageWidth + itemLocalPosition, mTow, ease); itemFromOut.useLocalValues = true; itemFromOut.useCurrentValueAsStart = true;
+					-outsideMessageWidth + itemLocalPosition, slideTime, ease); itemFromOut.useLocalValues = true; itemFromOut.useCurrentValueAsStart = true;
 			lemon.PositionInterpolation itemToIn   = new lemon.PositionInterpolation(
 					m_message.m_itemName[to].transform,
-					outsideMessageWidth + itemLocalPosition, itemLocalPosition, mTow, ease); itemToIn.useLocalValues = true;
+					outsideMessageWidth + itemLocalPosition, itemLocalPosition, slideTime, ease); itemToIn.useLocalValues = true;
 
 			lemon.ActionParallelList list = new lemon.ActionParallelList();
 			list.Add(new lemon.ActivateAndShowInmediateAction(m_message.m_unlockText[to]));
@@ -457,7 +457,7 @@ public class UnlockItemMessage : lemon.LemonObject {
 			list.Add(titleFromOut);
 			list.Add(titleToIn);
 			list.Add( new lemon.DelayedAction(itemToIn, 0.09f));
-			list.Add( new lemon.DelayedAction(m_message.m_itemName[from].Hide(), mTow*0.600f));
+			list.Add( new lemon.DelayedAction(m_message.m_itemName[from].Hide(), slideTime*0.600f));
 			list.Add( new lemon.DelayedAction(itemFromOut, 0.09f));
 			{
 				// The cutscene action instances are shared with m_showAndCutscene, so they are
