@@ -220,21 +220,21 @@ namespace flatHeroes
 			}
 
 
-			RaycastHit soffHit;
+			RaycastHit forwardHit;
 			// Wall and platform avoidance runs only while no player is in sight.
-			if (!targetFound && Physics.SphereCast(transform.position, 0.3f, transform.up, out soffHit, Mathf.Infinity, (m_wallLayer | m_platformLayer)))
+			if (!targetFound && Physics.SphereCast(transform.position, 0.3f, transform.up, out forwardHit, Mathf.Infinity, (m_wallLayer | m_platformLayer)))
 			{
-				float distance = (soffHit.point - transform.position).sqrMagnitude;
+				float distance = (forwardHit.point - transform.position).sqrMagnitude;
 				// Inverse square distance with a floor, so a hit at zero distance gives at most
 				// 1000 instead of dividing by zero.
 				float sqrInverse = 1.0f / Mathf.Max(0.001f, (distance));
 
 				float multiplier = 1f;
-				if (soffHit.collider.CompareTag(Platform.platformTag))
+				if (forwardHit.collider.CompareTag(Platform.platformTag))
 				{
-					Vector3 hitlocalPosition = soffHit.point - soffHit.collider.transform.position;
+					Vector3 hitlocalPosition = forwardHit.point - forwardHit.collider.transform.position;
 
-					Transform hittransform = soffHit.collider.transform;
+					Transform hittransform = forwardHit.collider.transform;
 					float halfscenearea = Game.Get().GetScenarioArea().GetWidth() * 0.5f;
 					Vector3 lIfThisOne = hittransform.position + hittransform.right * hittransform.localScale.x * 0.5f;
 					Vector3 lIfOtherOne = hittransform.position - hittransform.right * hittransform.localScale.x * 0.5f;
@@ -244,13 +244,13 @@ namespace flatHeroes
 					// the border.
 					if (lIfThisOne.x + 0.2f > halfscenearea || lIfThisOne.y + 0.2f > halfscenearea || lIfThisOne.x - 0.2f  < -halfscenearea || lIfThisOne.y - 0.2f  < -halfscenearea)
 					{
-						hitlocalPosition = lIfOtherOne - soffHit.collider.transform.position;
+						hitlocalPosition = lIfOtherOne - forwardHit.collider.transform.position;
 						Vector3 dirToAverted = hitlocalPosition.normalized;
 						multiplier = GetRotDir(transform.up, dirToAverted) * Mathf.Clamp((distance + Vector3.Dot(transform.up, dirToAverted)), 0.1f, 10);
 					}
 					else if (lIfOtherOne.x + 0.2f > halfscenearea || lIfOtherOne.y + 0.2f > halfscenearea || lIfOtherOne.x - 0.2f  < -halfscenearea || lIfOtherOne.y - 0.2f  < -halfscenearea)
 					{
-						hitlocalPosition = lIfThisOne - soffHit.collider.transform.position;
+						hitlocalPosition = lIfThisOne - forwardHit.collider.transform.position;
 						Vector3 dirToAverted = hitlocalPosition.normalized;
 						multiplier = GetRotDir(transform.up, dirToAverted) * Mathf.Clamp((distance + Vector3.Dot(transform.up, dirToAverted)), 0.1f, 10);
 					}
@@ -260,7 +260,7 @@ namespace flatHeroes
 					}
 
 				}
-				else if (soffHit.collider.CompareTag(Wall.wallTag) && distance < 1.0f)
+				else if (forwardHit.collider.CompareTag(Wall.wallTag) && distance < 1.0f)
 				{	
 					Vector3 dir = transform.right;
 					Vector3 invDir = -transform.right;
