@@ -37,7 +37,7 @@ public class AwesomeLight : MonoBehaviour{
 
 		if(m_boxColliders != null){
 			foreach(KeyValuePair<BoxCollider,int> kvp in m_boxColliders){
-				BoxCollider boxCollider = (kvp.Key as BoxCollider);
+				BoxCollider boxCollider = kvp.Key;
 
 				// Sign pairs pick the corners (+,+), (-,+), (+,-) and (-,-) in the box's local XY
 				// plane.
@@ -214,7 +214,7 @@ public class AwesomeLight : MonoBehaviour{
 
 			if(m_boxColliders != null){
 				foreach(KeyValuePair<BoxCollider,int> kvp in m_boxColliders){
-					BoxCollider boxCollider = (kvp.Key as BoxCollider);
+					BoxCollider boxCollider = kvp.Key;
 
 					int[] signs1 = new int[4] {1,-1,1,-1};
 					int[] signs2 = new int[4] {1,1,-1,-1};

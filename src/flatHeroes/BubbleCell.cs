@@ -174,8 +174,8 @@ namespace flatHeroes
             base.Reset();
             // Components are fetched here rather than in Init because Reset is where the rest of
             // this method uses them and it runs on every reuse from the pool.
-            m_myRigidbody = GetComponent<Rigidbody>() as Rigidbody;
-            m_myCollider = GetComponent<SphereCollider>() as SphereCollider;
+            m_myRigidbody = GetComponent<Rigidbody>();
+            m_myCollider = GetComponent<SphereCollider>();
             m_myParticleSystem.Stop();
             m_lastVelocity = 0.0f;
             m_currentStretching = 0.0f;

@@ -1816,7 +1816,7 @@ namespace flatHeroes
             // all four taken colour 1 is kept.
             for (int i = 0; i < PlayerManager.main.numActivePlayers; i++)
             {
-                freeColors[(int)PlayerManager.main.activePlayers[i].GetPlayerIndex()] = false;
+                freeColors[PlayerManager.main.activePlayers[i].GetPlayerIndex()] = false;
             }
             for (int j = 0; j < freeColors.Length; j++)
             {

@@ -210,7 +210,7 @@ namespace flatHeroes{
 					currentApearState = m_geometryAppearAction.val;
 
 				//geometry appear animation
-				m_trailTail.geometryObject =(GeneratedGeometryObject.Type) (currentApearState>0.0f?GeneratedGeometryObject.Type.MegaMissileTrails:GeneratedGeometryObject.Type.MegaMissileTrails);
+				m_trailTail.geometryObject =(currentApearState>0.0f?GeneratedGeometryObject.Type.MegaMissileTrails:GeneratedGeometryObject.Type.MegaMissileTrails);
 				// Packs rotation and appear state into one float: rounded radians times 100 plus a
 				// fraction below 1/32. For 90 degrees, fully shown: round(157.08) = 157, plus
 				// 0.999/32 ≈ 0.0312, gives ≈ 157.031.

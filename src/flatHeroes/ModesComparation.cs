@@ -148,7 +148,7 @@ public class ModesComparation : Grid {
 				values[j] = GetValue(modesStats, (Charts)i, j);
 			
 			}
-			m_charts[(int)i].UpdateValues(values);
+			m_charts[i].UpdateValues(values);
 		}
 
 	}

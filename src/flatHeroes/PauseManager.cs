@@ -474,7 +474,7 @@ namespace flatHeroes
           int pauseButtonDownFound = MenuInput.GetButtonDown("Pause");
           // Controller indices are treated as 1-based, while MenuInput returns a 0-based index or
           // -1 when no Pause press is found.
-          int pausedUserInputIndex = (int)m_pauseInput[m_pausedUser].player.GetControllerIndex() - 1;
+          int pausedUserInputIndex = m_pauseInput[m_pausedUser].player.GetControllerIndex() - 1;
           // A Pause press from a controller that does not own the pause only shakes the bars. It
           // does not wait while the bars are still arriving or already shaking.
           if (pauseButtonDownFound != -1 && pauseButtonDownFound != pausedUserInputIndex && !m_couldntUnpauseAction.isActive && !m_leftBarPositionShowAction.isActive)

@@ -86,7 +86,7 @@ namespace flatHeroes {
 				// The lower bound starts at i, not zero, and the upper bound of the int
 				// Random.Range is exclusive. Together these make a Fisher-Yates shuffle, so every
 				// order is equally likely.
-				int swappingIdx = Random.Range( (int)i, m_matchesArray.Length );
+				int swappingIdx = Random.Range( i, m_matchesArray.Length );
 
 				MatchInfo swap = m_matchesArray[i];
 				m_matchesArray[i] = m_matchesArray[swappingIdx];

@@ -319,7 +319,7 @@ namespace flatHeroes
 				for(int i = 0; i < teams.Length; i++)
 				{
 					if(teams[i].Count > 0)
-						teamsSorted.Add(teams[i] as GameMode.Team);
+						teamsSorted.Add(teams[i]);
 				}
 				// Sorts by descending score (initial score minus current team score), so
 				// teamsSorted[0] is the leading team. Equal scores compare as 0, and List.Sort

@@ -122,7 +122,7 @@ namespace flatHeroes
             m_paletteUnlockCutsceneCameraHelper = 
             	m_styleSwaper.camera.gameObject.AddComponent<PaletteUnlockCutsceneCameraHelper>();
             m_dropShadowAndPerpetua = 
-            	(DropShadowAndPerpetua) m_styleSwaper.camera.gameObject.AddComponent<DropShadowAndPerpetua>();
+            	m_styleSwaper.camera.gameObject.AddComponent<DropShadowAndPerpetua>();
 
             // These four calls read indexes 0 to 3 directly, so the constructor needs
             // PlayerManager.numPlayers to be at least 4. The palette cutscene's loop of four makes
