@@ -75,8 +75,7 @@ namespace flatHeroes {
             }
 
             override protected ActionStatus Step() {
-                ActionStatus ret = base.Step();
-                return ret;
+                return base.Step();
             }
 
             override protected void OnStop() {

@@ -1506,8 +1506,7 @@ namespace flatHeroes
 
 			protected override ActionStatus Step()
 			{
-				ActionStatus r = base.Step();
-				return r;
+				return base.Step();
 			}
 
 			protected override void OnFinish()

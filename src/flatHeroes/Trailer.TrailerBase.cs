@@ -102,8 +102,7 @@ namespace flatHeroes {
 
 		protected TextObject GetText( string name ) {
 			// Throws KeyNotFoundException for an unknown name.
-			TextObject txt = m_textObjects[name];
-			return txt;
+			return m_textObjects[name];
 		}
 	}
 }

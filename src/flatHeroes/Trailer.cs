@@ -205,8 +205,7 @@ namespace flatHeroes
 		{
 			// The indexer throws on a missing key, so every name read here must have been made by
 			// CreateText earlier.
-			TextObject t = m_textObjects[name];
-			return t;
+			return m_textObjects[name];
 		}
 
 		/// <summary>
