@@ -26,8 +26,8 @@ public class UnlockItemMessage : lemon.LemonObject {
 	public float messageInTime = 0.7f;
 	public float stripeColorPercentage = 0.98f;
 	/// <summary>
-	/// Every array below has this many slots, but the loops and allocations use the literal 2, so
-	/// changing this constant alone changes nothing.
+	/// Every array below has this many slots, and the allocations and loops use it, but
+	/// UnlocksStack's slot toggle uses the literal 2, so changing this constant alone is not enough.
 	/// </summary>
 	private const int m_numMessages = 2;
 	/// <summary>
@@ -76,15 +76,15 @@ public class UnlockItemMessage : lemon.LemonObject {
 		messageWidth = Camera.main.aspect * 1.27f / (16.0f/9.0f);
 		messageHeight = messageWidth / sizeRatio;
 
-		m_backgroundPlanes = new GameObject[2];
-		m_cutsceneManager = new lemon.CutsceneManager[2];
-		m_cutscenePlane = new GameObject[2];
+		m_backgroundPlanes = new GameObject[m_numMessages];
+		m_cutsceneManager = new lemon.CutsceneManager[m_numMessages];
+		m_cutscenePlane = new GameObject[m_numMessages];
 
-		m_itemName = new TextObject[2];
-		m_unlockText = new TextObject[2];
-		m_modesCutscene = new UnlockModeCutscenes[2];
-		m_unlockTextInterpolation = new ColorObjectInterpolation[2];
-		m_appearNameWait = new lemon.DelayedAction[2];
+		m_itemName = new TextObject[m_numMessages];
+		m_unlockText = new TextObject[m_numMessages];
+		m_modesCutscene = new UnlockModeCutscenes[m_numMessages];
+		m_unlockTextInterpolation = new ColorObjectInterpolation[m_numMessages];
+		m_appearNameWait = new lemon.DelayedAction[m_numMessages];
 
 		// The text offsets are authored for 16:9 and rescaled the same way as the width. Because
 		// this changes the public fields in place, a second Init call would apply the scaling
@@ -96,7 +96,7 @@ public class UnlockItemMessage : lemon.LemonObject {
 
 		unlockedItems = new List<UnlockableManager.UnlockItem>();
 
-		for (int i = 0; i < 2; ++i) {
+		for (int i = 0; i < m_numMessages; ++i) {
 
 			m_backgroundPlanes[i] = GameObject.CreatePrimitive(PrimitiveType.Plane);
 			m_backgroundPlanes[i].name = "unlock background " + i;
@@ -177,7 +177,7 @@ public class UnlockItemMessage : lemon.LemonObject {
 
 	public void SetBackgroundRendererStatus(bool status)
 	{
-		for (int i = 0; i < 2; ++i) {
+		for (int i = 0; i < m_numMessages; ++i) {
 			m_modesCutscene[i].SetBackgroundRendererStatus(status);
 		}
 	}
@@ -297,7 +297,7 @@ public class UnlockItemMessage : lemon.LemonObject {
 	{
 		FastForwardIconManager.Get().block = true;
 
-		for (int i = 0; i < 2; ++i) {
+		for (int i = 0; i < m_numMessages; ++i) {
 			m_backgroundPlanes[i].gameObject.SetActive(true);
 			// Slot i sits i widths to the right, which places slot 1 just off-screen, ready to
 			// slide in.
@@ -317,7 +317,7 @@ public class UnlockItemMessage : lemon.LemonObject {
 	public override void OnDeactive()
 	{
 		FastForwardIconManager.Get().block = false;
-		for (int i = 0; i < 2; ++i) {
+		for (int i = 0; i < m_numMessages; ++i) {
 			m_backgroundPlanes[i].gameObject.SetActive(false);
 		}
 	}

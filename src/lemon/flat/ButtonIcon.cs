@@ -276,7 +276,7 @@ namespace lemon.flat
 			m_borderPulse.gameObject.SetActive(false);
 			m_borderPulse.GetComponent<Renderer>().material.shader = ShaderUtils.transparentDiffuse;
 
-			reactColors = new Color[5];
+			reactColors = new Color[numReactColors];
 
 			InitAnimations();
 
