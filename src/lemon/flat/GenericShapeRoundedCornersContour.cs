@@ -161,7 +161,6 @@ namespace lemon.flat
             SetQuad(width, height);
 
             this.cornerRadius = cornerRadius;
-            SetNeedToUpdate(true);
         }
 
         public void SetArrow(float width, float height, float arrowHeight, float cornerRadius)
