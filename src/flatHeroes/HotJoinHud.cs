@@ -162,11 +162,8 @@ namespace flatHeroes
         // Re-point each hot entry at its controller's position in the rebuilt list.
         for (int i = 0; i < m_hotControllers.Count; i++)
         {
-          int index = -1;
-          for (int j = 0; j < m_notUsedControllers.Count; j++)
-          {
-            if (m_notUsedControllers[j].rewiredController == m_hotControllers[i].rewiredController) { index = j; }
-          }
+          Rewired.Player owner = m_hotControllers[i].rewiredController;
+          int index = m_notUsedControllers.FindIndex(c => c.rewiredController == owner);
           if (index < 0) { RemoveHotButton(i); i--; }
           else { m_hotControllers[i].notUsedControllerIndex = index; }
         }
