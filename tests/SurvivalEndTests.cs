@@ -76,11 +76,7 @@ namespace Tests
 		[Fact]
 		public void SavedSurvivalRecordIsLoadedAtStart()
 		{
-			string save = HostRun.NewSaveDir();
-			Directory.CreateDirectory(Path.Combine(save, "steam", "remote"));
-			using (FileStream f = File.Create(Path.Combine(save, "steam", "remote", "saveGame.dat")))
-				new BinaryFormatter().Serialize(f, new Dictionary<string, int> { { "ChallengesScore_easyChallenge", 1000000 } });
-			string output = HostRun.Run(20, "", 0, "GameSurvival,keyboardControlP1", save);
+			string output = HostRun.Run(20, "", 0, "GameSurvival,keyboardControlP1", SaveWith("ChallengesScore_easyChallenge", 1000000));
 			Assert.Matches(@"t=20\.0 game=InGame mode=Challenges .*level=0:challenges/easyChallenge ", output);
 			Assert.DoesNotContain("game=Results", output);
 			Assert.DoesNotContain("Exception:", output);
@@ -89,10 +85,16 @@ namespace Tests
 		// A save where the campaign has opened survival.
 		internal static string SurvivalOpenSave()
 		{
+			return SaveWith("Unlocks_GameModeChallenges", (int)UnlockableManager.UnlockStatus.Shown);
+		}
+
+		// A save holding one value.
+		static string SaveWith(string key, int value)
+		{
 			string save = HostRun.NewSaveDir();
 			Directory.CreateDirectory(Path.Combine(save, "steam", "remote"));
 			using (FileStream f = File.Create(Path.Combine(save, "steam", "remote", "saveGame.dat")))
-				new BinaryFormatter().Serialize(f, new Dictionary<string, int> { { "Unlocks_GameModeChallenges", (int)UnlockableManager.UnlockStatus.Shown } });
+				new BinaryFormatter().Serialize(f, new Dictionary<string, int> { { key, value } });
 			return save;
 		}
 	}
