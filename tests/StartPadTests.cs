@@ -51,6 +51,20 @@ namespace Tests
 				GeneratedGeometriesManager.geometryShadersAvailable = available;
 			}
 		}
+
+		// The inverse of a parallel list (the pop-up's hide) runs at the list's time mode and factor, and the list keeps its own.
+		[Fact]
+		public void ParallelListInverseKeepsTheTimeModeAndFactor()
+		{
+			ActionParallelList show = new ActionParallelList();
+			show.timeMode = TimeMode.Real;
+			show.timeFactor = 2f;
+			lemon.Action hide = show.GenerateInverse();
+			Assert.Equal(TimeMode.Real, hide.timeMode);
+			Assert.Equal(2f, hide.timeFactor);
+			Assert.Equal(TimeMode.Real, show.timeMode);
+			Assert.Equal(2f, show.timeFactor);
+		}
 	}
 
 	// A pad plugged in this process, beside the in-process scenes.

@@ -274,7 +274,7 @@ namespace lemon
 		public override Action GenerateInverse()
 		{
 			ActionParallelList	resultAction	=	new ActionParallelList();
-			resultAction.CopyAttributes( this );
+			CopyAttributes( resultAction );
 			
 			int	listCount					=	m_actions.Count;
 			
