@@ -90,5 +90,19 @@ namespace Tests
 				Rewired.ReInput.UnplugVirtualJoystick(pad);
 			}
 		}
+
+		// The all-pads HD rumble moves its curves by one frame's time each frame.
+		[Fact]
+		public void AllPadsHDRumbleStepsItsCurvesOncePerFrame()
+		{
+			Application.persistentDataPath = HostRun.NewSaveDir();
+			Host.Scene.Build("Menu");
+			for (int frame = 0; frame < 3; frame++) EngineLoop.Step(Host.Program.frameTime);
+			VibrateHDAllGamePads rumble = new VibrateHDAllGamePads(VibrateDeviceHD.All, new FloatInterpolation(0f, 1f, 1f, Ease.Linear),
+				new FloatInterpolation(160f, 200f, 1f, Ease.Linear), new FloatInterpolation(0f, 1f, 1f, Ease.Linear), new FloatInterpolation(300f, 500f, 1f, Ease.Linear));
+			rumble.Start();
+			rumble.Update();
+			Assert.Equal(TimeManager.Get().GetDeltaTime(TimeMode.Real), ((GamePadVibrateHDAction)rumble.Get(0)).m_lowAmplitude.accumTime, 4);
+		}
 	}
 }

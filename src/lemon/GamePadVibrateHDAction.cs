@@ -4,8 +4,8 @@ using UnityEngine;
 namespace lemon
 {
     /// <summary>
-    /// Runs a high-definition rumble on all four pad slots; all slots share the same four
-    /// interpolation objects.
+    /// Runs a high-definition rumble on all four pad slots; each slot runs a copy of the same four
+    /// interpolations.
     /// </summary>
     public class VibrateHDAllGamePads : ActionParallelList
     {
@@ -35,9 +35,13 @@ namespace lemon
             // Rebuilt each start so a new vibrate device or curves are used.
             Clear();
 
+            // Each pad gets its own copy of the curves, since a child list steps its curves on every update.
             for (int i = 0; i < 4; i++)
             {
-                Add(new GamePadVibrateHDAction(i, m_vibrateDevice, m_lowAmplitude, m_lowFrequency, m_highAmplitude, m_highFrequency));
+                Add(new GamePadVibrateHDAction(i, m_vibrateDevice, new FloatInterpolation(m_lowAmplitude.start, m_lowAmplitude.end, m_lowAmplitude.time, m_lowAmplitude.ease),
+                                                                   new FloatInterpolation(m_lowFrequency.start, m_lowFrequency.end, m_lowFrequency.time, m_lowFrequency.ease),
+                                                                   new FloatInterpolation(m_highAmplitude.start, m_highAmplitude.end, m_highAmplitude.time, m_highAmplitude.ease),
+                                                                   new FloatInterpolation(m_highFrequency.start, m_highFrequency.end, m_highFrequency.time, m_highFrequency.ease)));
             }
 
             base.OnStart();
