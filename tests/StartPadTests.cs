@@ -91,6 +91,24 @@ namespace Tests
 			}
 		}
 
+		// Six joysticks plugged in at once: the sixth, past the player slots, connects and unplugs without an exception.
+		[Fact]
+		public void ASixthJoystickConnectsAndUnplugs()
+		{
+			GamePad.Init();
+			int connected = GamePad.numGamepadsConnected;
+			var pads = new System.Collections.Generic.List<Rewired.Joystick>();
+			try
+			{
+				for (int i = 0; i < 6; i++) pads.Add(Rewired.ReInput.PlugVirtualJoystick());
+			}
+			finally
+			{
+				foreach (Rewired.Joystick pad in pads) Rewired.ReInput.UnplugVirtualJoystick(pad);
+			}
+			Assert.Equal(connected, GamePad.numGamepadsConnected);
+		}
+
 		// The all-pads HD rumble moves its curves by one frame's time each frame.
 		[Fact]
 		public void AllPadsHDRumbleStepsItsCurvesOncePerFrame()

@@ -546,11 +546,13 @@ namespace lemon {
         }
 
         /// <summary>
-        /// The index is the Rewired controller id and is used directly as the slot. A Generic pad
-        /// adds to the total only: it raises no model counter and keeps the slot's previous rumble
-        /// scale.
+        /// The index is the Rewired controller id and is used directly as the slot; an id past the
+        /// player slots is left out. A Generic pad adds to the total only: it raises no model
+        /// counter and keeps the slot's previous rumble scale.
         /// </summary>
         static void AddGamePad( string name, int index) {
+            if( index >= m_controllerModel.Length)
+                return;
             m_controllerModel[index] = DetermineGamePadModel( name);
             
             switch( m_controllerModel[index]) {
@@ -602,6 +604,8 @@ namespace lemon {
         /// Generic pad lowers only the total.
         /// </summary>
         static void RemoveGamePad( int index) {
+            if( index >= m_controllerModel.Length)
+                return;
             switch( m_controllerModel[index]) {
                 case GamePad.Model.DualShock4:
                     numPlaystation4Gamepads --;
