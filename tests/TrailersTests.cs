@@ -157,4 +157,23 @@ namespace Tests
 			Assert.Equal(lemon.ActionStatus.Running, move.status);
 		}
 	}
+
+	// The chunk explosions that the trailers' pieces use, on the start's own scene (host Scene.Build) run in this process.
+	[Collection("InProcessScene")]
+	public class TrailerChunksTests
+	{
+		// A pre-explosion given an extra velocity adds it to the pieces without random sizes asked for.
+		[Fact]
+		public void PreExplosionAddsItsExtraVelocity()
+		{
+			Application.persistentDataPath = HostRun.NewSaveDir();
+			Host.Scene.Build("Menu");
+			EngineLoop.Step(Host.Program.frameTime);
+			GameObject quad = GameObject.CreatePrimitive(PrimitiveType.Quad);
+			lemon.TriangleSplitter splitter = quad.AddComponent<lemon.TriangleSplitter>();
+			splitter.Init(quad, 0, 2);
+			new lemon.ChunksPreExplodeOriginAction(splitter, Vector3.zero, 0f, Vector3.up * 5f).ExecuteNow();
+			Assert.True(splitter.rigidbodies[0].velocity.y > 0f);
+		}
+	}
 }

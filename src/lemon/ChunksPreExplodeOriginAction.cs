@@ -72,18 +72,18 @@ namespace lemon
                     // at size 1.
                     m_splitter.rigidbodies[i].drag = Mathf.Log10(size + 10) * 5;
                 }
-                // The extra velocity pushes outward from the origin relative to where the piece is
-                // now, weakened by squared distance with a floor of 1.
-                if (m_extraVelocity.sqrMagnitude > 0)
+            }
+            // The extra velocity pushes outward from the origin relative to where the piece is
+            // now, weakened by squared distance with a floor of 1.
+            if (m_extraVelocity.sqrMagnitude > 0)
+            {
+                for (int i = 0; i < m_splitter.numPieces; ++i)
                 {
-                    for (int i = 0; i < m_splitter.numPieces; ++i)
-                    {
-                        GameObject piece = m_splitter.pieces[i];
-                        Vector3 dir = piece.transform.position - m_origin;
-                        // Since this is added after the pull-in, nearby pieces can end up moving
-                        // with the extra velocity instead of toward the origin.
-                        m_splitter.rigidbodies[i].velocity += m_extraVelocity / Mathf.Max(dir.sqrMagnitude, 1);
-                    }
+                    GameObject piece = m_splitter.pieces[i];
+                    Vector3 dir = piece.transform.position - m_origin;
+                    // Since this is added after the pull-in, nearby pieces can end up moving
+                    // with the extra velocity instead of toward the origin.
+                    m_splitter.rigidbodies[i].velocity += m_extraVelocity / Mathf.Max(dir.sqrMagnitude, 1);
                 }
             }
 
