@@ -239,8 +239,8 @@ namespace lemon {
 		
 		public void CopyAttributes(Action other)
 		{
-			other.timeMode = timeMode;
-			other.timeFactor = timeFactor;
+			timeMode = other.timeMode;
+			timeFactor = other.timeFactor;
 		}
 		
 		public virtual ActionStatus Seek(float time, out float timeTaken)
