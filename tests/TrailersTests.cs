@@ -162,18 +162,24 @@ namespace Tests
 	[Collection("InProcessScene")]
 	public class TrailerChunksTests
 	{
-		// A pre-explosion given an extra velocity adds it to the pieces without random sizes asked for.
+		// A pre-explosion or an explosion given an extra velocity adds it to the pieces without random sizes asked for.
 		[Fact]
-		public void PreExplosionAddsItsExtraVelocity()
+		public void ChunkExplosionsAddTheirExtraVelocity()
 		{
 			Application.persistentDataPath = HostRun.NewSaveDir();
 			Host.Scene.Build("Menu");
 			EngineLoop.Step(Host.Program.frameTime);
-			GameObject quad = GameObject.CreatePrimitive(PrimitiveType.Quad);
-			lemon.TriangleSplitter splitter = quad.AddComponent<lemon.TriangleSplitter>();
-			splitter.Init(quad, 0, 2);
-			new lemon.ChunksPreExplodeOriginAction(splitter, Vector3.zero, 0f, Vector3.up * 5f).ExecuteNow();
-			Assert.True(splitter.rigidbodies[0].velocity.y > 0f);
+			lemon.TriangleSplitter[] splitters = new lemon.TriangleSplitter[2];
+			for (int i = 0; i < 2; i++)
+			{
+				GameObject quad = GameObject.CreatePrimitive(PrimitiveType.Quad);
+				splitters[i] = quad.AddComponent<lemon.TriangleSplitter>();
+				splitters[i].Init(quad, 0, 2);
+			}
+			new lemon.ChunksPreExplodeOriginAction(splitters[0], Vector3.zero, 0f, Vector3.up * 5f).ExecuteNow();
+			new lemon.ChunksExplodeOriginAction(splitters[1], Vector3.zero, 0f, Vector3.up * 5f).ExecuteNow();
+			Assert.True(splitters[0].rigidbodies[0].velocity.y > 0f);
+			Assert.True(splitters[1].rigidbodies[0].velocity.y > 0f);
 		}
 	}
 }

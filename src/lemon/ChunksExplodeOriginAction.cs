@@ -72,18 +72,17 @@ namespace lemon
                     // default drag of 4.
                     m_splitter.rigidbodies[i].drag = Mathf.Log10(size + 10) * 5;
                 }
-		        // Extra velocity is added only when randomSizes is on.
-		        if (m_extraVelocity.sqrMagnitude > 0)
+            }
+	        if (m_extraVelocity.sqrMagnitude > 0)
+	        {
+		        for (int i = 0; i < m_splitter.numPieces; ++i)
 		        {
-			        for (int i = 0; i < m_splitter.numPieces; ++i)
-			        {
-				        GameObject piece = m_splitter.pieces[i];
-                        Vector3 dir = piece.transform.position - m_origin;
-                        // Extra velocity falls off with squared distance, but never rises above
-                        // its full value. At a distance of 3 a piece gets 1/9 of it; within a
-                        // distance of 1 it gets all of it.
-                        m_splitter.rigidbodies[i].velocity += m_extraVelocity / Mathf.Max(dir.sqrMagnitude, 1);
-                    }
+			        GameObject piece = m_splitter.pieces[i];
+                    Vector3 dir = piece.transform.position - m_origin;
+                    // Extra velocity falls off with squared distance, but never rises above
+                    // its full value. At a distance of 3 a piece gets 1/9 of it; within a
+                    // distance of 1 it gets all of it.
+                    m_splitter.rigidbodies[i].velocity += m_extraVelocity / Mathf.Max(dir.sqrMagnitude, 1);
                 }
             }
 
