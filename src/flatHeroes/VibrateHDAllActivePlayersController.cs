@@ -35,7 +35,11 @@ namespace flatHeroes
 			for (int i = 0; i < activePlayers.Count; ++i)
 			{
 				// Equivalent actions for HD devices!
-				Add(new lemon.GamePadVibrateHDAction(activePlayers[i].GetControllerIndex()-1, m_vibrateDeviceHD, m_lowAmplitude, m_lowFrequency, m_highAmplitude, m_highFrequency));
+				// Each player gets its own copy of the curves, since a child list steps its curves on every update.
+				Add(new lemon.GamePadVibrateHDAction(activePlayers[i].GetControllerIndex()-1, m_vibrateDeviceHD, new FloatInterpolation(m_lowAmplitude.start, m_lowAmplitude.end, m_lowAmplitude.time, m_lowAmplitude.ease),
+																										new FloatInterpolation(m_lowFrequency.start, m_lowFrequency.end, m_lowFrequency.time, m_lowFrequency.ease),
+																										new FloatInterpolation(m_highAmplitude.start, m_highAmplitude.end, m_highAmplitude.time, m_highAmplitude.ease),
+																										new FloatInterpolation(m_highFrequency.start, m_highFrequency.end, m_highFrequency.time, m_highFrequency.ease)));
 			}
 			base.OnStart();
 		}
