@@ -69,6 +69,8 @@ namespace lemon.flat{
 		Rectangle.SetEdgeAction m_setUpSouthA;
 		Rectangle.SetEdgeAction m_setUpNorthB;
 		Rectangle.SetEdgeAction m_setUpSouthB;
+		Rectangle.SetEdgeAction m_setDownSouthA;
+		Rectangle.SetEdgeAction m_setDownSouthB;
 		/// <summary>
 		/// The edge actions are kept in fields so UpdateValues can set their targets again after a
 		/// change to crossLenght.
@@ -82,6 +84,8 @@ namespace lemon.flat{
 			m_setUpSouthA = new Rectangle.SetEdgeAction(m_rectangleA,Direction.South,crossLenght*0.5f);
 			m_setUpNorthB = new Rectangle.SetEdgeAction(m_rectangleB,Direction.North,crossLenght*0.5f);
 			m_setUpSouthB = new Rectangle.SetEdgeAction(m_rectangleB,Direction.South,crossLenght*0.5f);
+			m_setDownSouthA = new Rectangle.SetEdgeAction(m_rectangleA,Direction.South,-crossLenght*0.5f);
+			m_setDownSouthB = new Rectangle.SetEdgeAction(m_rectangleB,Direction.South,-crossLenght*0.5f);
 
 			m_show.Add(m_setUpNorthA);
 			m_show.Add(m_setUpSouthA);
@@ -94,9 +98,9 @@ namespace lemon.flat{
 			m_showImmediate.Add(m_setUpNorthA);
 			// Immediate show sets the south edge to minus half the length, unlike m_show, which
 			// sets plus half and then animates it down.
-			m_showImmediate.Add(new Rectangle.SetEdgeAction(m_rectangleA,Direction.South,-crossLenght*0.5f));
+			m_showImmediate.Add(m_setDownSouthA);
 			m_showImmediate.Add(m_setUpNorthB);
-			m_showImmediate.Add(new Rectangle.SetEdgeAction(m_rectangleB,Direction.South,-crossLenght*0.5f));
+			m_showImmediate.Add(m_setDownSouthB);
 
 			
 			//show
@@ -130,7 +134,7 @@ namespace lemon.flat{
 
 		/// <summary>
 		/// Call after changing croosWidth or crossLenght; it rewrites the edges and the targets of
-		/// the stored show actions.
+		/// the stored show and hide actions.
 		/// </summary>
 		public void UpdateValues() {
 					
@@ -149,9 +153,15 @@ namespace lemon.flat{
 			m_setUpNorthB.Set(crossLenght*0.5f);
 			m_setUpSouthB.Set(crossLenght*0.5f);
 		
-			// These return new actions that are never added to a list here.
-			m_rectangleA.MoveDown(-crossLenght*0.5f,startAnimationTime,Ease.InCirc);
-			m_rectangleB.MoveDown(-crossLenght*0.5f,exitAnimationTime,Ease.InCirc);
+			m_setDownSouthA.Set(-crossLenght*0.5f);
+			m_setDownSouthB.Set(-crossLenght*0.5f);
+
+			// The stored moves are replaced by ones aimed at the new length.
+			m_showCross.Set(0, m_rectangleA.MoveDown(-crossLenght*0.5f,startAnimationTime,Ease.InCirc));
+			m_showCross.Set(1, m_rectangleB.MoveDown(-crossLenght*0.5f,startAnimationTime,Ease.InCirc));
+			ActionParallelList hideParallelActions = (ActionParallelList)m_disapear.Get(0);
+			hideParallelActions.Set(0, m_rectangleB.GenerateMoveEdge(Direction.South,crossLenght*0.5f,exitAnimationTime,Ease.InCirc));
+			((DelayedAction)hideParallelActions.Get(1)).SetAction(m_rectangleA.GenerateMoveEdge(Direction.North,-crossLenght*0.5f,exitAnimationTime,Ease.InCirc));
 		}
 
 		public void SetPosition2D(float x, float y) {

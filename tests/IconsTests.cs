@@ -1,0 +1,44 @@
+using flatHeroes;
+using lemon;
+using lemon.flat;
+using UnityEngine;
+using Xunit;
+
+namespace Tests
+{
+	// Icons and flipping quads built through the game's own generators, on the start's own scene (host Scene.Build) run in this process.
+	[Collection("InProcessScene")]
+	public class IconsTests
+	{
+		static void BuildMenu()
+		{
+			Application.persistentDataPath = HostRun.NewSaveDir();
+			Host.Scene.Build("Menu");
+			EngineLoop.Step(Host.Program.frameTime);
+		}
+
+		static void Run(lemon.Action action)
+		{
+			action.Execute();
+			for (int frame = 0; frame < 120; frame++) EngineLoop.Step(Host.Program.frameTime);
+		}
+
+		// A cross whose length is changed after it is built shows its arms at the new length, hides them fully, and shows them at once at that length.
+		[Fact]
+		public void CrossIconUsesItsChangedLength()
+		{
+			BuildMenu();
+			CrossIcon cross = CrossIcon.GenerateObject();
+			cross.crossLenght = 20f;
+			cross.UpdateValues();
+			Rectangle[] arms = cross.GetComponentsInChildren<Rectangle>(true);
+			Run(cross.Show());
+			Assert.All(arms, arm => Assert.Equal(-10f, arm.downPos, 3));
+			Run(cross.Hide());
+			Assert.Equal(-10f, arms[0].topPos, 3);
+			Assert.Equal(10f, arms[1].downPos, 3);
+			Run(cross.ShowInmediate());
+			Assert.All(arms, arm => Assert.Equal(-10f, arm.downPos, 3));
+		}
+	}
+}
