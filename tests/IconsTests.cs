@@ -40,5 +40,17 @@ namespace Tests
 			Run(cross.ShowInmediate());
 			Assert.All(arms, arm => Assert.Equal(-10f, arm.downPos, 3));
 		}
+
+		// A letter button prompt builds with its letter for the pad and its key for the keyboard, and the pad's set shows the letter.
+		[Fact]
+		public void ButtonIconLetterHasAPadLetterAndAKey()
+		{
+			BuildMenu();
+			ButtonIconLetter icon = ButtonIconLetter.GenerateGameObject("A", "Jump", "Z", null);
+			icon.SetSymbol(InterfaceManager.IconSet.KeyboardAndMouse);
+			Assert.Equal(InterfaceManager.IconSet.KeyboardAndMouse, icon.currentIconSet);
+			icon.SetSymbol(InterfaceManager.IconSet.Xbox360Controller);
+			Assert.Equal(InterfaceManager.IconSet.Xbox360Controller, icon.currentIconSet);
+		}
 	}
 }

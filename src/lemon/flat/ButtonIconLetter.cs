@@ -109,7 +109,7 @@ namespace lemon.flat
         public void Init(string buttonLetter, string keyLetter, string buttonCode, Player rewiredPlayer)
         {
             Init(buttonCode, rewiredPlayer);
-            AddTextSymbol(buttonLetter, InterfaceManager.IconSet.KeyboardAndMouse);
+            AddTextSymbol(buttonLetter, InterfaceManager.IconSet.Xbox360Controller);
             // "__" selects the space-bar symbol instead of a text key.
             if (keyLetter.Equals("__")) {
                 AddSymbol(KeyCode.Space);
