@@ -74,9 +74,9 @@ public class TwoSidedMeshControl : MonoBehaviour {
 		GameObject twoSidedGameObject = new GameObject();
 		sideA.transform.parent = twoSidedGameObject.transform;
 		sideA.transform.ResetLocal();
-		sideB.transform.Rotate(new Vector3(0f,-180f,-180f));
 		sideB.transform.parent = twoSidedGameObject.transform;
 		sideB.transform.ResetLocal();
+		sideB.transform.Rotate(new Vector3(0f,-180f,-180f));
 		
 		TwoSidedMeshControl myMesh = twoSidedGameObject.AddComponent<TwoSidedMeshControl>();
 		myMesh.renderA = sideA;

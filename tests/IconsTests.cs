@@ -52,5 +52,16 @@ namespace Tests
 			icon.SetSymbol(InterfaceManager.IconSet.Xbox360Controller);
 			Assert.Equal(InterfaceManager.IconSet.Xbox360Controller, icon.currentIconSet);
 		}
+
+		// Two renderers made two-sided face opposite ways, so a flip shows the rear one.
+		[Fact]
+		public void TwoSidedMeshFromTwoRenderersFacesBothWays()
+		{
+			BuildMenu();
+			Renderer a = GameObject.CreatePrimitive(PrimitiveType.Quad).GetComponent<Renderer>();
+			Renderer b = GameObject.CreatePrimitive(PrimitiveType.Quad).GetComponent<Renderer>();
+			TwoSidedMeshControl.GenerateGameObject(a, b);
+			Assert.Equal(-1f, Vector3.Dot(a.transform.forward, b.transform.forward), 3);
+		}
 	}
 }
