@@ -41,16 +41,18 @@ namespace Tests
 			Assert.All(arms, arm => Assert.Equal(-10f, arm.downPos, 3));
 		}
 
-		// A letter button prompt builds with its letter for the pad and its key for the keyboard, and the pad's set shows the letter.
+		// A letter or texture button prompt builds with its glyph for the pad and its key for the keyboard, and the pad's set shows the glyph.
 		[Fact]
-		public void ButtonIconLetterHasAPadLetterAndAKey()
+		public void ButtonPromptsHaveAPadGlyphAndAKey()
 		{
 			BuildMenu();
-			ButtonIconLetter icon = ButtonIconLetter.GenerateGameObject("A", "Jump", "Z", null);
-			icon.SetSymbol(InterfaceManager.IconSet.KeyboardAndMouse);
-			Assert.Equal(InterfaceManager.IconSet.KeyboardAndMouse, icon.currentIconSet);
-			icon.SetSymbol(InterfaceManager.IconSet.Xbox360Controller);
-			Assert.Equal(InterfaceManager.IconSet.Xbox360Controller, icon.currentIconSet);
+			foreach (ButtonIcon icon in new ButtonIcon[] { ButtonIconLetter.GenerateGameObject("A", "Jump", "Z", null), ButtonIconTexture.GenerateGameObject(new Texture2D(4, 4), "Jump", "Z", null) })
+			{
+				icon.SetSymbol(InterfaceManager.IconSet.KeyboardAndMouse);
+				Assert.Equal(InterfaceManager.IconSet.KeyboardAndMouse, icon.currentIconSet);
+				icon.SetSymbol(InterfaceManager.IconSet.Xbox360Controller);
+				Assert.Equal(InterfaceManager.IconSet.Xbox360Controller, icon.currentIconSet);
+			}
 		}
 
 		// Two renderers made two-sided face opposite ways, so a flip shows the rear one.

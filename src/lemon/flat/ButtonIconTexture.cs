@@ -58,7 +58,7 @@ namespace lemon.flat
         {
             // Passes no content object; the texture symbol added next is what gets shown.
             Init(buttonCode, rewiredPlayer, null);
-            symbol = AddTextureSymbol(texture, InterfaceManager.IconSet.None);
+            symbol = AddTextureSymbol(texture, InterfaceManager.IconSet.Xbox360Controller);
             // "__" selects the space-bar symbol instead of a text key.
             if (keyLetter.Equals("__"))
             {
@@ -66,7 +66,7 @@ namespace lemon.flat
             }
             else
             {
-                ButtonIcon.Symbol s = AddTextSymbol(keyLetter, InterfaceManager.IconSet.None);
+                ButtonIcon.Symbol s = AddTextSymbol(keyLetter, InterfaceManager.IconSet.KeyboardAndMouse);
                 s.outCornersRadius = 0.3f;
                 s.inCornersRadius = 0.3f;
                 s.width = 1.8f;
