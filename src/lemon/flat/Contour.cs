@@ -110,9 +110,8 @@ namespace lemon.flat
             int numVerticesWithoutShape = (numVertices - m_numShapeVertices);
 
             m_extraVerticesPerSegment = numVerticesWithoutShape / m_numShapeVertices;
-            // This subtracts numVertices × extra, not the corner count × extra, so it is not the
-            // leftover left after an even split.
-            m_numOfNotDistributedVertices = numVerticesWithoutShape - numVertices * m_extraVerticesPerSegment;
+            // The leftover after an even split of the extra vertices over the corners' edges.
+            m_numOfNotDistributedVertices = numVerticesWithoutShape - m_numShapeVertices * m_extraVerticesPerSegment;
 
             if (numVertices % m_numShapeVertices > 0)
             {

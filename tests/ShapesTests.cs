@@ -1,0 +1,29 @@
+using lemon.flat;
+using UnityEngine;
+using Xunit;
+
+namespace Tests
+{
+	// The flat shapes' contours and symbols, on the start's own scene (host Scene.Build) run in this process.
+	[Collection("InProcessScene")]
+	public class ShapesTests
+	{
+		static void BuildScene()
+		{
+			Application.persistentDataPath = HostRun.NewSaveDir();
+			Host.Scene.Build("Menu");
+			EngineLoop.Step(Host.Program.frameTime);
+		}
+
+		// A contour asked for more than twice its corners fills every vertex.
+		[Fact]
+		public void ContourFillsAndRepeatsItsVertices()
+		{
+			BuildScene();
+			CircleContour full = new CircleContour();
+			full.numSegments = 12;
+			full.GenerateVertices(40);
+			Assert.DoesNotContain(Vector3.zero, full.vertices);
+		}
+	}
+}
