@@ -15,7 +15,7 @@ namespace Tests
 			EngineLoop.Step(Host.Program.frameTime);
 		}
 
-		// A contour asked for more than twice its corners fills every vertex.
+		// A contour asked for more than twice its corners fills every vertex, and a second generation places them as the first.
 		[Fact]
 		public void ContourFillsAndRepeatsItsVertices()
 		{
@@ -24,6 +24,14 @@ namespace Tests
 			full.numSegments = 12;
 			full.GenerateVertices(40);
 			Assert.DoesNotContain(Vector3.zero, full.vertices);
+
+			CircleContour again = new CircleContour();
+			again.numSegments = 5;
+			again.GenerateVertices(7);
+			Vector3[] first = (Vector3[])again.vertices.Clone();
+			again.SetNeedToUpdate(true);
+			again.GenerateVertices(7);
+			Assert.Equal(first, again.vertices);
 		}
 	}
 }

@@ -123,6 +123,7 @@ namespace lemon.flat
             }
 
             m_vertexCount = 0;
+            m_segmentCount = 0;
             m_needToUpdate = false;
             // Clears the transform's change flag so the next call can skip regeneration if nothing
             // has moved.
