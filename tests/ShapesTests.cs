@@ -33,5 +33,17 @@ namespace Tests
 			again.GenerateVertices(7);
 			Assert.Equal(first, again.vertices);
 		}
+
+		// A dashed circle whose transform moved is drawn at its new place.
+		[Fact]
+		public void DashedCircleFollowsItsTransform()
+		{
+			BuildScene();
+			CircleDashedContour circle = new CircleDashedContour();
+			circle.GenerateVertices(32);
+			circle.transform.position += Vector3.right * 5;
+			circle.GenerateVertices(32);
+			Assert.Equal(circle.transform.position + Vector3.up, circle.vertices[0]);
+		}
 	}
 }

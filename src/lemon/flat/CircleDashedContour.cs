@@ -74,9 +74,8 @@ namespace lemon.flat
         {
             if (numRequestedVertices == numVertices)
             {
-                // Unlike CircleContour, a moved transform alone does not trigger a rebuild, only a
-                // property change or a new vertex count.
-                if (!m_needToUpdate) { return; }
+                // As in CircleContour, a property change or a moved transform triggers a rebuild.
+                if (!m_needToUpdate && !transform.hasChanged) { return; }
             }
             else
             {
