@@ -45,5 +45,15 @@ namespace Tests
 			circle.GenerateVertices(32);
 			Assert.Equal(circle.transform.position + Vector3.up, circle.vertices[0]);
 		}
+
+		// An arrow panel's corners are rounded with the segments asked for.
+		[Fact]
+		public void ArrowModeUsesTheSegmentsPerCorner()
+		{
+			BuildScene();
+			GenericShape arrow = GenericShape.GenerateGameObject();
+			arrow.SetArrowMode(4, 2, 0.5f, 1, 3);
+			Assert.Equal(6 + 6 * 3, arrow.finalShape.numShapeVertices);
+		}
 	}
 }

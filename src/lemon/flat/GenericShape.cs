@@ -30,11 +30,11 @@ namespace lemon.flat{
 		}
 
 		public void SetArrowMode(float width, float height, float cornerRadius, float arrowHeight,int numSegmentsPerCorner,Vector3 showDirection){
-			initialShape.numShapePoints = numSegmentsPerCorner;
+			initialShape.numSegmentsPerCorner = numSegmentsPerCorner;
 			// Start shape has half height and no arrow point; the blend grows it to full height
 			// and arrowHeight.
 			initialShape.SetArrow(width,height*0.5f,0,cornerRadius);
-			finalShape.numShapePoints = numSegmentsPerCorner;
+			finalShape.numSegmentsPerCorner = numSegmentsPerCorner;
 			finalShape.SetArrow(width,height,arrowHeight,cornerRadius);
 			
 			CircleContour inContour = new CircleContour();
