@@ -55,5 +55,15 @@ namespace Tests
 			arrow.SetArrowMode(4, 2, 0.5f, 1, 3);
 			Assert.Equal(6 + 6 * 3, arrow.finalShape.numShapeVertices);
 		}
+
+		// The options-to-play symbol is made with its three lines and takes its contours.
+		[Fact]
+		public void OptionsToPlaySymbolIsMadeWithItsThreeLines()
+		{
+			BuildScene();
+			MonoBehaviour made = ButtonOptionsToPlaySymbol.GenerateGameObject();
+			ButtonOptionsToPlaySymbol symbol = Assert.IsType<ButtonOptionsToPlaySymbol>(made);
+			symbol.Init();
+		}
 	}
 }

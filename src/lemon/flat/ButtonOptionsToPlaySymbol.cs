@@ -21,15 +21,17 @@ namespace lemon.flat
         public float showTime = 0.2f;
         public float hideTime = 0.2f;
 
-        public static ButtonCrossSymbol GenerateGameObject()
+        public static ButtonOptionsToPlaySymbol GenerateGameObject()
         {
             GameObject newGameObject = new GameObject();
             Object.Destroy(newGameObject.GetComponent<Collider>());
-            ButtonCrossSymbol buttonCloseSymbol = newGameObject.AddComponent<ButtonCrossSymbol>();
+            ButtonOptionsToPlaySymbol buttonCloseSymbol = newGameObject.AddComponent<ButtonOptionsToPlaySymbol>();
             buttonCloseSymbol.m_lineA = Shape.GenerateGameObject();
             buttonCloseSymbol.m_lineA.transform.SetParentAndReset(buttonCloseSymbol.transform);
             buttonCloseSymbol.m_lineB = Shape.GenerateGameObject();
             buttonCloseSymbol.m_lineB.transform.SetParentAndReset(buttonCloseSymbol.transform);
+            buttonCloseSymbol.m_lineC = Shape.GenerateGameObject();
+            buttonCloseSymbol.m_lineC.transform.SetParentAndReset(buttonCloseSymbol.transform);
             return buttonCloseSymbol;
         }
 
