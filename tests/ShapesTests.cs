@@ -56,7 +56,7 @@ namespace Tests
 			Assert.Equal(6 + 6 * 3, arrow.finalShape.numShapeVertices);
 		}
 
-		// The options-to-play symbol is made with its three lines and takes its contours.
+		// The options-to-play symbol is made with its three lines, takes its contours and colours them all.
 		[Fact]
 		public void OptionsToPlaySymbolIsMadeWithItsThreeLines()
 		{
@@ -64,6 +64,8 @@ namespace Tests
 			MonoBehaviour made = ButtonOptionsToPlaySymbol.GenerateGameObject();
 			ButtonOptionsToPlaySymbol symbol = Assert.IsType<ButtonOptionsToPlaySymbol>(made);
 			symbol.Init();
+			symbol.SetColor(Color.red);
+			Assert.Equal(Color.red, symbol.m_lineC.color);
 		}
 	}
 }

@@ -114,6 +114,7 @@ namespace lemon.flat
         {
             m_lineA.color = color;
             m_lineB.color = color;
+            m_lineC.color = color;
             base.SetColor(color);
         }
     }
