@@ -274,7 +274,7 @@ namespace lemon
 		public override Action GenerateInverse()
 		{
 			ActionParallelList	resultAction	=	new ActionParallelList();
-			CopyAttributes( resultAction );
+			resultAction.CopyAttributes( this );
 			
 			int	listCount					=	m_actions.Count;
 			
