@@ -373,10 +373,9 @@ namespace lemon {
         }
 
         private int CompareVertices(Vector3 a, Vector3 b) {
-            float angleSigned = MathUtils.AngleSigned(a, b, Vector3.forward);
-            // The result is rounded to an integer sign-like value. Angles with a magnitude below
-            // 0.5 compare as equal.
-            return Mathf.RoundToInt(angleSigned);
+            // Orders the centred vertices clockwise by their angle around the centroid, so the
+            // fan from vertex 0 winds every triangle the same way.
+            return Mathf.Atan2(b.y, b.x).CompareTo(Mathf.Atan2(a.y, a.x));
         }
 
         private class BoundarySegment {
