@@ -29,5 +29,27 @@ namespace Tests
 				}
 		}
 
+		// The pieces a shotgun mine breaks into are drawn turned from upright by opposite angles where they mirror each other left to right,
+		// and by half a turn apart where they face each other across its centre.
+		[Fact]
+		public void TrianglePiecesTurnAsTheirApexesPoint()
+		{
+			Application.persistentDataPath = HostRun.NewSaveDir();
+			Host.Scene.Build("GameWaves");
+			EngineLoop.Step(Host.Program.frameTime);
+			TriangleSplitter splitter = Enemy.GetInstanceFromPool(Enemy.Type.ShotgunMine).GetComponentInChildren<TriangleSplitter>();
+			int pairs = 0;
+			foreach (TriangleSplitter.TriangleGeometryHandlerStruct a in splitter.m_triangleIsoscelesHandlers)
+				foreach (TriangleSplitter.TriangleGeometryHandlerStruct b in splitter.m_triangleIsoscelesHandlers)
+				{
+					Vector3 p = a.transform.localPosition, q = b.transform.localPosition;
+					bool mirror = p.x > 0.01f && (new Vector3(-p.x, p.y, p.z) - q).sqrMagnitude < 1e-6f;
+					bool across = p.x > 0.01f && (new Vector3(-p.x, -p.y, p.z) - q).sqrMagnitude < 1e-6f;
+					if (mirror) Assert.Equal(0f, Mathf.Sin((a.rotationOffset + b.rotationOffset) * 0.5f), 3);
+					if (across) Assert.Equal(0f, Mathf.Cos((a.rotationOffset - b.rotationOffset) * 0.5f), 3);
+					if (mirror || across) pairs++;
+				}
+			Assert.True(pairs > 0);
+		}
 	}
 }

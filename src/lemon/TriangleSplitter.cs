@@ -172,11 +172,11 @@ namespace lemon
                         // Acos gives 0 to π between the apex direction and up, so it cannot tell
                         // left from right; this uses the z=0 plane of a 2D game.
                         float rotationOffset = Mathf.Acos(Vector3.Dot(mainVertexDirection, Vector3.up));
-                        // An apex that points upward is moved back by a quarter turn, to fit the
-                        // orientation the geometry expects.
-                        if (mainVertexDirection.y > 0)
+                        // The angle counts anticlockwise from upright, as the eulerAngles.z it is
+                        // added to does, so an apex right of up turns by a negative angle.
+                        if (mainVertexDirection.x > 0)
                         {
-                            rotationOffset -= Mathf.PI * 0.5f;
+                            rotationOffset = -rotationOffset;
                         }
                         TriangleGeometryHandlerStruct triangleHandler = new TriangleGeometryHandlerStruct();
                         triangleHandler.triangleWidth = length * 0.5f;
