@@ -101,5 +101,28 @@ namespace Tests
 			waves.LoadWorldLevel(0, waves.GetNumLevelsInWorld(0) - 1, GameManagersSet.main);
 			Assert.EndsWith("/world2/" + waves.GetLevelName(1, 1), waves.expectedLevelName);
 		}
+
+		// An enemy's (ownerless) bullet that bursts on the scenery kills a player standing inside its blast.
+		[Fact]
+		public void EnemyBulletBlastKillsAPlayerInsideIt()
+		{
+			BuildWaves(4 * 60);
+			PlayerStats player = PlayerManager.main.activePlayers[0];
+			player.SetMode(PlayerStats.Mode.Player);
+			player.c_shield.mode = Shield.Mode.NoShield; // a shield would take the hit instead
+			Vector3 p = player.transform.position;
+			GameObject wall = GameObject.CreatePrimitive(PrimitiveType.Cube);
+			wall.transform.position = p + new Vector3(0.6f, 0f, 0f);
+			wall.transform.localScale = Vector3.one * 0.3f;
+			Bullet bullet = InstancePoolManager<Bullet>.Get().GetInstance();
+			// As the bullet's prefab has it: on the layer that its own casts leave out, its blast a trigger.
+			bullet.gameObject.layer = LayerMask.NameToLayer("Bullet");
+			bullet.GetComponent<SphereCollider>().isTrigger = true;
+			bullet.transform.position = p + new Vector3(0.6f, -1f, 0f);
+			bullet.Init(null, Vector3.up, bullet.transform.position);
+			Assert.True(player.IsAlive());
+			for (int frame = 0; frame < 20; frame++) EngineLoop.Step(Host.Program.frameTime);
+			Assert.False(player.IsAlive());
+		}
 	}
 }

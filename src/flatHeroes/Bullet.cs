@@ -386,7 +386,7 @@ namespace flatHeroes
         {
             // Damage after impact applies only while m_damageWindow runs, the first 0.15 s of the
             // 0.26 s explosion animation.
-            if (m_currentState == State.Exploding && owner != null && m_damageWindow.isActive)
+            if (m_currentState == State.Exploding && m_damageWindow.isActive)
             {
                 if (owner == null || GameMode.current.playersKillPlayers)
                 {
