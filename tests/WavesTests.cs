@@ -124,5 +124,17 @@ namespace Tests
 			for (int frame = 0; frame < 20; frame++) EngineLoop.Step(Host.Program.frameTime);
 			Assert.False(player.IsAlive());
 		}
+
+		// A jail builds the bars of its cage.
+		[Fact]
+		public void JailBuildsItsCageBars()
+		{
+			BuildWaves(1);
+			Jail jail = (Jail)Enemy.GetInstanceFromPool(Enemy.Type.Jail);
+			int bars = 0;
+			foreach (Transform child in jail.transform) if (child.name == "jail quadBar") bars++;
+			jail.Remove();
+			Assert.Equal(3, bars);
+		}
 	}
 }

@@ -18,7 +18,7 @@ namespace flatHeroes
 		private float m_barsWidth = 0.04f;
 
 		private float m_jailedTime = 0f;
-		private int m_numBars;
+		private int m_numBars = 3;
 		
 		private ActionList m_actionAnimation = new ActionList();
 		private SquareLines m_squareLines;
@@ -55,8 +55,7 @@ namespace flatHeroes
 			m_squareLines.ShowInmediate().ExecuteNow();
 			m_squareLines.transform.parent = transform;
 
-			// m_numBars is never assigned here, so it keeps its default of zero and this array is
-			// empty unless something else sets the count before Init.
+			// One bar for each of the m_numBars slots that Reset lays out along the bottom edge.
 			m_quadBars = new Quadrilateral[m_numBars];
 			for(int i=0; i<m_quadBars.Length; i++)
 			{
