@@ -211,9 +211,10 @@ public class Intro : lemon.ActionList
             }
             else
             {
-                // Runs once after the growth ends: the circle is hidden and the title switches
-                // back to its normal shader, and activeSelf keeps this from repeating.
-                if (circle.gameObject.activeSelf)
+                // Runs once after the growth ends (its value holds the start until then and is left
+                // at the end): the circle is hidden and the title switches back to its normal
+                // shader, and activeSelf keeps this from repeating.
+                if (circle.gameObject.activeSelf && m_outRadiusInterpolation.val == m_outRadiusInterpolation.end)
                 {
                     circle.gameObject.SetActive(false);
 
