@@ -98,4 +98,24 @@ namespace Tests
 				PlayerManager.GetPlayerBySide(2), PlayerManager.GetPlayerBySide(3), PlayerManager.GetPlayerBySide(7) });
 		}
 	}
+
+	// Rearranging the players placed on the centre, on the start's own scene (host Scene.Build) run in this process.
+	[Collection("InProcessScene")]
+	public class VersusSceneTests
+	{
+		// A player who joins in place of another, while the first player keeps its slot, takes the next slot and not the first one's.
+		[Fact]
+		public void RearrangeGivesAJoiningPlayerItsOwnSlot()
+		{
+			UnityEngine.Application.persistentDataPath = HostRun.NewSaveDir();
+			Host.Scene.Build("GameBattle");
+			for (int frame = 0; frame < 60; frame++) UnityEngine.EngineLoop.Step(Host.Program.frameTime);
+			PlayerStats[] all = PlayerManager.main.allPlayers;
+			PlacePlayersOnCenter place = new PlacePlayersOnCenter(new List<PlayerStats> { all[0], all[1] });
+			place.PushUpdate(new List<PlayerStats> { all[0], all[2] });
+			place.Execute();
+			for (int frame = 0; frame < 120; frame++) UnityEngine.EngineLoop.Step(Host.Program.frameTime);
+			Assert.NotEqual(all[0].c_playerMovement.stickyOffset, all[2].c_playerMovement.stickyOffset);
+		}
+	}
 }

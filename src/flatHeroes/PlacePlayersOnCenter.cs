@@ -326,7 +326,7 @@ namespace flatHeroes
                     if(wasActive_) //play was active, still is
                     {
                         //only do something if it is in another position
-                        if(i != stillInSamePlaceCounter || !sameOrder)
+                        if(m_playerPositionIndices[targetIndex] != stillInSamePlaceCounter || !sameOrder)
                         {
                             // stillInSamePlaceCounter is the next free slot in the compacted row;
                             // it is shared by stayers and newcomers.
@@ -341,9 +341,8 @@ namespace flatHeroes
                             
                             fromLeftPlaces.AddWithDelay(position, delayFromLeft);
                             delayFromLeft += delayBetweenFromLeft;
-
-                            stillInSamePlaceCounter++;
                         }
+                        stillInSamePlaceCounter++;
                     }
                 }
                 else
