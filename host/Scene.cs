@@ -228,6 +228,9 @@ namespace Host
 			EnemyAsset<MinigunSquared>().minigunSubSquarePrefab = subSquare;
 			EnemyAsset<Bullet>().c_circle = Part<Circle>(EnemyAsset<Bullet>());
 			EnemyAsset<Bullet>().m_trailTail = Part<TrailTail>(EnemyAsset<Bullet>());
+			// A bullet's casts leave out its own layer, and its blast hits through its collider as a trigger.
+			EnemyAsset<Bullet>().gameObject.layer = LayerMask.NameToLayer("Bullet");
+			EnemyAsset<Bullet>().GetComponent<SphereCollider>().isTrigger = true;
 			EnemyAsset<BomberBoss>().c_circle = Part<Circle>(EnemyAsset<BomberBoss>());
 			EnemyAsset<BomberBossBomb>().c_circle = Part<Circle>(EnemyAsset<BomberBossBomb>());
 			EnemyAsset<BomberBossBullet>().c_circle = Part<Circle>(EnemyAsset<BomberBossBullet>());

@@ -115,9 +115,6 @@ namespace Tests
 			wall.transform.position = p + new Vector3(0.6f, 0f, 0f);
 			wall.transform.localScale = Vector3.one * 0.3f;
 			Bullet bullet = InstancePoolManager<Bullet>.Get().GetInstance();
-			// As the bullet's prefab has it: on the layer that its own casts leave out, its blast a trigger.
-			bullet.gameObject.layer = LayerMask.NameToLayer("Bullet");
-			bullet.GetComponent<SphereCollider>().isTrigger = true;
 			bullet.transform.position = p + new Vector3(0.6f, -1f, 0f);
 			bullet.Init(null, Vector3.up, bullet.transform.position);
 			Assert.True(player.IsAlive());
