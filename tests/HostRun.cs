@@ -36,5 +36,13 @@ namespace Tests
 			Directory.CreateDirectory(dir);
 			return dir;
 		}
+
+		// Builds the start's scene for a test state in this process, as the start does, on a fresh save folder, and runs it for some frames.
+		public static void BuildScene(string testState, int frames)
+		{
+			UnityEngine.Application.persistentDataPath = NewSaveDir();
+			Host.Scene.Build(testState);
+			for (int frame = 0; frame < frames; frame++) UnityEngine.EngineLoop.Step(Host.Program.frameTime);
+		}
 	}
 }

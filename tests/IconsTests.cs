@@ -10,13 +10,6 @@ namespace Tests
 	[Collection("InProcessScene")]
 	public class IconsTests
 	{
-		static void BuildMenu()
-		{
-			Application.persistentDataPath = HostRun.NewSaveDir();
-			Host.Scene.Build("Menu");
-			EngineLoop.Step(Host.Program.frameTime);
-		}
-
 		static void Run(lemon.Action action)
 		{
 			action.Execute();
@@ -27,7 +20,7 @@ namespace Tests
 		[Fact]
 		public void CrossIconUsesItsChangedLength()
 		{
-			BuildMenu();
+			HostRun.BuildScene("Menu", 1);
 			CrossIcon cross = CrossIcon.GenerateObject();
 			cross.crossLenght = 20f;
 			cross.UpdateValues();
@@ -45,7 +38,7 @@ namespace Tests
 		[Fact]
 		public void ButtonPromptsHaveAPadGlyphAndAKey()
 		{
-			BuildMenu();
+			HostRun.BuildScene("Menu", 1);
 			foreach (ButtonIcon icon in new ButtonIcon[] { ButtonIconLetter.GenerateGameObject("A", "Jump", "Z", null), ButtonIconTexture.GenerateGameObject(new Texture2D(4, 4), "Jump", "Z", null) })
 			{
 				icon.SetSymbol(InterfaceManager.IconSet.KeyboardAndMouse);
@@ -59,7 +52,7 @@ namespace Tests
 		[Fact]
 		public void TwoSidedMeshFromTwoRenderersFacesBothWays()
 		{
-			BuildMenu();
+			HostRun.BuildScene("Menu", 1);
 			Renderer a = GameObject.CreatePrimitive(PrimitiveType.Quad).GetComponent<Renderer>();
 			Renderer b = GameObject.CreatePrimitive(PrimitiveType.Quad).GetComponent<Renderer>();
 			TwoSidedMeshControl.GenerateGameObject(a, b);

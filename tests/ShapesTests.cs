@@ -8,18 +8,11 @@ namespace Tests
 	[Collection("InProcessScene")]
 	public class ShapesTests
 	{
-		static void BuildScene()
-		{
-			Application.persistentDataPath = HostRun.NewSaveDir();
-			Host.Scene.Build("Menu");
-			EngineLoop.Step(Host.Program.frameTime);
-		}
-
 		// A contour asked for more than twice its corners fills every vertex, and a second generation places them as the first.
 		[Fact]
 		public void ContourFillsAndRepeatsItsVertices()
 		{
-			BuildScene();
+			HostRun.BuildScene("Menu", 1);
 			CircleContour full = new CircleContour();
 			full.numSegments = 12;
 			full.GenerateVertices(40);
@@ -38,7 +31,7 @@ namespace Tests
 		[Fact]
 		public void DashedCircleFollowsItsTransform()
 		{
-			BuildScene();
+			HostRun.BuildScene("Menu", 1);
 			CircleDashedContour circle = new CircleDashedContour();
 			circle.GenerateVertices(32);
 			circle.transform.position += Vector3.right * 5;
@@ -50,7 +43,7 @@ namespace Tests
 		[Fact]
 		public void ArrowModeUsesTheSegmentsPerCorner()
 		{
-			BuildScene();
+			HostRun.BuildScene("Menu", 1);
 			GenericShape arrow = GenericShape.GenerateGameObject();
 			arrow.SetArrowMode(4, 2, 0.5f, 1, 3);
 			Assert.Equal(6 + 6 * 3, arrow.finalShape.numShapeVertices);
@@ -60,7 +53,7 @@ namespace Tests
 		[Fact]
 		public void OptionsToPlaySymbolIsMadeWithItsThreeLines()
 		{
-			BuildScene();
+			HostRun.BuildScene("Menu", 1);
 			MonoBehaviour made = ButtonOptionsToPlaySymbol.GenerateGameObject();
 			ButtonOptionsToPlaySymbol symbol = Assert.IsType<ButtonOptionsToPlaySymbol>(made);
 			symbol.Init();

@@ -14,9 +14,7 @@ namespace Tests
 		[Fact]
 		public void VoronoiPiecesGoRoundClockwise()
 		{
-			Application.persistentDataPath = HostRun.NewSaveDir();
-			Host.Scene.Build("GameWaves");
-			EngineLoop.Step(Host.Program.frameTime);
+			HostRun.BuildScene("GameWaves", 1);
 			Random.InitState(7); // the sites that the splits are made from
 			Enemy.GetInstanceFromPool(Enemy.Type.Swapper);
 			Enemy.GetInstanceFromPool(Enemy.Type.DashKnotBoss);
@@ -34,9 +32,7 @@ namespace Tests
 		[Fact]
 		public void TrianglePiecesTurnAsTheirApexesPoint()
 		{
-			Application.persistentDataPath = HostRun.NewSaveDir();
-			Host.Scene.Build("GameWaves");
-			EngineLoop.Step(Host.Program.frameTime);
+			HostRun.BuildScene("GameWaves", 1);
 			TriangleSplitter splitter = Enemy.GetInstanceFromPool(Enemy.Type.ShotgunMine).GetComponentInChildren<TriangleSplitter>();
 			int pairs = 0;
 			foreach (TriangleSplitter.TriangleGeometryHandlerStruct a in splitter.m_triangleIsoscelesHandlers)

@@ -113,9 +113,7 @@ namespace Tests
 		[Fact]
 		public void AllPadsHDRumbleStepsItsCurvesOncePerFrame()
 		{
-			Application.persistentDataPath = HostRun.NewSaveDir();
-			Host.Scene.Build("Menu");
-			for (int frame = 0; frame < 3; frame++) EngineLoop.Step(Host.Program.frameTime);
+			HostRun.BuildScene("Menu", 3);
 			VibrateHDAllGamePads rumble = new VibrateHDAllGamePads(VibrateDeviceHD.All, new FloatInterpolation(0f, 1f, 1f, Ease.Linear),
 				new FloatInterpolation(160f, 200f, 1f, Ease.Linear), new FloatInterpolation(0f, 1f, 1f, Ease.Linear), new FloatInterpolation(300f, 500f, 1f, Ease.Linear));
 			rumble.Start();

@@ -166,9 +166,7 @@ namespace Tests
 		[Fact]
 		public void ChunkExplosionsAddTheirExtraVelocity()
 		{
-			Application.persistentDataPath = HostRun.NewSaveDir();
-			Host.Scene.Build("Menu");
-			EngineLoop.Step(Host.Program.frameTime);
+			HostRun.BuildScene("Menu", 1);
 			lemon.TriangleSplitter[] splitters = new lemon.TriangleSplitter[2];
 			for (int i = 0; i < 2; i++)
 			{

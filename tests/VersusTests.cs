@@ -107,9 +107,7 @@ namespace Tests
 		[Fact]
 		public void RearrangeGivesAJoiningPlayerItsOwnSlot()
 		{
-			UnityEngine.Application.persistentDataPath = HostRun.NewSaveDir();
-			Host.Scene.Build("GameBattle");
-			for (int frame = 0; frame < 60; frame++) UnityEngine.EngineLoop.Step(Host.Program.frameTime);
+			HostRun.BuildScene("GameBattle", 60);
 			PlayerStats[] all = PlayerManager.main.allPlayers;
 			PlacePlayersOnCenter place = new PlacePlayersOnCenter(new List<PlayerStats> { all[0], all[1] });
 			place.PushUpdate(new List<PlayerStats> { all[0], all[2] });

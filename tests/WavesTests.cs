@@ -60,18 +60,11 @@ namespace Tests
 	[Collection("InProcessScene")]
 	public class WavesSceneTests
 	{
-		static void BuildWaves(int frames)
-		{
-			Application.persistentDataPath = HostRun.NewSaveDir();
-			Host.Scene.Build("GameWaves");
-			for (int frame = 0; frame < frames; frame++) EngineLoop.Step(Host.Program.frameTime);
-		}
-
 		// The red dasher boss (four hit points, two shields) resets and loses its hit points down to the last.
 		[Fact]
 		public void RedDasherBossResetsAndLosesItsShields()
 		{
-			BuildWaves(60);
+			HostRun.BuildScene("GameWaves", 60);
 			DasherBoss boss = (DasherBoss)Enemy.GetInstanceFromPool(Enemy.Type.DasherBossRed);
 			boss.Reset();
 			var lose = typeof(DasherBoss).GetMethod("TriggerLoseHitPoint", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance);
@@ -82,7 +75,7 @@ namespace Tests
 		[Fact]
 		public void PushCentredOnAPlayerKeepsItsVelocityFinite()
 		{
-			BuildWaves(10 * 60);
+			HostRun.BuildScene("GameWaves", 10 * 60);
 			PlayerStats player = PlayerManager.main.activePlayers[0];
 			new PushAwayPlayers(PlayerManager.main, player.transform.position, 16f, 5f).ExecuteNow();
 			EngineLoop.Step(Host.Program.frameTime);
@@ -94,7 +87,7 @@ namespace Tests
 		[Fact]
 		public void WavesPreloadTheNextLevelOfTheLoadedWorld()
 		{
-			BuildWaves(1);
+			HostRun.BuildScene("GameWaves", 1);
 			LevelSchedulerListWorlds waves = Game.coopWaves.levelSchedulerListWorlds;
 			waves.LoadWorldLevel(2, 3, GameManagersSet.main);
 			Assert.EndsWith("/world3/" + waves.GetLevelName(2, 4), waves.expectedLevelName);
@@ -106,7 +99,7 @@ namespace Tests
 		[Fact]
 		public void EnemyBulletBlastKillsAPlayerInsideIt()
 		{
-			BuildWaves(4 * 60);
+			HostRun.BuildScene("GameWaves", 4 * 60);
 			PlayerStats player = PlayerManager.main.activePlayers[0];
 			player.SetMode(PlayerStats.Mode.Player);
 			player.c_shield.mode = Shield.Mode.NoShield; // a shield would take the hit instead
@@ -126,7 +119,7 @@ namespace Tests
 		[Fact]
 		public void JailBuildsItsCageBars()
 		{
-			BuildWaves(1);
+			HostRun.BuildScene("GameWaves", 1);
 			Jail jail = (Jail)Enemy.GetInstanceFromPool(Enemy.Type.Jail);
 			int bars = 0;
 			foreach (Transform child in jail.transform) if (child.name == "jail quadBar") bars++;
