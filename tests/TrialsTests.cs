@@ -19,10 +19,10 @@ namespace Tests
 		{
 			string dir = HostRun.NewSaveDir();
 			string output = HostRun.Run(30, "3.3:LeftShift 3.6:LeftArrow+0.3 4.3:LeftShift 8:Space 10:Space+1 13:Space+1 "
-				+ "15.525:LeftArrow+1.5 17.025:Space+0.3 17.125:RightArrow+0.05 17.625:LeftShift "
-				+ "18.525:LeftArrow+0.45 19.025:Space+0.3 19.525:Space+0.3 19.55:LeftArrow+0.25 20.025:RightArrow+0.6 20.075:Space+0.1 20.875:LeftShift "
-				+ "21.525:LeftArrow+1.4 23.025:Space+0.3 23.525:Space+0.3 23.55:LeftArrow+0.2 23.875:Space+0.3 24.025:RightArrow+1 24.475:LeftShift "
-				+ "25.425:LeftShift",
+				+ "15.508:LeftArrow+1.5 17.008:Space+0.3 17.108:RightArrow+0.05 17.608:LeftShift "
+				+ "18.508:LeftArrow+0.45 19.008:Space+0.3 19.508:Space+0.3 19.533:LeftArrow+0.25 20.008:RightArrow+0.6 20.058:Space+0.1 20.858:LeftShift "
+				+ "21.508:LeftArrow+1.4 23.008:Space+0.3 23.508:Space+0.3 23.533:LeftArrow+0.2 23.858:Space+0.3 24.008:RightArrow+1.2 24.458:LeftShift "
+				+ "25.408:LeftShift",
 				0, "GameTrials,keyboardControlP1", dir);
 			Assert.Matches(@"t=1\.0 game=InGame mode=TrialsSingle .* rank=- crowd=- alive=StandStillTarget:3 ", output);
 			Assert.Matches(@"t=6\.0 game=Menu mode=TrialsSingle .* score=(4\.\d+) .* rank=4", output);
