@@ -36,10 +36,8 @@ namespace flatHeroes
 			{
 				// Equivalent actions for HD devices!
 				// Each player gets its own copy of the curves, since a child list steps its curves on every update.
-				Add(new lemon.GamePadVibrateHDAction(activePlayers[i].GetControllerIndex()-1, m_vibrateDeviceHD, new FloatInterpolation(m_lowAmplitude.start, m_lowAmplitude.end, m_lowAmplitude.time, m_lowAmplitude.ease),
-																										new FloatInterpolation(m_lowFrequency.start, m_lowFrequency.end, m_lowFrequency.time, m_lowFrequency.ease),
-																										new FloatInterpolation(m_highAmplitude.start, m_highAmplitude.end, m_highAmplitude.time, m_highAmplitude.ease),
-																										new FloatInterpolation(m_highFrequency.start, m_highFrequency.end, m_highFrequency.time, m_highFrequency.ease)));
+				Add(new lemon.GamePadVibrateHDAction(activePlayers[i].GetControllerIndex()-1, m_vibrateDeviceHD, (FloatInterpolation)m_lowAmplitude.Clone(), (FloatInterpolation)m_lowFrequency.Clone(),
+					(FloatInterpolation)m_highAmplitude.Clone(), (FloatInterpolation)m_highFrequency.Clone()));
 			}
 			base.OnStart();
 		}

@@ -61,6 +61,11 @@ namespace lemon
 			inverseAction.CopyAttributes( this );
 			return inverseAction;
 		}
+
+		public override Action Clone()
+		{
+			return new FloatInterpolation( m_start, m_end, GetTime(), m_ease );
+		}
 	}
 
 	/// ***************************************************
