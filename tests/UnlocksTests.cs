@@ -1,18 +1,36 @@
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using System.Runtime.Serialization.Formatters.Binary;
 using flatHeroes;
 using UnityEngine;
 using Xunit;
+using Xunit.Abstractions;
+
+[assembly: TestCollectionOrderer("Tests.FirstSceneOrder", "Tests")]
 
 namespace Tests
 {
 	[CollectionDefinition("InProcessScene", DisableParallelization = true)]
 	public class InProcessSceneCollection { }
 
+	// The game keeps what it makes with the first scene of a process (the score screen holds that scene's leaderboard), and a later
+	// test's scene runs beside the objects the earlier ones left: the unlock test, which plays a match through to its score screen,
+	// builds the process's first scene. Its collection runs first; the others follow by name (xunit's own order is random).
+	[CollectionDefinition("FirstScene", DisableParallelization = true)]
+	public class FirstSceneCollection { }
+
+	public class FirstSceneOrder : ITestCollectionOrderer
+	{
+		public IEnumerable<ITestCollection> OrderTestCollections(IEnumerable<ITestCollection> collections)
+		{
+			return collections.OrderBy(c => c.DisplayName != "FirstScene").ThenBy(c => c.DisplayName);
+		}
+	}
+
 	// An unlock earned in play: a Zones match's time passes the death match threshold, the score screen's check unlocks it,
 	// the unlock message and the mode's cutscene run. The scene is the start's own (host Scene.Build), run in this process.
-	[Collection("InProcessScene")]
+	[Collection("FirstScene")]
 	public class UnlocksTests
 	{
 		[Fact]
